@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Negocio.Persistencia;
+
+namespace CargaRemota.Controller
+{
+    /// <summary>
+    /// 2:Campo Extra 2
+    /// </summary>
+    public class SincronizacaoCampoExtra2 : SincronizacaoDados
+    {
+        protected IEnumerable<CampoExtra2TO> _dadosDaImortacao = null;
+
+        #region construtor
+        private SincronizacaoCampoExtra2() : base(null) { }
+        public SincronizacaoCampoExtra2(ParametroDaSincronizacao parametro) : base(parametro)
+        {
+            Ordem = 90;
+        }
+        #endregion
+
+        public override bool Sincroniza()
+        {
+            bool processouComSucesso = true;
+            if (Parametro.VerificaTipo(TipoDadoEnum.Campoextra2) &&
+                (_dadosDaImortacao != null) &&
+                _dadosDaImortacao.Any())
+            {
+                var retorno = (Parametro.MGVServiceLoja == null) ?
+                              Parametro.MGVServiceGlobal.ImportaCampoExtra2(Parametro.NumeroDaImportacao, _dadosDaImortacao) :
+                                Parametro.MGVServiceLoja.ImportaCampoExtra2(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                if (retorno.Any())
+                {
+                    processouComSucesso = false;
+                    Mensagem = ObtemErro(retorno);
+                }
+            }
+            return processouComSucesso;
+        }
+
+        public override void CarregaDados()
+        {
+            if (Parametro.VerificaTipo(TipoDadoEnum.Campoextra2))
+            {
+                Parametro.MGVServiceGlobal.ExportaCampoExtra2(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Total = 0;
+                if ((_dadosDaImortacao != null) && _dadosDaImortacao.Any())
+                    Total = _dadosDaImortacao.Count();
+            }
+
+        }
+    }
+}

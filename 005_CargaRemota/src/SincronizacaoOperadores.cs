@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+
+namespace CargaRemota
+{
+    public class SincronizacaoOperadores : SincronizacaoDados
+    {
+        protected IEnumerable<OperadorTO> _dadosDaImortacao = null;
+
+        private SincronizacaoOperadores() : base(null) { }
+
+        /// <summary>
+        /// This body runs after the base constructor has already called CarregaDados.
+        /// </summary>
+        public SincronizacaoOperadores(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 250; }
+
+        public override bool Sincroniza()
+        {
+            var retorno = true;
+            // Imports only when operators were exported and Operadores is selected; otherwise it
+            // reports success.
+            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Operadores))
+            {
+                IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
+                // A null store client means the import goes to the global service; otherwise it
+                // goes through the WCF client with an array.
+                if (Parametro.MGVServiceLoja == null)
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaOperador(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                else
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaOperador(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+
+                // Any returned entry means failure, and its messages become Mensagem.
+                if (retornoImportacao.Any())
+                {
+                    retorno = false;
+                    Mensagem = ObtemErro(retornoImportacao);
+                }
+            }
+            return retorno;
+        }
+
+        /// <summary>
+        /// Called from the base constructor. Total is the operator count, or 0 when the export is
+        /// empty.
+        /// </summary>
+        public override void CarregaDados()
+        {
+            if (Parametro.VerificaTipo(TipoDadoEnum.Operadores))
+            {
+                Parametro.MGVServiceGlobal.ExportaOperadores(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Total = 0;
+                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
+                    Total = _dadosDaImortacao.Count();
+            }
+        }
+    }
+}

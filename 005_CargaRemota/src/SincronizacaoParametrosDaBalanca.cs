@@ -1,0 +1,61 @@
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+using System.Collections.Generic;
+using System.Linq;
+using Alnolor.MGV6.Negocio.Persistencia;
+
+namespace CargaRemota
+{
+    public class SincronizacaoParametrosDaBalanca : SincronizacaoDados
+    {
+        protected IEnumerable<ParametroBalancaTO> _dadosDaImortacao = null;
+
+        private SincronizacaoParametrosDaBalanca() : base(null) { }
+
+        /// <summary>
+        /// This body runs after the base constructor has already called CarregaDados.
+        /// </summary>
+        public SincronizacaoParametrosDaBalanca(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 30; }
+        
+        public override bool Sincroniza()
+        {
+            var retorno = true;
+            // Imports only when parameters were exported and Balanca is selected; otherwise it
+            // reports success.
+            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Balanca))
+            {
+                IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
+                // A null store client means the import goes to the global service; otherwise it
+                // goes through the WCF client with an array.
+                if(Parametro.MGVServiceLoja == null)
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaParametrosBalanca(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                else
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaParametrosBalanca(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+
+                // Any returned entry means failure, and its messages are joined into Mensagem.
+                if (retornoImportacao.Any())
+                {
+                    retorno = false;
+                    Mensagem = ObtemErro(retornoImportacao);
+                }
+            }
+
+            return retorno;
+        }
+        
+        /// <summary>
+        /// Called from the base constructor. Total is the parameter count, or 0 when the export is
+        /// empty.
+        /// </summary>
+        public override void CarregaDados()
+        {
+            if (Parametro.VerificaTipo(TipoDadoEnum.Balanca))
+            {
+                Parametro.MGVServiceGlobal.ExportaParametrosBalanca(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Total = 0;
+                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
+                    Total = _dadosDaImortacao.Count();
+            }
+        }
+    }
+}

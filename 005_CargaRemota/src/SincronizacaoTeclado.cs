@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.Interfaces;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Negocio.Persistencia;
+
+namespace CargaRemota
+{
+    public class SincronizacaoTeclado : SincronizacaoDados
+    {
+        protected IEnumerable<TecladoTO> _dadosDaImortacao = null;
+
+        private SincronizacaoTeclado() : base(null) { }
+
+        /// <summary>
+        /// This body runs after the base constructor has already called CarregaDados.
+        /// </summary>
+        public SincronizacaoTeclado(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 210; }
+
+        public override bool Sincroniza()
+        {
+            var retorno = true;
+            // The import still requires Teclado itself to be selected, even when the data was
+            // loaded because Balanca was selected.
+            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Teclado))
+            {
+                IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
+                // A null store client means the import goes to the global service; otherwise it
+                // goes through the WCF client with an array.
+                if (Parametro.MGVServiceLoja == null)
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaTeclado(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                else
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaTeclado(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+
+                // Any returned entry means failure, and its messages become Mensagem.
+                if (retornoImportacao.Any())
+                {
+                    retorno = false;
+                    Mensagem = ObtemErro(retornoImportacao);
+                }
+            }
+            return retorno;
+        }
+
+        public override void CarregaDados()
+        {
+            // Keyboards are exported when either Teclado or Balanca is selected.
+            if (Parametro.VerificaTipo(TipoDadoEnum.Teclado) || Parametro.VerificaTipo(TipoDadoEnum.Balanca))
+            {
+                Parametro.MGVServiceGlobal.ExportaTeclado(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Total = 0;
+                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
+                    Total = _dadosDaImortacao.Count();
+            }
+        }
+    }
+}
