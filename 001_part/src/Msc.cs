@@ -1,6 +1,7 @@
 using System.IO;
 
-public class Compressor {
+namespace Msc1302 {
+public class Msc {
     private unsafe void CopyBytes(byte* source, byte* destination, ulong count) {
         byte* from = source;
         byte* to = destination;
@@ -200,4 +201,5 @@ public class Compressor {
 
         return result;
     }
+}
 }

@@ -1,0 +1,82 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using Microsoft.Win32;
+using Alnolor.Componentes;
+
+namespace Alnolor.MGV6.Comuns.Utils
+{
+    public static class Funcoes
+    {
+        public static string GetLanguageMGV6()
+        {
+            return CultureInfo.CurrentUICulture.Name;
+        }
+
+        /// <summary>
+        /// Código do idioma usado nas traduções: 1 português, 2 espanhol, 3 inglês.
+        /// </summary>
+        public static int GetCodigoIdiomaInstalacao(string idioma)
+        {
+            if (idioma.StartsWith("es", StringComparison.OrdinalIgnoreCase))
+                return 2;
+            if (idioma.StartsWith("en", StringComparison.OrdinalIgnoreCase))
+                return 3;
+            return 1;
+        }
+
+        /// <summary>
+        /// Procura um processo pelo nome do executável ("MGV6.EXE"); ignoraProprio deixa de fora este processo.
+        /// </summary>
+        public static bool VerificaSeProcessoEstaRodando(string executavel, bool ignoraProprio)
+        {
+            int proprio = Process.GetCurrentProcess().Id;
+            foreach (Process processo in Process.GetProcesses())
+            {
+                try
+                {
+                    if (ignoraProprio && processo.Id == proprio)
+                        continue;
+                    string nome = processo.ProcessName.ToUpper();
+                    if (nome == executavel.ToUpper() || nome + ".EXE" == executavel.ToUpper())
+                        return true;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Um serviço está instalado quando tem sua chave em HKLM\SYSTEM\CurrentControlSet\Services.
+        /// </summary>
+        public static bool VerificaServicoInstalado(string servico)
+        {
+            using (RegistryKey chave = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + servico))
+            {
+                return chave != null;
+            }
+        }
+
+        public static string VersaoBanco(string stringConexao)
+        {
+            using (SqlConnection conexao = new SqlConnection(stringConexao))
+            using (SqlCommand comando = new SqlCommand("SELECT VERSAO FROM VERSAO_BANCO", conexao))
+            {
+                conexao.Open();
+                return Convert.ToString(comando.ExecuteScalar()).Trim();
+            }
+        }
+
+        /// <summary>
+        /// Deixa na pasta o arquivo que impede o update de continuar.
+        /// </summary>
+        public static void GravaArquivoStopUpdate(string pasta)
+        {
+            File.WriteAllText(Metodos.CompositeFullPath(pasta, "STOPUPDATE.TXT"), DateTime.Now.ToString());
+        }
+    }
+}
