@@ -55,6 +55,12 @@ namespace Backend.Tests.Part002
                 Assert.Equal(1, Roda("", true));                      // update não é do Global (116512)
                 Assert.Equal(0, Roda("MODOCENTRAL", false));
 
+                Banco.Cria("tv_loja1");
+                File.AppendAllText(Path.Combine(Pasta, "Lojas.txt"), "2|Loja 2|" + Banco.StringConexao("tv_loja1") + "\n");
+                Assert.Equal(0, Roda("MODOCENTRAL", false));          // versão do banco igual à do update
+                Banco.Executa("tv_loja1", "UPDATE VERSAO_BANCO SET VERSAO = '1.6.1000'");
+                Assert.Equal(1, Roda("MODOCENTRAL", true));           // banco mais novo que o update (116516)
+
                 string mgv6 = Path.Combine(Pasta, "MGV6.EXE");
                 File.Copy("/bin/sleep", mgv6);
                 using (Process rodando = Process.Start(mgv6, "60"))

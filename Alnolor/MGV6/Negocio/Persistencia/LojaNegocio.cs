@@ -44,5 +44,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             return RetornaListaLojas(pasta).FindAll(l => l.CodigoInt > 0);
         }
+
+        /// <summary>
+        /// A loja de código dado entre as lidas do arquivo (lido agora se ainda não foi).
+        /// </summary>
+        public static LojaTO RetornaLoja(int codigo)
+        {
+            if (lojas.Count == 0)
+                ObtemLojasConfiguradas();
+            return lojas.Find(l => l.CodigoInt == codigo);
+        }
     }
 }

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>
+    /// Base das classes de negócio: a conexão com o banco da loja NumeroUnidadeNegocio e a leitura e
+    /// gravação de um registro da tabela Tabela pelos três membros que cada classe implementa.
+    /// </summary>
+    public abstract class AbstractNegocio : IDisposable
+    {
+        private int numeroUnidadeNegocio;
+
+        public SqlConnection Conexao { get; set; }
+
+        /// <summary>Nome da tabela lida por Localiza e gravada por Salva.</summary>
+        public string Tabela { get; set; }
+
+        /// <summary>Coluna que identifica o registro no UPDATE de Salva.</summary>
+        protected string ChavePrimaria { get; set; }
+
+        public bool NovoRegistro { get; set; }
+
+        public AbstractNegocio()
+        {
+        }
+
+        public AbstractNegocio(int unidadeNegocio)
+        {
+            this.numeroUnidadeNegocio = unidadeNegocio;
+        }
+
+        /// <summary>
+        /// Loja cujo banco é usado; trocar de loja fecha a conexão aberta.
+        /// </summary>
+        public int NumeroUnidadeNegocio
+        {
+            get { return numeroUnidadeNegocio; }
+            set
+            {
+                if (value != numeroUnidadeNegocio)
+                    FinalizaConexao();
+                numeroUnidadeNegocio = value;
+            }
+        }
+
+        public void AbreConexao()
+        {
+            if (Conexao == null)
+                Conexao = new SqlConnection(LojaNegocio.RetornaLoja(numeroUnidadeNegocio).StringConexaoSenhaDesmascarada);
+            if (Conexao.State != ConnectionState.Open)
+                Conexao.Open();
+        }
+
+        public void FinalizaConexao()
+        {
+            if (Conexao != null)
+                Conexao.Dispose();
+            Conexao = null;
+        }
+
+        public bool ValidaConexao(bool mantemAberta)
+        {
+            try
+            {
+                AbreConexao();
+                if (!mantemAberta)
+                    FinalizaConexao();
+                return true;
+            }
+            catch (Exception)
+            {
+                FinalizaConexao();
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Executa um comando sem resultado; erros do banco sobem como SqlException.
+        /// </summary>
+        public int Executa(string sql, params SqlParameter[] parametros)
+        {
+            AbreConexao();
+            using (SqlCommand comando = new SqlCommand(sql, Conexao))
+            {
+                comando.Parameters.AddRange(parametros);
+                return comando.ExecuteNonQuery();
+            }
+        }
+
+        protected DataSet Consulta(string sql, params SqlParameter[] parametros)
+        {
+            AbreConexao();
+            using (SqlCommand comando = new SqlCommand(sql, Conexao))
+            using (SqlDataAdapter adaptador = new SqlDataAdapter(comando))
+            {
+                comando.Parameters.AddRange(parametros);
+                DataSet dados = new DataSet();
+                adaptador.Fill(dados);
+                return dados;
+            }
+        }
+
+        public void Novo()
+        {
+            LimpaCampos();
+            NovoRegistro = true;
+        }
+
+        /// <summary>
+        /// Carrega o registro de Tabela cuja coluna campo tem o valor dado.
+        /// </summary>
+        public bool Localiza(string campo, object valor)
+        {
+            DataSet dados = Consulta("SELECT * FROM " + Tabela + " WHERE " + campo + " = @valor", new SqlParameter("@valor", valor));
+            if (dados.Tables[0].Rows.Count == 0)
+                return false;
+            AtualizaDados(dados);
+            NovoRegistro = false;
+            return true;
+        }
+
+        /// <summary>
+        /// Grava o registro: INSERT quando novo, senão UPDATE pela chave; cada parâmetro "@COLUNA" é uma coluna.
+        /// </summary>
+        public bool Salva()
+        {
+            List<SqlParameter> parametros = ObtemParametros().ToList();
+            List<string> colunas = parametros.Select(p => p.ParameterName.TrimStart('@')).ToList();
+            string sql;
+            if (NovoRegistro)
+                sql = "INSERT INTO " + Tabela + " (" + string.Join(", ", colunas) + ") VALUES (" + string.Join(", ", colunas.Select(c => "@" + c)) + ")";
+            else
+                sql = "UPDATE " + Tabela + " SET " + string.Join(", ", colunas.Where(c => c != ChavePrimaria).Select(c => c + " = @" + c)) + " WHERE " + ChavePrimaria + " = @" + ChavePrimaria;
+            Executa(sql, parametros.ToArray());
+            NovoRegistro = false;
+            return true;
+        }
+
+        public abstract void LimpaCampos();
+
+        public abstract void AtualizaDados(DataSet dados);
+
+        protected abstract SqlParameter[] ObtemParametros();
+
+        public void Dispose()
+        {
+            FinalizaConexao();
+        }
+    }
+}
