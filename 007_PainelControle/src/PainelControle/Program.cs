@@ -308,13 +308,10 @@ namespace PainelControle
                         string versaoBanco = Funcoes.VersaoBanco(loja.StringConexaoSenhaDesmascarada);
                         string versaoUpdate = InformacoesMGV.VersaoParaTestar;
 
-                        // The dots are removed and the remaining text is compared ordinally. For
-                        // example, installed "1.4.951" becomes "14951" and update "1.4.950"
-                        // becomes "14950". 14951 sorts after 14950, so the update is blocked.
-                        string comparaBanco = versaoBanco.Replace(".", "");
-                        string comparaUpdate = versaoUpdate.Replace(".", "");
-
-                        if (comparaBanco.CompareTo(comparaUpdate) > 0)
+                        // The versions are compared part by part, as numbers. For example,
+                        // installed "1.4.951" is newer than update "1.4.950", so the update is
+                        // blocked; installed "1.6.99" is older than update "1.6.100".
+                        if (Alnolor.Componentes.Metodos.ComparaVersoesApp(versaoBanco, versaoUpdate) > 0)
                         {
                             //Ex.: A versão do MGV 6 Global instalada (1.4.951) é maior que a versão do update (1.4.950).  Não será possível continuar o update.
                             string msg = string.Format(traducao.PegaTexto("116516", "A versão do MGV 6 {0} instalada ({1}) é maior que a versão do update ({2}).  Não será possível continuar o update."), mgv, versaoBanco, versaoUpdate);

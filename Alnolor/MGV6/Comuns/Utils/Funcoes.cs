@@ -3,8 +3,11 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Microsoft.Win32;
 using Alnolor.Componentes;
+using Alnolor.MGV6.Comuns.Enums;
 
 namespace Alnolor.MGV6.Comuns.Utils
 {
@@ -40,6 +43,10 @@ namespace Alnolor.MGV6.Comuns.Utils
                     if (ignoraProprio && processo.Id == proprio)
                         continue;
                     string nome = processo.ProcessName.ToUpper();
+                    string linhaComando = "/proc/" + processo.Id + "/cmdline";
+                    // Sob o Mono os outros programas .NET aparecem como "mono-sgen": vale o .exe da linha de comando.
+                    if (nome.StartsWith("MONO") && File.Exists(linhaComando))
+                        nome = Path.GetFileName(File.ReadAllText(linhaComando).Split('\0').FirstOrDefault(a => a.EndsWith(".EXE", StringComparison.OrdinalIgnoreCase)) ?? nome).ToUpper();
                     if (nome == executavel.ToUpper() || nome + ".EXE" == executavel.ToUpper())
                         return true;
                 }
@@ -77,6 +84,44 @@ namespace Alnolor.MGV6.Comuns.Utils
         public static void GravaArquivoStopUpdate(string pasta)
         {
             File.WriteAllText(Metodos.CompositeFullPath(pasta, "STOPUPDATE.TXT"), DateTime.Now.ToString());
+        }
+
+        /// <summary>
+        /// Os textos do log não são traduzidos aqui: não há o que associar.
+        /// </summary>
+        public static void AssociaTraducaoLogger()
+        {
+        }
+
+        /// <summary>
+        /// O MGV 6 Global é a instalação com o serviço MGVOperationService.
+        /// </summary>
+        public static AppsMGV6Enum VerificaVersaoMGV6()
+        {
+            return VerificaServicoInstalado("MGVOperationService") ? AppsMGV6Enum.GlobalSQL : AppsMGV6Enum.MGV6;
+        }
+
+        /// <summary>
+        /// Falso quando outro processo deste programa já roda; exibeMensagem avisa o usuário.
+        /// </summary>
+        public static bool UnicaInstancia(bool exibeMensagem)
+        {
+            if (!VerificaSeProcessoEstaRodando(Path.GetFileName(Assembly.GetEntryAssembly().Location), true))
+                return true;
+            if (exibeMensagem)
+                Mensagem.Erro(null, "O programa já está em execução.");
+            return false;
+        }
+
+        /// <summary>
+        /// Mensagem do erro seguida das dos erros internos.
+        /// </summary>
+        public static string TrataErro(Exception erro)
+        {
+            string texto = erro.Message;
+            for (Exception interno = erro.InnerException; interno != null; interno = interno.InnerException)
+                texto += Environment.NewLine + interno.Message;
+            return texto;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Alnolor.Componentes;
 using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Utils;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
@@ -53,6 +54,19 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             if (lojas.Count == 0)
                 ObtemLojasConfiguradas();
             return lojas.Find(l => l.CodigoInt == codigo);
+        }
+
+        private static LojaTO lojaConectada;
+
+        /// <summary>
+        /// Verdadeiro quando a loja logada (InformacoesMGV.LojaLogada) mudou desde a última verificação.
+        /// </summary>
+        public static bool VerificaTrocarLoja()
+        {
+            if (InformacoesMGV.LojaLogada == lojaConectada)
+                return false;
+            lojaConectada = InformacoesMGV.LojaLogada;
+            return true;
         }
     }
 }

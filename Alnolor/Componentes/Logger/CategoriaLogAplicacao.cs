@@ -1,0 +1,7 @@
+namespace Alnolor.Componentes.Logger
+{
+    public enum CategoriaLogAplicacao
+    {
+        Error,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Alnolor.MGV6.Comuns.Enums
+{
+    public enum AppsMGV6Enum
+    {
+        MGV6,
+        GlobalSQL,
+    }
+}
