@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace Alnolor.Componentes
 {
@@ -38,6 +39,67 @@ namespace Alnolor.Componentes
                     return a.CompareTo(b);
             }
             return 0;
+        }
+
+        public static string NullAsString(this object valor)
+        {
+            return valor == null ? string.Empty : valor.ToString();
+        }
+
+        /// <summary>Um byte por caractere (os 8 bits baixos).</summary>
+        public static byte[] ConvertStringToByteList(string texto)
+        {
+            byte[] bytes = new byte[texto.Length];
+            for (int i = 0; i < texto.Length; i++)
+                bytes[i] = (byte)texto[i];
+            return bytes;
+        }
+
+        public static string ConvertByteListToString(byte[] bytes)
+        {
+            char[] caracteres = new char[bytes.Length];
+            for (int i = 0; i < bytes.Length; i++)
+                caracteres[i] = (char)bytes[i];
+            return new string(caracteres);
+        }
+
+        /// <summary>Completa o texto à esquerda com o caractere até o tamanho dado.</summary>
+        public static string CompletaStr(string texto, char caractere, int tamanho)
+        {
+            return texto.PadLeft(tamanho, caractere);
+        }
+
+        /// <summary>
+        /// Preenche a estrutura (layout sequencial) com os bytes; os que faltarem ficam zerados.
+        /// </summary>
+        public static void ByteArrayToStructure(byte[] bytes, ref object estrutura)
+        {
+            byte[] buffer = new byte[Marshal.SizeOf(estrutura.GetType())];
+            Array.Copy(bytes, buffer, Math.Min(bytes.Length, buffer.Length));
+            GCHandle fixado = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            try
+            {
+                estrutura = Marshal.PtrToStructure(fixado.AddrOfPinnedObject(), estrutura.GetType());
+            }
+            finally
+            {
+                fixado.Free();
+            }
+        }
+
+        public enum VersaoSO
+        {
+            WINDOWS,
+            OUTRO
+        }
+
+        /// <summary>
+        /// WINDOWS também sob o Mono em Unix, que emula as APIs do Windows que o produto usa.
+        /// </summary>
+        public static VersaoSO ObtemVersaoSO()
+        {
+            PlatformID plataforma = Environment.OSVersion.Platform;
+            return plataforma == PlatformID.Win32NT || plataforma == PlatformID.Unix ? VersaoSO.WINDOWS : VersaoSO.OUTRO;
         }
     }
 }

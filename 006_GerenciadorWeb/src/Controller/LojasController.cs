@@ -1898,7 +1898,7 @@ namespace GerenciadorWeb.Controller
         /// <param name="opCode">Opcode da mensagem a ser enviada</param>
         /// <param name="dadosLojaBalanca">Dados da loja e balança, utilizados para os log de mensagens</param>
         /// <param name="dadosParaLog">Dados que representam a mensagem no banco de dados para log</param>
-        internal void EnviaMensagemTCP(string msg, string IP, int handleRemetente, OpcodeRespostaGerenciadorWebEnum opCode, DadosLojaEBalanca dadosLojaBalanca, string dadosParaLog)
+        internal void EnviaMensagemTCP(string msg, string IP, int handleRemetente, OpcodeRespostaGerenciadorWebEnum opCode, DadosLojaEBalanca dadosLojaBalanca, string dadosParaLog = "")
         {
             try
             {

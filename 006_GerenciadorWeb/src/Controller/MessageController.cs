@@ -57,7 +57,7 @@ namespace GerenciadorWeb.Controller
                             // behind.
                             if (FilaMsg.Count > 2) //A fila processa rápido (1 mais já é muito bom, rsrs) se aparecer aqui de vez enquanto significa que já está atrasando na fila, então vamos avisar a acumulação.
                             {
-                                LoggerApp.GeraLogDebug(MethodBase.GetCurrentMethod().Name, this.GetType().Name, "Tamanho da fila de mensagens para enviar da balança: " + DadosEnvio.IP + " : " + FilaMsg.Count);
+                                LoggerApp.GeraLogDebug(MethodBase.GetCurrentMethod().Name, this.GetType().Name, "Tamanho da fila de mensagens para enviar da balança: " + DadosEnvio.IP + " : " + FilaMsg.Count, CategoriaLogAplicacao.DEBUG);
                             }
                         }
 

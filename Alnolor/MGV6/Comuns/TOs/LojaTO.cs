@@ -14,5 +14,15 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string Nome { get; set; }
 
         public string StringConexaoSenhaDesmascarada { get; set; }
+
+        public string UrlDoWebService { get; set; }
+
+        public int Porta { get; set; }
+
+        public int Protocolo { get; set; }
+
+        public string PalavraChave { get; set; }
+
+        public string EnderecoIP { get; set; } = string.Empty;
     }
 }

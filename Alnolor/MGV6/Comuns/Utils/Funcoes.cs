@@ -5,6 +5,12 @@ using System.Globalization;
 using System.IO;
 using Microsoft.Win32;
 using Alnolor.Componentes;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using Alnolor.Componentes.Logger;
 
 namespace Alnolor.MGV6.Comuns.Utils
 {
@@ -77,6 +83,78 @@ namespace Alnolor.MGV6.Comuns.Utils
         public static void GravaArquivoStopUpdate(string pasta)
         {
             File.WriteAllText(Metodos.CompositeFullPath(pasta, "STOPUPDATE.TXT"), DateTime.Now.ToString());
+        }
+
+        /// <summary>O Logger não tem textos traduzidos aqui: nada a associar.</summary>
+        public static void AssociaTraducaoLogger()
+        {
+        }
+
+        /// <summary>
+        /// Mensagem quando o banco da central tem versão diferente da aplicação; vazio quando concordam.
+        /// </summary>
+        public static string DetectaVersaoBancoDiferenteDaApp()
+        {
+            string versao = VersaoBanco(InformacoesMGV.LojaCentral.StringConexaoSenhaDesmascarada);
+            if (versao == Logger.VersaoApp)
+                return string.Empty;
+            return "Versão do banco (" + versao + ") diferente da versão da aplicação (" + Logger.VersaoApp + ")";
+        }
+
+        /// <summary>Endereços IPv4 deste computador, os das placas antes do loopback, e o nome da máquina.</summary>
+        public static List<string> RetornaEnderecosComputador(bool maiusculas)
+        {
+            List<string> enderecos = NetworkInterface.GetAllNetworkInterfaces()
+                .SelectMany(n => n.GetIPProperties().UnicastAddresses)
+                .Where(u => u.Address.AddressFamily == AddressFamily.InterNetwork)
+                .OrderBy(u => IPAddress.IsLoopback(u.Address))
+                .Select(u => u.Address.ToString()).Distinct().ToList();
+            string nome = Dns.GetHostName();
+            enderecos.Add(maiusculas ? nome.ToUpper() : nome);
+            return enderecos;
+        }
+
+        public static void AdicionaProgramaAoFirewall(string nome, string executavel)
+        {
+            Netsh("advfirewall firewall add rule name=\"" + nome + "\" dir=in action=allow program=\"" + executavel + "\"");
+        }
+
+        public static void AdicionaPortaAoFirewall(string nome, int porta)
+        {
+            Netsh("advfirewall firewall add rule name=\"" + nome + "\" dir=in action=allow protocol=TCP localport=" + porta);
+        }
+
+        private static void Netsh(string argumentos)
+        {
+            try
+            {
+                using (Process processo = Process.Start(new ProcessStartInfo("netsh", argumentos) { UseShellExecute = false, CreateNoWindow = true }))
+                    processo.WaitForExit();
+            }
+            catch (Exception e)
+            {
+                Logger.GeraLog("Firewall: netsh " + argumentos + " - " + e.Message, CategoriaLogAplicacao.Aviso);
+            }
+        }
+
+        /// <summary>Verdadeiro quando a porta local está em uso (ouvindo ou numa conexão).</summary>
+        public static bool VerificaPortaTcp(uint porta)
+        {
+            IPGlobalProperties propriedades = IPGlobalProperties.GetIPGlobalProperties();
+            return propriedades.GetActiveTcpListeners().Any(p => p.Port == porta)
+                || propriedades.GetActiveTcpConnections().Any(c => c.LocalEndPoint.Port == porta);
+        }
+
+        /// <summary>Reinicia quando o processo começou antes do horário de verificação.</summary>
+        public static bool VerificaSeDeveReiniciarGW(DateTime horario)
+        {
+            return Process.GetCurrentProcess().StartTime < horario;
+        }
+
+        /// <summary>IP na forma normal ("192.168.001.010" -> "192.168.1.10").</summary>
+        public static string CorrigeIP(string ip)
+        {
+            return string.Join(".", ip.Trim().Split('.').Select(p => Convert.ToInt32(p).ToString()));
         }
     }
 }

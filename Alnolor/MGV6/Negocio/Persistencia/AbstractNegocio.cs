@@ -150,5 +150,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             FinalizaConexao();
         }
+
+        /// <summary>Marca os programas de supervisão (serviços); não muda o acesso ao banco.</summary>
+        public static bool ModoSupervisao { get; set; }
     }
 }

@@ -54,5 +54,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 ObtemLojasConfiguradas();
             return lojas.Find(l => l.CodigoInt == codigo);
         }
+
+        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
+        {
+            return File.GetLastWriteTime(Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas));
+        }
+
+        public static LojaTO RetornaDadosCentral(string pasta = "")
+        {
+            return RetornaListaLojas(pasta).Find(l => l.CodigoInt == -1);
+        }
     }
 }

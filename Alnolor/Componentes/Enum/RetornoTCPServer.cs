@@ -1,0 +1,9 @@
+namespace Alnolor.Componentes.Enum
+{
+    public enum RetornoTCPServer
+    {
+        Ok,
+        ClienteNaoEncontrado,
+        ErroEnvio
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Alnolor.Componentes.Eventos
+{
+    public class EventoPadrao : EventArgs
+    {
+        public object Arg1 { get; set; }
+
+        public object Arg2 { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Alnolor.Componentes.Logger
+{
+    public enum CategoriaLogAplicacao
+    {
+        Aviso,
+        DEBUG,
+        ERRO,
+        Erro,
+        Error,
+        ErrorPalavraChaveWS,
+        TXT,
+        TesteDeDesenvolvimento,
+        Warning
+    }
+}

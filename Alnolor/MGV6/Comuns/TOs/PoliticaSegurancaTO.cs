@@ -1,0 +1,9 @@
+using Alnolor.MGV6.Comuns.Enums;
+
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class PoliticaSegurancaTO
+    {
+        public TipoCriptografiaEnum AlgoritimoCriptografia { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Alnolor.MGV6.Negocio.GerenciadorWeb
+{
+    public class ErroCheckSumEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.TOs;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>Balanças da loja (TBBALANCA).</summary>
+    public class BalancaNegocio : AbstractNegocio
+    {
+        public BalancaNegocio(int codigoLoja) : base(codigoLoja)
+        {
+        }
+
+        public BalancaTO SelecionaPorCodigo(int codigo, bool carregaDetalhes = false)
+        {
+            DataTable linhas = Consulta("SELECT * FROM TBBALANCA WHERE BAL_CODIGO = @codigo", new SqlParameter("@codigo", codigo)).Tables[0];
+            if (linhas.Rows.Count == 0)
+                return null;
+            DataRow r = linhas.Rows[0];
+            return new BalancaTO
+            {
+                Codigo = Convert.ToString(r["BAL_CODIGO"]),
+                NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]),
+                CodTipoBalanca = Convert.ToInt32(r["BAL_CODTIPOBALANCA"]),
+                DeviceId = r["BAL_DEVICEID"] as string,
+                SharedKey = r["BAL_SHAREDKEY"] as string
+            };
+        }
+
+        public bool BalancaExisteNaBaseOficial(int codigo)
+        {
+            return SelecionaPorCodigo(codigo) != null;
+        }
+
+        public int SelecionaNumeroCargaProgramaPorBalanca(int codigo)
+        {
+            BalancaTO balanca = SelecionaPorCodigo(codigo);
+            return balanca == null ? 0 : balanca.NumeroCargaPrograma;
+        }
+
+        /// <summary>Código da balança com o IP dado; 0 quando nenhuma.</summary>
+        public int SelecionaCodigoPorIP(string ip)
+        {
+            DataTable linhas = Consulta("SELECT BAL_CODIGO FROM TBBALANCA WHERE BAL_ENDERECOIP = @ip ORDER BY BAL_CODIGO", new SqlParameter("@ip", ip)).Tables[0];
+            return linhas.Rows.Count == 0 ? 0 : Convert.ToInt32(linhas.Rows[0][0]);
+        }
+
+        public void AtualizaDataUltimaComunicacaoGW(int codigo)
+        {
+            Executa("UPDATE TBBALANCA SET BAL_DATAULTIMACOMUNICACAOGW = CURRENT_TIMESTAMP WHERE BAL_CODIGO = @codigo", new SqlParameter("@codigo", codigo));
+        }
+
+        public void MarcaSituacaoLoginBalanca(int codigo, byte situacao)
+        {
+            Executa("UPDATE TBBALANCA SET BAL_SITUACAOLOGIN = @situacao WHERE BAL_CODIGO = @codigo", new SqlParameter("@situacao", (int)situacao), new SqlParameter("@codigo", codigo));
+        }
+
+        public void MarcaNumeroCargaBalanca(int codigo, int numeroCarga)
+        {
+            Executa("UPDATE TBBALANCA SET BAL_NUMEROCARGABALANCA = @carga WHERE BAL_CODIGO = @codigo", new SqlParameter("@carga", numeroCarga), new SqlParameter("@codigo", codigo));
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}

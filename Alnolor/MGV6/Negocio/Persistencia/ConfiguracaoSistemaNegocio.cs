@@ -1,0 +1,96 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.Utils;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>Configuração do sistema da loja: o registro único de TBCONFIGURACAOSISTEMA.</summary>
+    public class ConfiguracaoSistemaNegocio : AbstractNegocio
+    {
+        public bool UtilizaCfgServidoresCentralizada { get; set; }
+        public string IPGerenciadorWeb { get; set; }
+        public int PortaGerenciadorWeb { get; set; }
+        public string IdiomaWindows { get; set; }
+        public bool SincronizacaoGlobalHabilitada { get; set; }
+        public string EnderecoWSGlobal { get; set; }
+        public int PortaContingencia { get; set; }
+        public int TipoProtocoloContingencia { get; set; }
+        public string PalavraChaveContingencia { get; set; }
+
+        public ConfiguracaoSistemaNegocio(int codigoLoja) : base(codigoLoja)
+        {
+            Tabela = "TBCONFIGURACAOSISTEMA";
+            ChavePrimaria = "CSI_CODIGO";
+        }
+
+        public void CarregaConfiguracaoAtual()
+        {
+            if (!Localiza("CSI_CODIGO", 1))
+                Novo();
+            FinalizaConexao();
+        }
+
+        /// <summary>Carrega (ou recarrega) a configuração da central ou da loja; verdadeiro quando os servidores são centralizados.</summary>
+        public static bool VerificaControleCentralizado(ref ConfiguracaoSistemaNegocio configuracao)
+        {
+            if (configuracao == null)
+                configuracao = new ConfiguracaoSistemaNegocio(InformacoesMGV.CodigoLojaOuMatriz());
+            configuracao.CarregaConfiguracaoAtual();
+            return configuracao.UtilizaCfgServidoresCentralizada;
+        }
+
+        public static bool SincronizacaoGlobalAtiva()
+        {
+            using (ConfiguracaoSistemaNegocio configuracao = new ConfiguracaoSistemaNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
+            {
+                configuracao.CarregaConfiguracaoAtual();
+                return configuracao.SincronizacaoGlobalHabilitada;
+            }
+        }
+
+        public override void LimpaCampos()
+        {
+            UtilizaCfgServidoresCentralizada = false;
+            IPGerenciadorWeb = string.Empty;
+            PortaGerenciadorWeb = 9000;
+            IdiomaWindows = string.Empty;
+            SincronizacaoGlobalHabilitada = false;
+            EnderecoWSGlobal = string.Empty;
+            PortaContingencia = 0;
+            TipoProtocoloContingencia = 0;
+            PalavraChaveContingencia = string.Empty;
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+            DataRow r = dados.Tables[0].Rows[0];
+            UtilizaCfgServidoresCentralizada = Convert.ToInt32(r["CSI_UTILIZACFGSERVIDORESCENTRALIZADA"]) != 0;
+            IPGerenciadorWeb = Convert.ToString(r["CSI_IPGERENCIADORWEB"]);
+            PortaGerenciadorWeb = Convert.ToInt32(r["CSI_PORTAGERENCIADORWEB"]);
+            IdiomaWindows = Convert.ToString(r["CSI_IDIOMAWINDOWS"]);
+            SincronizacaoGlobalHabilitada = Convert.ToInt32(r["CSI_SINCRONIZACAOGLOBALATIVA"]) != 0;
+            EnderecoWSGlobal = Convert.ToString(r["CSI_ENDERECOWSGLOBAL"]);
+            PortaContingencia = Convert.ToInt32(r["CSI_PORTACONTINGENCIA"]);
+            TipoProtocoloContingencia = Convert.ToInt32(r["CSI_TIPOPROTOCOLOCONTINGENCIA"]);
+            PalavraChaveContingencia = Convert.ToString(r["CSI_PALAVRACHAVECONTINGENCIA"]);
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new[]
+            {
+                new SqlParameter("@CSI_CODIGO", 1),
+                new SqlParameter("@CSI_UTILIZACFGSERVIDORESCENTRALIZADA", UtilizaCfgServidoresCentralizada ? 1 : 0),
+                new SqlParameter("@CSI_IPGERENCIADORWEB", IPGerenciadorWeb ?? string.Empty),
+                new SqlParameter("@CSI_PORTAGERENCIADORWEB", PortaGerenciadorWeb),
+                new SqlParameter("@CSI_IDIOMAWINDOWS", IdiomaWindows ?? string.Empty),
+                new SqlParameter("@CSI_SINCRONIZACAOGLOBALATIVA", SincronizacaoGlobalHabilitada ? 1 : 0),
+                new SqlParameter("@CSI_ENDERECOWSGLOBAL", EnderecoWSGlobal ?? string.Empty),
+                new SqlParameter("@CSI_PORTACONTINGENCIA", PortaContingencia),
+                new SqlParameter("@CSI_TIPOPROTOCOLOCONTINGENCIA", TipoProtocoloContingencia),
+                new SqlParameter("@CSI_PALAVRACHAVECONTINGENCIA", PalavraChaveContingencia ?? string.Empty)
+            };
+        }
+    }
+}

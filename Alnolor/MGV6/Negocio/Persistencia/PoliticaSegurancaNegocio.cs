@@ -1,0 +1,35 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>Política de segurança: o registro único de TBPOLITICASEGURANCA.</summary>
+    public class PoliticaSegurancaNegocio : AbstractNegocio
+    {
+        public PoliticaSegurancaNegocio(int codigoLoja) : base(codigoLoja)
+        {
+        }
+
+        public PoliticaSegurancaTO CarregaPoliticaSegurancaAtual()
+        {
+            DataTable linhas = Consulta("SELECT PSE_ALGORITIMOCRIPTOGRAFIA FROM TBPOLITICASEGURANCA WHERE PSE_CODIGO = 1").Tables[0];
+            return new PoliticaSegurancaTO { AlgoritimoCriptografia = linhas.Rows.Count == 0 ? 0 : (TipoCriptografiaEnum)Convert.ToInt32(linhas.Rows[0][0]) };
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using Alnolor.MGV6.Comuns.TOs;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>Transações (pesagens) recebidas das balanças (TBTRANSACAOBALANCA).</summary>
+    public class TransacaoBalancaNegocio : AbstractNegocio
+    {
+        public TransacaoBalancaNegocio(int codigoLoja) : base(codigoLoja)
+        {
+        }
+
+        public void Insere(TransacaoBalancaTO transacao, string lote, bool auditada, string ip)
+        {
+            Executa("INSERT INTO TBTRANSACAOBALANCA (TRA_BALANCA, TRA_OPERADOR, TRA_ITEM, TRA_DESCRITIVO, TRA_PESO, TRA_PRECO, TRA_TOTAL, TRA_TARA, TRA_QUANTIDADE, TRA_SEQUENCIAL, TRA_DATA, TRA_VALIDADE, TRA_LOTE, TRA_AUDITADA, TRA_IP) " +
+                "VALUES (@balanca, @operador, @item, @descritivo, @peso, @preco, @total, @tara, @quantidade, @sequencial, @data, @validade, @lote, @auditada, @ip)",
+                new SqlParameter("@balanca", transacao.Balanca), new SqlParameter("@operador", transacao.CodigoDoOperador), new SqlParameter("@item", transacao.Item),
+                new SqlParameter("@descritivo", transacao.Descritivo), new SqlParameter("@peso", transacao.Peso), new SqlParameter("@preco", transacao.Preco),
+                new SqlParameter("@total", transacao.PrecoTotal), new SqlParameter("@tara", transacao.PesoTara), new SqlParameter("@quantidade", transacao.Quantidade),
+                new SqlParameter("@sequencial", transacao.CodigoDaTransacao), new SqlParameter("@data", transacao.Data),
+                new SqlParameter("@validade", SqlDbType.DateTime) { Value = (object)transacao.DataValidade ?? DBNull.Value },
+                new SqlParameter("@lote", lote), new SqlParameter("@auditada", auditada ? 1 : 0), new SqlParameter("@ip", ip ?? string.Empty));
+        }
+
+        public IEnumerable<TransacaoBalancaTO> SelecionaTransacoesParaCheckOutExpert()
+        {
+            return Consulta("SELECT * FROM TBTRANSACAOBALANCA WHERE TRA_ENVIADACHECKOUT = 0 ORDER BY TRA_CODIGO").Tables[0].Rows.Cast<DataRow>().Select(r => new TransacaoBalancaTO
+            {
+                Codigo = Convert.ToInt32(r["TRA_CODIGO"]),
+                Balanca = Convert.ToInt32(r["TRA_BALANCA"]),
+                CodigoDoOperador = Convert.ToString(r["TRA_OPERADOR"]),
+                Operador = Convert.ToString(r["TRA_OPERADOR"]),
+                Item = Convert.ToInt32(r["TRA_ITEM"]),
+                Descritivo = Convert.ToString(r["TRA_DESCRITIVO"]),
+                Peso = Convert.ToDecimal(r["TRA_PESO"]),
+                Preco = Convert.ToDecimal(r["TRA_PRECO"]),
+                PrecoTotal = Convert.ToDecimal(r["TRA_TOTAL"]),
+                PesoTara = Convert.ToDecimal(r["TRA_TARA"]),
+                Quantidade = Convert.ToInt32(r["TRA_QUANTIDADE"]),
+                CodigoDaTransacao = Convert.ToInt64(r["TRA_SEQUENCIAL"]),
+                Data = Convert.ToDateTime(r["TRA_DATA"]),
+                DataValidade = r["TRA_VALIDADE"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(r["TRA_VALIDADE"])
+            }).ToList();
+        }
+
+        public void MarcaTransacaoEnviadaCheckOutExpert(int codigo)
+        {
+            Executa("UPDATE TBTRANSACAOBALANCA SET TRA_ENVIADACHECKOUT = 1 WHERE TRA_CODIGO = @codigo", new SqlParameter("@codigo", codigo));
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}
