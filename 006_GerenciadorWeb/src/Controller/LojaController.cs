@@ -439,6 +439,7 @@ namespace GerenciadorWeb.Controller
                 {
                     balNeg.MarcaSituacaoLoginBalanca(balanca, (byte)Alnolor.MGV6.Comuns.Enums.EstadoBalanca.LogoffBalanca);
                 }
+                resultado = ((int)MensagemRetornoWeb.Mgv_True).ToString();
             }
             catch
             {
@@ -499,7 +500,7 @@ namespace GerenciadorWeb.Controller
                     }
                     else
                     {
-                        string codigoOperador = Metodos.ConvertByteListToString(estruturaEstadoBalanca.Operador);
+                        string codigoOperador = Metodos.ConvertByteListToString(estruturaEstadoBalanca.Operador).Replace("\0", string.Empty).Trim();
                         if (opNeg.Localiza("OPE_OPERADOR", codigoOperador))
                         {
                             opNeg.Entidade.Estado = EstadoOperador.Logado;

@@ -40,7 +40,7 @@ namespace GerenciadorWeb.Controller
         private Thread threadControle = null;
         private Thread threadRecebeMsg = null;
         private Thread threadlogCheckoutExpert = null;
-        private bool ModoSincronizacaoGlobalHabilitado = false;
+        private bool ModoSincronizacaoGlobalHabilitado => LojaController.ModoSincronizacaoGlobalHabilitado;
         private DateTime ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
         private Hashtable htLojasLog = new Hashtable();
         private Hashtable htBalancasELojas;
@@ -725,7 +725,6 @@ namespace GerenciadorWeb.Controller
             }
             else
             {
-                // An existing server on the port is only marked active again. It is not restarted.
                 conexao.Ativo = true;
             }
         }
@@ -748,11 +747,11 @@ namespace GerenciadorWeb.Controller
             {
                 if (conexao.Ativo == false)
                 {
-                    // Servers that are stopped stay in the list. A later pass that needs the same
-                    // port finds and reactivates them instead of creating a new listener.
                     conexao.TcpServer.Para();
                 }
             }
+            // Stopped servers leave the list, so a later pass that needs the port listens on it again.
+            listaConexoesTCP.RemoveAll(conexao => !conexao.Ativo);
         }
 
         /// <summary>
@@ -944,7 +943,7 @@ namespace GerenciadorWeb.Controller
                                     CfgPainelControleNegocioTO cfgPainel = cfgPainelNeg.CarregaConfiguracaoAtual();
                                     // When the store has no address for this server yet, the first
                                     // local address is saved as the default.
-                                    if (string.IsNullOrEmpty(cfgPainel.EndIpComGerencWeb.Trim()) && EnderecosIPCached.Count > 0)
+                                    if (string.IsNullOrEmpty(cfgPainel.EndIpComGerencWeb?.Trim()) && EnderecosIPCached.Count > 0)
                                     {
                                         cfgPainel.EndIpComGerencWeb = EnderecosIPCached[0];
                                         SalvaCfgPainelControle(cfgPainel, loja.CodigoInt);
@@ -1442,6 +1441,9 @@ namespace GerenciadorWeb.Controller
                                 case OpcodeGerenciadorWebEnum.CANCELAMENTO_COMANDA:
                                     Trata_CancelaComanda(msgCompleta, dado, dados);
                                     break;
+                                case OpcodeGerenciadorWebEnum.IOT_ENVIAR_MENSAGEM:
+                                    Trata_MensagemIoT(msgCompleta, dado, dados);
+                                    break;
                             }
                         }
 
@@ -1516,7 +1518,7 @@ namespace GerenciadorWeb.Controller
         /// <param name="e"></param>
         /// <param name="dado"></param>
         /// <param name="dadosLojaBalanca"></param>
-        private void Trata_MensagemIoT(DadosProntosPTOLEventArgs e, string dado, DadosLojaEBalanca dadosLojaBalanca)
+        private void Trata_MensagemIoT(DadosProtocoloTO e, string dado, DadosLojaEBalanca dadosLojaBalanca)
         {
             try
             {
@@ -1547,11 +1549,10 @@ namespace GerenciadorWeb.Controller
                
                 byte[] payloadSemCriptografiaBytes = CriptografiaMGV6.RetiraCriptografiaOperadorByteArray(payloadString);
                 Msc payloadUnmarshalled = new Msc();
-                // The unpacked length is taken from the first five characters of the message, and
-                // the output buffer is a fixed 4096 bytes, so the declared length has to fit
-                // inside that buffer.
-                ulong unmarshalResp = payloadUnmarshalled.UCMP2408(payloadSemCriptografiaBytes, Convert.ToUInt64(tamanhoStringPayload), payload);
-                string json = Metodos.ConvertByteListToString(payload);
+                // The decompressor reads the compressed bytes and returns the unpacked length, which
+                // has to fit in the fixed 4096-byte output buffer.
+                ulong unmarshalResp = payloadUnmarshalled.UCMP2408(payloadSemCriptografiaBytes, (ulong)payloadSemCriptografiaBytes.Length, payload);
+                string json = Metodos.ConvertByteListToString(payload.Take((int)unmarshalResp).ToArray());
 
                 if (MgvIni.GW_GeraLogIoT)
                 {

@@ -22,7 +22,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public void SalvaMensagemTCPRecebida(DadosProtocoloTO dados, int codigoBalanca, string nomeApp)
         {
-            Executa(Insere, new SqlParameter("@enviada", 0), new SqlParameter("@opcode", dados.Opcode.ToString("00")), new SqlParameter("@ip", dados.EnderecoRemetente), new SqlParameter("@aplicacao", nomeApp),
+            Executa(Insere, new SqlParameter("@enviada", (object)0), new SqlParameter("@opcode", dados.Opcode.ToString("00")), new SqlParameter("@ip", dados.EnderecoRemetente), new SqlParameter("@aplicacao", nomeApp),
                 new SqlParameter("@mensagem", dados.DadoProntoAsString.Replace("\0", string.Empty)), new SqlParameter("@dados", string.Empty), new SqlParameter("@balanca", codigoBalanca));
         }
 

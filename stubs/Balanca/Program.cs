@@ -1,0 +1,22 @@
+// Stands in for a scale (balança). "Balanca.exe <servidor> <porta> <pedido> [args]" sends one request to the
+// Gerenciador Web and prints the answer (see ClienteGerenciadorWeb.Envia for the requests).
+using System;
+
+namespace Balanca
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 3)
+            {
+                Console.Error.WriteLine("uso: Balanca.exe <servidor> <porta> <pedido> [argumentos]");
+                return 2;
+            }
+            string[] pedido = new string[args.Length - 2];
+            Array.Copy(args, 2, pedido, 0, pedido.Length);
+            Console.WriteLine(ClienteGerenciadorWeb.Envia(args[0], int.Parse(args[1]), pedido, pedido[0] == "estado" ? 3000 : 10000));
+            return 0;
+        }
+    }
+}
