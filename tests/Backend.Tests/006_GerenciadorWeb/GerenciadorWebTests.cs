@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Backend.Tests.Part006
+{
+    /// <summary>Cada pedido da balança (o stand-in) ao Gerenciador Web, sua resposta e seu efeito no banco da loja.</summary>
+    [Collection("Registro")]
+    public class GerenciadorWebTests : IClassFixture<ServicoGerenciadorWeb>
+    {
+        private readonly ServicoGerenciadorWeb gw;
+
+        public GerenciadorWebTests(ServicoGerenciadorWeb servico)
+        {
+            gw = servico;
+        }
+
+        private static object Valor(string sql)
+        {
+            return Banco.Executa(ServicoGerenciadorWeb.Loja, sql);
+        }
+
+        [Fact]
+        public void NumeroDeCarga()
+        {
+            Assert.Equal("50:0123", gw.Pede("carga", "07", "0042"));
+            Assert.Equal(42, Convert.ToInt32(Valor("SELECT BAL_NUMEROCARGABALANCA FROM TBBALANCA WHERE BAL_CODIGO = 7")));
+        }
+
+        [Fact]
+        public void Transacao()
+        {
+            Assert.Equal("51:1", gw.Pede("transacao", "07", "OPE1", "42", "Queijo", "1250", "3990", "101"));
+            Assert.Equal(49.87m, Convert.ToDecimal(Valor("SELECT TRA_TOTAL FROM TBTRANSACAOBALANCA WHERE TRA_SEQUENCIAL = 101 AND TRA_AUDITADA = 1 AND TRA_DESCRITIVO = 'Queijo'")));
+        }
+
+        [Fact]
+        public void Pesagem()
+        {
+            Assert.Equal("51:1", gw.Pede("pesagem", "07", "OPE1", "44", "Mortadela", "300", "1990", "102", "LOTE9"));
+            Assert.Equal("LOTE9", Valor("SELECT TRA_LOTE FROM TBTRANSACAOBALANCA WHERE TRA_SEQUENCIAL = 102"));
+        }
+
+        [Fact]
+        public void Login()
+        {
+            Valor("UPDATE TBBALANCA SET BAL_SITUACAOLOGIN = 0");
+            Assert.Equal("52:400000", gw.Pede("login", "OPE1", "errada", "07"));
+            Assert.Equal(0, Convert.ToInt32(Valor("SELECT BAL_SITUACAOLOGIN FROM TBBALANCA WHERE BAL_CODIGO = 7")));
+            Assert.Equal("52:107015", gw.Pede("login", "OPE1", "segredo", "07"));
+            Assert.Equal(48, Convert.ToInt32(Valor("SELECT BAL_SITUACAOLOGIN FROM TBBALANCA WHERE BAL_CODIGO = 7")));
+        }
+
+        [Fact]
+        public void Logoff()
+        {
+            Assert.Equal("53:1", gw.Pede("logoff", "07"));
+            Assert.Equal(49, Convert.ToInt32(Valor("SELECT BAL_SITUACAOLOGIN FROM TBBALANCA WHERE BAL_CODIGO = 7")));
+        }
+
+        [Fact]
+        public void EstadoDaBalanca()
+        {
+            Assert.Equal("sem resposta", gw.Pede("estado", "login", "OPE2", "07"));
+            Assert.Equal("7", Valor("SELECT OPE_BALANCA FROM TBOPERADOR WHERE OPE_OPERADOR = 'OPE2' AND OPE_ESTADO = 1"));
+        }
+
+        [Fact]
+        public void TesteDeConexao()
+        {
+            Assert.Equal("54:SM0170007", gw.Pede("teste", "SM017", "0007"));
+        }
+
+        [Fact]
+        public void Comanda()
+        {
+            string resposta = gw.Pede("comanda", "07");
+            Assert.StartsWith("55:S6", resposta);
+            string numero = resposta.Substring(5);
+            Assert.Equal("56:S", gw.Pede("fecha", "07", numero));
+            Assert.Equal("56:N", gw.Pede("fecha", "07", numero));
+            numero = gw.Pede("comanda", "07").Substring(5);
+            Assert.Equal("57:S", gw.Pede("cancela", "07", numero));
+            Assert.Equal(2, Convert.ToInt32(Valor("SELECT CMD_SITUACAO FROM TBCOMANDA WHERE CMD_NUMERO = " + Convert.ToInt32(numero))));
+        }
+
+        [Fact]
+        public void MensagemIoT()
+        {
+            string json = "{\"peso\":1250,\"item\":42,\"texto\":\"" + new string('a', 300) + "\"}";
+            Assert.EndsWith("0005", gw.Pede("iot", json, "5"));
+            Assert.Equal(json, Valor("SELECT MIO_MENSAGEM FROM TBMENSAGEMIOT WHERE MIO_SEQUENCIA = 5 AND MIO_DEVICEID = 'bal-7'"));
+        }
+
+        [Fact]
+        public void VoltaAOuvirDepoisDaContingencia()
+        {
+            string arquivo = Path.Combine(gw.Pasta, "CONTINGENCIA.CFG");
+            File.WriteAllText(arquivo, "1");
+            try
+            {
+                Assert.True(gw.EsperaOuvir(false));
+            }
+            finally
+            {
+                File.WriteAllText(arquivo, "0");
+            }
+            Assert.True(gw.EsperaOuvir(true));
+            Assert.Equal("54:SM0170007", gw.Pede("teste", "SM017", "0007"));
+        }
+    }
+}
