@@ -1,7 +1,8 @@
 // Stands in for POSDVR64.client64dll, the wrapper of the native 64-bit POS/DVR library (Windows only) that sends
 // weighing events to a Checkout Expert video/POS system. Only the two members the Gerenciador Web calls are here.
 // PA_INIT opens a TCP connection to the Checkout Expert system at 127.0.0.1:portaBase from the scale's local port;
-// PB_EVENT sends the event as one line of ';'-separated fields on it, waits for the system to close and closes.
+// PB_EVENT sends the event as one line of ';'-separated fields on it and closes once the system has closed (so the
+// scale's port is not left in TIME_WAIT here).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -40,7 +41,6 @@ namespace POSDVR64
                 string linha = string.Join(";", new object[] { balanca, lojaId, dataHora, evento, item, descricao, status, tara, quantidade, peso, preco, total,
                     endereco, codigoOperador, operador, sequencial, pesoMaximo, pesoLiquido, cliente }.Select(c => Convert.ToString(c, CultureInfo.InvariantCulture))) + "\n";
                 socket.Send(Encoding.UTF8.GetBytes(linha));
-                socket.Shutdown(SocketShutdown.Send);
                 while (socket.Receive(new byte[64]) > 0)
                 {
                 }
