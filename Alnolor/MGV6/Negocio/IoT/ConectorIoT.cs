@@ -6,7 +6,8 @@ namespace Alnolor.MGV6.Negocio.IoT
 {
     /// <summary>
     /// Conector das balanças com a nuvem IoT: as mensagens das balanças entram na fila TBMENSAGEMIOT da loja
-    /// (MIO_ENVIADA = 0), de onde o computador responsável as envia.
+    /// (MIO_ENVIADA = 0), de onde o computador responsável as envia. O envio à nuvem (URLs, Inicializa/Encerra do
+    /// envio) não está escrito aqui: a nuvem não é alcançável deste back end.
     /// </summary>
     public class ConectorIoT
     {
@@ -14,20 +15,16 @@ namespace Alnolor.MGV6.Negocio.IoT
 
         public bool ResponsavelPorEnviarMensagensIoT { get; set; }
 
-        public bool Ativo { get; private set; }
-
         public void ConfiguraUrls()
         {
         }
 
         public void Inicializa()
         {
-            Ativo = true;
         }
 
         public void Encerra()
         {
-            Ativo = false;
         }
 
         public void AdicionaNaFila(IoTTO mensagem, int loja, int sequencia, int codigoBalanca)
