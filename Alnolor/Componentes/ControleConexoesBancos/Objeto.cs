@@ -3,8 +3,11 @@ namespace Alnolor.Componentes.ControleConexoesBancos
     public static class Objeto
     {
         /// <summary>
-        /// Pedido dos programas para que a falta de um banco controlado gere exceção.
+        /// O mesmo pedido que ControleConexoesBancos.Objeto.GerarExcecaoSeFaltarBancoControlado.
         /// </summary>
-        public static bool GerarExcecaoSeFaltarBancoControlado { get; set; }
+        public static bool GerarExcecaoSeFaltarBancoControlado
+        {
+            set { ControleConexoesBancos.Objeto.GerarExcecaoSeFaltarBancoControlado = value; }
+        }
     }
 }

@@ -4,5 +4,6 @@ namespace Alnolor.MGV6.Comuns.Enums
     {
         MGV6,
         GlobalSQL,
+        GERENCIADORWEB = 6
     }
 }

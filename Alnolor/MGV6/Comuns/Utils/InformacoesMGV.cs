@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Negocio.Persistencia;
 
 namespace Alnolor.MGV6.Comuns.Utils
 {
@@ -32,12 +34,39 @@ namespace Alnolor.MGV6.Comuns.Utils
 
         public static LojaTO LojaLogada { get; set; }
 
+        public static bool ModoLoja
+        {
+            get { return !ModoCentral; }
+        }
+
+        public static LojaTO LojaCentral
+        {
+            get { return LojaNegocio.RetornaDadosCentral(); }
+        }
+
+        /// <summary>Modo central quando o arquivo de lojas tem a central, código -1.</summary>
+        public static void VerificaSeEModoCentral()
+        {
+            ModoCentral = LojaCentral != null;
+        }
+
+        /// <summary>Loja das tabelas de gerenciamento: a central, ou a primeira loja.</summary>
+        public static int CodigoLojaTabelasGerenciamento()
+        {
+            return CodigoLojaOuMatriz();
+        }
+
         /// <summary>
-        /// Código da loja logada; sem loja, o da central (matriz), -1.
+        /// Código da loja logada; sem loja, o da central (matriz), -1, no modo central, senão o da primeira loja.
         /// </summary>
         public static int CodigoLojaOuMatriz()
         {
-            return LojaLogada != null ? LojaLogada.CodigoInt : -1;
+            if (LojaLogada != null)
+                return LojaLogada.CodigoInt;
+            if (ModoCentral)
+                return -1;
+            LojaTO primeira = LojaNegocio.RetornaListaSomenteLojas().FirstOrDefault();
+            return primeira == null ? 0 : primeira.CodigoInt;
         }
 
         /// <summary>

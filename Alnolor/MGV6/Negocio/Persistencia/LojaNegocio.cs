@@ -68,5 +68,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             lojaConectada = InformacoesMGV.LojaLogada;
             return true;
         }
+
+        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
+        {
+            return File.GetLastWriteTime(Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas));
+        }
+
+        public static LojaTO RetornaDadosCentral(string pasta = "")
+        {
+            return RetornaListaLojas(pasta).Find(l => l.CodigoInt == -1);
+        }
     }
 }
