@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.ServiceProcess;
+using System.Linq;
 
 namespace Alnolor.Componentes
 {
@@ -38,6 +40,31 @@ namespace Alnolor.Componentes
                     return a.CompareTo(b);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// O serviço do Windows de nome dado, ou null quando não existe.
+        /// </summary>
+        public static ServiceController EncontraServico(string nome)
+        {
+            try
+            {
+                return ServiceController.GetServices().FirstOrDefault(s => s.ServiceName.Equals(nome, StringComparison.OrdinalIgnoreCase));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public static string NullAsString(this object valor)
+        {
+            return valor == null ? string.Empty : valor.ToString();
+        }
+
+        public static int NullAsInt(object valor)
+        {
+            return valor == null || valor == DBNull.Value ? 0 : Convert.ToInt32(valor);
         }
     }
 }

@@ -10,7 +10,7 @@ using Alnolor.MGV6.Comunicacao;
 using Alnolor.MGV6.Comunicacao.Model;
 using Alnolor.MGV6.Comunicacao.RedeFast;
 using Alnolor.MGV6.Comunicacao.Handlers;
-using Alnolor.MGV6.Comunicacao.Handlers.DadosExportacao;
+using static Alnolor.MGV6.Comunicacao.Handlers.DadosExportacao;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Negocio.Persistencia;

@@ -14,5 +14,7 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string Nome { get; set; }
 
         public string StringConexaoSenhaDesmascarada { get; set; }
+
+        public string DeviceId { get; set; }
     }
 }

@@ -111,11 +111,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         }
 
         /// <summary>
-        /// Carrega o registro de Tabela cuja coluna campo tem o valor dado.
+        /// Carrega o registro de Tabela cuja coluna campo tem o valor dado (e que atende Filtro, quando há um).
         /// </summary>
         public bool Localiza(string campo, object valor)
         {
-            DataSet dados = Consulta("SELECT * FROM " + Tabela + " WHERE " + campo + " = @valor", new SqlParameter("@valor", valor));
+            DataSet dados = Consulta("SELECT * FROM " + Tabela + " WHERE " + campo + " = @valor" + (string.IsNullOrEmpty(Filtro) ? "" : " AND " + Filtro), new SqlParameter("@valor", valor));
             if (dados.Tables[0].Rows.Count == 0)
                 return false;
             AtualizaDados(dados);
@@ -149,6 +149,28 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public void Dispose()
         {
             FinalizaConexao();
+        }
+
+        /// <summary>Condição SQL a mais dos registros que Localiza procura.</summary>
+        public string Filtro { get; set; }
+
+        public bool Localiza(int codigo)
+        {
+            return Localiza(ChavePrimaria, codigo);
+        }
+
+        /// <summary>Localiza(campo, valor) dentro da transação dada; a conexão aberta faz o papel dela.</summary>
+        public bool Localiza(string campo, string valor, SqlTransaction transacao)
+        {
+            return Localiza(campo, valor);
+        }
+
+        /// <summary>
+        /// Apaga de Tabela os registros cuja coluna de data é anterior a tantos dias atrás (e que atendem a condição dada).
+        /// </summary>
+        protected int ApagaAnteriores(string colunaData, int dias, string condicao = null)
+        {
+            return Executa("DELETE FROM " + Tabela + " WHERE " + colunaData + " < @LIMITE" + (condicao == null ? "" : " AND " + condicao), new SqlParameter("@LIMITE", DateTime.Now.AddDays(-dias)));
         }
     }
 }

@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using Alnolor.Componentes;
 using Alnolor.MGV6.Comuns.TOs;
+using System.Data.SqlClient;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
     /// <summary>
     /// Lojas do arquivo Lojas.txt: uma linha por loja, "codigo|nome|string de conexão"; a central tem o código -1.
     /// </summary>
-    public class LojaNegocio
+    public class LojaNegocio : IDisposable
     {
         public const string ArquivoLojas = "Lojas.txt";
 
@@ -53,6 +56,65 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             if (lojas.Count == 0)
                 ObtemLojasConfiguradas();
             return lojas.Find(l => l.CodigoInt == codigo);
+        }
+
+        public static LojaTO RetornaDadosCentral(string pasta = "")
+        {
+            return RetornaListaLojas(pasta).Find(l => l.CodigoInt == -1);
+        }
+
+        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
+        {
+            return File.GetLastWriteTime(Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas));
+        }
+
+        /// <summary>
+        /// Relê o arquivo de lojas.
+        /// </summary>
+        public static void VerificaSePrecisaAtualizarArquivoLojas()
+        {
+            ObtemLojasConfiguradas();
+        }
+
+        /// <summary>
+        /// Liga na central (modo central) cada loja de outro servidor como linked server; a falha é registrada no log.
+        /// </summary>
+        public void VerificaLinkedServers(List<LojaTO> lojasCentral)
+        {
+            LojaTO central = RetornaDadosCentral();
+            if (central == null)
+                return;
+            string servidorCentral = new SqlConnectionStringBuilder(central.StringConexaoSenhaDesmascarada).DataSource;
+            foreach (LojaTO loja in lojasCentral)
+            {
+                string servidor = new SqlConnectionStringBuilder(loja.StringConexaoSenhaDesmascarada).DataSource;
+                if (servidor.Equals(servidorCentral, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                try
+                {
+                    using (SqlConnection conexao = new SqlConnection(central.StringConexaoSenhaDesmascarada))
+                    using (SqlCommand comando = new SqlCommand("sp_addlinkedserver", conexao))
+                    {
+                        comando.CommandType = System.Data.CommandType.StoredProcedure;
+                        comando.Parameters.AddWithValue("@server", servidor);
+                        conexao.Open();
+                        comando.ExecuteNonQuery();
+                    }
+                }
+                catch (Exception erro)
+                {
+                    LoggerApp.GeraLog(CategoriaLogAplicacao.Erro, erro, "LojaNegocio", "VerificaLinkedServers");
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+
+        public List<AbstractTO> SelecionaTOs()
+        {
+            throw new NotImplementedException();
         }
     }
 }

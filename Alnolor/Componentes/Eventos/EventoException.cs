@@ -1,0 +1,9 @@
+using System;
+
+namespace Alnolor.Componentes.Eventos
+{
+    public class EventoException : EventArgs
+    {
+        public Exception Valor { get; set; }
+    }
+}

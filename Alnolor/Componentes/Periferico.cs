@@ -1,0 +1,7 @@
+namespace Alnolor.Componentes
+{
+    /// <summary>Equipamento ligado ao sistema (as balanças).</summary>
+    public class Periferico
+    {
+    }
+}

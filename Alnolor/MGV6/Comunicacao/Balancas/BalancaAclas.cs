@@ -1,0 +1,6 @@
+namespace Alnolor.MGV6.Comunicacao.Balancas
+{
+    public class BalancaAclas : BalancaPrix
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alnolor.MGV6.Comunicacao.RedeFast.Comunicador
+{
+    /// <summary>Marca o namespace que o código importa sem usar nenhum tipo dele.</summary>
+    internal static class Marcador
+    {
+    }
+}

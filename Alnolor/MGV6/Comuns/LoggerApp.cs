@@ -1,0 +1,56 @@
+using System;
+using Alnolor.Componentes.Logger;
+
+namespace Alnolor.MGV6.Comuns
+{
+    /// <summary>Log dos programas MGV6; as mensagens vão para o Logger.</summary>
+    public static class LoggerApp
+    {
+        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo)
+        {
+            Logger.GeraLog(classe + "." + metodo + ": " + erro, categoria);
+        }
+
+        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, bool exibeMensagem, bool gravaNoBD)
+        {
+            GeraLog(categoria, erro, classe, metodo);
+        }
+
+        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, int? codigoUsuario = null, string informacoesAdicionaisErro = null, bool showMessageBox = false, bool gravaNoBD = false)
+        {
+            Logger.GeraLog(classe + "." + metodo + ": " + (informacoesAdicionaisErro == null ? "" : informacoesAdicionaisErro + " ") + erro, categoria);
+        }
+
+        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria)
+        {
+            Logger.GeraLog(mensagem, categoria);
+        }
+
+        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria, bool exibeMensagem, bool gravaNoBD)
+        {
+            Logger.GeraLog(mensagem, categoria);
+        }
+
+        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria, Exception erro = null, string informacoesAdicionais = null, string codLoja = null, bool exibeMensagem = false, bool gravaNoBD = false)
+        {
+            string texto = mensagem;
+            if (!string.IsNullOrEmpty(informacoesAdicionais))
+                texto = informacoesAdicionais + " " + texto;
+            if (!string.IsNullOrEmpty(codLoja))
+                texto = codLoja + " " + texto;
+            if (erro != null)
+                texto += " " + erro;
+            Logger.GeraLog(texto, categoria);
+        }
+
+        public static void GeraLog(int tag, CategoriaLogAplicacao categoria, Exception erro, string informacoesAdicionais, string codLoja, bool exibeMensagem, bool gravaNoBD)
+        {
+            GeraLog(TraducaoAlnolor.TraduzTagCache(tag), categoria, erro, informacoesAdicionais, codLoja, exibeMensagem, gravaNoBD);
+        }
+
+        public static void GeraLogCRTXT(string metodo, string classe, string mensagem, CategoriaLogAplicacao categoria)
+        {
+            Logger.GeraLog(classe + "." + metodo + ": " + mensagem, categoria);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using Alnolor.MGV6.Comuns.Enums;
+
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class BalancaTO : AbstractTO
+    {
+        public bool Ativa { get; set; }
+
+        public int CodDepartamento { get; set; }
+
+        public int? CodEtiquetLoja { get; set; }
+
+        public int CodParametro { get; set; }
+
+        public string EnderecoIP { get; set; }
+
+        public int MeioComunicacao { get; set; }
+
+        public string Observacao { get; set; }
+
+        public int NumeroCargaPrograma { get; set; }
+
+        public InformacoesDMPTO InformacoesDMP { get; set; }
+
+        public bool PossuiDadosDMP { get; set; }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using Alnolor.MGV6.Comuns.Enums;
+
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class ConfiguracaoAplicacaoTO : AbstractTO
+    {
+        public int IntevaloEmMinutosParaAplicarValidade { get; set; }
+
+        public System.Text.Encoding EncodingAlnolor { get; set; }
+
+        public bool AvisaVencimentoPorEmail { get; set; }
+
+        public int? CodigoEmailAvisoProdVencido { get; set; }
+
+        public int? CodigoEmailAvisoProdVencidoSupervisor { get; set; }
+
+        public bool EnviaEmailProdVencidoParSupervisor { get; set; }
+
+        public PrecoPromocionalEnum PrecoPromocional { get; set; }
+
+        public string PastaComunicacaoComMitManager { get; set; }
+
+        public int TempoVerificaCargaAutomatica { get; set; }
+
+        public string OrdemCamposEtiqueta { get; set; }
+
+        public EnumPadraoInfoNutricional PadraoDeInformacaoNutricionalDaLoja { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class ConfiguracaoMonitorTO
+    {
+        public bool Ativo { get; set; }
+
+        public int TempoAlertaServicos { get; set; }
+
+        public int IntervaloRefresh { get; set; }
+
+        public string DeviceId { get; set; }
+
+        public bool CfgIoTAtiva { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Alnolor.Componentes;
+using Alnolor.MGV6.Comuns.Enums;
+
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class ExportaArquivoTO
+    {
+        public EntidadeExportacaoEnum EntidadeExportacao { get; set; }
+
+        public string CaminhoArquivo { get; set; }
+
+        public bool IgnorarCriprografia { get; set; }
+
+        public Periferico Balanca { get; set; }
+
+        public ParametroBalancaTO ParametrosBalanca { get; set; }
+    }
+}

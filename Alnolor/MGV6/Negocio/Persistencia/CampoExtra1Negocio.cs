@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    public class CampoExtra1Negocio : AbstractNegocio, IExportaDadosBalancaFTP
+    {
+        public CampoExtra1Negocio()
+        {
+        }
+
+        public CampoExtra1Negocio(int codigoLoja)
+            : base(codigoLoja)
+        {
+        }
+
+        public List<AbstractTO> ConsultaCamposExtras1AssociadosBalanca(int codigoBalanca, string sql)
+        {
+            throw new NotImplementedException();
+        }
+
+        public List<AbstractTO> ConsultaInformacaoAExcluir(int codigoBalanca, string sql, bool alterados)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void MarcaCamposExtra1ParaAtualizados(int codigoBalanca, DateTime dataPreparacao)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ExportaParaBalancaFTP(ExportaArquivoTO exportacao, List<AbstractTO> lista)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}

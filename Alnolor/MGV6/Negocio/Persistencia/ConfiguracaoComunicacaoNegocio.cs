@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>Pedidos de comunicação (tabela TBCONFCOMUNICACAO), que entram na fila TBFILACOMUNICACAO.</summary>
+    public class ConfiguracaoComunicacaoNegocio : AbstractNegocio
+    {
+        public ConfiguracaoComunicacaoNegocio(int codigoLoja)
+            : base(codigoLoja)
+        {
+            Tabela = "TBCONFCOMUNICACAO";
+            ChavePrimaria = "CFC_CODIGO";
+        }
+
+        /// <summary>
+        /// Grava o pedido (com código novo quando vem sem um) e o põe pendente na fila.
+        /// </summary>
+        public void ProcessaPedidoComunicacao(ConfiguracaoComunicacaoTO configuracao, bool agendado, int codigoAgendamento, int codigoBalanca)
+        {
+            if (string.IsNullOrEmpty(configuracao.Codigo))
+                configuracao.Codigo = DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + codigoAgendamento;
+            configuracao.Data = DateTime.Now;
+            Executa("INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES (@CODIGO, @DATA, @TIPO, @PROGRAMA, @SOLICITANTE, @SIMULTANEIDADE, @AGENDAMENTO, @BALANCA)",
+                new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@DATA", configuracao.Data),
+                new SqlParameter("@TIPO", (int)configuracao.Tipo), new SqlParameter("@PROGRAMA", configuracao.Programa ?? string.Empty),
+                new SqlParameter("@SOLICITANTE", configuracao.Solicitante ?? string.Empty), new SqlParameter("@SIMULTANEIDADE", configuracao.Simultaneidade ? 1 : 0),
+                new SqlParameter("@AGENDAMENTO", agendado ? codigoAgendamento : 0), new SqlParameter("@BALANCA", codigoBalanca));
+            Executa("INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES (@CODIGO, @DATA, @ESTADO)",
+                new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@DATA", configuracao.Data), new SqlParameter("@ESTADO", (int)EstadoComunicacaoEnum.Pendente));
+        }
+
+        public ConfiguracaoComunicacaoTO SelecionaPorCodigo(string codigo)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SalvaPedidoCargaAutomatica(List<int> balancas, int codigoAgendamento, bool agendado)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Apaga da fila os pedidos encerrados com mais de 30 dias e os pedidos que ficaram sem item na fila.
+        /// </summary>
+        public void LimpaRegistros()
+        {
+            SqlParameter limite = new SqlParameter("@LIMITE", DateTime.Now.AddDays(-30));
+            Executa("DELETE FROM TBFILACOMUNICACAO WHERE FCO_DATA < @LIMITE AND FCO_ESTADO <> @PENDENTE", limite, new SqlParameter("@PENDENTE", (int)EstadoComunicacaoEnum.Pendente));
+            Executa("DELETE FROM TBCONFCOMUNICACAO WHERE CFC_DATA < @LIMITE AND CFC_CODIGO NOT IN (SELECT CFC_CODIGO FROM TBFILACOMUNICACAO)", new SqlParameter("@LIMITE", limite.Value));
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+
+        public bool Localiza(string codigo)
+        {
+            return Localiza("CFC_CODIGO", codigo);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    public class EtiquetaLojaNegocio : AbstractNegocio
+    {
+        public EtiquetaLojaNegocio()
+        {
+        }
+
+        public EtiquetaLojaNegocio(int codigoLoja)
+            : base(codigoLoja)
+        {
+        }
+
+        public EtiquetaLojaTO FEtiquetaLojaTO { get; set; }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}
