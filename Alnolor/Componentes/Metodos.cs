@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.ServiceProcess;
 using System.Linq;
+using Microsoft.Win32;
 
 namespace Alnolor.Componentes
 {
@@ -65,6 +66,15 @@ namespace Alnolor.Componentes
         public static int NullAsInt(object valor)
         {
             return valor == null || valor == DBNull.Value ? 0 : Convert.ToInt32(valor);
+        }
+
+        /// <summary>
+        /// Tipo de inicialização do serviço, lido do registro (o Mono não tem ServiceController.StartType).
+        /// </summary>
+        public static ServiceStartMode TipoInicializacao(ServiceController servico)
+        {
+            using (RegistryKey chave = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + servico.ServiceName))
+                return (ServiceStartMode)Convert.ToInt32(chave == null ? null : chave.GetValue("Start", (int)ServiceStartMode.Disabled));
         }
     }
 }

@@ -639,7 +639,7 @@ namespace Controle.Controller
                         //já iniciou on usuario iniciou.
                         sqlLocalIniciado = true;
                     }
-                    else if (serviceSQL.Status == ServiceControllerStatus.Stopped && serviceSQL.StartType == ServiceStartMode.Automatic)
+                    else if (serviceSQL.Status == ServiceControllerStatus.Stopped && Metodos.TipoInicializacao(serviceSQL) == ServiceStartMode.Automatic)
                     {
                         LoggerApp.GeraLog("SQL Server Iniciado pelo MGV 6", CategoriaLogAplicacao.Geral, true, false);
                         //devemos dar o start pois o usuario pode ter deixado ele parado, mas ele tem tipo de inicialização automatico.

@@ -20,7 +20,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public bool RegistraInformativaSoftware(InformativaEnum informativa, AppsMGV6Enum aplicativo, int loja, string texto)
         {
             Executa("INSERT INTO TBAUTOMANAGERMESSAGE (AMM_DATA, AMM_TIPOMSG, AMM_INFORMATIVA, AMM_APLICATIVO, LOJ_CODIGO, AMM_TEXTO, AMM_EXPORTADA) VALUES (CURRENT_TIMESTAMP, @TIPO, @INFORMATIVA, @APLICATIVO, @LOJA, @TEXTO, 0)",
-                new SqlParameter("@TIPO", (int)TipoMsgLogEnum.AutoManager), new SqlParameter("@INFORMATIVA", (int)informativa),
+                new SqlParameter("@TIPO", (object)(int)TipoMsgLogEnum.AutoManager), new SqlParameter("@INFORMATIVA", (int)informativa),
                 new SqlParameter("@APLICATIVO", (int)aplicativo), new SqlParameter("@LOJA", loja), new SqlParameter("@TEXTO", texto));
             return true;
         }

@@ -31,7 +31,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 new SqlParameter("@SOLICITANTE", configuracao.Solicitante ?? string.Empty), new SqlParameter("@SIMULTANEIDADE", configuracao.Simultaneidade ? 1 : 0),
                 new SqlParameter("@AGENDAMENTO", agendado ? codigoAgendamento : 0), new SqlParameter("@BALANCA", codigoBalanca));
             Executa("INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES (@CODIGO, @DATA, @ESTADO)",
-                new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@DATA", configuracao.Data), new SqlParameter("@ESTADO", (int)EstadoComunicacaoEnum.Pendente));
+                new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@DATA", configuracao.Data), new SqlParameter("@ESTADO", (object)(int)EstadoComunicacaoEnum.Pendente));
         }
 
         public ConfiguracaoComunicacaoTO SelecionaPorCodigo(string codigo)
@@ -50,7 +50,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public void LimpaRegistros()
         {
             SqlParameter limite = new SqlParameter("@LIMITE", DateTime.Now.AddDays(-30));
-            Executa("DELETE FROM TBFILACOMUNICACAO WHERE FCO_DATA < @LIMITE AND FCO_ESTADO <> @PENDENTE", limite, new SqlParameter("@PENDENTE", (int)EstadoComunicacaoEnum.Pendente));
+            Executa("DELETE FROM TBFILACOMUNICACAO WHERE FCO_DATA < @LIMITE AND FCO_ESTADO <> @PENDENTE", limite, new SqlParameter("@PENDENTE", (object)(int)EstadoComunicacaoEnum.Pendente));
             Executa("DELETE FROM TBCONFCOMUNICACAO WHERE CFC_DATA < @LIMITE AND CFC_CODIGO NOT IN (SELECT CFC_CODIGO FROM TBFILACOMUNICACAO)", new SqlParameter("@LIMITE", limite.Value));
         }
 

@@ -25,7 +25,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// <summary>Os pedidos pendentes, do mais antigo ao mais novo.</summary>
         public List<AbstractTO> SelecionaPendencias()
         {
-            return Seleciona("FCO_ESTADO = @ESTADO", new SqlParameter("@ESTADO", (int)EstadoComunicacaoEnum.Pendente));
+            return Seleciona("FCO_ESTADO = @ESTADO", new SqlParameter("@ESTADO", (object)(int)EstadoComunicacaoEnum.Pendente));
         }
 
         /// <summary>Até maximo pedidos nos estados da lista dada ("1,2").</summary>
