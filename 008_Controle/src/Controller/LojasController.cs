@@ -479,11 +479,13 @@ namespace Controle.Controller
                 VerificaInstanciaSQLMGV();
 
                 // On a contingency server every store worker is marked and then stopped, so no
-                // store communicates while contingency is active.
+                // store communicates while contingency is active; the workers are built again
+                // once it ends.
                 if (_Configuracao.ServidorEmContingencia())
                 {
                     SinalizaLojasParaEncerrar();
                     EncerraLojasQueNaoForamSinalizadas();
+                    ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
                 }
                 else
                 {

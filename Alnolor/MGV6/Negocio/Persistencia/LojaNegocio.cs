@@ -18,6 +18,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         private static List<LojaTO> lojas = new List<LojaTO>();
 
+        /// <summary>Toda loja já lida, para que uma loja tirada do arquivo ainda alcance o seu banco.</summary>
+        private static Dictionary<int, LojaTO> conhecidas = new Dictionary<int, LojaTO>();
+
         public static void ObtemLojasConfiguradas(string pasta = "")
         {
             if (string.IsNullOrEmpty(pasta))
@@ -35,6 +38,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 }
             }
             lojas = lidas;
+            lock (conhecidas)
+                foreach (LojaTO loja in lidas)
+                    conhecidas[loja.CodigoInt] = loja;
         }
 
         public static List<LojaTO> RetornaListaLojas(string pasta = "")
@@ -49,13 +55,17 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         }
 
         /// <summary>
-        /// A loja de código dado entre as lidas do arquivo (lido agora se ainda não foi).
+        /// A loja de código dado entre as lidas do arquivo (lido agora se ainda não foi), ou entre as já lidas antes.
         /// </summary>
         public static LojaTO RetornaLoja(int codigo)
         {
             if (lojas.Count == 0)
                 ObtemLojasConfiguradas();
-            return lojas.Find(l => l.CodigoInt == codigo);
+            LojaTO loja = lojas.Find(l => l.CodigoInt == codigo);
+            if (loja == null)
+                lock (conhecidas)
+                    conhecidas.TryGetValue(codigo, out loja);
+            return loja;
         }
 
         public static LojaTO RetornaDadosCentral(string pasta = "")
