@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.ServiceProcess;
+using System.Linq;
+using Microsoft.Win32;
 
 namespace Alnolor.Componentes
 {
@@ -39,6 +42,21 @@ namespace Alnolor.Componentes
                     return a.CompareTo(b);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// O serviço do Windows de nome dado, ou null quando não existe.
+        /// </summary>
+        public static ServiceController EncontraServico(string nome)
+        {
+            try
+            {
+                return ServiceController.GetServices().FirstOrDefault(s => s.ServiceName.Equals(nome, StringComparison.OrdinalIgnoreCase));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         public static string NullAsString(this object valor)
@@ -100,6 +118,20 @@ namespace Alnolor.Componentes
         {
             PlatformID plataforma = Environment.OSVersion.Platform;
             return plataforma == PlatformID.Win32NT || plataforma == PlatformID.Unix ? VersaoSO.WINDOWS : VersaoSO.OUTRO;
+        }
+
+        public static int NullAsInt(object valor)
+        {
+            return valor == null || valor == DBNull.Value ? 0 : Convert.ToInt32(valor);
+        }
+
+        /// <summary>
+        /// Tipo de inicialização do serviço, lido do registro (o Mono não tem ServiceController.StartType).
+        /// </summary>
+        public static ServiceStartMode TipoInicializacao(ServiceController servico)
+        {
+            using (RegistryKey chave = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + servico.ServiceName))
+                return (ServiceStartMode)Convert.ToInt32(chave == null ? null : chave.GetValue("Start", (int)ServiceStartMode.Disabled));
         }
     }
 }

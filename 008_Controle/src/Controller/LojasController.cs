@@ -479,11 +479,13 @@ namespace Controle.Controller
                 VerificaInstanciaSQLMGV();
 
                 // On a contingency server every store worker is marked and then stopped, so no
-                // store communicates while contingency is active.
+                // store communicates while contingency is active; the workers are built again
+                // once it ends.
                 if (_Configuracao.ServidorEmContingencia())
                 {
                     SinalizaLojasParaEncerrar();
                     EncerraLojasQueNaoForamSinalizadas();
+                    ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
                 }
                 else
                 {
@@ -639,7 +641,7 @@ namespace Controle.Controller
                         //já iniciou on usuario iniciou.
                         sqlLocalIniciado = true;
                     }
-                    else if (serviceSQL.Status == ServiceControllerStatus.Stopped && serviceSQL.StartType == ServiceStartMode.Automatic)
+                    else if (serviceSQL.Status == ServiceControllerStatus.Stopped && Metodos.TipoInicializacao(serviceSQL) == ServiceStartMode.Automatic)
                     {
                         LoggerApp.GeraLog("SQL Server Iniciado pelo MGV 6", CategoriaLogAplicacao.Geral, true, false);
                         //devemos dar o start pois o usuario pode ter deixado ele parado, mas ele tem tipo de inicialização automatico.

@@ -7,5 +7,9 @@ namespace Alnolor.Componentes.Eventos
         public object Arg1 { get; set; }
 
         public object Arg2 { get; set; }
+
+        public object Arg4 { get; set; }
+
+        public object Arg5 { get; set; }
     }
 }

@@ -10,6 +10,23 @@ namespace Alnolor.Componentes.Logger
         ErrorPalavraChaveWS,
         TXT,
         TesteDeDesenvolvimento,
-        Warning
+        Warning,
+        APLICACAO_ARQUIVOS,
+        APLICACAO_LOJA_ERRO,
+        AlertaGerenciador,
+        Critico,
+        ERROR,
+        ERROR_COMUNICACAO,
+        ERROS,
+        EXCECAO,
+        Erros,
+        Excecao,
+        Exception,
+        Geral,
+        INFO,
+        INFORMACOES,
+        Informacao,
+        ProcessoWindows,
+        SISTEMA
     }
 }

@@ -1,11 +1,13 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
+using Alnolor.Componentes;
 
 namespace Alnolor.Componentes.Logger
 {
     /// <summary>
-    /// Log da aplicação: uma linha por mensagem no arquivo ArquivoLog e, com GravaNoBD, na tabela TBLOGAPLICACAO do banco de StringConexao.
+    /// Log da aplicação: uma linha por mensagem no arquivo ArquivoLog (relativo à pasta de dados comum) e, com
+    /// GravaNoBD, na tabela TBLOGAPLICACAO do banco de StringConexao.
     /// </summary>
     public static class Logger
     {
@@ -17,7 +19,7 @@ namespace Alnolor.Componentes.Logger
 
         public static bool RealizaLimpezaLogsAoLogar { get; set; }
 
-        public static string ArquivoLog { get; set; }
+        public static string ArquivoLog { get; set; } = "LOG.TXT";
 
         public static bool GravaNoBD { get; set; }
 
@@ -31,8 +33,9 @@ namespace Alnolor.Componentes.Logger
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(ArquivoLog))
-                        File.AppendAllText(ArquivoLog, DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " [" + categoria + "] " + NomeAplicacao + " " + VersaoApp + " - " + mensagem + Environment.NewLine);
+                    string arquivo = Path.IsPathRooted(ArquivoLog) ? ArquivoLog : Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLog);
+                    Directory.CreateDirectory(Path.GetDirectoryName(arquivo));
+                    File.AppendAllText(arquivo, string.Format("{0:dd/MM/yyyy HH:mm:ss} [{1}] {2} {3}: {4}{5}", DateTime.Now, categoria, NomeAplicacao, VersaoApp, mensagem, Environment.NewLine));
                     if (GravaNoBD && !GravaApenasNoArqTxt && !string.IsNullOrEmpty(StringConexao))
                     {
                         using (SqlConnection conexao = new SqlConnection(StringConexao))
@@ -49,6 +52,20 @@ namespace Alnolor.Componentes.Logger
                 catch (Exception)
                 {
                 }
+            }
+        }
+
+        /// <summary>
+        /// Mantém na tabela de log do banco só os maxLogs registros mais novos.
+        /// </summary>
+        public static void ApagaLogs(string stringConexao, int maxLogs)
+        {
+            using (SqlConnection conexao = new SqlConnection(stringConexao))
+            using (SqlCommand comando = new SqlCommand("DELETE FROM TBLOGAPLICACAO WHERE LOG_CODIGO <= (SELECT MAX(LOG_CODIGO) FROM TBLOGAPLICACAO) - @MAXIMO", conexao))
+            {
+                comando.Parameters.AddWithValue("@MAXIMO", maxLogs);
+                conexao.Open();
+                comando.ExecuteNonQuery();
             }
         }
     }

@@ -1,30 +1,56 @@
 using System;
-using System.IO;
-using Alnolor.Componentes;
 using Alnolor.Componentes.Logger;
 
 namespace Alnolor.MGV6.Comuns
 {
-    /// <summary>
-    /// Log dos programas: uma linha por registro em LOG/&lt;NomeAplicacao&gt;.log na pasta de dados comum.
-    /// </summary>
+    /// <summary>Log dos programas MGV6; as mensagens vão para o Logger.</summary>
     public static class LoggerApp
     {
-        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, int? codigoUsuario, string informacoesAdicionaisErro)
+        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo)
         {
-            GeraLog(categoria, erro, classe, metodo, codigoUsuario, informacoesAdicionaisErro, false, false);
+            Logger.GeraLog(classe + "." + metodo + ": " + erro, categoria);
         }
 
-        /// <summary>
-        /// apenasArquivoTxt: aqui o log é sempre só o arquivo texto.
-        /// </summary>
-        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, int? codigoUsuario, string informacoesAdicionaisErro, bool showMessageBox, bool apenasArquivoTxt)
+        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, bool exibeMensagem, bool gravaNoBD)
         {
-            string pasta = Path.Combine(InfoProduto.AreaSalvacaoDadosComum(), "LOG");
-            Directory.CreateDirectory(pasta);
-            File.AppendAllText(Path.Combine(pasta, (Logger.NomeAplicacao ?? "MGV6") + ".log"), string.Format("{0} {1} {2}.{3} usuário {4}: {5} {6}{7}", DateTime.Now, categoria, classe, metodo, codigoUsuario, erro, informacoesAdicionaisErro, Environment.NewLine));
-            if (showMessageBox)
-                Mensagem.Erro(null, erro.Message);
+            GeraLog(categoria, erro, classe, metodo);
+        }
+
+        public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, int? codigoUsuario = null, string informacoesAdicionaisErro = null, bool showMessageBox = false, bool gravaNoBD = false)
+        {
+            Logger.GeraLog(classe + "." + metodo + ": " + (informacoesAdicionaisErro == null ? "" : informacoesAdicionaisErro + " ") + erro, categoria);
+        }
+
+        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria)
+        {
+            Logger.GeraLog(mensagem, categoria);
+        }
+
+        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria, bool exibeMensagem, bool gravaNoBD)
+        {
+            Logger.GeraLog(mensagem, categoria);
+        }
+
+        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria, Exception erro = null, string informacoesAdicionais = null, string codLoja = null, bool exibeMensagem = false, bool gravaNoBD = false)
+        {
+            string texto = mensagem;
+            if (!string.IsNullOrEmpty(informacoesAdicionais))
+                texto = informacoesAdicionais + " " + texto;
+            if (!string.IsNullOrEmpty(codLoja))
+                texto = codLoja + " " + texto;
+            if (erro != null)
+                texto += " " + erro;
+            Logger.GeraLog(texto, categoria);
+        }
+
+        public static void GeraLog(int tag, CategoriaLogAplicacao categoria, Exception erro, string informacoesAdicionais, string codLoja, bool exibeMensagem, bool gravaNoBD)
+        {
+            GeraLog(TraducaoAlnolor.TraduzTagCache(tag), categoria, erro, informacoesAdicionais, codLoja, exibeMensagem, gravaNoBD);
+        }
+
+        public static void GeraLogCRTXT(string metodo, string classe, string mensagem, CategoriaLogAplicacao categoria)
+        {
+            Logger.GeraLog(classe + "." + metodo + ": " + mensagem, categoria);
         }
     }
 }

@@ -77,5 +77,17 @@ namespace Alnolor.MGV6.Comuns
 
         /// <summary>"HH:mm|MB": depois do horário, reinicia com a memória acima do limite.</summary>
         public static string GW_HorarioVerificarGW => Texto("GW_HorarioVerificarGW", string.Empty);
+
+        public static bool Controle_GeraLogDebug => Logico("Controle_GeraLogDebug", false);
+        public static bool Controle_LimitarComunicacao => Logico("Controle_LimitarComunicacao", false);
+        public static bool Controle_MantemCargaAlterados => Logico("Controle_MantemCargaAlterados", false);
+        public static bool GeraLogThreadsEHandles => Logico("GeraLogThreadsEHandles", false);
+        public static int Controle_MaxThreadsComunicacao => Inteiro("Controle_MaxThreadsComunicacao", 20);
+        public static int Controle_SleepInicial => Inteiro("Controle_SleepInicial", 1000);
+        public static int Controle_SleepFinal => Inteiro("Controle_SleepFinal", 3000);
+        public static int QtdeMaximaLogsParaManter => Inteiro("QtdeMaximaLogsParaManter", 100000);
+        public static int Controle_TimeOutVerificacaoEstadoEmMs => Inteiro("Controle_TimeOutVerificacaoEstadoEmMs", 30000);
+        public static int Controle_TimeOutCargaCompletaEmMs => Inteiro("Controle_TimeOutCargaCompletaEmMs", 600000);
+        public static int Controle_TimeOutCargaAlteradosEmMs => Inteiro("Controle_TimeOutCargaAlteradosEmMs", 120000);
     }
 }

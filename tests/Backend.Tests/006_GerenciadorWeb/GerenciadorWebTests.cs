@@ -95,15 +95,15 @@ namespace Backend.Tests.Part006
         [Fact]
         public void VoltaAOuvirDepoisDaContingencia()
         {
-            string arquivo = Path.Combine(gw.Pasta, "CONTINGENCIA.CFG");
-            File.WriteAllText(arquivo, "1");
+            string arquivo = Path.Combine(gw.Pasta, "Contingencia.txt");
+            File.WriteAllText(arquivo, "EmContingencia=1");
             try
             {
                 Assert.True(gw.EsperaOuvir(false));
             }
             finally
             {
-                File.WriteAllText(arquivo, "0");
+                File.WriteAllText(arquivo, "EmContingencia=0");
             }
             Assert.True(gw.EsperaOuvir(true));
             Assert.Equal("54:SM0170007", gw.Pede("teste", "SM017", "0007"));

@@ -4,6 +4,7 @@ namespace Alnolor.MGV6.Comuns.Enums
     {
         MGV6,
         GlobalSQL,
-        GERENCIADORWEB = 6
+        GERENCIADORWEB = 6,
+        MGVControle
     }
 }

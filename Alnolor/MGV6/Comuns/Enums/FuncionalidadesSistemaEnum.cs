@@ -3,6 +3,9 @@ namespace Alnolor.MGV6.Comuns.Enums
     public enum FuncionalidadesSistemaEnum
     {
         IoT = 60,
-        IntegracaoCheckoutExpert = 61
+        IntegracaoCheckoutExpert = 61,
+        FUNCIONALIDADE_THSAFE_MESSAGEBUS_MQTT,
+        SolicitacaoAutomaticaDireta_Inativo,
+        VerificaValidade
     }
 }

@@ -2,7 +2,9 @@ namespace Alnolor.MGV6.Comuns.Enums
 {
     public enum InformativaEnum
     {
-        AppAutoinicio = 1,
-        AppDesligado = 2
+        SoftwareOn,
+        SoftwareOff,
+        AppAutoinicio,
+        AppDesligado
     }
 }

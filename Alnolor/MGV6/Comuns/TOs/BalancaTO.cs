@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using Alnolor.MGV6.Comuns.Enums;
+
 namespace Alnolor.MGV6.Comuns.TOs
 {
     public class BalancaTO : AbstractTO
@@ -9,5 +13,23 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string DeviceId { get; set; }
 
         public string SharedKey { get; set; }
+        public bool Ativa { get; set; }
+
+        public int CodDepartamento { get; set; }
+
+        public int? CodEtiquetLoja { get; set; }
+
+        public int CodParametro { get; set; }
+
+        public string EnderecoIP { get; set; }
+
+        public int MeioComunicacao { get; set; }
+
+        public string Observacao { get; set; }
+
+
+        public InformacoesDMPTO InformacoesDMP { get; set; }
+
+        public bool PossuiDadosDMP { get; set; }
     }
 }

@@ -5,5 +5,12 @@ namespace Alnolor.MGV6.Comuns.TOs
         public bool Ativo { get; set; }
 
         public string ComputadorResponsavelIoT { get; set; }
+        public int TempoAlertaServicos { get; set; }
+
+        public int IntervaloRefresh { get; set; }
+
+        public string DeviceId { get; set; }
+
+        public bool CfgIoTAtiva { get; set; }
     }
 }

@@ -24,5 +24,6 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string PalavraChave { get; set; }
 
         public string EnderecoIP { get; set; } = string.Empty;
+        public string DeviceId { get; set; }
     }
 }

@@ -5,5 +5,6 @@ namespace Alnolor.MGV6.Comuns.TOs
     public class PoliticaSegurancaTO
     {
         public TipoCriptografiaEnum AlgoritimoCriptografia { get; set; }
+        public bool AtivaModoAuditoriaPorDepartamento { get; set; }
     }
 }

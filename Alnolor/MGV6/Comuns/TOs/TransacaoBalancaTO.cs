@@ -7,6 +7,7 @@ namespace Alnolor.MGV6.Comuns.TOs
         public int Codigo { get; set; }
 
         public long CodigoDaTransacao { get; set; }
+        public DateTime? DataValidade { get; set; }
 
         public int Balanca { get; set; }
 
@@ -18,7 +19,6 @@ namespace Alnolor.MGV6.Comuns.TOs
 
         public DateTime Data { get; set; }
 
-        public DateTime? DataValidade { get; set; }
 
         public decimal PesoTara { get; set; }
 
@@ -33,5 +33,12 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string CodigoDoOperador { get; set; }
 
         public string Operador { get; set; }
+        public int? SequenciaBalanca { get; set; }
+
+        public int CodigoDeptoItem { get; set; }
+
+        public string DescricaoDeptoItem { get; set; }
+
+        public string SituacaoTransacaoTraduzida { get; set; }
     }
 }

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Threading;
 using Alnolor.Componentes.Logger;
 
 namespace Alnolor.MGV6.Comuns.Utils
@@ -51,7 +52,7 @@ namespace Alnolor.MGV6.Comuns.Utils
                     string linhaComando = "/proc/" + processo.Id + "/cmdline";
                     // Sob o Mono os outros programas .NET aparecem como "mono-sgen": vale o .exe da linha de comando.
                     if (nome.StartsWith("MONO") && File.Exists(linhaComando))
-                        nome = Path.GetFileName(File.ReadAllText(linhaComando).Split('\0').FirstOrDefault(a => a.EndsWith(".EXE", StringComparison.OrdinalIgnoreCase)) ?? nome).ToUpper();
+                        nome = Path.GetFileName(File.ReadAllText(linhaComando).Split('\0').LastOrDefault(a => a.EndsWith(".EXE", StringComparison.OrdinalIgnoreCase)) ?? nome).ToUpper();
                     if (nome == executavel.ToUpper() || nome + ".EXE" == executavel.ToUpper())
                         return true;
                 }
@@ -166,9 +167,61 @@ namespace Alnolor.MGV6.Comuns.Utils
                 using (Process processo = Process.Start(new ProcessStartInfo("netsh", argumentos) { UseShellExecute = false, CreateNoWindow = true }))
                     processo.WaitForExit();
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                Logger.GeraLog("Firewall: netsh " + argumentos + " - " + e.Message, CategoriaLogAplicacao.Aviso);
+                LoggerApp.GeraLog(CategoriaLogAplicacao.Erro, erro, "Funcoes", "Firewall: netsh " + argumentos);
+            }
+        }
+
+        public static void AdicionaSQLBrowserAoFirewall()
+        {
+            Netsh("advfirewall firewall add rule name=\"SQL Browser\" dir=in action=allow protocol=UDP localport=1434");
+        }
+
+        /// <summary>
+        /// Libera a porta do SQL Server da fonte de dados ("servidor,porta"; sem porta, 1433).
+        /// </summary>
+        public static void AdicionaPortaSQLFirewall(string dataSource)
+        {
+            string[] partes = dataSource.Split(',');
+            AdicionaPortaAoFirewall("MGV6 - SQL Server", partes.Length > 1 ? Convert.ToInt32(partes[1].Trim()) : 1433);
+        }
+
+        public static string MontaLogProcesso(Process processo)
+        {
+            return string.Format("Processo {0} ({1}): {2} threads, {3} handles, {4} KB de memória.", processo.ProcessName, processo.Id, processo.Threads.Count, processo.HandleCount, processo.WorkingSet64 / 1024);
+        }
+
+        /// <summary>
+        /// Espera ms milissegundos, ou menos se ativo ficar falso.
+        /// </summary>
+        public static void Wait(int ms, ref bool ativo)
+        {
+            DateTime fim = DateTime.Now.AddMilliseconds(ms);
+            while (ativo && DateTime.Now < fim)
+                Thread.Sleep(100);
+        }
+
+        private static readonly Random sorteio = new Random();
+
+        /// <summary>
+        /// Tempo de espera em ms sorteado entre inicial e final; cresce com o número de lojas.
+        /// </summary>
+        public static int Sleep(int inicial, int final, int qtdLojas)
+        {
+            lock (sorteio)
+                return sorteio.Next(inicial, Math.Max(inicial, final) + 1) * Math.Max(1, qtdLojas);
+        }
+
+        /// <summary>
+        /// Registra no log cada serviço do MGV6 instalado que não está rodando.
+        /// </summary>
+        public static void MonitoraServicosMGV6(ref bool ativo, int tempoAlertaServicos)
+        {
+            foreach (string servico in new string[] { "srvCargaRemota", "srvControle", "srvGerenciadorWeb" })
+            {
+                if (ativo && VerificaServicoInstalado(servico) && !VerificaSeProcessoEstaRodando(servico.Substring(3) + ".EXE", false))
+                    LoggerApp.GeraLog("Serviço " + servico + " parado.", CategoriaLogAplicacao.AlertaGerenciador, true, true);
             }
         }
 

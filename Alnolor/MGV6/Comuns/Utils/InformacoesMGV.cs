@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alnolor.MGV6.Comuns.TOs;
@@ -32,7 +33,16 @@ namespace Alnolor.MGV6.Comuns.Utils
 
         public static int? CodigoUsuarioCorrente { get; set; }
 
-        public static LojaTO LojaLogada { get; set; }
+        private static LojaTO lojaLogada;
+
+        /// <summary>A loja em uso; sem uma definida, fora do modo central, a primeira do arquivo de lojas.</summary>
+        public static LojaTO LojaLogada
+        {
+            get { return lojaLogada ?? (ModoCentral ? null : LojaNegocio.RetornaListaSomenteLojas().FirstOrDefault()); }
+            set { lojaLogada = value; }
+        }
+
+        public static bool VersaoMGVGlobalClient { get; set; }
 
         public static bool ModoLoja
         {
@@ -50,10 +60,16 @@ namespace Alnolor.MGV6.Comuns.Utils
             ModoCentral = LojaCentral != null;
         }
 
-        /// <summary>Loja das tabelas de gerenciamento: a central, ou a primeira loja.</summary>
+        /// <summary>Banco das tabelas de gerenciamento: a central no modo central, senão a loja em uso.</summary>
         public static int CodigoLojaTabelasGerenciamento()
         {
-            return CodigoLojaOuMatriz();
+            return ModoCentral ? -1 : CodigoLojaOuMatriz();
+        }
+
+        /// <summary>Verdadeiro enquanto o programa está ativado no banco da string de conexão.</summary>
+        public static bool ProgramaAtivo(string stringConexao)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

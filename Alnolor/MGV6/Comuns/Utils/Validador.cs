@@ -5,8 +5,10 @@ namespace Alnolor.MGV6.Comuns.Utils
 {
     public static class Validador
     {
-        /// <summary>Verdadeiro quando o banco abre; mantemAberta não se aplica (a conexão é só do teste).</summary>
-        public static bool ValidaConexao(bool mantemAberta, string stringConexao)
+        /// <summary>
+        /// Verdadeiro quando o banco da string de conexão abre.
+        /// </summary>
+        public static bool ValidaConexao(bool exibeMensagem, string stringConexao)
         {
             try
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.Utils;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
@@ -17,6 +18,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public int PortaContingencia { get; set; }
         public int TipoProtocoloContingencia { get; set; }
         public string PalavraChaveContingencia { get; set; }
+        public string IPControle { get; set; }
 
         public ConfiguracaoSistemaNegocio(int codigoLoja) : base(codigoLoja)
         {
@@ -31,13 +33,30 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             FinalizaConexao();
         }
 
-        /// <summary>Carrega (ou recarrega) a configuração da central ou da loja; verdadeiro quando os servidores são centralizados.</summary>
-        public static bool VerificaControleCentralizado(ref ConfiguracaoSistemaNegocio configuracao)
+        /// <summary>
+        /// No modo central carrega em cfg a configuração da central; fora dele cfg fica nulo.
+        /// Verdadeiro quando os servidores são configurados na central.
+        /// </summary>
+        public static bool VerificaControleCentralizado(ref ConfiguracaoSistemaNegocio cfg)
         {
-            if (configuracao == null)
-                configuracao = new ConfiguracaoSistemaNegocio(InformacoesMGV.CodigoLojaOuMatriz());
-            configuracao.CarregaConfiguracaoAtual();
-            return configuracao.UtilizaCfgServidoresCentralizada;
+            cfg = null;
+            if (!InformacoesMGV.ModoCentral || InformacoesMGV.LojaCentral == null)
+                return false;
+            using (ConfiguracaoSistemaNegocio central = new ConfiguracaoSistemaNegocio(-1))
+            {
+                central.CarregaConfiguracaoAtual();
+                cfg = central;
+            }
+            return cfg.UtilizaCfgServidoresCentralizada;
+        }
+
+        /// <summary>
+        /// A mesma verificação, para quem recebe a configuração por out.
+        /// </summary>
+        public static bool VerificaControleCentralizado(out ConfiguracaoSistemaNegocio cfg, bool recarrega = true)
+        {
+            cfg = null;
+            return VerificaControleCentralizado(ref cfg);
         }
 
         public static bool SincronizacaoGlobalAtiva()
@@ -60,6 +79,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             PortaContingencia = 0;
             TipoProtocoloContingencia = 0;
             PalavraChaveContingencia = string.Empty;
+            IPControle = string.Empty;
         }
 
         public override void AtualizaDados(DataSet dados)
@@ -74,6 +94,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             PortaContingencia = Convert.ToInt32(r["CSI_PORTACONTINGENCIA"]);
             TipoProtocoloContingencia = Convert.ToInt32(r["CSI_TIPOPROTOCOLOCONTINGENCIA"]);
             PalavraChaveContingencia = Convert.ToString(r["CSI_PALAVRACHAVECONTINGENCIA"]);
+            IPControle = Convert.ToString(r["CSI_IPCONTROLE"]).Trim();
         }
 
         protected override SqlParameter[] ObtemParametros()
@@ -89,8 +110,35 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 new SqlParameter("@CSI_ENDERECOWSGLOBAL", EnderecoWSGlobal ?? string.Empty),
                 new SqlParameter("@CSI_PORTACONTINGENCIA", PortaContingencia),
                 new SqlParameter("@CSI_TIPOPROTOCOLOCONTINGENCIA", TipoProtocoloContingencia),
-                new SqlParameter("@CSI_PALAVRACHAVECONTINGENCIA", PalavraChaveContingencia ?? string.Empty)
+                new SqlParameter("@CSI_PALAVRACHAVECONTINGENCIA", PalavraChaveContingencia ?? string.Empty),
+                new SqlParameter("@CSI_IPCONTROLE", IPControle ?? string.Empty)
             };
         }
+
+        public string UnidadeMassa { get; set; }
+
+        public string UnidadeMonetaria { get; set; }
+
+        public EnumPadraoInfoNutricional PadraoDeInformacaoNutricional { get; set; }
+
+        public bool UtilizaLegendaPersonalisadaPesoLiquido { get; set; }
+
+        public string TextoLegendaPersonalizadaPesoLiquido { get; set; }
+
+        public bool AtualizaIgPorta { get; set; }
+
+        public string EnderecoIpGw_Balancas { get; set; }
+
+        public bool AtualizaCfgMitManager { get; set; }
+
+        public string EnderecoIpMitManager { get; set; }
+
+        public int? PortaMitManager { get; set; }
+
+        public string ChaveCriptoControle { get; set; }
+
+        public bool AtualizaPortaTCPServer { get; set; }
+
+        public int? PortaTCPServerBalanca { get; set; }
     }
 }

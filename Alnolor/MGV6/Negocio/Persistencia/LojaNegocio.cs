@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using Alnolor.Componentes;
 using Alnolor.MGV6.Comuns.TOs;
+using System.Data.SqlClient;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns;
 using Alnolor.MGV6.Comuns.Utils;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
@@ -10,11 +13,14 @@ namespace Alnolor.MGV6.Negocio.Persistencia
     /// <summary>
     /// Lojas do arquivo Lojas.txt: uma linha por loja, "codigo|nome|string de conexão"; a central tem o código -1.
     /// </summary>
-    public class LojaNegocio
+    public class LojaNegocio : IDisposable
     {
         public const string ArquivoLojas = "Lojas.txt";
 
         private static List<LojaTO> lojas = new List<LojaTO>();
+
+        /// <summary>Toda loja já lida, para que uma loja tirada do arquivo ainda alcance o seu banco.</summary>
+        private static Dictionary<int, LojaTO> conhecidas = new Dictionary<int, LojaTO>();
 
         public static void ObtemLojasConfiguradas(string pasta = "")
         {
@@ -33,6 +39,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 }
             }
             lojas = lidas;
+            lock (conhecidas)
+                foreach (LojaTO loja in lidas)
+                    conhecidas[loja.CodigoInt] = loja;
         }
 
         public static List<LojaTO> RetornaListaLojas(string pasta = "")
@@ -47,13 +56,76 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         }
 
         /// <summary>
-        /// A loja de código dado entre as lidas do arquivo (lido agora se ainda não foi).
+        /// A loja de código dado entre as lidas do arquivo (lido agora se ainda não foi), ou entre as já lidas antes.
         /// </summary>
         public static LojaTO RetornaLoja(int codigo)
         {
             if (lojas.Count == 0)
                 ObtemLojasConfiguradas();
-            return lojas.Find(l => l.CodigoInt == codigo);
+            LojaTO loja = lojas.Find(l => l.CodigoInt == codigo);
+            if (loja == null)
+                lock (conhecidas)
+                    conhecidas.TryGetValue(codigo, out loja);
+            return loja;
+        }
+
+        public static LojaTO RetornaDadosCentral(string pasta = "")
+        {
+            return RetornaListaLojas(pasta).Find(l => l.CodigoInt == -1);
+        }
+
+        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
+        {
+            return File.GetLastWriteTime(Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas));
+        }
+
+        /// <summary>
+        /// Relê o arquivo de lojas.
+        /// </summary>
+        public static void VerificaSePrecisaAtualizarArquivoLojas()
+        {
+            ObtemLojasConfiguradas();
+        }
+
+        /// <summary>
+        /// Liga na central (modo central) cada loja de outro servidor como linked server; a falha é registrada no log.
+        /// </summary>
+        public void VerificaLinkedServers(List<LojaTO> lojasCentral)
+        {
+            LojaTO central = RetornaDadosCentral();
+            if (central == null)
+                return;
+            string servidorCentral = new SqlConnectionStringBuilder(central.StringConexaoSenhaDesmascarada).DataSource;
+            foreach (LojaTO loja in lojasCentral)
+            {
+                string servidor = new SqlConnectionStringBuilder(loja.StringConexaoSenhaDesmascarada).DataSource;
+                if (servidor.Equals(servidorCentral, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                try
+                {
+                    using (SqlConnection conexao = new SqlConnection(central.StringConexaoSenhaDesmascarada))
+                    using (SqlCommand comando = new SqlCommand("sp_addlinkedserver", conexao))
+                    {
+                        comando.CommandType = System.Data.CommandType.StoredProcedure;
+                        comando.Parameters.AddWithValue("@server", servidor);
+                        conexao.Open();
+                        comando.ExecuteNonQuery();
+                    }
+                }
+                catch (Exception erro)
+                {
+                    LoggerApp.GeraLog(CategoriaLogAplicacao.Erro, erro, "LojaNegocio", "VerificaLinkedServers");
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+
+        public List<AbstractTO> SelecionaTOs()
+        {
+            throw new NotImplementedException();
         }
 
         private static LojaTO lojaConectada;
@@ -67,16 +139,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 return false;
             lojaConectada = InformacoesMGV.LojaLogada;
             return true;
-        }
-
-        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
-        {
-            return File.GetLastWriteTime(Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas));
-        }
-
-        public static LojaTO RetornaDadosCentral(string pasta = "")
-        {
-            return RetornaListaLojas(pasta).Find(l => l.CodigoInt == -1);
         }
     }
 }

@@ -2,6 +2,9 @@ using System.Data;
 using System.Data.SqlClient;
 using Alnolor.Componentes;
 using Alnolor.MGV6.Comuns.TOs;
+using System;
+using System.Collections.Generic;
+using Alnolor.MGV6.Comuns.Enums;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
@@ -37,6 +40,18 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         protected override SqlParameter[] ObtemParametros()
         {
             return new SqlParameter[0];
+        }
+
+        /// <summary>Apaga os e-mails enviados com mais de 30 dias.</summary>
+        public void LimpaFilaEmail()
+        {
+            Executa("DELETE FROM TBFILAEMAIL WHERE FEM_ENVIADO = 1 AND FEM_DATA < @LIMITE", new SqlParameter("@LIMITE", DateTime.Now.AddDays(-30)));
+        }
+
+        /// <summary>Apaga o log de mensagens TCP com mais de 7 dias.</summary>
+        public void LimpaLogMsgTCP()
+        {
+            Executa("DELETE FROM TBLOGMSGTCP WHERE LMT_DATA < @LIMITE", new SqlParameter("@LIMITE", DateTime.Now.AddDays(-7)));
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
+using System.Collections.Generic;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
@@ -56,6 +57,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 new SqlParameter("@OPE_LOGOFF", Entidade.Logoff ? 1 : 0),
                 new SqlParameter("@OPE_TEMPOLOGOFF", Entidade.TempoLogoff)
             };
+        }
+
+        public OperadorNegocio()
+        {
+        }
+
+        public List<AbstractTO> SelecionaTOs()
+        {
+            throw new NotImplementedException();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
+using System.Collections.Generic;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
@@ -16,7 +17,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public PoliticaSegurancaTO CarregaPoliticaSegurancaAtual()
         {
             DataTable linhas = Consulta("SELECT PSE_ALGORITIMOCRIPTOGRAFIA FROM TBPOLITICASEGURANCA WHERE PSE_CODIGO = 1").Tables[0];
-            return new PoliticaSegurancaTO { AlgoritimoCriptografia = linhas.Rows.Count == 0 ? 0 : (TipoCriptografiaEnum)Convert.ToInt32(linhas.Rows[0][0]) };
+            return FPoliticaSegurancaTO = new PoliticaSegurancaTO { AlgoritimoCriptografia = linhas.Rows.Count == 0 ? 0 : (TipoCriptografiaEnum)Convert.ToInt32(linhas.Rows[0][0]) };
         }
 
         public override void LimpaCampos()
@@ -31,5 +32,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             return new SqlParameter[0];
         }
+
+        public PoliticaSegurancaNegocio()
+        {
+        }
+
+        public PoliticaSegurancaTO FPoliticaSegurancaTO { get; set; }
     }
 }

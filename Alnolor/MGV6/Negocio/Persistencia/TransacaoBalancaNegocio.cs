@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Enums;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
@@ -63,6 +64,43 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         protected override SqlParameter[] ObtemParametros()
         {
             return new SqlParameter[0];
+        }
+
+        /// <summary>Apaga as transações recebidas por FTP com mais de 30 dias.</summary>
+        public void LimpaTransacoesBalancaFTP()
+        {
+            Executa("DELETE FROM TBTRANSACAOBALANCAFTP WHERE TBF_DATA < @LIMITE", new SqlParameter("@LIMITE", DateTime.Now.AddDays(-30)));
+        }
+
+        /// <summary>Apaga as transações das balanças da loja com mais de 90 dias.</summary>
+        public void FazLimpezaPeriodica(int codigoLoja)
+        {
+            Executa("DELETE FROM TBTRANSACAOBALANCA WHERE TRA_DATA < @LIMITE", new SqlParameter("@LIMITE", DateTime.Now.AddDays(-90)));
+        }
+
+        public void TrataRecepcaoDadosBalancasFTP(int codigoBalanca, string pasta, bool formatoZip)
+        {
+            throw new NotImplementedException();
+        }
+
+        public List<TransacaoBalancaTO> RetornaTransacoesQueEstaoParaVencer()
+        {
+            throw new NotImplementedException();
+        }
+
+        public void MarcaTransacoesComoVencidas()
+        {
+            throw new NotImplementedException();
+        }
+
+        public List<TransacaoBalancaTO> RetornaTransacoesVencidasSemEnvioEmail()
+        {
+            throw new NotImplementedException();
+        }
+
+        public void MarcaFlagEmailEnviadoNasTransacoes()
+        {
+            throw new NotImplementedException();
         }
     }
 }
