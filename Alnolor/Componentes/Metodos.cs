@@ -39,5 +39,13 @@ namespace Alnolor.Componentes
             }
             return 0;
         }
+
+        /// <summary>
+        /// O texto do valor; vazio para null.
+        /// </summary>
+        public static string NullAsString(this object valor)
+        {
+            return valor == null ? string.Empty : valor.ToString();
+        }
     }
 }

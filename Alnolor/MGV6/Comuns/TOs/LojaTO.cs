@@ -14,5 +14,15 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string Nome { get; set; }
 
         public string StringConexaoSenhaDesmascarada { get; set; }
+
+        /// <summary>
+        /// Texto da loja nas listas: "código - nome"; as entradas especiais (código negativo) só o nome.
+        /// </summary>
+        public string DescricaoTO
+        {
+            get { return CodigoInt > 0 ? Codigo + " - " + Nome : Nome; }
+        }
+
+        public object Tag { get; set; }
     }
 }

@@ -2,9 +2,11 @@ using System;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Globalization;
+using System.Drawing;
 using System.IO;
 using Microsoft.Win32;
 using Alnolor.Componentes;
+using Alnolor.MGV6.Negocio.Persistencia;
 
 namespace Alnolor.MGV6.Comuns.Utils
 {
@@ -77,6 +79,60 @@ namespace Alnolor.MGV6.Comuns.Utils
         public static void GravaArquivoStopUpdate(string pasta)
         {
             File.WriteAllText(Metodos.CompositeFullPath(pasta, "STOPUPDATE.TXT"), DateTime.Now.ToString());
+        }
+
+        private const string VERSAO_APP = "1.6.222";
+
+        /// <summary>
+        /// Vazio quando o banco de gerenciamento tem a versão desta aplicação; senão, a mensagem da diferença.
+        /// </summary>
+        public static string DetectaVersaoBancoDiferenteDaApp()
+        {
+            string versao = VersaoBanco(LojaNegocio.RetornaLoja(InformacoesMGV.CodigoLojaTabelasGerenciamento()).StringConexaoSenhaDesmascarada);
+            if (Metodos.ComparaVersoesApp(versao, VERSAO_APP) == 0)
+                return string.Empty;
+            return string.Format("Versão do banco ({0}) diferente da versão da aplicação ({1})", versao, VERSAO_APP);
+        }
+
+        public static MP3Player TocarSom(string arquivo)
+        {
+            return new MP3Player(arquivo);
+        }
+
+        public static bool IdiomaConfiguradoEmBr()
+        {
+            return GetCodigoIdiomaInstalacao(GetLanguageMGV6()) == 1;
+        }
+
+        public static Font ChangeFontSize(Font fonte, int tamanho)
+        {
+            return new Font(fonte.FontFamily, tamanho, fonte.Style, fonte.Unit);
+        }
+
+        /// <summary>
+        /// Pedido de outro programa para mostrar o monitor: o arquivo ApresentarMonitor.txt na pasta de dados
+        /// comum, apagado ao ser visto.
+        /// </summary>
+        public static bool VerificaArquivoApresentarMonitor()
+        {
+            return ConsomeArquivo("ApresentarMonitor.txt");
+        }
+
+        /// <summary>
+        /// Pedido para fechar o monitor: o arquivo FecharMonitor.txt na pasta de dados comum, apagado ao ser visto.
+        /// </summary>
+        public static bool VerificaSeDeveFecharMonitor()
+        {
+            return ConsomeArquivo("FecharMonitor.txt");
+        }
+
+        private static bool ConsomeArquivo(string nome)
+        {
+            string arquivo = Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), nome);
+            if (!File.Exists(arquivo))
+                return false;
+            File.Delete(arquivo);
+            return true;
         }
     }
 }

@@ -54,5 +54,14 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 ObtemLojasConfiguradas();
             return lojas.Find(l => l.CodigoInt == codigo);
         }
+
+        /// <summary>
+        /// Hora da última gravação do arquivo de lojas (DateTime.MinValue sem arquivo).
+        /// </summary>
+        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
+        {
+            string arquivo = Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas);
+            return File.Exists(arquivo) ? File.GetLastWriteTime(arquivo) : DateTime.MinValue;
+        }
     }
 }

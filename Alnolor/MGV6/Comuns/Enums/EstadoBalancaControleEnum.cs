@@ -1,0 +1,17 @@
+namespace Alnolor.MGV6.Comuns.Enums
+{
+    /// <summary>
+    /// Estado da última comunicação com a balança; o valor é também o índice do ícone no monitor.
+    /// </summary>
+    public enum EstadoBalancaControleEnum
+    {
+        [TraducaoTag(120090)]
+        DESCONHECIDA = 0,
+        [TraducaoTag(120091)]
+        OK = 1,
+        [TraducaoTag(120092)]
+        DESATUALIZADA = 2,
+        [TraducaoTag(120093)]
+        FALHA = 3
+    }
+}

@@ -1,0 +1,15 @@
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class ConfiguracaoMonitorTO
+    {
+        public bool Ativo { get; set; }
+
+        public string ArquivoSom { get; set; }
+
+        public bool TocarSom { get; set; }
+
+        public bool AbrirMonitor { get; set; }
+
+        public bool ExibirErroLoja { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class TipoBalancaTO
+    {
+        public string Nome { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class TransacaoBalancaTO
+    {
+        public DateTime? DataValidade { get; set; }
+    }
+}

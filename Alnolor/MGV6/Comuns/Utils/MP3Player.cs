@@ -1,0 +1,25 @@
+using Alnolor.MGV6.Comuns.Enums;
+
+namespace Alnolor.MGV6.Comuns.Utils
+{
+    /// <summary>
+    /// Tocador do som de alarme. Sem saída de áudio aqui: guarda o arquivo e o estado (tocando até Parar).
+    /// </summary>
+    public class MP3Player
+    {
+        public MP3Player(string arquivo)
+        {
+            Arquivo = arquivo;
+            Estado = EstadoMp3Player.Tocando;
+        }
+
+        public string Arquivo { get; private set; }
+
+        public EstadoMp3Player Estado { get; private set; }
+
+        public void Parar()
+        {
+            Estado = EstadoMp3Player.Parado;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Data;
+using System.Linq;
+using Alnolor.MGV6.Comuns.Utils;
+
+namespace Alnolor.MGV6.Formularios.UserControlsMonitor
+{
+    /// <summary>
+    /// A situação da última sincronização de cada loja (TBPEDIDOSINCRONIZACAO da central), mostrada enquanto
+    /// o controle está visível e habilitado.
+    /// </summary>
+    public class ucPedidoSincronizacaoStatus : ucListaPeriodica
+    {
+        public ucPedidoSincronizacaoStatus() : base("Situação da sincronização das lojas")
+        {
+            IniciaAtualizacao();
+        }
+
+        public void Encerra()
+        {
+            ParaAtualizacao();
+        }
+
+        protected override string[] Linhas()
+        {
+            if (!Visible || !Enabled || InformacoesMGV.LojaCentral == null)
+                return null;
+            DataTable dados = ConsultaLoja.Consulta(InformacoesMGV.LojaCentral.CodigoInt, "SELECT LOJ_CODIGO, PSI_DATA, PSI_STATUS FROM TBPEDIDOSINCRONIZACAO ORDER BY PSI_CODIGO DESC");
+            return dados == null ? null : dados.Rows.Cast<DataRow>().GroupBy(l => l["LOJ_CODIGO"].ToString()).OrderBy(g => g.Key)
+                .Select(g => string.Format("Loja {0}: {1}  {2:dd/MM/yyyy HH:mm}", g.Key, ucPedidoSincronizacao.TextoStatus(g.First()["PSI_STATUS"]), g.First()["PSI_DATA"])).ToArray();
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns;
+using Alnolor.MGV6.Comuns.Utils;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>
+    /// Serviços do MGV 6 e a sincronização vista pelo monitor. Um serviço instalado (chave no registro)
+    /// está em execução enquanto vive o processo cujo número o mono-service deixa em /tmp/&lt;exe&gt;.lock.
+    /// </summary>
+    public class MonitorServicoNegocio : AbstractNegocio
+    {
+        /// <summary>Pedido de sincronização que terminou com falha (PSI_STATUS).</summary>
+        private const int STATUS_PEDIDO_FALHA = 3;
+
+        public static readonly string[,] Servicos =
+        {
+            { "srvControle", "Controle.exe" },
+            { "srvCargaRemota", "CargaRemota.exe" },
+            { "srvGerenciadorWeb", "GerenciadorWeb.exe" }
+        };
+
+        private readonly Dictionary<string, bool> ultimoEstado = new Dictionary<string, bool>();
+
+        public MonitorServicoNegocio(int codigoLoja) : base(codigoLoja)
+        {
+        }
+
+        public static bool ServicoEmExecucao(string executavel)
+        {
+            try
+            {
+                string pid = File.ReadAllText("/tmp/" + executavel + ".lock").Trim();
+                return pid.Length > 0 && Directory.Exists("/proc/" + pid);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Registra no log cada serviço instalado que parou ou voltou desde a última verificação.
+        /// </summary>
+        public void MonitoraTodosOsServicos(ref bool emExecucao)
+        {
+            for (int i = 0; i < Servicos.GetLength(0) && emExecucao; i++)
+            {
+                string nome = Servicos[i, 0];
+                if (!Funcoes.VerificaServicoInstalado(nome))
+                    continue;
+                bool rodando = ServicoEmExecucao(Servicos[i, 1]);
+                bool anterior;
+                if (ultimoEstado.TryGetValue(nome, out anterior) ? anterior != rodando : !rodando)
+                    LoggerApp.GeraLog(string.Format("Serviço {0} {1}", nome, rodando ? "em execução" : "parado"), CategoriaLogAplicacao.AVISO, true, true);
+                ultimoEstado[nome] = rodando;
+            }
+        }
+
+        public static bool ExibeNotificacoesDeSincronizacao(int codCentral)
+        {
+            using (MonitorServicoNegocio negocio = new MonitorServicoNegocio(codCentral))
+            {
+                DataTable dados = negocio.ConsultaSemErro("SELECT CMO_EXIBE_NOTIF_SINCRONIZACAO FROM TBCONFIGURACAOMONITOR");
+                return dados != null && dados.Rows.Count > 0 && Convert.ToInt32(dados.Rows[0][0]) == 1;
+            }
+        }
+
+        public static bool HouveFalhaNaUltimaSincronizacao(int codCentral, int codLoja)
+        {
+            using (MonitorServicoNegocio negocio = new MonitorServicoNegocio(codCentral))
+            {
+                DataTable dados = negocio.ConsultaSemErro("SELECT PSI_STATUS FROM TBPEDIDOSINCRONIZACAO WHERE LOJ_CODIGO = @LOJ_CODIGO ORDER BY PSI_CODIGO DESC", new SqlParameter("@LOJ_CODIGO", codLoja));
+                return dados != null && dados.Rows.Count > 0 && Convert.ToInt32(dados.Rows[0][0]) == STATUS_PEDIDO_FALHA;
+            }
+        }
+
+        private DataTable ConsultaSemErro(string sql, params SqlParameter[] parametros)
+        {
+            try
+            {
+                return Consulta(sql, parametros).Tables[0];
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}
