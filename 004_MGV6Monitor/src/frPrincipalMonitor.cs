@@ -365,7 +365,7 @@ namespace MGV6Monitor
                             cbLojas.SelectedIndex = 0;
                     } 
                 }
-                else
+                else if (cbLojas.Items.Count > 0)
                 {
                     this.cbLojas.SelectedIndex = 0;
                 }
@@ -458,7 +458,8 @@ namespace MGV6Monitor
             else
             {
                 // In store mode the single store name goes in a label and the combo stays hidden.
-                this.cbLojas.SelectedIndex = 0;
+                if (this.cbLojas.Items.Count > 0)
+                    this.cbLojas.SelectedIndex = 0;
                 this.lblLojaNome.Text = this.cbLojas.Text;
                 this.lblLojaNome.Visible = true;
                 this.cbLojas.Visible = false;
@@ -497,7 +498,7 @@ namespace MGV6Monitor
             if (this.isHide || this.isMinimized)
             {
                 //Caso a funcionalidade para não abrir o monitor seja off
-                if (this.configuracaoMonitorNegocio.Entidade.AbrirMonitor)
+                if (this.configuracaoMonitorNegocio != null && this.configuracaoMonitorNegocio.Entidade.AbrirMonitor)
                     this.ApresentaMonitor();
             }
         }
@@ -634,7 +635,7 @@ namespace MGV6Monitor
                     this.RefreshBalancas();
                     // For a single store, AnalisaLojas is called only for its side effect of
                     // starting or stopping the store alarm. Its outputs are discarded.
-                    if (this.configuracaoMonitorNegocio.Entidade.Ativo && this.configuracaoMonitorNegocio.Entidade.ExibirErroLoja)
+                    if (this.configuracaoMonitorNegocio != null && this.configuracaoMonitorNegocio.Entidade.Ativo && this.configuracaoMonitorNegocio.Entidade.ExibirErroLoja)
                     {
                         List<DadosLoja> listaDadosLoja;
                         StringBuilder hashCodeAtual;
@@ -1149,7 +1150,8 @@ namespace MGV6Monitor
                             if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == ((int)CONSTANTES.COD_INFO_SINCRONIZACAO))
                                 posItem++;
 
-                            lojaSelecionada = cbLojas.Items[posItem] as LojaTO;
+                            if (posItem < cbLojas.Items.Count)
+                                lojaSelecionada = cbLojas.Items[posItem] as LojaTO;
                         }
                     }
                     else
@@ -1157,12 +1159,12 @@ namespace MGV6Monitor
                         //Pega do combo a Loja Selecionada pelo index.
                         int posItem = this.cbLojas.SelectedIndex;
                         // If the synchronization entry itself is selected, the next item is
-                        // returned. This relies on the entry never being the last item in the
-                        // combo.
+                        // returned, if there is one.
                         if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == ((int)CONSTANTES.COD_INFO_SINCRONIZACAO))
                             posItem++;
 
-                        lojaSelecionada = cbLojas.Items[posItem] as LojaTO;
+                        if (posItem < cbLojas.Items.Count)
+                            lojaSelecionada = cbLojas.Items[posItem] as LojaTO;
                     }
                 }
             }
@@ -1341,7 +1343,8 @@ namespace MGV6Monitor
 
                 // monitorEmExecucao is passed by reference, so a false value set on exit is seen
                 // by the service monitor.
-                this.monitorServicoNegocio.MonitoraTodosOsServicos(ref this.monitorEmExecucao);
+                if (this.monitorServicoNegocio != null)
+                    this.monitorServicoNegocio.MonitoraTodosOsServicos(ref this.monitorEmExecucao);
             }
         }
 
@@ -1405,6 +1408,7 @@ namespace MGV6Monitor
             bool deveEmitirSonoro = false;
             bool deveEmitirLembrete = false;
             bool produtosVencidos = false;
+            string arquivoSom = null;
 
             //Acessar todas as lojas e verificar os estados delas
             foreach (LojaTO loja in cbLojas.Items)
@@ -1428,18 +1432,8 @@ namespace MGV6Monitor
                 //Verifica se tem que reproduzir som
                 if (cfg.EmiteAvisoSonoroVencimento && File.Exists(cfg.ArquivoSomParaAvisoVencimento))
                 {
-                    if (!this.TocandoSom())
-                    {
-                        try
-                        {
-                            this.TocadorSom = Funcoes.TocarSom(cfg.ArquivoSomParaAvisoVencimento);
-                            deveEmitirSonoro = true;
-                        }
-                        catch (Exception ex)
-                        {
-                            LoggerApp.GeraLog(ex.Message, CategoriaLogAplicacao.ERRO, false, true);
-                        }
-                    }
+                    deveEmitirSonoro = true;
+                    arquivoSom = cfg.ArquivoSomParaAvisoVencimento;
                 }
 
                 //Verifica se tem que emitir aviso no tray
@@ -1497,11 +1491,22 @@ namespace MGV6Monitor
                 }
             }
 
-            // The flag keeps the expired-product sound going. When the condition ends, the sound
-            // is stopped only if it was this warning that started it.
+            // The sound plays while products are expiring. When the condition ends, it is stopped
+            // only if it was this warning that started it.
             if (deveEmitirSonoro && produtosVencidos)
             {
                 //A emissão de som tem que continuar até o seller confirmar o vencimento
+                if (!this.TocandoSom())
+                {
+                    try
+                    {
+                        this.TocadorSom = Funcoes.TocarSom(arquivoSom);
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggerApp.GeraLog(ex.Message, CategoriaLogAplicacao.ERRO, false, true);
+                    }
+                }
                 this.emitindoAvisoSonoroProdVencido = true;
             }
             else
@@ -1795,8 +1800,9 @@ namespace MGV6Monitor
 
                 this.swVerificaSituacaoMonitoraSinc.Start();
                 // The monitor starts in the tray. It is shown on double-click, from the menu, by
-                // the show-monitor file check, or by the import and transmission events.
-                this.Hide();
+                // the show-monitor file check, or by the import and transmission events. Hide is
+                // posted so it runs after Show has made the window visible.
+                this.BeginInvoke(new MethodInvoker(this.Hide));
             }
         }
     }

@@ -42,6 +42,13 @@ namespace Alnolor.MGV6.Formularios
             lista.EndUpdate();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                timer.Dispose();
+            base.Dispose(disposing);
+        }
+
         /// <summary>
         /// As linhas a mostrar agora (null: lista vazia).
         /// </summary>

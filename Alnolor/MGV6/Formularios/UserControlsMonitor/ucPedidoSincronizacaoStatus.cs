@@ -6,7 +6,7 @@ namespace Alnolor.MGV6.Formularios.UserControlsMonitor
 {
     /// <summary>
     /// A situação da última sincronização de cada loja (TBPEDIDOSINCRONIZACAO da central), mostrada enquanto
-    /// o controle está visível e habilitado.
+    /// o controle está habilitado.
     /// </summary>
     public class ucPedidoSincronizacaoStatus : ucListaPeriodica
     {
@@ -22,7 +22,7 @@ namespace Alnolor.MGV6.Formularios.UserControlsMonitor
 
         protected override string[] Linhas()
         {
-            if (!Visible || !Enabled || InformacoesMGV.LojaCentral == null)
+            if (!Enabled || InformacoesMGV.LojaCentral == null)
                 return null;
             DataTable dados = ConsultaLoja.Consulta(InformacoesMGV.LojaCentral.CodigoInt, "SELECT LOJ_CODIGO, PSI_DATA, PSI_STATUS FROM TBPEDIDOSINCRONIZACAO ORDER BY PSI_CODIGO DESC");
             return dados == null ? null : dados.Rows.Cast<DataRow>().GroupBy(l => l["LOJ_CODIGO"].ToString()).OrderBy(g => g.Key)

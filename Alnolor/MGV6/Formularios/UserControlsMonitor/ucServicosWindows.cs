@@ -39,15 +39,24 @@ namespace Alnolor.MGV6.Formularios.UserControlsMonitor
             return lblTitulo.ForeColor;
         }
 
+        /// <summary>
+        /// A primeira verificação vem no primeiro tique, depois de quem chamou assinar os eventos.
+        /// </summary>
         public void Inicializa()
         {
-            Verifica();
             timer.Start();
         }
 
         public void Finaliza()
         {
             timer.Stop();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                timer.Dispose();
+            base.Dispose(disposing);
         }
 
         private void Verifica()

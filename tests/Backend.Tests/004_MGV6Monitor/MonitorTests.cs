@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.Utils;
+using Microsoft.Win32;
+using MGV6Monitor;
+using Xunit;
+
+namespace Backend.Tests.Part004
+{
+    /// <summary>
+    /// Bancos da central e de duas lojas, criados uma vez; cada teste grava os dados que os serviços gravariam.
+    /// </summary>
+    public class BancosMonitor
+    {
+        public BancosMonitor()
+        {
+            foreach (string banco in new[] { "mon_central", "mon_loja1", "mon_loja2" })
+                Banco.Cria(banco);
+        }
+
+        public static void Dados(string banco, string sql)
+        {
+            string tabelas = "TBBALANCA, TBTIPOBALANCA, TBETIQUETALOJA, TBSUPERVISAOBALANCA, TBCONFIGURACAOMONITOR, TBCONFIGURACAOAPLICACAO, TBTRANSACAOBALANCA, TBLOGAPLICACAO, TBFUNCIONALIDADE, TBPOLITICASEGURANCA, TBESTADOIMPORTACAO, TBFILACOMUNICACAO, TBLOGCARGAREMOTATCP, TBPEDIDOSINCRONIZACAO";
+            Banco.Executa(banco, string.Join("; ", tabelas.Split(',').Select(t => "DELETE FROM " + t.Trim())) + (sql.Length > 0 ? "; " + sql : ""));
+        }
+    }
+
+    [Collection("Registro")]
+    public class MonitorTests : IClassFixture<BancosMonitor>
+    {
+        private const string LOJA1 = "1|Loja 1|", LOJA2 = "2|Loja 2|", CENTRAL = "-1|Central|";
+        private const string CONFIG_MONITOR = "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_ARQUIVO_SOM, CMO_TOCAR_SOM, CMO_ABRIR_MONITOR, CMO_EXIBIR_ERRO_LOJA, CMO_EXIBE_NOTIF_SINCRONIZACAO) VALUES (1, 1, '{0}', 1, 1, 1, 1)";
+
+        private static string Pasta(bool central, params string[] lojas)
+        {
+            var linhas = new List<string>();
+            if (central)
+                linhas.Add(CENTRAL + Banco.StringConexao("mon_central"));
+            linhas.AddRange(lojas.Select(l => l + Banco.StringConexao(l == LOJA1 ? "mon_loja1" : "mon_loja2")));
+            string pasta = Banco.PastaDados("monitor", linhas.ToArray());
+            InformacoesMGV.ModoCentral = central;
+            return pasta;
+        }
+
+        private static T Campo<T>(object objeto, string nome)
+        {
+            return (T)objeto.GetType().GetField(nome, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(objeto);
+        }
+
+        private static string[] Linhas(Control painel)
+        {
+            return Campo<ListBox>(painel, "lista").Items.Cast<string>().ToArray();
+        }
+
+        /// <summary>
+        /// Processa as mensagens do formulário até a condição valer ou o tempo acabar.
+        /// </summary>
+        private static bool Espera(Func<bool> condicao, int segundos = 15)
+        {
+            DateTime limite = DateTime.Now.AddSeconds(segundos);
+            while (!condicao() && DateTime.Now < limite)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            return condicao();
+        }
+
+        /// <summary>
+        /// O formulário como Main o inicia (Load o esconde na bandeja); encerrado ao fim.
+        /// </summary>
+        private static void ComMonitor(Action<frPrincipalMonitor> teste)
+        {
+            frPrincipalMonitor form = new frPrincipalMonitor();
+            try
+            {
+                form.Show();
+                Espera(() => !form.Visible, 5);
+                teste(form);
+            }
+            finally
+            {
+                if (!form.IsDisposed)
+                {
+                    form.GetType().GetField("cancelarSaida", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, false);
+                    form.Close();
+                }
+                form.Dispose();
+            }
+        }
+
+        [Fact]
+        public void CentralMostraAsLojasEAvisaLojaComFalha()
+        {
+            Pasta(true, LOJA1, LOJA2);
+            BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, "") + "; INSERT INTO TBLOGAPLICACAO (CLG_SEQUENCIAL, LAP_DATA, LAP_INFO) VALUES (2, CURRENT_TIMESTAMP, 'Carga enviada'), (3, CURRENT_TIMESTAMP, 'Erro interno')");
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ESTADO_ULTIMA_COM) VALUES (1, 1), (2, 3)");
+            BancosMonitor.Dados("mon_loja2", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ESTADO_ULTIMA_COM) VALUES (1, 1)");
+            ComMonitor(form =>
+            {
+                Assert.False(form.Visible);
+                Assert.Equal(new[] { "Todas as lojas", "Sincronização das lojas", "1 - Loja 1", "2 - Loja 2" }, Campo<ComboBox>(form, "cbLojas").Items.Cast<object>().Select(i => Campo<ComboBox>(form, "cbLojas").GetItemText(i)));
+                Assert.Contains("Global", form.Text);
+
+                ListView lista = Campo<ListView>(form, "listViewBalancas");
+                Assert.True(Espera(() => lista.Items.Count == 2, 20));
+                Assert.Equal(new[] { "1 - Falha|6", "2 - Atualizada|5" }, lista.Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.ImageIndex));
+                Assert.True(Campo<System.Windows.Forms.Timer>(form, "tmAvisoLojaComFalha").Enabled);
+                NotifyIcon icone = Campo<NotifyIcon>(form, "notifyIcon");
+                Assert.True(Espera(() => icone.Text.Contains("» Loja com problema"), 3));
+                string[] log = Campo<DataGridView>(form, "dgvLog").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value.ToString()).ToArray();
+                Assert.Contains("Carga enviada", log);
+                Assert.DoesNotContain("Erro interno", log);
+            });
+        }
+
+        [Fact]
+        public void LojaMostraBalancasEDetalhesDaSelecionada()
+        {
+            Pasta(false, LOJA1);
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBTIPOBALANCA VALUES (1, 'Prix 6'); INSERT INTO TBETIQUETALOJA VALUES (5, 'Etiqueta 60x40'); "
+                + "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_OBSERVACAO, BAL_ENDERECO_IP, TBA_CODIGO, ETL_CODIGO, BAL_ESTADO_ULTIMA_COM, BAL_NUMERO_CARGA_BALANCA, BAL_NUMERO_CARGA_PROGRAMA, BAL_NUMERO_ETIQUETA_IMPRESSA, BAL_VERSAO, BAL_DATA_ULTIMA_COM_GW) "
+                + "VALUES (1, 'Açougue', '127.0.0.1', 1, 5, 1, 42, 43, 1234, '2.1.0', '2026-12-13 10:20:30'), (2, 'Padaria', '127.0.0.1', 1, NULL, 3, 7, 8, 55, '2.0.9', NULL); "
+                + "INSERT INTO TBSUPERVISAOBALANCA VALUES (1, 44, NULL)");
+            ComMonitor(form =>
+            {
+                Assert.Equal("1 - Loja 1", Campo<Label>(form, "lblLojaNome").Text);
+                ListView lista = Campo<ListView>(form, "listViewBalancas");
+                Assert.True(Espera(() => lista.Items.Count == 2 && Campo<Label>(form, "lbEndRede").Text != ""));
+                Assert.Equal(new[] { "01 - Atualizada|1", "02 - Falha|3" }, lista.Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.ImageIndex));
+                string[] detalhes = { "lblObs", "lbEndIP", "lbEndRede", "lbEtqBal", "lbModeloBal", "lbNCargaBal", "lblCargaAtual", "lbNetqBal", "lbVerBal", "lbDataCxGW", "lbNCargaProg" };
+                Assert.Equal("Açougue|127.0.0.1|01|Etiqueta 60x40|Prix 6|0042|0043|1234|2.1.0|13/12/2026 10:20:30|0044", string.Join("|", detalhes.Select(d => Campo<Label>(form, d).Text)));
+
+                lista.Items[1].Selected = true;
+                Assert.Equal("02 - Falha", lista.SelectedItems[0].Text);
+                Assert.Equal("Padaria|127.0.0.1|02||Prix 6|0007|0008|55|2.0.9||----", string.Join("|", detalhes.Select(d => Campo<Label>(form, d).Text)));
+            });
+        }
+
+        [Fact]
+        public void ApresentaPeloArquivoOcultaAoFecharEEncerraPeloArquivo()
+        {
+            string pasta = Pasta(false, LOJA1);
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBFUNCIONALIDADE VALUES (2, 1)");
+            ComMonitor(form =>
+            {
+                File.WriteAllText(Path.Combine(pasta, "ApresentarMonitor.txt"), "");
+                Assert.True(Espera(() => form.Visible));
+                Assert.True(Campo<ToolStripMenuItem>(form, "miSair").Enabled);
+
+                form.Close();
+                Assert.False(form.Visible);
+                Assert.False(form.IsDisposed);
+
+                File.WriteAllText(Path.Combine(pasta, "FecharMonitor.txt"), "");
+                bool fechou = false;
+                form.FormClosed += (s, e) => fechou = true;
+                Assert.True(Espera(() => fechou, 5));
+            });
+        }
+
+        [Fact]
+        public void ServicoParadoPiscaETocaAteVoltar()
+        {
+            string som = Path.Combine(Pasta(false, LOJA1), "alarme.mp3");
+            File.WriteAllText(som, "");
+            BancosMonitor.Dados("mon_loja1", string.Format(CONFIG_MONITOR, som));
+            string chave = @"SYSTEM\CurrentControlSet\Services\srvControle";
+            string trava = "/tmp/Controle.exe.lock";
+            bool instalado = Registry.LocalMachine.OpenSubKey(chave) != null;
+            Registry.LocalMachine.CreateSubKey(chave).Close();
+            try
+            {
+                ComMonitor(form =>
+                {
+                    var alarme = Campo<System.Windows.Forms.Timer>(form, "tmAvisoServicosParados");
+                    Assert.True(Espera(() => alarme.Enabled));
+                    Assert.Equal(EstadoMp3Player.Tocando, Campo<MP3Player>(form, "TocadorSom").Estado);
+                    Assert.Contains(120037, Campo<List<int>>(form, "listaTagsHint"));
+
+                    File.WriteAllText(trava, System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+                    Assert.True(Espera(() => !alarme.Enabled, 5));
+                    Assert.Null(Campo<MP3Player>(form, "TocadorSom"));
+                });
+                Assert.Equal("Serviço srvControle parado", Banco.Executa("mon_loja1", "SELECT LAP_INFO FROM TBLOGAPLICACAO WHERE LAP_INFO LIKE '%srvControle parado'"));
+            }
+            finally
+            {
+                File.Delete(trava);
+                if (!instalado)
+                    Registry.LocalMachine.DeleteSubKey(chave, false);
+            }
+        }
+
+        [Fact]
+        public void ProdutoAVencerTocaEnquantoHouverProdutos()
+        {
+            string som = Path.Combine(Pasta(false, LOJA1), "vencimento.mp3");
+            File.WriteAllText(som, "");
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBFUNCIONALIDADE VALUES (1, 1); INSERT INTO TBCONFIGURACAOAPLICACAO VALUES (1, 0, 1, '" + som + "', 1)");
+            ComMonitor(form =>
+            {
+                Action verifica = () =>
+                {
+                    form.GetType().GetField("dtaUltimaVerificacaoValidade", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, DateTime.MinValue);
+                    Espera(() => (DateTime)form.GetType().GetField("dtaUltimaVerificacaoValidade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form) > DateTime.MinValue, 5);
+                };
+                Func<bool> tocando = () => Campo<MP3Player>(form, "TocadorSom") != null && Campo<MP3Player>(form, "TocadorSom").Estado == EstadoMp3Player.Tocando;
+                verifica();
+                Assert.False(tocando());
+
+                Banco.Executa("mon_loja1", "INSERT INTO TBTRANSACAOBALANCA (BAL_CODIGO, ITN_CODIGO, TRB_DATA, TRB_DATA_VALIDADE) VALUES (1, 10, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP)");
+                verifica();
+                Assert.True(tocando());
+                Assert.Contains(120024, Campo<List<int>>(form, "listaTagsHint"));
+                verifica();
+                Assert.True(tocando());
+
+                Banco.Executa("mon_loja1", "UPDATE TBTRANSACAOBALANCA SET TRB_VENCIDA = 1");
+                verifica();
+                Assert.False(tocando());
+                Assert.DoesNotContain(120024, Campo<List<int>>(form, "listaTagsHint"));
+            });
+        }
+
+        [Fact]
+        public void PaineisDeSincronizacaoCargaRemotaImportacaoETransmissao()
+        {
+            Pasta(true, LOJA1);
+            BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, "") + "; INSERT INTO TBPOLITICASEGURANCA VALUES (1, 1); INSERT INTO TBPEDIDOSINCRONIZACAO (LOJ_CODIGO, PSI_DATA, PSI_STATUS) VALUES (1, '2026-12-13 09:00:00', 2), (1, '2026-12-13 10:00:00', 3)");
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ESTADO_ULTIMA_COM) VALUES (1, 1); INSERT INTO TBLOGCARGAREMOTATCP (LCR_DATA, LCR_INFO) VALUES (CURRENT_TIMESTAMP, 'Pedido de carga recebido')");
+            ComMonitor(form =>
+            {
+                ComboBox lojas = Campo<ComboBox>(form, "cbLojas");
+                ListView lista = Campo<ListView>(form, "listViewBalancas");
+                Assert.True(Espera(() => lista.Items.Count == 1, 20));
+                Assert.Equal("1 - Desatualizada|7", lista.Items[0].Text + "|" + lista.Items[0].ImageIndex);
+
+                Banco.Executa("mon_loja1", "INSERT INTO TBESTADOIMPORTACAO (EIM_EM_ANDAMENTO, EIM_TOTAL_ARQUIVOS, EIM_ARQUIVOS_PROCESSADOS, EIM_DATA_INICIO) VALUES (1, 3, 1, CURRENT_TIMESTAMP); INSERT INTO TBFILACOMUNICACAO (BAL_CODIGO, FCO_ESTADO, FCO_DATA) VALUES (1, 1, CURRENT_TIMESTAMP)");
+                Assert.True(Espera(() => form.Visible && Linhas(Campo<Control>(form, "ucImportacao")).FirstOrDefault() == "Importando arquivos: 1 de 3"));
+                Assert.True(Espera(() => Linhas(Campo<Control>(form, "ucEstadoTransmissao")).FirstOrDefault() == "Balança 01: transmitindo"));
+
+                lojas.SelectedIndex = 1;
+                Control pedidos = Campo<Control>(form, "ucPedidoSincronizacao"), situacao = Campo<Control>(form, "ucPedidoSincronizacaoStatus1");
+                Assert.True(Espera(() => Linhas(situacao).Length == 1 && Linhas(pedidos).Length == 2));
+                Assert.True(pedidos.Visible && !lista.Visible);
+                Assert.Equal("Loja 1: Falha  13/12/2026 10:00", Linhas(situacao)[0]);
+
+                lojas.SelectedIndex = 2;
+                Control cargaRemota = Campo<Control>(form, "ucLogCargaRemotaTCP");
+                Assert.True(Espera(() => cargaRemota.Visible && Linhas(cargaRemota).Length == 1));
+                Assert.EndsWith("Pedido de carga recebido", Linhas(cargaRemota)[0]);
+            });
+        }
+    }
+}
