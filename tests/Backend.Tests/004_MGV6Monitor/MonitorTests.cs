@@ -145,7 +145,7 @@ namespace Backend.Tests.Part004
         }
 
         [Fact]
-        public void ApresentaPeloArquivoOcultaAoFecharEEncerraPeloArquivo()
+        public void ApresentaOcultaAoFecharEEncerraPeloMenuOuArquivo()
         {
             string pasta = Pasta(false, LOJA1);
             BancosMonitor.Dados("mon_loja1", "INSERT INTO TBFUNCIONALIDADE VALUES (2, 1)");
@@ -158,7 +158,16 @@ namespace Backend.Tests.Part004
                 form.Close();
                 Assert.False(form.Visible);
                 Assert.False(form.IsDisposed);
+                Campo<ToolStripMenuItem>(form, "miMonitorar").PerformClick();
+                Assert.True(form.Visible);
 
+                bool fechou = false;
+                form.FormClosed += (s, e) => fechou = true;
+                Campo<ToolStripMenuItem>(form, "miSair").PerformClick();
+                Assert.True(fechou);
+            });
+            ComMonitor(form =>
+            {
                 File.WriteAllText(Path.Combine(pasta, "FecharMonitor.txt"), "");
                 bool fechou = false;
                 form.FormClosed += (s, e) => fechou = true;
@@ -257,6 +266,22 @@ namespace Backend.Tests.Part004
                 Control cargaRemota = Campo<Control>(form, "ucLogCargaRemotaTCP");
                 Assert.True(Espera(() => cargaRemota.Visible && Linhas(cargaRemota).Length == 1));
                 Assert.EndsWith("Pedido de carga recebido", Linhas(cargaRemota)[0]);
+            });
+        }
+
+        [Fact]
+        public void SemLojasIniciaEAtualizaMesmoComAEntradaDeSincronizacao()
+        {
+            Func<frPrincipalMonitor, bool> atualizou = form => Campo<int>(form, "contadorCarregarCfg") is int c && c > 0 && c < 5;
+            Pasta(false);
+            ComMonitor(form => Assert.True(Espera(() => atualizou(form), 8)));
+
+            Pasta(true);
+            BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, ""));
+            ComMonitor(form =>
+            {
+                Assert.Equal(2, Campo<ComboBox>(form, "cbLojas").Items.Count);
+                Assert.True(Espera(() => atualizou(form), 8));
             });
         }
     }

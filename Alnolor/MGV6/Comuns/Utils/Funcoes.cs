@@ -94,9 +94,12 @@ namespace Alnolor.MGV6.Comuns.Utils
             return string.Format("Versão do banco ({0}) diferente da versão da aplicação ({1})", versao, VERSAO_APP);
         }
 
+        /// <summary>
+        /// Começa a tocar o arquivo em repetição até o tocador devolvido parar (sem áudio aqui, ver MP3Player).
+        /// </summary>
         public static MP3Player TocarSom(string arquivo)
         {
-            return new MP3Player(arquivo);
+            return new MP3Player();
         }
 
         public static bool IdiomaConfiguradoEmBr()

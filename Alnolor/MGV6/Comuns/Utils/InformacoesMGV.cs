@@ -26,7 +26,8 @@ namespace Alnolor.MGV6.Comuns.Utils
             get { return LojaNegocio.RetornaLoja(-1); }
         }
 
-        public static int? CodigoUsuarioCorrente { get; set; }
+        /// <summary>Usuário logado: nenhum nos programas sem login.</summary>
+        public static int? CodigoUsuarioCorrente { get; }
 
         /// <summary>
         /// Banco das tabelas de gerenciamento (funcionalidades, política, log): a central ou a loja.

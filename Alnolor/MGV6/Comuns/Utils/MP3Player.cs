@@ -3,17 +3,14 @@ using Alnolor.MGV6.Comuns.Enums;
 namespace Alnolor.MGV6.Comuns.Utils
 {
     /// <summary>
-    /// Tocador do som de alarme. Sem saída de áudio aqui: guarda o arquivo e o estado (tocando até Parar).
+    /// Tocador do som de alarme. Sem saída de áudio aqui: só guarda o estado (tocando até Parar).
     /// </summary>
     public class MP3Player
     {
-        public MP3Player(string arquivo)
+        public MP3Player()
         {
-            Arquivo = arquivo;
             Estado = EstadoMp3Player.Tocando;
         }
-
-        public string Arquivo { get; private set; }
 
         public EstadoMp3Player Estado { get; private set; }
 
