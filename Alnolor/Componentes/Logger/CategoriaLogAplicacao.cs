@@ -1,11 +1,15 @@
 namespace Alnolor.Componentes.Logger
 {
+    /// <summary>
+    /// Categoria de uma linha do log da aplicação; o valor é o código gravado em CLG_SEQUENCIAL.
+    /// </summary>
     public enum CategoriaLogAplicacao
     {
-        Error,
+        AVISO = 2,
+        ERRO = 3,
+        Error = 10,
         Aviso,
         DEBUG,
-        ERRO,
         Erro,
         ErrorPalavraChaveWS,
         TXT,

@@ -13,7 +13,8 @@ namespace Alnolor.Componentes.Logger
     {
         private static readonly object trava = new object();
 
-        public static string VersaoApp { get; set; }
+        /// <summary>Versão do programa que registra; a dos programas desta entrega até que ele a defina.</summary>
+        public static string VersaoApp { get; set; } = "1.6.222";
 
         public static string NomeAplicacao { get; set; }
 
@@ -39,11 +40,10 @@ namespace Alnolor.Componentes.Logger
                     if (GravaNoBD && !GravaApenasNoArqTxt && !string.IsNullOrEmpty(StringConexao))
                     {
                         using (SqlConnection conexao = new SqlConnection(StringConexao))
-                        using (SqlCommand comando = new SqlCommand("INSERT INTO TBLOGAPLICACAO (LOG_DATA, LOG_CATEGORIA, LOG_APLICACAO, LOG_MENSAGEM) VALUES (CURRENT_TIMESTAMP, @categoria, @aplicacao, @mensagem)", conexao))
+                        using (SqlCommand comando = new SqlCommand("INSERT INTO TBLOGAPLICACAO (CLG_SEQUENCIAL, LAP_DATA, LAP_INFO) VALUES (@categoria, CURRENT_TIMESTAMP, @mensagem)", conexao))
                         {
-                            comando.Parameters.AddWithValue("@categoria", categoria.ToString());
-                            comando.Parameters.AddWithValue("@aplicacao", NomeAplicacao ?? string.Empty);
-                            comando.Parameters.AddWithValue("@mensagem", mensagem);
+                            comando.Parameters.AddWithValue("@categoria", (int)categoria);
+                            comando.Parameters.AddWithValue("@mensagem", NomeAplicacao + ": " + mensagem);
                             conexao.Open();
                             comando.ExecuteNonQuery();
                         }
@@ -61,7 +61,7 @@ namespace Alnolor.Componentes.Logger
         public static void ApagaLogs(string stringConexao, int maxLogs)
         {
             using (SqlConnection conexao = new SqlConnection(stringConexao))
-            using (SqlCommand comando = new SqlCommand("DELETE FROM TBLOGAPLICACAO WHERE LOG_CODIGO <= (SELECT MAX(LOG_CODIGO) FROM TBLOGAPLICACAO) - @MAXIMO", conexao))
+            using (SqlCommand comando = new SqlCommand("DELETE FROM TBLOGAPLICACAO WHERE LAP_SEQUENCIAL <= (SELECT MAX(LAP_SEQUENCIAL) FROM TBLOGAPLICACAO) - @MAXIMO", conexao))
             {
                 comando.Parameters.AddWithValue("@MAXIMO", maxLogs);
                 conexao.Open();

@@ -1,5 +1,11 @@
 using System;
 using Alnolor.Componentes.Logger;
+using System.Data.SqlClient;
+using System.IO;
+using Alnolor.Componentes;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Persistencia;
 
 namespace Alnolor.MGV6.Comuns
 {
@@ -26,9 +32,31 @@ namespace Alnolor.MGV6.Comuns
             Logger.GeraLog(mensagem, categoria);
         }
 
-        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria, bool exibeMensagem, bool gravaNoBD)
+        /// <summary>
+        /// A linha vai para o arquivo de log e, com gravaBanco, para TBLOGAPLICACAO do banco de gerenciamento (a central
+        /// no modo central, senão a loja), que o monitor exibe.
+        /// </summary>
+        public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria, bool gravaBanco, bool gravaArquivo)
         {
             Logger.GeraLog(mensagem, categoria);
+            if (!gravaBanco)
+                return;
+            try
+            {
+                LojaTO loja = LojaNegocio.RetornaLoja(InformacoesMGV.CodigoLojaTabelasGerenciamento());
+                using (SqlConnection conexao = new SqlConnection(loja.StringConexaoSenhaDesmascarada))
+                using (SqlCommand comando = new SqlCommand("INSERT INTO TBLOGAPLICACAO (CLG_SEQUENCIAL, LAP_DATA, LAP_INFO) VALUES (@CLG_SEQUENCIAL, @LAP_DATA, @LAP_INFO)", conexao))
+                {
+                    comando.Parameters.AddWithValue("@CLG_SEQUENCIAL", (int)categoria);
+                    comando.Parameters.AddWithValue("@LAP_DATA", DateTime.Now);
+                    comando.Parameters.AddWithValue("@LAP_INFO", mensagem);
+                    conexao.Open();
+                    comando.ExecuteNonQuery();
+                }
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria, Exception erro = null, string informacoesAdicionais = null, string codLoja = null, bool exibeMensagem = false, bool gravaNoBD = false)

@@ -1,11 +1,16 @@
 namespace Alnolor.MGV6.Comuns.Enums
 {
+    /// <summary>
+    /// Funcionalidade adquirida; o valor é FUN_CODIGO em TBFUNCIONALIDADESISTEMA.
+    /// </summary>
     public enum FuncionalidadesSistemaEnum
     {
-        IoT = 60,
-        IntegracaoCheckoutExpert = 61,
+        ConsultarValidade = 1,
+        EncerrarMonitor = 2,
         FUNCIONALIDADE_THSAFE_MESSAGEBUS_MQTT,
         SolicitacaoAutomaticaDireta_Inativo,
-        VerificaValidade
+        VerificaValidade,
+        IoT = 60,
+        IntegracaoCheckoutExpert = 61
     }
 }

@@ -31,5 +31,9 @@ namespace Alnolor.MGV6.Comuns.TOs
         public InformacoesDMPTO InformacoesDMP { get; set; }
 
         public bool PossuiDadosDMP { get; set; }
+
+        public EstadoBalancaControleEnum EstadoUltimaCom { get; set; }
+
+        public DateTime? DataUltimaComunicacaoGW { get; set; }
     }
 }

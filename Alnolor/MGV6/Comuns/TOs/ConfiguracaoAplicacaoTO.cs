@@ -26,5 +26,11 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string OrdemCamposEtiqueta { get; set; }
 
         public EnumPadraoInfoNutricional PadraoDeInformacaoNutricionalDaLoja { get; set; }
+
+        public bool EmiteAvisoSonoroVencimento { get; set; }
+
+        public string ArquivoSomParaAvisoVencimento { get; set; }
+
+        public bool EmiteAvisoVencimentoMonitor { get; set; }
     }
 }

@@ -12,5 +12,13 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string DeviceId { get; set; }
 
         public bool CfgIoTAtiva { get; set; }
+
+        public string ArquivoSom { get; set; }
+
+        public bool TocarSom { get; set; }
+
+        public bool AbrirMonitor { get; set; }
+
+        public bool ExibirErroLoja { get; set; }
     }
 }

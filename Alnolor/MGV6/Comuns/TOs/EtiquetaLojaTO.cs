@@ -3,5 +3,7 @@ namespace Alnolor.MGV6.Comuns.TOs
     public class EtiquetaLojaTO
     {
         public int CodigoEtiqueta { get; set; }
+
+        public string DescricaoEtiqueta { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace Alnolor.MGV6.Comuns.TOs
     {
         public TipoCriptografiaEnum AlgoritimoCriptografia { get; set; }
         public bool AtivaModoAuditoriaPorDepartamento { get; set; }
+
+        public bool AtivaCargaRemotaTCP { get; set; }
     }
 }

@@ -14,6 +14,8 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using Alnolor.Componentes.Logger;
+using System.Drawing;
+using Alnolor.MGV6.Negocio.Persistencia;
 
 namespace Alnolor.MGV6.Comuns.Utils
 {
@@ -243,6 +245,50 @@ namespace Alnolor.MGV6.Comuns.Utils
         public static string CorrigeIP(string ip)
         {
             return string.Join(".", ip.Trim().Split('.').Select(p => Convert.ToInt32(p).ToString()));
+        }
+
+        /// <summary>
+        /// Começa a tocar o arquivo em repetição até o tocador devolvido parar (sem áudio aqui, ver MP3Player).
+        /// </summary>
+        public static MP3Player TocarSom(string arquivo)
+        {
+            return new MP3Player();
+        }
+
+        public static bool IdiomaConfiguradoEmBr()
+        {
+            return GetCodigoIdiomaInstalacao(GetLanguageMGV6()) == 1;
+        }
+
+        public static Font ChangeFontSize(Font fonte, int tamanho)
+        {
+            return new Font(fonte.FontFamily, tamanho, fonte.Style, fonte.Unit);
+        }
+
+        /// <summary>
+        /// Pedido de outro programa para mostrar o monitor: o arquivo ApresentarMonitor.txt na pasta de dados
+        /// comum, apagado ao ser visto.
+        /// </summary>
+        public static bool VerificaArquivoApresentarMonitor()
+        {
+            return ConsomeArquivo("ApresentarMonitor.txt");
+        }
+
+        /// <summary>
+        /// Pedido para fechar o monitor: o arquivo FecharMonitor.txt na pasta de dados comum, apagado ao ser visto.
+        /// </summary>
+        public static bool VerificaSeDeveFecharMonitor()
+        {
+            return ConsomeArquivo("FecharMonitor.txt");
+        }
+
+        private static bool ConsomeArquivo(string nome)
+        {
+            string arquivo = Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), nome);
+            if (!File.Exists(arquivo))
+                return false;
+            File.Delete(arquivo);
+            return true;
         }
     }
 }

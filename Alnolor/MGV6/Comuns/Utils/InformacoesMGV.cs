@@ -11,7 +11,17 @@ namespace Alnolor.MGV6.Comuns.Utils
     /// </summary>
     public static class InformacoesMGV
     {
-        public static bool ModoCentral { get; set; }
+        /// <summary>Central (MGV 6 Global) quando definido assim ou, sem definição, quando o arquivo de lojas tem a central.</summary>
+        public static bool ModoCentral
+        {
+            get
+            {
+                if (modoCentral == null)
+                    modoCentral = LojaCentral != null;
+                return modoCentral.Value;
+            }
+            set { modoCentral = value; }
+        }
 
         public static bool ModoCentralLoja { get; private set; }
 
@@ -108,5 +118,7 @@ namespace Alnolor.MGV6.Comuns.Utils
             UsuarioLogin = chaves.TryGetValue("USUARIO", out valor) ? valor : string.Empty;
             SenhaLogin = chaves.TryGetValue("SENHA", out valor) ? valor : string.Empty;
         }
+
+        private static bool? modoCentral;
     }
 }

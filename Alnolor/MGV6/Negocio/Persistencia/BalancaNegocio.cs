@@ -12,6 +12,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
     {
         public BalancaNegocio(int codigoLoja) : base(codigoLoja)
         {
+            Tabela = "TBBALANCA";
+            ChavePrimaria = "BAL_CODIGO";
         }
 
         public BalancaTO SelecionaPorCodigo(int codigo, bool carregaDetalhes = false)
@@ -67,10 +69,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
         }
 
-        public override void AtualizaDados(DataSet dados)
-        {
-        }
-
         protected override SqlParameter[] ObtemParametros()
         {
             return new SqlParameter[0];
@@ -116,9 +114,20 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public string VersaoBalanca { get; set; }
 
-        public List<AbstractTO> SelecionaTOs(bool ativas)
+        public List<AbstractTO> SelecionaTOs(bool somenteAtivas)
         {
-            throw new NotImplementedException();
+            List<AbstractTO> balancas = new List<AbstractTO>();
+            DataSet dados = Consulta("SELECT BAL_CODIGO, BAL_ESTADO_ULTIMA_COM, BAL_DATAULTIMACOMUNICACAOGW FROM TBBALANCA" + (somenteAtivas ? " WHERE BAL_ATIVA = 1" : "") + " ORDER BY BAL_CODIGO");
+            foreach (DataRow linha in dados.Tables[0].Rows)
+            {
+                balancas.Add(new BalancaTO
+                {
+                    Codigo = linha["BAL_CODIGO"].ToString(),
+                    EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(linha["BAL_ESTADO_ULTIMA_COM"]),
+                    DataUltimaComunicacaoGW = linha["BAL_DATAULTIMACOMUNICACAOGW"] as DateTime?
+                });
+            }
+            return balancas;
         }
 
         public List<AbstractTO> SelecionaTOs(string consulta, bool ativas)
@@ -126,9 +135,18 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             throw new NotImplementedException();
         }
 
-        public Tuple<int, int> SelecionaNumeroCargaProgramaPorBalancaTabelaSupervisao(int codigoBalanca, bool alterados)
+        /// <summary>
+        /// Número da carga de programa da balança na supervisão (-1 sem registro) e a data dela.
+        /// </summary>
+        public Tuple<int, DateTime?> SelecionaNumeroCargaProgramaPorBalancaTabelaSupervisao(int codigo, bool mantemConexao)
         {
-            throw new NotImplementedException();
+            DataSet dados = Consulta("SELECT SBA_NUMERO_CARGA_PROGRAMA, SBA_DATA FROM TBSUPERVISAOBALANCA WHERE BAL_CODIGO = @BAL_CODIGO", new SqlParameter("@BAL_CODIGO", codigo));
+            if (!mantemConexao)
+                FinalizaConexao();
+            if (dados.Tables[0].Rows.Count == 0)
+                return Tuple.Create(-1, (DateTime?)null);
+            DataRow linha = dados.Tables[0].Rows[0];
+            return Tuple.Create(Convert.ToInt32(linha["SBA_NUMERO_CARGA_PROGRAMA"]), linha["SBA_DATA"] as DateTime?);
         }
 
         public void AtualizaDadosAutoManager()
@@ -139,6 +157,75 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public static bool VerificaSeBalancaEstaAutorizadaParaComunicar(bool conteudoDMP, InformacoesDMPTO informacoesDMP, short codLoja)
         {
             throw new NotImplementedException();
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+            DataRow linha = dados.Tables[0].Rows[0];
+            Codigo = Convert.ToInt32(linha["BAL_CODIGO"]);
+            Observacao = linha["BAL_OBSERVACAO"].ToString();
+            EnderecoIP = linha["BAL_ENDERECOIP"].ToString();
+            CodTipoBalanca = Convert.ToInt32(linha["TBA_CODIGO"]);
+            CodEtiqueta = linha["ETL_CODIGO"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["ETL_CODIGO"]);
+            NumeroCargaBalanca = Convert.ToInt32(linha["BAL_NUMEROCARGABALANCA"]);
+            NumeroCargaPrograma = Convert.ToInt32(linha["BAL_NUMEROCARGAPROGRAMA"]);
+            NumeroEtiquetaImpressa = Convert.ToInt32(linha["BAL_NUMERO_ETIQUETA_IMPRESSA"]);
+            VersaoBalanca = linha["BAL_VERSAO"].ToString();
+            DataUltimaComunicacaoGW = linha["BAL_DATAULTIMACOMUNICACAOGW"] as DateTime?;
+        }
+
+        private TipoBalancaNegocio tipoBalanca;
+
+        private EtiquetaLojaNegocio etiquetaLoja;
+
+        /// <summary>
+        /// Com false a conexão aberta é usada em todas as consultas até FinalizaConexao.
+        /// </summary>
+        public bool TrabalharDesconectado { get; set; }
+
+        public int Codigo { get; private set; }
+
+        public string Observacao { get; private set; }
+
+        public string EnderecoIP { get; private set; }
+
+        public int CodTipoBalanca { get; private set; }
+
+        public DateTime? DataUltimaComunicacaoGW { get; private set; }
+
+        /// <summary>
+        /// Usa a conexão desta balança, fechada com ela.
+        /// </summary>
+        public TipoBalancaNegocio TipoBalanca
+        {
+            get
+            {
+                AbreConexao();
+                if (tipoBalanca == null)
+                    tipoBalanca = new TipoBalancaNegocio(NumeroUnidadeNegocio);
+                tipoBalanca.Conexao = Conexao;
+                return tipoBalanca;
+            }
+        }
+
+        /// <summary>
+        /// Usa a conexão desta balança, fechada com ela.
+        /// </summary>
+        public EtiquetaLojaNegocio EtiquetaLoja
+        {
+            get
+            {
+                AbreConexao();
+                if (etiquetaLoja == null)
+                    etiquetaLoja = new EtiquetaLojaNegocio(NumeroUnidadeNegocio);
+                etiquetaLoja.Conexao = Conexao;
+                return etiquetaLoja;
+            }
+        }
+
+        public bool Localiza(int codigo, SqlTransaction transacao = null)
+        {
+            return Localiza("BAL_CODIGO", codigo);
         }
 
         public void AtualizaDados(BalancaTO balanca)

@@ -23,9 +23,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             AtualizaDados(Consulta("SELECT * FROM TBCONFIGURACAOAPLICACAO"));
         }
 
+        /// <summary>
+        /// Os dados do aviso de validade; sem registro, tudo desligado.
+        /// </summary>
         public ConfiguracaoAplicacaoTO CarregaDadosValidade(SqlTransaction transacao)
         {
-            throw new NotImplementedException();
+            CarregaConfiguracaoAtual();
+            return FConfiguracaoAplicacaoTO;
         }
 
         public ConfiguracaoAplicacaoTO CarregaDadosEncoding(SqlTransaction transacao)
@@ -45,7 +49,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void LimpaCampos()
         {
-            FConfiguracaoAplicacaoTO = new ConfiguracaoAplicacaoTO { PastaComunicacaoComMitManager = string.Empty };
+            FConfiguracaoAplicacaoTO = new ConfiguracaoAplicacaoTO { PastaComunicacaoComMitManager = string.Empty, ArquivoSomParaAvisoVencimento = string.Empty };
         }
 
         public override void AtualizaDados(DataSet dados)
@@ -55,6 +59,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             DataRow linha = dados.Tables[0].Rows[0];
             FConfiguracaoAplicacaoTO.TempoVerificaCargaAutomatica = Convert.ToInt32(linha["CAP_TEMPOVERIFICACARGAAUTOMATICA"]);
             FConfiguracaoAplicacaoTO.PastaComunicacaoComMitManager = Convert.ToString(linha["CAP_PASTACOMUNICACAOMITMANAGER"]);
+            FConfiguracaoAplicacaoTO.IntevaloEmMinutosParaAplicarValidade = Convert.ToInt32(linha["CAP_INTERVALO_VALIDADE"]);
+            FConfiguracaoAplicacaoTO.EmiteAvisoSonoroVencimento = Convert.ToInt32(linha["CAP_AVISO_SONORO_VENCIMENTO"]) == 1;
+            FConfiguracaoAplicacaoTO.ArquivoSomParaAvisoVencimento = linha["CAP_ARQUIVO_SOM_VENCIMENTO"].ToString();
+            FConfiguracaoAplicacaoTO.EmiteAvisoVencimentoMonitor = Convert.ToInt32(linha["CAP_AVISO_VENCIMENTO_MONITOR"]) == 1;
         }
 
         protected override SqlParameter[] ObtemParametros()

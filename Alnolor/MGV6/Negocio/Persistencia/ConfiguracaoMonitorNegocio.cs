@@ -19,13 +19,25 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// <summary>
         /// Carrega a configuração de menor código; falso quando não há nenhuma.
         /// </summary>
+        /// <summary>
+        /// Lê a configuração; sem banco ou sem registro fica a configuração vazia, com tudo desligado.
+        /// </summary>
         public bool CarregaConfiguracaoAtualMonitor(bool exibeMensagem = false)
         {
-            DataSet dados = Consulta("SELECT * FROM TBCONFIGURACAOMONITOR ORDER BY CMO_CODIGO");
-            if (dados.Tables[0].Rows.Count == 0)
-                return false;
-            AtualizaDados(dados);
-            return true;
+            try
+            {
+                DataSet dados = Consulta("SELECT * FROM TBCONFIGURACAOMONITOR ORDER BY CMO_CODIGO");
+                if (dados.Tables[0].Rows.Count > 0)
+                {
+                    AtualizaDados(dados);
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            LimpaCampos();
+            return false;
         }
 
         public int QuantidadeRegistros()
@@ -48,7 +60,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void LimpaCampos()
         {
-            Entidade = new ConfiguracaoMonitorTO();
+            Entidade = new ConfiguracaoMonitorTO { ArquivoSom = string.Empty };
         }
 
         public override void AtualizaDados(DataSet dados)
@@ -59,7 +71,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 Ativo = Convert.ToInt32(linha["CMO_ATIVO"]) == 1,
                 TempoAlertaServicos = Convert.ToInt32(linha["CMO_TEMPOALERTASERVICOS"]),
                 IntervaloRefresh = Convert.ToInt32(linha["CMO_INTERVALOREFRESH"]),
-                ComputadorResponsavelIoT = linha["CMO_COMPUTADORRESPONSAVELIOT"] as string
+                ComputadorResponsavelIoT = linha["CMO_COMPUTADORRESPONSAVELIOT"] as string,
+                ArquivoSom = linha["CMO_ARQUIVO_SOM"].ToString(),
+                TocarSom = Convert.ToInt32(linha["CMO_TOCAR_SOM"]) == 1,
+                AbrirMonitor = Convert.ToInt32(linha["CMO_ABRIR_MONITOR"]) == 1,
+                ExibirErroLoja = Convert.ToInt32(linha["CMO_EXIBIR_ERRO_LOJA"]) == 1
             };
         }
 

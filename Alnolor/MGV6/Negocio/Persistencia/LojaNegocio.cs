@@ -74,11 +74,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return RetornaListaLojas(pasta).Find(l => l.CodigoInt == -1);
         }
 
-        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
-        {
-            return File.GetLastWriteTime(Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas));
-        }
-
         /// <summary>
         /// Relê o arquivo de lojas.
         /// </summary>
@@ -139,6 +134,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 return false;
             lojaConectada = InformacoesMGV.LojaLogada;
             return true;
+        }
+
+        /// <summary>
+        /// Hora da última gravação do arquivo de lojas (DateTime.MinValue sem arquivo).
+        /// </summary>
+        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
+        {
+            string arquivo = Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas);
+            return File.Exists(arquivo) ? File.GetLastWriteTime(arquivo) : DateTime.MinValue;
         }
     }
 }

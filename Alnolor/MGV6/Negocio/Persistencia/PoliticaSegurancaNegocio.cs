@@ -16,8 +16,14 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public PoliticaSegurancaTO CarregaPoliticaSegurancaAtual()
         {
-            DataTable linhas = Consulta("SELECT PSE_ALGORITIMOCRIPTOGRAFIA FROM TBPOLITICASEGURANCA WHERE PSE_CODIGO = 1").Tables[0];
-            return FPoliticaSegurancaTO = new PoliticaSegurancaTO { AlgoritimoCriptografia = linhas.Rows.Count == 0 ? 0 : (TipoCriptografiaEnum)Convert.ToInt32(linhas.Rows[0][0]) };
+            DataTable linhas = Consulta("SELECT * FROM TBPOLITICASEGURANCA WHERE PSE_CODIGO = 1").Tables[0];
+            FPoliticaSegurancaTO = new PoliticaSegurancaTO();
+            if (linhas.Rows.Count > 0)
+            {
+                FPoliticaSegurancaTO.AlgoritimoCriptografia = (TipoCriptografiaEnum)Convert.ToInt32(linhas.Rows[0]["PSE_ALGORITIMOCRIPTOGRAFIA"]);
+                FPoliticaSegurancaTO.AtivaCargaRemotaTCP = Convert.ToInt32(linhas.Rows[0]["PSE_ATIVA_CARGA_REMOTA_TCP"]) == 1;
+            }
+            return FPoliticaSegurancaTO;
         }
 
         public override void LimpaCampos()

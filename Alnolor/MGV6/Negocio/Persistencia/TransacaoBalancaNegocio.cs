@@ -83,9 +83,16 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Transações ainda não marcadas como vencidas cujo produto vence até amanhã.
+        /// </summary>
         public List<TransacaoBalancaTO> RetornaTransacoesQueEstaoParaVencer()
         {
-            throw new NotImplementedException();
+            List<TransacaoBalancaTO> transacoes = new List<TransacaoBalancaTO>();
+            DataSet dados = Consulta("SELECT TRA_VALIDADE FROM TBTRANSACAOBALANCA WHERE TRA_VENCIDA = 0 AND TRA_VALIDADE <= @LIMITE", new SqlParameter("@LIMITE", DateTime.Now.AddDays(1)));
+            foreach (DataRow linha in dados.Tables[0].Rows)
+                transacoes.Add(new TransacaoBalancaTO { DataValidade = linha["TRA_VALIDADE"] as DateTime? });
+            return transacoes;
         }
 
         public void MarcaTransacoesComoVencidas()
