@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 
 namespace Alnolor.Componentes
 {
@@ -38,6 +39,43 @@ namespace Alnolor.Componentes
                     return a.CompareTo(b);
             }
             return 0;
+        }
+
+        public static string NullAsString(this object valor)
+        {
+            return valor == null ? string.Empty : valor.ToString();
+        }
+
+        /// <summary>
+        /// Um byte por caractere.
+        /// </summary>
+        public static byte[] ConvertStringToByteList(string texto)
+        {
+            byte[] bytes = new byte[texto.Length];
+            for (int i = 0; i < texto.Length; i++)
+                bytes[i] = (byte)texto[i];
+            return bytes;
+        }
+
+        /// <summary>
+        /// Compacta o arquivo em zip quando ele passa de tamanhoMinimoKB; apagaOrigem remove o original depois.
+        /// </summary>
+        public static void CompactaArquivo(string origem, string zip, bool apagaOrigem, int tamanhoMinimoKB)
+        {
+            if (!File.Exists(origem) || new FileInfo(origem).Length < tamanhoMinimoKB * 1024L)
+                return;
+            using (ZipArchive arquivo = ZipFile.Open(zip, ZipArchiveMode.Create))
+                arquivo.CreateEntryFromFile(origem, Path.GetFileName(origem));
+            if (apagaOrigem)
+                File.Delete(origem);
+        }
+
+        /// <summary>
+        /// Compara só a hora do dia (horas e minutos): menor, igual ou maior que zero.
+        /// </summary>
+        public static int ComparaHora(DateTime a, DateTime b)
+        {
+            return new TimeSpan(a.Hour, a.Minute, 0).CompareTo(new TimeSpan(b.Hour, b.Minute, 0));
         }
     }
 }

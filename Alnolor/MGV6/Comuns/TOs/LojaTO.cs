@@ -14,5 +14,8 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string Nome { get; set; }
 
         public string StringConexaoSenhaDesmascarada { get; set; }
+
+        /// <summary>Loja principal: a que recebe a integração e é espelhada nas demais.</summary>
+        public bool? EstaMarcadaComoPrincipal { get; set; }
     }
 }

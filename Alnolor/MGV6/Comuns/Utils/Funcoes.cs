@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Alnolor.Componentes.Logger;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Globalization;
@@ -77,6 +82,102 @@ namespace Alnolor.MGV6.Comuns.Utils
         public static void GravaArquivoStopUpdate(string pasta)
         {
             File.WriteAllText(Metodos.CompositeFullPath(pasta, "STOPUPDATE.TXT"), DateTime.Now.ToString());
+        }
+
+        public static void AssociaTraducaoLogger()
+        {
+            TraducaoAlnolor.ObtemInstancia();
+        }
+
+        /// <summary>
+        /// Mensagem quando a versão do banco da central difere da versão da aplicação; vazia quando concordam.
+        /// </summary>
+        public static string DetectaVersaoBancoDiferenteDaApp()
+        {
+            string versaoBanco = VersaoBanco(InformacoesMGV.LojaCentral.StringConexaoSenhaDesmascarada);
+            if (Metodos.ComparaVersoesApp(versaoBanco, Logger.VersaoApp) == 0)
+                return "";
+            return string.Format("Versão do banco ({0}) diferente da versão da aplicação ({1}).", versaoBanco, Logger.VersaoApp);
+        }
+
+        /// <summary>
+        /// Nome e endereços IP deste computador (inclui 127.0.0.1).
+        /// </summary>
+        public static List<string> RetornaEnderecosComputador(bool maiusculas)
+        {
+            List<string> enderecos = new List<string> { Environment.MachineName, "127.0.0.1" };
+            try
+            {
+                foreach (IPAddress ip in Dns.GetHostAddresses(Dns.GetHostName()))
+                    enderecos.Add(ip.ToString());
+            }
+            catch (Exception)
+            {
+            }
+            return enderecos.Select(e => maiusculas ? e.ToUpper() : e).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// Espera ms milissegundos, voltando antes quando ativo fica falso.
+        /// </summary>
+        public static void Wait(int ms, ref bool ativo)
+        {
+            Stopwatch espera = Stopwatch.StartNew();
+            while (ativo && espera.ElapsedMilliseconds < ms)
+                Thread.Sleep(Math.Min(100, ms));
+        }
+
+        /// <summary>
+        /// Pausa entre passagens: inicial por loja, no máximo final (ms).
+        /// </summary>
+        public static int Sleep(int inicial, int final, int qtdLojas)
+        {
+            return Math.Min(final, inicial * Math.Max(1, qtdLojas));
+        }
+
+        /// <summary>
+        /// Alerta no log para cada serviço do MGV 6 instalado cujo programa não está rodando.
+        /// </summary>
+        public static void MonitoraServicosMGV6(ref bool ativo, int tempoAlertaServicos)
+        {
+            string[,] servicos = { { "srvControle", "Controle.exe" }, { "srvGerenciadorWeb", "GerenciadorWeb.exe" }, { "srvCargaRemota", "CargaRemota.exe" } };
+            for (int i = 0; ativo && i < servicos.GetLength(0); i++)
+            {
+                if (VerificaServicoInstalado(servicos[i, 0]) && !ServicoRodando(servicos[i, 1]))
+                    Logger.GeraLog(string.Format("Serviço {0} instalado e parado.", servicos[i, 0]), CategoriaLogAplicacao.Critical);
+            }
+        }
+
+        /// <summary>
+        /// Sob o Mono o processo de um serviço chama-se "mono": procura também o executável na linha de comando (/proc).
+        /// </summary>
+        private static bool ServicoRodando(string executavel)
+        {
+            if (VerificaSeProcessoEstaRodando(executavel, false))
+                return true;
+            if (!Directory.Exists("/proc"))
+                return false;
+            foreach (string pasta in Directory.GetDirectories("/proc"))
+            {
+                try
+                {
+                    if (File.ReadAllText(Path.Combine(pasta, "cmdline")).IndexOf(executavel, StringComparison.OrdinalIgnoreCase) >= 0)
+                        return true;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Libera o programa no firewall do Windows (netsh); fora do Windows a chamada falha e quem chamou registra.
+        /// </summary>
+        public static void AdicionaProgramaAoFirewall(string nome, string executavel)
+        {
+            using (Process netsh = Process.Start(new ProcessStartInfo("netsh", string.Format("advfirewall firewall add rule name=\"{0}\" dir=in action=allow program=\"{1}\"", nome, executavel)) { UseShellExecute = false }))
+                netsh.WaitForExit();
         }
     }
 }

@@ -150,5 +150,33 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             FinalizaConexao();
         }
+
+        /// <summary>Primeira linha da consulta, ou null.</summary>
+        protected DataRow ConsultaLinha(string sql, params SqlParameter[] parametros)
+        {
+            DataTable tabela = Consulta(sql, parametros).Tables[0];
+            return tabela.Rows.Count == 0 ? null : tabela.Rows[0];
+        }
+
+        protected static string Texto(DataRow linha, string coluna)
+        {
+            return linha[coluna] == DBNull.Value ? null : Convert.ToString(linha[coluna]).Trim();
+        }
+
+        protected static int Inteiro(DataRow linha, string coluna)
+        {
+            return linha[coluna] == DBNull.Value ? 0 : Convert.ToInt32(linha[coluna]);
+        }
+
+        /// <summary>Coluna SMALLINT usada como sim (1) / não (0).</summary>
+        protected static bool Flag(DataRow linha, string coluna)
+        {
+            return Inteiro(linha, coluna) != 0;
+        }
+
+        protected static SqlParameter Parametro(string nome, object valor)
+        {
+            return new SqlParameter(nome, valor ?? DBNull.Value);
+        }
     }
 }

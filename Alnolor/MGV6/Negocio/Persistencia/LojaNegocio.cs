@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using Alnolor.Componentes;
 using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Utils;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
     /// <summary>
-    /// Lojas do arquivo Lojas.txt: uma linha por loja, "codigo|nome|string de conexão"; a central tem o código -1.
+    /// Lojas do arquivo Lojas.txt: uma linha por loja, "codigo|nome|string de conexão[|P]"; a central tem o código -1 e P marca a loja principal.
     /// </summary>
-    public class LojaNegocio
+    public class LojaNegocio : IDisposable
     {
         public const string ArquivoLojas = "Lojas.txt";
 
@@ -25,10 +26,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             {
                 foreach (string linha in File.ReadAllLines(arquivo))
                 {
-                    string[] campos = linha.Split(new char[] { '|' }, 3);
+                    string[] campos = linha.Split(new char[] { '|' }, 4);
                     if (campos.Length < 3)
                         continue;
-                    lidas.Add(new LojaTO { Codigo = campos[0].Trim(), Nome = campos[1].Trim(), StringConexaoSenhaDesmascarada = campos[2].Trim() });
+                    lidas.Add(new LojaTO { Codigo = campos[0].Trim(), Nome = campos[1].Trim(), StringConexaoSenhaDesmascarada = campos[2].Trim(), EstaMarcadaComoPrincipal = campos.Length > 3 && campos[3].Trim() == "P" });
                 }
             }
             lojas = lidas;
@@ -53,6 +54,24 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             if (lojas.Count == 0)
                 ObtemLojasConfiguradas();
             return lojas.Find(l => l.CodigoInt == codigo);
+        }
+
+        public static DateTime DataHoraUltimaAtualizacaoArqLojas()
+        {
+            return File.GetLastWriteTime(Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), ArquivoLojas));
+        }
+
+        /// <summary>
+        /// Lojas do arquivo cujo banco responde (todas com incluiInacessiveis), com a central quando pedida.
+        /// </summary>
+        public IEnumerable<LojaTO> SelecionaLojasNoBD(bool incluiCentral, bool incluiInacessiveis)
+        {
+            return RetornaListaLojas().FindAll(l => (l.CodigoInt > 0 || (incluiCentral && l.CodigoInt == -1))
+                && (incluiInacessiveis || Validador.ValidaConexao(false, l.StringConexaoSenhaDesmascarada)));
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace Alnolor.MGV6.Comuns.EntidadesImportacao
+{
+    public class ERetornoExp
+    {
+        public string Msg { get; set; }
+    }
+}

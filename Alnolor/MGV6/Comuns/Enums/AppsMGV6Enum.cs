@@ -1,0 +1,7 @@
+namespace Alnolor.MGV6.Comuns.Enums
+{
+    public enum AppsMGV6Enum
+    {
+        CargaRemota
+    }
+}

@@ -1,0 +1,8 @@
+namespace Alnolor.MGV6.Comuns.Enums
+{
+    public enum InformativaEnum
+    {
+        InicioCargaRemota,
+        FimCargaRemota
+    }
+}

@@ -1,0 +1,12 @@
+namespace Alnolor.MGV6.Comuns.Enums
+{
+    public enum StatusPedidoSincronizacaoEnum
+    {
+        EmAndamentoSicronismo,
+        Finalizado,
+        FinalizadoComInconsistencias,
+        Indefinido,
+        Pendente,
+        Sucesso
+    }
+}

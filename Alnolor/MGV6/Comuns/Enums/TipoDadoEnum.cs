@@ -1,0 +1,38 @@
+namespace Alnolor.MGV6.Comuns.Enums
+{
+    public enum TipoDadoEnum
+    {
+        Arquivos,
+        Balanca,
+        Campoextra1,
+        Campoextra2,
+        CampoExtra3,
+        CampoExtra4,
+        Conservacao,
+        DadoGenerico,
+        Departamento,
+        Fornecedor,
+        Fracionador,
+        Imagem,
+        InformacaoExtra,
+        InformacaoNutricional,
+        Item,
+        MGVTecnico,
+        MensagensPromocionais,
+        Midia,
+        Operadores,
+        PadraoArquivoCRPrivate,
+        PadraoArquivoCRPublic,
+        PadraoArquivoCRSSL,
+        PadraoArquivoECr,
+        PercentualGlaciamento,
+        ProdutoGenerico,
+        Tara,
+        Teclado,
+        Texto,
+        TextoGenerico,
+        TodosCarga,
+        TodosOsDados,
+        Wizard
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alnolor.MGV6.Comuns.Enums
+{
+    public enum TipoDePedidoEnum
+    {
+        Imediato,
+        ImportacaoAutomaticaAoRestaurarATransferencia,
+        TCP
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public abstract class AbstractTO
+    {
+        public string Codigo { get; set; }
+    }
+}

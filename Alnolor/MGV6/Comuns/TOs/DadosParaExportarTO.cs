@@ -1,0 +1,7 @@
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class DadosParaExportarTO : AbstractTO
+    {
+        public string Mensagem { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class TaraTO
+    {
+    }
+}

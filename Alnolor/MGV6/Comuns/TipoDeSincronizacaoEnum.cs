@@ -1,0 +1,9 @@
+namespace Alnolor.MGV6.Comuns
+{
+    public enum TipoDeSincronizacaoEnum
+    {
+        Global,
+        ViaContingenciaDeRede,
+        ViaLojaPrincipal
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using Alnolor.MGV6.Comuns;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Persistencia;
+
+namespace Alnolor.MGV6.Negocio.Controller
+{
+    public class PedidoDeSincronizacaoController : IDisposable
+    {
+        /// <summary>
+        /// Depois de uma carga remota na loja principal: pede o espelhamento dela nas demais lojas (um detalhe por loja).
+        /// </summary>
+        public void FazPedidoDeSincronizacaoAposCargaRemota(LojaTO lojaPrincipal, ref int numeroPedido)
+        {
+            using (PedidoSincronizacaoNegocio negocio = new PedidoSincronizacaoNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
+            {
+                negocio.Entidade.TipoDePedido = TipoDePedidoEnum.Imediato;
+                negocio.Entidade.TipoDeSincronizacao = TipoDeSincronizacaoEnum.ViaLojaPrincipal;
+                negocio.Entidade.DataSolicitacao = DateTime.Now;
+                negocio.Entidade.Solicitante = Environment.MachineName;
+                foreach (LojaTO loja in LojaNegocio.RetornaListaSomenteLojas().FindAll(l => l.CodigoInt != lojaPrincipal.CodigoInt))
+                    negocio.Entidade.Adicionar(d => { d.Loja = loja; d.DataUltimaAtualizacao = DateTime.Now; d.Mensagem = ""; });
+                negocio.NovoRegistro = true;
+                negocio.Salva();
+                numeroPedido = negocio.Codigo;
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Negocio.TOs;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>
+    /// Configuração da sincronização (pedidos e sua execução, próximo passo do serviço): por ora sempre desligada.
+    /// </summary>
+    public class ConfiguracaoLojaPrincipalNegocio : AbstractNegocio
+    {
+        public ConfiguracaoLojaPrincipalNegocio(int codigoLoja) : base(codigoLoja)
+        {
+        }
+
+        public ConfiguracaoLojaPrincipalTO Entidade { get; private set; }
+
+        public void CarregaConfiguracaoAtual()
+        {
+            Entidade = new ConfiguracaoLojaPrincipalTO { ConfiguracaoBasicaDeContingencia = new ConfiguracaoBasicaDeContingenciaTO() };
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Alnolor.MGV6.Comuns;
+using Alnolor.MGV6.Comuns.Enums;
+
+namespace Alnolor.MGV6.Negocio.Persistencia
+{
+    /// <summary>
+    /// Andamento de cada loja de um pedido de sincronização (tabela PEDIDO_SINCRONIZACAO_DETALHE).
+    /// </summary>
+    public class PedidoSincronizacaoDetalheNegocio : AbstractNegocio
+    {
+        public PedidoSincronizacaoDetalheNegocio(int codigoLoja) : base(codigoLoja)
+        {
+        }
+
+        public PedidoSincronizacaoDetalheTO ConsultaDetalhePorPedidoELoja(int loja, int pedido)
+        {
+            DataRow linha = ConsultaLinha("SELECT * FROM PEDIDO_SINCRONIZACAO_DETALHE WHERE CODIGO_PEDIDO = @PEDIDO AND LOJA = @LOJA", new SqlParameter("@PEDIDO", pedido), new SqlParameter("@LOJA", loja));
+            PedidoSincronizacaoDetalheTO detalhe = new PedidoSincronizacaoDetalheTO();
+            Preenche(detalhe, linha);
+            return detalhe;
+        }
+
+        internal static void Preenche(PedidoSincronizacaoDetalheTO detalhe, DataRow linha)
+        {
+            detalhe.Loja = LojaNegocio.RetornaLoja(Inteiro(linha, "LOJA"));
+            detalhe.Percentual = Convert.ToDecimal(linha["PERCENTUAL"]);
+            detalhe.StatusPedidoMonitor = (StatusPedidoSincronizacaoEnum)Enum.Parse(typeof(StatusPedidoSincronizacaoEnum), Texto(linha, "STATUS"));
+            detalhe.NumeroTentativa = Inteiro(linha, "NUMERO_TENTATIVA");
+            detalhe.Mensagem = Texto(linha, "MENSAGEM");
+            detalhe.DataUltimaAtualizacao = Convert.ToDateTime(linha["DATA_ULTIMA_ATUALIZACAO"]);
+        }
+
+        public void AtualizaPercentual(PedidoSincronizacaoDetalheTO detalhe)
+        {
+            Executa("UPDATE PEDIDO_SINCRONIZACAO_DETALHE SET PERCENTUAL = @PERCENTUAL, MENSAGEM = @MENSAGEM, DATA_ULTIMA_ATUALIZACAO = CURRENT_TIMESTAMP WHERE LOJA = @LOJA AND STATUS <> @FINALIZADO",
+                new SqlParameter("@PERCENTUAL", detalhe.Percentual), new SqlParameter("@MENSAGEM", detalhe.Mensagem ?? ""), new SqlParameter("@LOJA", detalhe.CodiogoDaLoja), new SqlParameter("@FINALIZADO", StatusPedidoSincronizacaoEnum.Finalizado.ToString()));
+        }
+
+        public void AtualizaStatus(PedidoSincronizacaoDetalheTO detalhe)
+        {
+            Executa("UPDATE PEDIDO_SINCRONIZACAO_DETALHE SET STATUS = @STATUS WHERE LOJA = @LOJA AND STATUS <> @FINALIZADO",
+                new SqlParameter("@STATUS", (detalhe.Percentual >= 100 ? StatusPedidoSincronizacaoEnum.Finalizado : detalhe.StatusPedidoMonitor).ToString()), new SqlParameter("@LOJA", detalhe.CodiogoDaLoja), new SqlParameter("@FINALIZADO", StatusPedidoSincronizacaoEnum.Finalizado.ToString()));
+        }
+
+        public override void LimpaCampos()
+        {
+        }
+
+        public override void AtualizaDados(DataSet dados)
+        {
+        }
+
+        protected override SqlParameter[] ObtemParametros()
+        {
+            return new SqlParameter[0];
+        }
+    }
+}
