@@ -241,8 +241,7 @@ namespace CargaRemota.Controller
 
                 // Under centralized config only the machine matching IPCargaRemota exports, and it
                 // does so for every store. Without it, each store's own EndIpCargaRemota is
-                // checked, and the first store not matching this machine ends the whole pass
-                // (return, not continue).
+                // checked, and a store not matching this machine is skipped.
                 if (config != null && config.UtilizaCfgServidoresCentralizada)
                 {
                     executaControle = true;
@@ -267,7 +266,7 @@ namespace CargaRemota.Controller
                             {
                                 string ipCfgCargaRemota = Metodos.NullAsString(CfgAtual.EndIpCargaRemota).ToUpper();
                                 if (!enderecoslocais.Contains(ipCfgCargaRemota))
-                                    return;
+                                    continue;
                             }
 
                             RealizaExportacaoAcumuladosLoja(l, cfgngc, CfgAtual);

@@ -33,10 +33,12 @@ namespace Alnolor.MGV6.Comuns
 
         public static void GeraLogCRBD(int codigoLoja, string metodo, string classe, string msg, CategoriaLogAplicacao categoria)
         {
-            GeraLogCRTXT(metodo, classe, "Loja " + codigoLoja + ": " + msg, categoria);
+            Logger.GeraLog((metodo == null ? "" : classe + "." + metodo + ": ") + "Loja " + codigoLoja + ": " + msg, categoria);
             try
             {
                 LojaTO loja = LojaNegocio.RetornaLoja(codigoLoja);
+                if (loja == null)
+                    return;
                 using (SqlConnection conexao = new SqlConnection(loja.StringConexaoSenhaDesmascarada))
                 using (SqlCommand comando = new SqlCommand("INSERT INTO LOG_CARGA_REMOTA (DATA, CATEGORIA, CLASSE, METODO, MENSAGEM) VALUES (CURRENT_TIMESTAMP, @CATEGORIA, @CLASSE, @METODO, @MENSAGEM)", conexao))
                 {

@@ -3,15 +3,17 @@ using System.Data;
 using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns;
 using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.Utils;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
     /// <summary>
-    /// Andamento de cada loja de um pedido de sincronização (tabela PEDIDO_SINCRONIZACAO_DETALHE).
+    /// Andamento de cada loja de um pedido de sincronização (tabela PEDIDO_SINCRONIZACAO_DETALHE). Os pedidos ficam
+    /// no banco das tabelas de gerenciamento, qualquer que seja a loja dada.
     /// </summary>
     public class PedidoSincronizacaoDetalheNegocio : AbstractNegocio
     {
-        public PedidoSincronizacaoDetalheNegocio(int codigoLoja) : base(codigoLoja)
+        public PedidoSincronizacaoDetalheNegocio(int codigoLoja) : base(InformacoesMGV.CodigoLojaOuMatriz())
         {
         }
 
