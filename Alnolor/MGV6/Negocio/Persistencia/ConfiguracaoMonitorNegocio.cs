@@ -16,7 +16,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public ConfiguracaoMonitorTO Entidade { get; private set; }
 
-        public bool CarregaConfiguracaoAtualMonitor(bool mostraMensagem)
+        public bool CarregaConfiguracaoAtualMonitor(bool mostraMensagem = false)
         {
             return Localiza("CODIGO", 1);
         }
