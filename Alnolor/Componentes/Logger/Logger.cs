@@ -5,7 +5,7 @@ using Alnolor.Componentes.Eventos;
 namespace Alnolor.Componentes.Logger
 {
     /// <summary>
-    /// Log em texto da aplicação: uma linha por mensagem em ArquivoLog (padrão: NomeAplicacao.log na pasta de dados comum).
+    /// Log em texto da aplicação: uma linha por mensagem em NomeAplicacao.log na pasta de dados comum.
     /// </summary>
     public static class Logger
     {
@@ -17,8 +17,6 @@ namespace Alnolor.Componentes.Logger
 
         public static bool RealizaLimpezaLogsAoLogar { get; set; }
 
-        public static string ArquivoLog { get; set; }
-
         /// <summary>Chamado antes de gravar; Arg1 = mensagem; o manipulador põe Arg5 = false para descartar a linha.</summary>
         public static event EventHandler<EventoPadrao> onFiltro;
 
@@ -29,7 +27,7 @@ namespace Alnolor.Componentes.Logger
                 onFiltro(null, evento);
             if (!evento.Arg5)
                 return;
-            string arquivo = ArquivoLog ?? Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), (NomeAplicacao ?? "MGV6") + ".log");
+            string arquivo = Metodos.CompositeFullPath(InfoProduto.AreaSalvacaoDadosComum(), (NomeAplicacao ?? "MGV6") + ".log");
             lock (trava)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(arquivo));
