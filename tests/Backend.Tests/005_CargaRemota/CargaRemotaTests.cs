@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using CargaRemota;
 using CargaRemota.Controller;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Backend.Tests.Part005
@@ -81,6 +82,7 @@ namespace Backend.Tests.Part005
             File.WriteAllText(Path.Combine(pasta, "chaves", "SINALIZACAO.TXT"), "");
             File.WriteAllText(Path.Combine(pasta, "val", "PDV_VALIDADE_1.TXT"), "1001;13/12/2026\n");
             File.WriteAllText(Path.Combine(pasta, "val", "PDV_VALIDADE_2.TXT"), "errada\n");
+            File.WriteAllText(Path.Combine(pasta, "log", "LGMGV6.LOG"), new string('x', 10300000));
 
             LojasController.Instancia.Inicializa();
             try
@@ -95,7 +97,8 @@ namespace Backend.Tests.Part005
                 Espera(() => Directory.GetFiles(Path.Combine(pasta, "val"), "VALIDADE_PRODUTOS_VENDIDOS_*.TXT").Length == 1, "validades exportadas");
                 Assert.Equal("00000000100100001031012030", File.ReadAllText(Directory.GetFiles(Path.Combine(pasta, "val"), "VALIDADE_*.TXT")[0]).Trim());
                 Espera(() => File.ReadAllText(Path.Combine(pasta, "am", "AUTOMANAGER.TXT")).Contains(";1;CargaRemota;InicioCargaRemota;"), "arquivo do AutoManager");
-                Espera(() => File.ReadAllText(Path.Combine(pasta, "log", "LGMGV6.LOG")).Contains("linha do log"), "log Alnolor");
+                Espera(() => File.ReadAllText(Path.Combine(pasta, "log", "LGMGV6.LOG")).Trim() == "linha do log", "log Alnolor");
+                Assert.Single(Directory.GetFiles(Path.Combine(pasta, "log"), "LGMGV6_*.zip"));
             }
             finally
             {
@@ -105,22 +108,26 @@ namespace Backend.Tests.Part005
         }
 
         [Fact]
-        public void LojaVerificaOGlobalNoModoLoja()
+        public void LojaVerificaOGlobalEOsServicos()
         {
             Banco.Cria("cr_loja5");
-            Banco.PastaDados("cargaremota-global", "5|Loja 5|" + Banco.StringConexao("cr_loja5"));
-            Banco.Executa("cr_loja5", "UPDATE CONFIGURACAO_SISTEMA SET SINCRONIZACAO_GLOBAL_HABILITADA = 1, ENDERECO_WS_GLOBAL = '127.0.0.1', PORTA_CONTINGENCIA = 48011");
+            string pasta = Banco.PastaDados("cargaremota-global", "5|Loja 5|" + Banco.StringConexao("cr_loja5"));
+            Banco.Executa("cr_loja5", "UPDATE CONFIGURACAO_SISTEMA SET SINCRONIZACAO_GLOBAL_HABILITADA = 1, ENDERECO_WS_GLOBAL = '127.0.0.1', PORTA_CONTINGENCIA = 48011; " +
+                "UPDATE CONFIGURACAO_MONITOR SET ATIVO = 1, TEMPO_ALERTA_SERVICOS = 0");
+            Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\srvGerenciadorWeb").Close();
             TcpListener global = new TcpListener(IPAddress.Loopback, 48011);
             global.Start();
             LojasController.Instancia.Inicializa();
             try
             {
                 Espera(() => Consulta("cr_loja5", "SELECT DATA_ULTIMA_VERIFICACAO_WS_GLOBAL FROM CONFIGURACAO_SISTEMA") != "", "Global verificado");
+                Espera(() => File.ReadAllText(Path.Combine(pasta, "MGV6.log")).Contains("Serviço srvGerenciadorWeb instalado e parado."), "alerta do serviço parado");
             }
             finally
             {
                 LojasController.Instancia.Encerra();
                 global.Stop();
+                Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Services\srvGerenciadorWeb", false);
             }
         }
 
@@ -133,7 +140,7 @@ namespace Backend.Tests.Part005
             string pasta = Banco.PastaDados("cargaremota-central", lojas);
             Directory.CreateDirectory(Path.Combine(pasta, "imp"));
             File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "CR_PortaCargaRemotaTCP=48012\n");
-            Banco.Executa("cr_central", "UPDATE POLITICA_SEGURANCA SET ALGORITIMO_CRIPTOGRAFIA = 'Arquivo', ATIVA_CARGA_REMOTA_TCP = 1");
+            Banco.Executa("cr_central", "UPDATE POLITICA_SEGURANCA SET ALGORITIMO_CRIPTOGRAFIA = 'Arquivo', ATIVA_CARGA_REMOTA_TCP = 1; UPDATE VERSAO_BANCO SET VERSAO = '1.6.100'");
             string relatorios = "HORA_EXPORTACAO_ACUMULADOS = '00:00', RELATORIOS_ACUMULADOS = '1', PASTA_IMPORTACAO_ARQUIVOS = '" + pasta + "/imp', PASTA_EXPORTACAO_ACUMULADOS = '" + pasta + "/rel";
             Banco.Executa("cr_loja2", "UPDATE CONFIGURACAO_APLICACAO SET END_IP_CARGA_REMOTA = 'OUTRO-COMPUTADOR', " + relatorios + "2'");
             Banco.Executa("cr_loja3", "UPDATE CONFIGURACAO_APLICACAO SET " + relatorios + "3'; INSERT INTO TRANSACAO_BALANCA (CODIGO_DA_TRANSACAO, ITEM, VENDIDA) VALUES (1, 10, 1)");
@@ -144,6 +151,7 @@ namespace Backend.Tests.Part005
             Evento(servico, "OnStart");
             try
             {
+                Espera(() => File.ReadAllText(Path.Combine(pasta, "MGV6.log")).Contains("Versão do banco (1.6.100) diferente da versão da aplicação (1.6.222)."), "versão da central verificada");
                 Espera(() => Consulta("cr_loja2", "SELECT DESCRICAO FROM ITEM WHERE CODIGO = 50") == "Arroz", "itens da integração na loja principal");
                 Espera(() => Consulta("cr_central", "SELECT LOJA FROM PEDIDO_SINCRONIZACAO_DETALHE") == "3", "pedido de espelhamento da principal para a loja 3");
                 Espera(() => File.Exists(Path.Combine(pasta, "rel3", "RELATORIO_1_" + DateTime.Now.ToString("yyyyMMdd") + ".CSV")), "relatório da loja 3, depois da loja 2 de outro computador");
