@@ -157,7 +157,7 @@ namespace Backend.Tests.Part005
                 Espera(() => File.Exists(Path.Combine(pasta, "rel3", "RELATORIO_1_" + DateTime.Now.ToString("yyyyMMdd") + ".CSV")), "relatório da loja 3, depois da loja 2 de outro computador");
                 Assert.Equal("10;1;1", File.ReadAllText(Path.Combine(pasta, "rel3", "RELATORIO_1_" + DateTime.Now.ToString("yyyyMMdd") + ".CSV")).Trim());
                 Assert.False(Directory.Exists(Path.Combine(pasta, "rel2")));
-                Espera(() => Convert.ToInt32(Banco.Executa("cr_central", "SELECT COUNT(*) FROM LOG_CARGA_REMOTA WHERE CATEGORIA = 4")) > 0, "aviso da pasta de importação repetida");
+                Espera(() => Convert.ToInt32(Banco.Executa("cr_central", "SELECT COUNT(*) FROM LOG_CARGA_REMOTA WHERE CLASSE IS NULL")) > 0, "aviso da pasta de importação repetida");
                 Espera(() => PedidoTcp(48012, "3") == "OK", "carga remota por TCP");
                 Assert.Equal("CARGA REMOTA TCP", Consulta("cr_loja3", "SELECT SOLICITANTE FROM PEDIDO_CARGA"));
                 Assert.Equal("127.0.0.1", Consulta("cr_loja3", "SELECT ORIGEM FROM LOG_CARGA_REMOTA_TCP"));
