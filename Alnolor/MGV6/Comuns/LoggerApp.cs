@@ -1,5 +1,8 @@
 using System;
+using System.Data.SqlClient;
 using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Negocio.Persistencia;
 
 namespace Alnolor.MGV6.Comuns
 {
@@ -48,9 +51,35 @@ namespace Alnolor.MGV6.Comuns
             GeraLog(TraducaoAlnolor.TraduzTagCache(tag), categoria, erro, informacoesAdicionais, codLoja, exibeMensagem, gravaNoBD);
         }
 
-        public static void GeraLogCRTXT(string metodo, string classe, string mensagem, CategoriaLogAplicacao categoria)
+        public static void GeraLogCRTXT(string metodo, string classe, string mensagem, CategoriaLogAplicacao categoria = CategoriaLogAplicacao.Erro)
         {
             Logger.GeraLog(classe + "." + metodo + ": " + mensagem, categoria);
+        }
+
+        /// <summary>Log da carga remota: no arquivo e na tabela TBLOGCARGAREMOTA do banco da loja.</summary>
+        public static void GeraLogCRBD(int codigoLoja, string metodo, string classe, string msg, CategoriaLogAplicacao categoria)
+        {
+            Logger.GeraLog((metodo == null ? "" : classe + "." + metodo + ": ") + "Loja " + codigoLoja + ": " + msg, categoria);
+            try
+            {
+                LojaTO loja = LojaNegocio.RetornaLoja(codigoLoja);
+                if (loja == null)
+                    return;
+                using (SqlConnection conexao = new SqlConnection(loja.StringConexaoSenhaDesmascarada))
+                using (SqlCommand comando = new SqlCommand("INSERT INTO TBLOGCARGAREMOTA (DATA, CATEGORIA, CLASSE, METODO, MENSAGEM) VALUES (CURRENT_TIMESTAMP, @CATEGORIA, @CLASSE, @METODO, @MENSAGEM)", conexao))
+                {
+                    comando.Parameters.AddWithValue("@CATEGORIA", (int)categoria);
+                    comando.Parameters.AddWithValue("@CLASSE", (object)classe ?? DBNull.Value);
+                    comando.Parameters.AddWithValue("@METODO", (object)metodo ?? DBNull.Value);
+                    comando.Parameters.AddWithValue("@MENSAGEM", msg);
+                    conexao.Open();
+                    comando.ExecuteNonQuery();
+                }
+            }
+            catch (Exception erro)
+            {
+                GeraLogCRTXT("GeraLogCRBD", "LoggerApp", erro.Message, CategoriaLogAplicacao.Erro);
+            }
         }
     }
 }

@@ -2,6 +2,9 @@ namespace Alnolor.MGV6.Comuns
 {
     public enum TipoDeSincronizacaoEnum
     {
-        Itens
+        Itens,
+        Global,
+        ViaContingenciaDeRede,
+        ViaLojaPrincipal
     }
 }

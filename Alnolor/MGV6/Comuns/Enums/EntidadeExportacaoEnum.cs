@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Alnolor.MGV6.Comuns.Enums
 {
     public enum EntidadeExportacaoEnum
@@ -39,6 +41,9 @@ namespace Alnolor.MGV6.Comuns.Enums
         ModeloPecas = 21,
         NumeroCarga = 22,
         ValidadeDepto = 23,
-        ValidadeProduto = 24
+        ValidadeProduto = 24,
+        /// <summary>Nome do arquivo: {0} = data e hora da exportação.</summary>
+        [Description("VALIDADE_PRODUTOS_VENDIDOS_{0:yyyyMMdd_HHmmss}.TXT")]
+        DadosValidadeProdutosVendidos
     }
 }

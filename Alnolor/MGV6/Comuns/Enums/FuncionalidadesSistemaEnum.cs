@@ -6,6 +6,16 @@ namespace Alnolor.MGV6.Comuns.Enums
         IntegracaoCheckoutExpert = 61,
         FUNCIONALIDADE_THSAFE_MESSAGEBUS_MQTT,
         SolicitacaoAutomaticaDireta_Inativo,
-        VerificaValidade
+        VerificaValidade,
+        CargaRemota,
+        ContingenciaDeRede,
+        EspelhoLojaPrincipal,
+        IntegracaoValidadeProduto,
+        LoggerAlnolor,
+        LoggerAutoManager,
+        PrecoFuturo,
+        RastreabilidadeProdutoVencido,
+        ServicoWindows,
+        SincronizacoesGlobais
     }
 }

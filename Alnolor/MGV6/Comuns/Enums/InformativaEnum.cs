@@ -5,6 +5,8 @@ namespace Alnolor.MGV6.Comuns.Enums
         SoftwareOn,
         SoftwareOff,
         AppAutoinicio,
-        AppDesligado
+        AppDesligado,
+        InicioCargaRemota,
+        FimCargaRemota
     }
 }

@@ -25,5 +25,7 @@ namespace Alnolor.MGV6.Comuns.TOs
 
         public string EnderecoIP { get; set; } = string.Empty;
         public string DeviceId { get; set; }
+
+        public bool? EstaMarcadaComoPrincipal { get; set; }
     }
 }

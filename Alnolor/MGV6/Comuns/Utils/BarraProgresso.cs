@@ -9,5 +9,12 @@ namespace Alnolor.MGV6.Comuns.Utils
         {
             ByPass = byPass;
         }
+
+        public static bool EfetuandoCargaRemota { get; private set; }
+
+        public static void SetEfetuandoCargaRemota(bool valor)
+        {
+            EfetuandoCargaRemota = valor;
+        }
     }
 }

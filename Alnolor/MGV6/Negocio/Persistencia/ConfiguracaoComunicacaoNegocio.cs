@@ -71,5 +71,22 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             return Localiza("CFC_CODIGO", codigo);
         }
+
+        /// <summary>
+        /// Enfileira um pedido de carga automática para o Controle; acumulados = a carga leva também os requisitos
+        /// acumulados (CFC_ACUMULADOS).
+        /// </summary>
+        public void SalvaPedidoCarga(string solicitante, bool acumulados)
+        {
+            ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = "CargaRemota", Solicitante = solicitante };
+            ProcessaPedidoComunicacao(pedido, false, 0, 0);
+            Executa("UPDATE TBCONFCOMUNICACAO SET CFC_ACUMULADOS = @ACUMULADOS WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@ACUMULADOS", acumulados ? 1 : 0), new SqlParameter("@CODIGO", pedido.Codigo));
+        }
+
+        /// <summary>Pede a carga das balanças depois de uma importação.</summary>
+        public void EfetuaCarga(bool importouReqAcumulados, ConfiguracaoAplicacaoTO configuracao)
+        {
+            SalvaPedidoCarga("CARGA REMOTA", importouReqAcumulados);
+        }
     }
 }

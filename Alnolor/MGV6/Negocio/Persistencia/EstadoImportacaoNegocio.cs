@@ -33,5 +33,18 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             return new SqlParameter[0];
         }
+
+        /// <summary>Começa o estado de uma importação (um registro novo).</summary>
+        public void MarcaInicioImportacao(int totalArquivos)
+        {
+            Executa("INSERT INTO TBESTADOIMPORTACAO (EIM_DATA, EIM_TOTALARQUIVOS, EIM_ARQUIVOSPROCESSADOS) VALUES (CURRENT_TIMESTAMP, @TOTAL, 0)", new SqlParameter("@TOTAL", totalArquivos));
+        }
+
+        /// <summary>Um arquivo a mais processado na última importação; cancelado = a importação parou aqui.</summary>
+        public void FimArquivo(bool cancelado)
+        {
+            Executa((cancelado ? "UPDATE TBESTADOIMPORTACAO SET EIM_ARQUIVOSPROCESSADOS = EIM_TOTALARQUIVOS" : "UPDATE TBESTADOIMPORTACAO SET EIM_ARQUIVOSPROCESSADOS = EIM_ARQUIVOSPROCESSADOS + 1")
+                + " WHERE EIM_CODIGO = (SELECT MAX(EIM_CODIGO) FROM TBESTADOIMPORTACAO)");
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 
@@ -16,7 +17,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public ItemNegocio(int codigoLoja)
             : base(codigoLoja)
         {
+            Tabela = "ITEM";
+            ChavePrimaria = "CODIGO";
         }
+
+        private ItemTO item;
 
         public TipoVendaEnum TipoVenda { get; set; }
 
@@ -52,6 +57,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void LimpaCampos()
         {
+            item = new ItemTO();
         }
 
         public override void AtualizaDados(DataSet dados)
@@ -60,7 +66,19 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         protected override SqlParameter[] ObtemParametros()
         {
-            return new SqlParameter[0];
+            return new[] { new SqlParameter("@CODIGO", int.Parse(item.Codigo)), Parametro("@DESCRICAO", item.Descricao), new SqlParameter("@PRECO", item.Preco) };
+        }
+
+        /// <summary>Itens pelo código (texto).</summary>
+        public IDictionary<string, AbstractTO> SelecionaDicionarioTOs(bool todos)
+        {
+            return Consulta("SELECT CODIGO, DESCRICAO, PRECO FROM ITEM").Tables[0].Rows.Cast<DataRow>()
+                .ToDictionary(l => Texto(l, "CODIGO"), l => (AbstractTO)new ItemTO { Codigo = Texto(l, "CODIGO"), Descricao = Texto(l, "DESCRICAO"), Preco = Convert.ToDecimal(l["PRECO"]) });
+        }
+
+        public void AtualizaDados(ItemTO item)
+        {
+            this.item = item;
         }
     }
 }

@@ -5,7 +5,7 @@ using Alnolor.MGV6.Comuns.Enums;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
-    public class LogAlnolorMessageNegocio : AbstractNegocio
+    public class LogAlnolorMessageNegocio : MensagemLogNegocio
     {
         public enum SituacaoEnum
         {
@@ -30,19 +30,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public void GeraLogProcesso11(EventosLogEnumP11 evento, RetornoMsgLogEnum retorno, SituacaoEnum situacao, int codBalanca)
         {
             throw new NotImplementedException();
-        }
-
-        public override void LimpaCampos()
-        {
-        }
-
-        public override void AtualizaDados(DataSet dados)
-        {
-        }
-
-        protected override SqlParameter[] ObtemParametros()
-        {
-            return new SqlParameter[0];
         }
     }
 }

@@ -32,10 +32,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             {
                 foreach (string linha in File.ReadAllLines(arquivo))
                 {
-                    string[] campos = linha.Split(new char[] { '|' }, 3);
+                    string[] campos = linha.Split(new char[] { '|' }, 4);
                     if (campos.Length < 3)
                         continue;
-                    lidas.Add(new LojaTO { Codigo = campos[0].Trim(), Nome = campos[1].Trim(), StringConexaoSenhaDesmascarada = campos[2].Trim() });
+                    lidas.Add(new LojaTO { Codigo = campos[0].Trim(), Nome = campos[1].Trim(), StringConexaoSenhaDesmascarada = campos[2].Trim(), EstaMarcadaComoPrincipal = campos.Length > 3 && campos[3].Trim() == "P" });
                 }
             }
             lojas = lidas;
@@ -139,6 +139,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 return false;
             lojaConectada = InformacoesMGV.LojaLogada;
             return true;
+        }
+
+        /// <summary>
+        /// Lojas do arquivo cujo banco responde (todas com incluiInacessiveis), com a central quando pedida.
+        /// </summary>
+        public IEnumerable<LojaTO> SelecionaLojasNoBD(bool incluiCentral, bool incluiInacessiveis)
+        {
+            return RetornaListaLojas().FindAll(l => (l.CodigoInt > 0 || (incluiCentral && l.CodigoInt == -1))
+                && (incluiInacessiveis || Validador.ValidaConexao(false, l.StringConexaoSenhaDesmascarada)));
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Utils;
 using System.Collections.Generic;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
@@ -16,8 +17,14 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public PoliticaSegurancaTO CarregaPoliticaSegurancaAtual()
         {
-            DataTable linhas = Consulta("SELECT PSE_ALGORITIMOCRIPTOGRAFIA FROM TBPOLITICASEGURANCA WHERE PSE_CODIGO = 1").Tables[0];
-            return FPoliticaSegurancaTO = new PoliticaSegurancaTO { AlgoritimoCriptografia = linhas.Rows.Count == 0 ? 0 : (TipoCriptografiaEnum)Convert.ToInt32(linhas.Rows[0][0]) };
+            DataRow linha = ConsultaLinha("SELECT * FROM TBPOLITICASEGURANCA WHERE PSE_CODIGO = 1");
+            return FPoliticaSegurancaTO = linha == null ? new PoliticaSegurancaTO() : new PoliticaSegurancaTO
+            {
+                AlgoritimoCriptografia = (TipoCriptografiaEnum)Inteiro(linha, "PSE_ALGORITIMOCRIPTOGRAFIA"),
+                LocalChaveCriptografia = Texto(linha, "PSE_LOCALCHAVECRIPTOGRAFIA"),
+                LocalArquivoAtualizacao = Texto(linha, "PSE_LOCALARQUIVOATUALIZACAO"),
+                AtivaCargaRemotaTCP = Flag(linha, "PSE_ATIVACARGAREMOTATCP")
+            };
         }
 
         public override void LimpaCampos()
@@ -38,5 +45,12 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         }
 
         public PoliticaSegurancaTO FPoliticaSegurancaTO { get; set; }
+
+        /// <summary>Tipo de integração do sistema: o algoritmo da política das tabelas de gerenciamento.</summary>
+        public static TipoCriptografiaEnum ObtemTipoIntegracao()
+        {
+            using (PoliticaSegurancaNegocio negocio = new PoliticaSegurancaNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
+                return negocio.CarregaPoliticaSegurancaAtual().AlgoritimoCriptografia;
+        }
     }
 }

@@ -1,0 +1,205 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using CargaRemota;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.Utils;
+using CargaRemota.Controller;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Backend.Tests.Part005
+{
+    /// <summary>
+    /// O serviço srvCargaRemota roda aqui dentro: seus eventos de serviço ligam LojasController e LojasControllerTCP,
+    /// que abrem um LojaController por loja.
+    /// </summary>
+    [Collection("Registro")]
+    public class CargaRemotaTests
+    {
+        /// <summary>
+        /// O que o Program.Main do serviço define, e o modo que um processo novo tem (os outros testes do processo
+        /// mudam esse estado estático).
+        /// </summary>
+        public CargaRemotaTests()
+        {
+            Logger.VersaoApp = "1.6.222";
+            Logger.NomeAplicacao = "CargaRemota";
+            Logger.ArquivoLog = "LOG.TXT";
+            InformacoesMGV.ModoCentral = false;
+            InformacoesMGV.LojaLogada = null;
+        }
+
+        private static string Log(string pasta)
+        {
+            return File.ReadAllText(Path.Combine(pasta, "LOG.TXT"));
+        }
+
+        private static string Consulta(string banco, string sql)
+        {
+            return Convert.ToString(Banco.Executa(banco, sql));
+        }
+
+        private static void Espera(Func<bool> condicao, string oQue)
+        {
+            Stopwatch relogio = Stopwatch.StartNew();
+            while (relogio.Elapsed.TotalSeconds < 90)
+            {
+                try
+                {
+                    if (condicao())
+                        return;
+                }
+                catch (Exception)
+                {
+                }
+                Thread.Sleep(500);
+            }
+            Assert.Fail("não aconteceu: " + oQue);
+        }
+
+        private static string Informativa(InformativaEnum informativa)
+        {
+            return ((int)informativa).ToString();
+        }
+
+        private static void Evento(srvCargaRemota servico, string nome)
+        {
+            MethodInfo metodo = typeof(srvCargaRemota).GetMethod(nome, BindingFlags.NonPublic | BindingFlags.Instance);
+            metodo.Invoke(servico, metodo.GetParameters().Length == 0 ? null : new object[] { new string[0] });
+        }
+
+        private static string PedidoTcp(int porta, string linha)
+        {
+            using (TcpClient cliente = new TcpClient("127.0.0.1", porta))
+            using (StreamReader leitor = new StreamReader(cliente.GetStream()))
+            {
+                StreamWriter escritor = new StreamWriter(cliente.GetStream()) { AutoFlush = true };
+                escritor.WriteLine(linha);
+                return leitor.ReadLine();
+            }
+        }
+
+        [Fact]
+        public void LojaFazCargaRemotaValidadesPrecosEArquivosDeLog()
+        {
+            Banco.Cria("cr_loja1");
+            string pasta = Banco.PastaDados("cargaremota-loja", "1|Loja 1|" + Banco.StringConexao("cr_loja1"));
+            foreach (string sub in new[] { "imp", "val", "chaves", "am", "log" })
+                Directory.CreateDirectory(Path.Combine(pasta, sub));
+            foreach (FuncionalidadesSistemaEnum f in new[] { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.PrecoFuturo, FuncionalidadesSistemaEnum.RastreabilidadeProdutoVencido, FuncionalidadesSistemaEnum.LoggerAutoManager, FuncionalidadesSistemaEnum.LoggerAlnolor })
+                Banco.Executa("cr_loja1", "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (" + (int)f + ", 1)");
+            Banco.Executa("cr_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_PASTAIMPORTACAOARQUIVOS, CAP_CARGAREMOTAARQSINALIZACAO, CAP_HORARIOSCARGAREMOTA, CAP_PASTAINTEGRACAOVALIDADE, CAP_EXPORTARVALIDADES, " +
+                "CAP_TEMPOENTREEXPORTACOESVALIDADES, CAP_ARQUIVOAUTOMANAGER, CAP_PASTALOGALNOLOR) VALUES (1, '" + pasta + "/imp', 1, '00:00-23:59', '" + pasta + "/val', 1, 0, '" + pasta + "/am\\AUTOMANAGER.TXT', '" + pasta + "/log/LGMGV6.LOG'); " +
+                "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, " + (int)TipoCriptografiaEnum.Encrypt5 + ", '" + pasta + "/chaves'); " +
+                "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA) VALUES (1, '127.0.0.1', 48010); " +
+                "INSERT INTO ITEM VALUES (10, 'Banana', 5.00); INSERT INTO TBPRECOFUTURO (CODIGO_ITEM, PRECO, DATA) VALUES (10, 4.50, CURRENT_DATE); " +
+                "INSERT INTO TBTRANSACAOBALANCA (TRA_SEQUENCIAL, TRA_ITEM, TRA_VALIDADE) VALUES (1001, 10, '2030-01-31'); " +
+                "INSERT INTO TBAUTOMANAGERMESSAGE (AMM_DATA, AMM_TIPOMSG, LOJ_CODIGO, AMM_TEXTO, AMM_EXPORTADA) VALUES (CURRENT_TIMESTAMP, " + (int)TipoMsgLogEnum.LogAlnolor + ", 1, 'linha do log', 0)");
+            File.WriteAllText(Path.Combine(pasta, "imp", "ITENS.TXT"), "12;Maca;7.90\n");
+            File.WriteAllText(Path.Combine(pasta, "imp", "SINALIZACAO.TXT"), "");
+            File.WriteAllText(Path.Combine(pasta, "chaves", "CHAVE_PRIVADA.TXT"), "chave");
+            File.WriteAllText(Path.Combine(pasta, "chaves", "SINALIZACAO.TXT"), "");
+            File.WriteAllText(Path.Combine(pasta, "val", "PDV_VALIDADE_1.TXT"), "1001;13/12/2026\n");
+            File.WriteAllText(Path.Combine(pasta, "val", "PDV_VALIDADE_2.TXT"), "errada\n");
+            File.WriteAllText(Path.Combine(pasta, "log", "LGMGV6.LOG"), new string('x', 10300000));
+
+            LojasController.Instancia.Inicializa();
+            try
+            {
+                Espera(() => Consulta("cr_loja1", "SELECT DESCRICAO FROM ITEM WHERE CODIGO = 12") == "Maca", "itens da carga remota no banco");
+                Assert.True(File.Exists(Path.Combine(pasta, "imp", "SINALIZACAO.IMP")));
+                Espera(() => Consulta("cr_loja1", "SELECT CONTEUDO FROM TBARQUIVOSEGURANCA WHERE TIPO = 'PadraoArquivoCRPrivate'") == "chave", "chave importada");
+                Espera(() => Consulta("cr_loja1", "SELECT PRECO FROM ITEM WHERE CODIGO = 10") == "4.50", "preço futuro aplicado");
+                Espera(() => Convert.ToInt32(Banco.Executa("cr_loja1", "SELECT COUNT(*) FROM TBFILACOMUNICACAO")) >= 2, "pedidos de carga para o Controle");
+                Espera(() => File.Exists(Path.Combine(pasta, "val", "ARQUIVOS_COM_ERROS", "PDV_VALIDADE_2.TXT")), "arquivo com erro separado");
+                Assert.Equal("1", Consulta("cr_loja1", "SELECT TRA_VENDIDA FROM TBTRANSACAOBALANCA WHERE TRA_SEQUENCIAL = 1001"));
+                Espera(() => Directory.GetFiles(Path.Combine(pasta, "val"), "VALIDADE_PRODUTOS_VENDIDOS_*.TXT").Length == 1, "validades exportadas");
+                Assert.Equal("00000000100100001031012030", File.ReadAllText(Directory.GetFiles(Path.Combine(pasta, "val"), "VALIDADE_*.TXT")[0]).Trim());
+                Espera(() => File.ReadAllText(Path.Combine(pasta, "am", "AUTOMANAGER.TXT")).Contains(";1;CargaRemota;InicioCargaRemota;"), "arquivo do AutoManager");
+                Espera(() => File.ReadAllText(Path.Combine(pasta, "log", "LGMGV6.LOG")).Trim() == "linha do log", "log Alnolor");
+                Assert.Single(Directory.GetFiles(Path.Combine(pasta, "log"), "LGMGV6_*.zip"));
+            }
+            finally
+            {
+                LojasController.Instancia.Encerra();
+            }
+            Assert.Equal("0", Consulta("cr_loja1", "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_EXPORTADA = 0 AND AMM_INFORMATIVA <> " + (int)InformativaEnum.FimCargaRemota));
+        }
+
+        [Fact]
+        public void LojaVerificaOGlobalEOsServicos()
+        {
+            Banco.Cria("cr_loja5");
+            string pasta = Banco.PastaDados("cargaremota-global", "5|Loja 5|" + Banco.StringConexao("cr_loja5"));
+            Banco.Executa("cr_loja5", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_SINCRONIZACAOGLOBALATIVA, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA) VALUES (1, 1, '127.0.0.1', 48011); " +
+                "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS) VALUES (1, 1, 0); INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO) VALUES (1)");
+            Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\srvGerenciadorWeb").Close();
+            TcpListener global = new TcpListener(IPAddress.Loopback, 48011);
+            global.Start();
+            LojasController.Instancia.Inicializa();
+            try
+            {
+                Espera(() => Consulta("cr_loja5", "SELECT CSI_DATAULTIMAVERIFICACAOWSGLOBAL FROM TBCONFIGURACAOSISTEMA") != "", "Global verificado");
+                Espera(() => Log(pasta).Contains("Serviço srvGerenciadorWeb parado."), "alerta do serviço parado");
+            }
+            finally
+            {
+                LojasController.Instancia.Encerra();
+                global.Stop();
+                Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Services\srvGerenciadorWeb", false);
+            }
+        }
+
+        [Fact]
+        public void CentralIntegraExportaRelatoriosEControlaAsLojas()
+        {
+            foreach (string banco in new[] { "cr_central", "cr_loja2", "cr_loja3" })
+                Banco.Cria(banco);
+            string[] lojas = { "-1|Central|" + Banco.StringConexao("cr_central"), "2|Loja 2|" + Banco.StringConexao("cr_loja2") + "|P", "3|Loja 3|" + Banco.StringConexao("cr_loja3") };
+            string pasta = Banco.PastaDados("cargaremota-central", lojas);
+            Directory.CreateDirectory(Path.Combine(pasta, "imp"));
+            File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "CR_PortaCargaRemotaTCP=48012\n");
+            Banco.Executa("cr_central", "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_ATIVACARGAREMOTATCP) VALUES (1, " + (int)TipoCriptografiaEnum.Arquivo + ", 1); UPDATE VERSAO_BANCO SET VERSAO = '1.6.100'");
+            string relatorios = "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_HORAEXPORTACAOACUMULADOS, CAP_RELATORIOSACUMULADOS, CAP_PASTAIMPORTACAOARQUIVOS, CAP_PASTAEXPORTACAOACUMULADOS, CAP_ENDIPCARGAREMOTA) VALUES (1, '00:00', '1', '" + pasta + "/imp', '" + pasta + "/rel";
+            Banco.Executa("cr_loja2", relatorios + "2', 'OUTRO-COMPUTADOR')");
+            Banco.Executa("cr_loja3", relatorios + "3', NULL); INSERT INTO TBTRANSACAOBALANCA (TRA_SEQUENCIAL, TRA_ITEM, TRA_VENDIDA) VALUES (1, 10, 1)");
+            File.WriteAllText(Path.Combine(pasta, "imp", "ITENS_DIA.TXT"), "50;Arroz;10.00\n");
+
+            srvCargaRemota servico = new srvCargaRemota();
+            Evento(servico, "OnStart");
+            try
+            {
+                Espera(() => Log(pasta).Contains("Versão do banco (1.6.100) diferente da versão da aplicação (1.6.222)"), "versão da central verificada");
+                Espera(() => Consulta("cr_loja2", "SELECT DESCRICAO FROM ITEM WHERE CODIGO = 50") == "Arroz", "itens da integração na loja principal");
+                Espera(() => Consulta("cr_central", "SELECT LOJA FROM TBPEDIDOSINCRONIZACAODETALHE") == "3", "pedido de espelhamento da principal para a loja 3");
+                Espera(() => File.Exists(Path.Combine(pasta, "rel3", "RELATORIO_1_" + DateTime.Now.ToString("yyyyMMdd") + ".CSV")), "relatório da loja 3, depois da loja 2 de outro computador");
+                Assert.Equal("10;1;1", File.ReadAllText(Path.Combine(pasta, "rel3", "RELATORIO_1_" + DateTime.Now.ToString("yyyyMMdd") + ".CSV")).Trim());
+                Assert.False(Directory.Exists(Path.Combine(pasta, "rel2")));
+                Espera(() => Convert.ToInt32(Banco.Executa("cr_central", "SELECT COUNT(*) FROM TBLOGCARGAREMOTA WHERE CLASSE IS NULL")) > 0, "aviso da pasta de importação repetida");
+                Espera(() => PedidoTcp(48012, "3") == "OK", "carga remota por TCP");
+                Assert.Equal("CARGA REMOTA TCP", Consulta("cr_loja3", "SELECT CFC_SOLICITANTE FROM TBCONFCOMUNICACAO"));
+                Assert.Equal("127.0.0.1", Consulta("cr_loja3", "SELECT LCR_ORIGEM FROM TBLOGCARGAREMOTATCP"));
+
+                Evento(servico, "OnPause");
+                Assert.Equal(Informativa(InformativaEnum.FimCargaRemota), Consulta("cr_loja3", "SELECT AMM_INFORMATIVA FROM TBAUTOMANAGERMESSAGE WHERE AMM_CODIGO = 2"));
+                Evento(servico, "OnContinue");
+                Espera(() => Consulta("cr_loja3", "SELECT AMM_INFORMATIVA FROM TBAUTOMANAGERMESSAGE WHERE AMM_CODIGO = 3") == Informativa(InformativaEnum.InicioCargaRemota), "loja reiniciada ao continuar");
+                lojas[2] += ";Connect Timeout=20";
+                File.WriteAllLines(Path.Combine(pasta, "Lojas.txt"), lojas);
+                Espera(() => Consulta("cr_loja3", "SELECT AMM_INFORMATIVA FROM TBAUTOMANAGERMESSAGE WHERE AMM_CODIGO = 5") == Informativa(InformativaEnum.InicioCargaRemota), "loja reiniciada com a nova conexão");
+                File.WriteAllText(Path.Combine(pasta, "Contingencia.txt"), "EmContingencia=1\n");
+                Espera(() => Consulta("cr_loja3", "SELECT AMM_INFORMATIVA FROM TBAUTOMANAGERMESSAGE WHERE AMM_CODIGO = 6") == Informativa(InformativaEnum.FimCargaRemota), "lojas paradas na contingência");
+            }
+            finally
+            {
+                Evento(servico, "OnStop");
+            }
+        }
+    }
+}
