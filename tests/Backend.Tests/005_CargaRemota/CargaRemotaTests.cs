@@ -165,6 +165,7 @@ namespace Backend.Tests.Part005
             string pasta = Banco.PastaDados("cargaremota-central", lojas);
             Directory.CreateDirectory(Path.Combine(pasta, "imp"));
             File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "CR_PortaCargaRemotaTCP=48012\n");
+            Alnolor.MGV6.Comuns.MgvIni.VerificaSePrecisaRecarregar();
             Banco.Executa("cr_central", "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_ATIVACARGAREMOTATCP) VALUES (1, " + (int)TipoCriptografiaEnum.Arquivo + ", 1); UPDATE VERSAO_BANCO SET VERSAO = '1.6.100'");
             string relatorios = "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_HORAEXPORTACAOACUMULADOS, CAP_RELATORIOSACUMULADOS, CAP_PASTAIMPORTACAOARQUIVOS, CAP_PASTAEXPORTACAOACUMULADOS, CAP_ENDIPCARGAREMOTA) VALUES (1, '00:00', '1', '" + pasta + "/imp', '" + pasta + "/rel";
             Banco.Executa("cr_loja2", relatorios + "2', 'OUTRO-COMPUTADOR')");
