@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
 using System.Linq;
@@ -132,6 +133,23 @@ namespace Alnolor.Componentes
         {
             using (RegistryKey chave = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + servico.ServiceName))
                 return (ServiceStartMode)Convert.ToInt32(chave == null ? null : chave.GetValue("Start", (int)ServiceStartMode.Disabled));
+        }
+
+        /// <summary>Compacta origem em zip quando tem ao menos tamanhoMinimoKB.</summary>
+        public static void CompactaArquivo(string origem, string zip, bool apagaOrigem, int tamanhoMinimoKB)
+        {
+            if (!File.Exists(origem) || new FileInfo(origem).Length < tamanhoMinimoKB * 1024L)
+                return;
+            using (ZipArchive arquivo = ZipFile.Open(zip, ZipArchiveMode.Create))
+                arquivo.CreateEntryFromFile(origem, Path.GetFileName(origem));
+            if (apagaOrigem)
+                File.Delete(origem);
+        }
+
+        /// <summary>Compara só hora e minuto.</summary>
+        public static int ComparaHora(DateTime a, DateTime b)
+        {
+            return new TimeSpan(a.Hour, a.Minute, 0).CompareTo(new TimeSpan(b.Hour, b.Minute, 0));
         }
     }
 }

@@ -31,6 +31,14 @@ namespace Alnolor.Componentes.Logger
         INFORMACOES,
         Informacao,
         ProcessoWindows,
-        SISTEMA
+        SISTEMA,
+        Critical,
+        EXCEPTION,
+        Fatal,
+        Informational,
+        LogArquivoDebug,
+        LogErroAplicacaoBancoDados,
+        LogIntegracaoProdutos,
+        SincronizacaoControleSync
     }
 }

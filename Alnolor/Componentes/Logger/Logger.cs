@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using Alnolor.Componentes;
+using Alnolor.Componentes.Eventos;
 
 namespace Alnolor.Componentes.Logger
 {
@@ -28,8 +29,16 @@ namespace Alnolor.Componentes.Logger
 
         public static string StringConexao { get; set; }
 
+        /// <summary>Chamado antes de gravar: Arg1 = mensagem; Arg5 = false descarta a mensagem.</summary>
+        public static event EventHandler<EventoPadrao> onFiltro;
+
         public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria)
         {
+            EventoPadrao evento = new EventoPadrao { Arg1 = mensagem, Arg5 = true };
+            if (onFiltro != null)
+                onFiltro(null, evento);
+            if (Equals(evento.Arg5, false))
+                return;
             lock (trava)
             {
                 try

@@ -89,5 +89,9 @@ namespace Alnolor.MGV6.Comuns
         public static int Controle_TimeOutVerificacaoEstadoEmMs => Inteiro("Controle_TimeOutVerificacaoEstadoEmMs", 30000);
         public static int Controle_TimeOutCargaCompletaEmMs => Inteiro("Controle_TimeOutCargaCompletaEmMs", 600000);
         public static int Controle_TimeOutCargaAlteradosEmMs => Inteiro("Controle_TimeOutCargaAlteradosEmMs", 120000);
+
+        public static int CR_SleepInicial => Inteiro("CR_SleepInicial", 1000);
+        public static int CR_SleepFinal => Inteiro("CR_SleepFinal", 10000);
+        public static int CR_PortaCargaRemotaTCP => Inteiro("CR_PortaCargaRemotaTCP", 9301);
     }
 }

@@ -5,6 +5,7 @@ namespace Alnolor.MGV6.Comuns.Enums
         MGV6,
         GlobalSQL,
         GERENCIADORWEB = 6,
-        MGVControle
+        MGVControle,
+        CargaRemota
     }
 }

@@ -11,6 +11,16 @@ namespace Alnolor.MGV6.Comuns.Enums
         SolicitacaoAutomaticaDireta_Inativo,
         VerificaValidade,
         IoT = 60,
-        IntegracaoCheckoutExpert = 61
+        IntegracaoCheckoutExpert = 61,
+        CargaRemota,
+        ContingenciaDeRede,
+        EspelhoLojaPrincipal,
+        IntegracaoValidadeProduto,
+        LoggerAlnolor,
+        LoggerAutoManager,
+        PrecoFuturo,
+        RastreabilidadeProdutoVencido,
+        ServicoWindows,
+        SincronizacoesGlobais
     }
 }

@@ -2,6 +2,8 @@ namespace Alnolor.MGV6.Comuns.Enums
 {
     public enum TipoCriptografiaEnum
     {
-        Chave_Aes_Nat = 3
+        Chave_Aes_Nat = 3,
+        Arquivo,
+        Encrypt5
     }
 }

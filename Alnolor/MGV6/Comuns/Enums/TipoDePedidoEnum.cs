@@ -2,6 +2,9 @@ namespace Alnolor.MGV6.Comuns.Enums
 {
     public enum TipoDePedidoEnum
     {
-        Automatico
+        Automatico,
+        Imediato,
+        ImportacaoAutomaticaAoRestaurarATransferencia,
+        TCP
     }
 }

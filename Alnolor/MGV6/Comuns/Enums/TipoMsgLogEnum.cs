@@ -4,6 +4,7 @@ namespace Alnolor.MGV6.Comuns.Enums
     {
         AutoManager,
         LogPdv,
-        LogTefTransacaoPdv
+        LogTefTransacaoPdv,
+        LogAlnolor
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using Alnolor.MGV6.Comuns.Enums;
 
@@ -32,5 +33,30 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string ArquivoSomParaAvisoVencimento { get; set; }
 
         public bool EmiteAvisoVencimentoMonitor { get; set; }
+        public string PastaImportacaoArquivos { get; set; }
+
+        public string PastaImportacaoImagens { get; set; }
+
+        public string PastaIntegracaoValidade { get; set; }
+
+        public string PastaLogAlnolor { get; set; }
+
+        public string ArquivoAutoManager { get; set; }
+
+        public string NomeArqLockAutomanager { get; set; }
+
+        public bool UsaArquivoLockAutomanager { get; set; }
+
+        public string EndIpCargaRemota { get; set; }
+
+        public bool CargaRemotaArqSinalizacao { get; set; }
+
+        public List<HorarioCargaRemotaTO> ListaHorariosCargaRemota { get; set; }
+
+        public bool ExportarValidades { get; set; }
+
+        public int TempoEntreExportacoesValidades { get; set; }
+
+        public OpcoesAgendamentoExportacaoAcumuladosTO OpcoesAgendamentoExportacaoAcumulados { get; set; }
     }
 }

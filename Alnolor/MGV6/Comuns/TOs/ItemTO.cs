@@ -9,5 +9,10 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string Descricao { get; set; }
 
         public decimal PrecoPromocional { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 }

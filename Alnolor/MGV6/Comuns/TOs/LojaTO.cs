@@ -35,5 +35,6 @@ namespace Alnolor.MGV6.Comuns.TOs
         }
 
         public object Tag { get; set; }
+        public bool? EstaMarcadaComoPrincipal { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.IO;
 
 namespace Alnolor.MGV6.Comuns.Utils
 {
@@ -20,6 +21,11 @@ namespace Alnolor.MGV6.Comuns.Utils
             {
                 return false;
             }
+        }
+
+        public static bool ValidaPasta(string pasta)
+        {
+            return Directory.Exists(pasta);
         }
     }
 }

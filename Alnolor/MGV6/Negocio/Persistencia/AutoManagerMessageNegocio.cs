@@ -6,12 +6,11 @@ using Alnolor.MGV6.Comuns.Enums;
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
     /// <summary>Mensagens para o AutoManager (tabela TBAUTOMANAGERMESSAGE).</summary>
-    public class AutoManagerMessageNegocio : AbstractNegocio
+    public class AutoManagerMessageNegocio : MensagemLogNegocio
     {
         public AutoManagerMessageNegocio(int codigoLoja)
             : base(codigoLoja)
         {
-            Tabela = "TBAUTOMANAGERMESSAGE";
         }
 
         /// <summary>
@@ -31,19 +30,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public void ApagaMensagensVelhas(TipoMsgLogEnum tipo)
         {
             ApagaAnteriores("AMM_DATA", 30, "AMM_TIPOMSG = " + (int)tipo);
-        }
-
-        public override void LimpaCampos()
-        {
-        }
-
-        public override void AtualizaDados(DataSet dados)
-        {
-        }
-
-        protected override SqlParameter[] ObtemParametros()
-        {
-            return new SqlParameter[0];
         }
 
         public void RegistraAberturaTerminal(int codigoBalanca)

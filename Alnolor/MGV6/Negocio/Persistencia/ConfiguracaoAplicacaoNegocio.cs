@@ -2,17 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
+using System.Text;
 using Alnolor.MGV6.Comuns.TOs;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
-    /// <summary>Configuração do aplicativo na loja (tabela TBCONFIGURACAOAPLICACAO).</summary>
+    /// <summary>
+    /// Configuração do aplicativo na loja (tabela TBCONFIGURACAOAPLICACAO, uma linha de CAP_CODIGO 1): pastas de
+    /// importação e integração, carga remota, AutoManager, log Alnolor e exportação dos relatórios acumulados.
+    /// </summary>
     public class ConfiguracaoAplicacaoNegocio : AbstractNegocio
     {
         public ConfiguracaoAplicacaoNegocio(int codigoLoja)
             : base(codigoLoja)
         {
             Tabela = "TBCONFIGURACAOAPLICACAO";
+            ChavePrimaria = "CAP_CODIGO";
         }
 
         public ConfiguracaoAplicacaoTO FConfiguracaoAplicacaoTO { get; set; }
@@ -49,25 +55,83 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void LimpaCampos()
         {
-            FConfiguracaoAplicacaoTO = new ConfiguracaoAplicacaoTO { PastaComunicacaoComMitManager = string.Empty, ArquivoSomParaAvisoVencimento = string.Empty };
+            FConfiguracaoAplicacaoTO = new ConfiguracaoAplicacaoTO { PastaComunicacaoComMitManager = string.Empty };
         }
 
         public override void AtualizaDados(DataSet dados)
         {
             if (dados.Tables[0].Rows.Count == 0)
                 return;
-            DataRow linha = dados.Tables[0].Rows[0];
-            FConfiguracaoAplicacaoTO.TempoVerificaCargaAutomatica = Convert.ToInt32(linha["CAP_TEMPOVERIFICACARGAAUTOMATICA"]);
-            FConfiguracaoAplicacaoTO.PastaComunicacaoComMitManager = Convert.ToString(linha["CAP_PASTACOMUNICACAOMITMANAGER"]);
-            FConfiguracaoAplicacaoTO.IntevaloEmMinutosParaAplicarValidade = Convert.ToInt32(linha["CAP_INTERVALO_VALIDADE"]);
-            FConfiguracaoAplicacaoTO.EmiteAvisoSonoroVencimento = Convert.ToInt32(linha["CAP_AVISO_SONORO_VENCIMENTO"]) == 1;
-            FConfiguracaoAplicacaoTO.ArquivoSomParaAvisoVencimento = linha["CAP_ARQUIVO_SOM_VENCIMENTO"].ToString();
-            FConfiguracaoAplicacaoTO.EmiteAvisoVencimentoMonitor = Convert.ToInt32(linha["CAP_AVISO_VENCIMENTO_MONITOR"]) == 1;
+            FConfiguracaoAplicacaoTO = ObtemTO(dados.Tables[0].Rows[0]);
         }
 
+        /// <summary>Só o endereço da carga remota é gravado pelo serviço.</summary>
         protected override SqlParameter[] ObtemParametros()
         {
-            return new SqlParameter[0];
+            return new[] { new SqlParameter("@CAP_CODIGO", 1), Parametro("@CAP_ENDIPCARGAREMOTA", FConfiguracaoAplicacaoTO.EndIpCargaRemota) };
+        }
+
+        public List<AbstractTO> SelecionaTOs()
+        {
+            return Consulta("SELECT * FROM TBCONFIGURACAOAPLICACAO").Tables[0].Rows.Cast<DataRow>().Select(l => (AbstractTO)ObtemTO(l)).ToList();
+        }
+
+        /// <summary>Configuração atual, ou padrao quando a loja não tem a linha.</summary>
+        public ConfiguracaoAplicacaoTO CarregaDadosAutoManager(ConfiguracaoAplicacaoTO padrao)
+        {
+            return Localiza("CAP_CODIGO", 1) ? FConfiguracaoAplicacaoTO : padrao;
+        }
+
+        public ConfiguracaoAplicacaoTO CarregaDadosLogAlnolor(ConfiguracaoAplicacaoTO padrao)
+        {
+            return CarregaDadosAutoManager(padrao);
+        }
+
+        public bool SalvaDadosAgendamentoExportacaoAcumulados()
+        {
+            return Executa("UPDATE TBCONFIGURACAOAPLICACAO SET CAP_DATAULTIMAEXPORTACAOACUMULADOS = @DATA WHERE CAP_CODIGO = 1",
+                new SqlParameter("@DATA", FConfiguracaoAplicacaoTO.OpcoesAgendamentoExportacaoAcumulados.DataUltimaExportacao)) > 0;
+        }
+
+        private static ConfiguracaoAplicacaoTO ObtemTO(DataRow linha)
+        {
+            ConfiguracaoAplicacaoTO to = new ConfiguracaoAplicacaoTO
+            {
+                Codigo = Texto(linha, "CAP_CODIGO"),
+                TempoVerificaCargaAutomatica = Inteiro(linha, "CAP_TEMPOVERIFICACARGAAUTOMATICA"),
+                PastaComunicacaoComMitManager = Texto(linha, "CAP_PASTACOMUNICACAOMITMANAGER") ?? string.Empty,
+                PastaImportacaoArquivos = Texto(linha, "CAP_PASTAIMPORTACAOARQUIVOS"),
+                PastaImportacaoImagens = Texto(linha, "CAP_PASTAIMPORTACAOIMAGENS"),
+                PastaIntegracaoValidade = Texto(linha, "CAP_PASTAINTEGRACAOVALIDADE"),
+                PastaLogAlnolor = Texto(linha, "CAP_PASTALOGALNOLOR"),
+                ArquivoAutoManager = Texto(linha, "CAP_ARQUIVOAUTOMANAGER"),
+                NomeArqLockAutomanager = Texto(linha, "CAP_NOMEARQLOCKAUTOMANAGER"),
+                UsaArquivoLockAutomanager = Flag(linha, "CAP_USAARQUIVOLOCKAUTOMANAGER"),
+                EndIpCargaRemota = Texto(linha, "CAP_ENDIPCARGAREMOTA"),
+                CargaRemotaArqSinalizacao = Flag(linha, "CAP_CARGAREMOTAARQSINALIZACAO"),
+                ListaHorariosCargaRemota = new List<HorarioCargaRemotaTO>(),
+                ExportarValidades = Flag(linha, "CAP_EXPORTARVALIDADES"),
+                TempoEntreExportacoesValidades = Inteiro(linha, "CAP_TEMPOENTREEXPORTACOESVALIDADES"),
+                EncodingAlnolor = Encoding.GetEncoding(Texto(linha, "CAP_ENCODINGALNOLOR") ?? "iso-8859-1"),
+                IntevaloEmMinutosParaAplicarValidade = Inteiro(linha, "CAP_INTERVALO_VALIDADE"),
+                EmiteAvisoSonoroVencimento = Flag(linha, "CAP_AVISO_SONORO_VENCIMENTO"),
+                ArquivoSomParaAvisoVencimento = Texto(linha, "CAP_ARQUIVO_SOM_VENCIMENTO") ?? string.Empty,
+                EmiteAvisoVencimentoMonitor = Flag(linha, "CAP_AVISO_VENCIMENTO_MONITOR"),
+                OpcoesAgendamentoExportacaoAcumulados = new OpcoesAgendamentoExportacaoAcumuladosTO
+                {
+                    HoraParaExportar = Texto(linha, "CAP_HORAEXPORTACAOACUMULADOS"),
+                    DataUltimaExportacao = linha["CAP_DATAULTIMAEXPORTACAOACUMULADOS"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(linha["CAP_DATAULTIMAEXPORTACAOACUMULADOS"]),
+                    ListaRelatorios = (Texto(linha, "CAP_RELATORIOSACUMULADOS") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList(),
+                    PastaExportacao = Texto(linha, "CAP_PASTAEXPORTACAOACUMULADOS")
+                }
+            };
+            // Janelas "HH:mm-HH:mm" separadas por ';'.
+            foreach (string janela in (Texto(linha, "CAP_HORARIOSCARGAREMOTA") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] horas = janela.Split('-');
+                to.ListaHorariosCargaRemota.Add(new HorarioCargaRemotaTO { HoraInicio = Convert.ToDateTime(horas[0]), HoraTermino = Convert.ToDateTime(horas[1]) });
+            }
+            return to;
         }
     }
 }

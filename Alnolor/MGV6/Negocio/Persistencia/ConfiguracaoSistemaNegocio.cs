@@ -16,7 +16,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public bool SincronizacaoGlobalHabilitada { get; set; }
         public string EnderecoWSGlobal { get; set; }
         public int PortaContingencia { get; set; }
-        public int TipoProtocoloContingencia { get; set; }
+        public EnumProtocolo TipoProtocoloContingencia { get; set; }
         public string PalavraChaveContingencia { get; set; }
         public string IPControle { get; set; }
 
@@ -80,6 +80,12 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             TipoProtocoloContingencia = 0;
             PalavraChaveContingencia = string.Empty;
             IPControle = string.Empty;
+            IPCargaRemota = string.Empty;
+            PortaWS = 9300;
+            TimeOutWS = 1;
+            PalavraChaveWS = string.Empty;
+            TipoProtocoloWS = EnumProtocolo.Tcp;
+            DataUltimaVerificaoWSGlobal = DateTime.MinValue;
         }
 
         public override void AtualizaDados(DataSet dados)
@@ -92,9 +98,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             SincronizacaoGlobalHabilitada = Convert.ToInt32(r["CSI_SINCRONIZACAOGLOBALATIVA"]) != 0;
             EnderecoWSGlobal = Convert.ToString(r["CSI_ENDERECOWSGLOBAL"]);
             PortaContingencia = Convert.ToInt32(r["CSI_PORTACONTINGENCIA"]);
-            TipoProtocoloContingencia = Convert.ToInt32(r["CSI_TIPOPROTOCOLOCONTINGENCIA"]);
+            TipoProtocoloContingencia = (EnumProtocolo)Convert.ToInt32(r["CSI_TIPOPROTOCOLOCONTINGENCIA"]);
             PalavraChaveContingencia = Convert.ToString(r["CSI_PALAVRACHAVECONTINGENCIA"]);
             IPControle = Convert.ToString(r["CSI_IPCONTROLE"]).Trim();
+            IPCargaRemota = Texto(r, "CSI_IPCARGAREMOTA") ?? "";
+            PortaWS = Inteiro(r, "CSI_PORTAWS");
+            TimeOutWS = Inteiro(r, "CSI_TIMEOUTWS");
+            PalavraChaveWS = Texto(r, "CSI_PALAVRACHAVEWS");
+            TipoProtocoloWS = (EnumProtocolo)Inteiro(r, "CSI_TIPOPROTOCOLOWS");
+            DataUltimaVerificaoWSGlobal = r["CSI_DATAULTIMAVERIFICACAOWSGLOBAL"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(r["CSI_DATAULTIMAVERIFICACAOWSGLOBAL"]);
         }
 
         protected override SqlParameter[] ObtemParametros()
@@ -109,9 +121,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 new SqlParameter("@CSI_SINCRONIZACAOGLOBALATIVA", SincronizacaoGlobalHabilitada ? 1 : 0),
                 new SqlParameter("@CSI_ENDERECOWSGLOBAL", EnderecoWSGlobal ?? string.Empty),
                 new SqlParameter("@CSI_PORTACONTINGENCIA", PortaContingencia),
-                new SqlParameter("@CSI_TIPOPROTOCOLOCONTINGENCIA", TipoProtocoloContingencia),
+                new SqlParameter("@CSI_TIPOPROTOCOLOCONTINGENCIA", (int)TipoProtocoloContingencia),
                 new SqlParameter("@CSI_PALAVRACHAVECONTINGENCIA", PalavraChaveContingencia ?? string.Empty),
-                new SqlParameter("@CSI_IPCONTROLE", IPControle ?? string.Empty)
+                new SqlParameter("@CSI_IPCONTROLE", IPControle ?? string.Empty),
+                Parametro("@CSI_IPCARGAREMOTA", IPCargaRemota),
+                new SqlParameter("@CSI_PORTAWS", PortaWS),
+                new SqlParameter("@CSI_TIMEOUTWS", TimeOutWS),
+                Parametro("@CSI_PALAVRACHAVEWS", PalavraChaveWS),
+                new SqlParameter("@CSI_TIPOPROTOCOLOWS", (int)TipoProtocoloWS),
+                Parametro("@CSI_DATAULTIMAVERIFICACAOWSGLOBAL", DataUltimaVerificaoWSGlobal == DateTime.MinValue ? (object)null : DataUltimaVerificaoWSGlobal)
             };
         }
 
@@ -140,5 +158,18 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public bool AtualizaPortaTCPServer { get; set; }
 
         public int? PortaTCPServerBalanca { get; set; }
+
+        public string IPCargaRemota { get; set; }
+
+        public int PortaWS { get; set; }
+
+        /// <summary>Minutos.</summary>
+        public int TimeOutWS { get; set; }
+
+        public string PalavraChaveWS { get; set; }
+
+        public EnumProtocolo TipoProtocoloWS { get; set; }
+
+        public DateTime DataUltimaVerificaoWSGlobal { get; set; }
     }
 }

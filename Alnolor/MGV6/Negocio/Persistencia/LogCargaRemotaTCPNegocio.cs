@@ -33,5 +33,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             return new SqlParameter[0];
         }
+
+        public void Registra(string origem, string mensagem)
+        {
+            Executa("INSERT INTO TBLOGCARGAREMOTATCP (LCR_DATA, LCR_ORIGEM, LCR_MENSAGEM) VALUES (CURRENT_TIMESTAMP, @ORIGEM, @MENSAGEM)", new SqlParameter("@ORIGEM", origem), new SqlParameter("@MENSAGEM", mensagem));
+        }
     }
 }

@@ -109,5 +109,27 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             throw new NotImplementedException();
         }
+
+        public void MarcaVendida(long codigoDaTransacao, DateTime dataVenda)
+        {
+            Executa("UPDATE TBTRANSACAOBALANCA SET TRA_VENDIDA = 1, TRA_DATAVENDA = @DATA WHERE TRA_SEQUENCIAL = @CODIGO", new SqlParameter("@DATA", dataVenda), new SqlParameter("@CODIGO", codigoDaTransacao));
+        }
+
+        /// <summary>Vendidas cuja validade ainda não foi exportada: CODIGO_DA_TRANSACAO, ITEM, DATA_VALIDADE.</summary>
+        public DataTable SelecionaVendidasNaoExportadas()
+        {
+            return Consulta("SELECT TRA_SEQUENCIAL AS CODIGO_DA_TRANSACAO, TRA_ITEM AS ITEM, TRA_VALIDADE AS DATA_VALIDADE FROM TBTRANSACAOBALANCA WHERE TRA_VENDIDA = 1 AND TRA_VALIDADEEXPORTADA = 0 ORDER BY TRA_SEQUENCIAL").Tables[0];
+        }
+
+        public void MarcaValidadeExportada(long codigoDaTransacao)
+        {
+            Executa("UPDATE TBTRANSACAOBALANCA SET TRA_VALIDADEEXPORTADA = 1 WHERE TRA_SEQUENCIAL = @CODIGO", new SqlParameter("@CODIGO", codigoDaTransacao));
+        }
+
+        /// <summary>Acumulados por item: ITEM, QUANTIDADE (transações), VENDIDAS.</summary>
+        public DataTable SelecionaTotaisPorItem()
+        {
+            return Consulta("SELECT TRA_ITEM AS ITEM, COUNT(*) AS QUANTIDADE, SUM(TRA_VENDIDA) AS VENDIDAS FROM TBTRANSACAOBALANCA GROUP BY TRA_ITEM ORDER BY TRA_ITEM").Tables[0];
+        }
     }
 }

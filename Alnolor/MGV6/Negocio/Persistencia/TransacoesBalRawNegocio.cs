@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 
@@ -32,6 +33,18 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         protected override SqlParameter[] ObtemParametros()
         {
             return new SqlParameter[0];
+        }
+
+        public List<TransacaoBalancaRawTO> SelecionaTransacaosPendentesDeEnvio()
+        {
+            return Consulta("SELECT TBR_CODIGO, TBR_DADOORIGINAL FROM TBTRANSACAOBALRAW WHERE TBR_ENVIADA = 0 ORDER BY TBR_CODIGO").Tables[0].Rows.Cast<DataRow>()
+                .Select(l => new TransacaoBalancaRawTO { Codigo = Texto(l, "TBR_CODIGO"), DadoOriginal = Convert.ToString(l["TBR_DADOORIGINAL"]) }).ToList();
+        }
+
+        public void MarcaTransacoesComoEnviadas(List<TransacaoBalancaRawTO> transacoes)
+        {
+            foreach (TransacaoBalancaRawTO transacao in transacoes)
+                Executa("UPDATE TBTRANSACAOBALRAW SET TBR_ENVIADA = 1 WHERE TBR_CODIGO = @CODIGO", new SqlParameter("@CODIGO", int.Parse(transacao.Codigo)));
         }
     }
 }
