@@ -524,7 +524,7 @@ namespace Controle.Controller
                         // Transactions are flagged only after the e-mail call returns. If sending
                         // throws, they stay unflagged and are picked up again on the next run.
                         transNeg.MarcaFlagEmailEnviadoNasTransacoes();
-                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002043) + " " + Environment.NewLine +
+                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002045) + " " + Environment.NewLine +
                             TraducaoAlnolor.ObtemInstancia().TraduzTag(2002044) + " " + Convert.ToString(listaTransacoesVencidas.Count) + Environment.NewLine +
                             TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024) + " " + CodigoLojaInt.ToString(),
                             CategoriaLogAplicacao.INFORMACOES, false, true);
@@ -552,7 +552,7 @@ namespace Controle.Controller
                         FazEnvioEmail(cfgAppTO.CodigoEmailAvisoProdVencido.Value, assunto, mensagem);
 
 
-                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002045)+ " " + Environment.NewLine +
+                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002043)+ " " + Environment.NewLine +
                             TraducaoAlnolor.ObtemInstancia().TraduzTag(2002044) + " " + Convert.ToString(listaTransacoesParaVencer.Count) + Environment.NewLine +
                             TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024) + " " + CodigoLojaInt.ToString(),
                             CategoriaLogAplicacao.INFORMACOES, false, true);

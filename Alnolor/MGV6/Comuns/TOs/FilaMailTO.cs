@@ -27,5 +27,7 @@ namespace Alnolor.MGV6.Comuns.TOs
         public string Subject { get; set; }
 
         public string Body { get; set; }
+
+        public int Codigo { get; set; }
     }
 }

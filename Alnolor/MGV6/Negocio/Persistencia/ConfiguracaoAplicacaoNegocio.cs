@@ -23,9 +23,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             AtualizaDados(Consulta("SELECT * FROM TBCONFIGURACAOAPLICACAO"));
         }
 
+        /// <summary>
+        /// Os dados do aviso de validade; sem registro, tudo desligado.
+        /// </summary>
         public ConfiguracaoAplicacaoTO CarregaDadosValidade(SqlTransaction transacao)
         {
-            throw new NotImplementedException();
+            CarregaConfiguracaoAtual();
+            return FConfiguracaoAplicacaoTO;
         }
 
         public ConfiguracaoAplicacaoTO CarregaDadosEncoding(SqlTransaction transacao)
@@ -55,6 +59,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             DataRow linha = dados.Tables[0].Rows[0];
             FConfiguracaoAplicacaoTO.TempoVerificaCargaAutomatica = Convert.ToInt32(linha["CAP_TEMPOVERIFICACARGAAUTOMATICA"]);
             FConfiguracaoAplicacaoTO.PastaComunicacaoComMitManager = Convert.ToString(linha["CAP_PASTACOMUNICACAOMITMANAGER"]);
+            FConfiguracaoAplicacaoTO.IntevaloEmMinutosParaAplicarValidade = Convert.ToInt32(linha["CAP_INTERVALO_VALIDADE"]);
+            FConfiguracaoAplicacaoTO.AvisaVencimentoPorEmail = Convert.ToInt32(linha["CAP_AVISA_VENCIMENTO_EMAIL"]) == 1;
+            FConfiguracaoAplicacaoTO.CodigoEmailAvisoProdVencido = linha["CAP_EMAIL_AVISO_VENCIDO"] as int?;
+            FConfiguracaoAplicacaoTO.EnviaEmailProdVencidoParSupervisor = Convert.ToInt32(linha["CAP_ENVIA_EMAIL_VENCIDO_SUPERVISOR"]) == 1;
+            FConfiguracaoAplicacaoTO.CodigoEmailAvisoProdVencidoSupervisor = linha["CAP_EMAIL_VENCIDO_SUPERVISOR"] as int?;
         }
 
         protected override SqlParameter[] ObtemParametros()

@@ -7,6 +7,7 @@ using Alnolor.MGV6.Comuns.TOs;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
+    /// <summary>Contas de e-mail da loja (TBCONTAEMAIL): servidor SMTP, remetente e destinatários.</summary>
     public class ContaEmailNegocio : AbstractNegocio
     {
         public ContaEmailNegocio()
@@ -16,6 +17,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public ContaEmailNegocio(int codigoLoja)
             : base(codigoLoja)
         {
+            Tabela = "TBCONTAEMAIL";
+            ChavePrimaria = "CEM_CODIGO";
         }
 
         public string ServidorEmail { get; set; }
@@ -46,6 +49,18 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void AtualizaDados(DataSet dados)
         {
+            DataRow linha = dados.Tables[0].Rows[0];
+            ServidorEmail = Convert.ToString(linha["CEM_SERVIDOR"]);
+            PortaSMTP = Convert.ToInt32(linha["CEM_PORTA"]);
+            ContaUsuario = Convert.ToString(linha["CEM_USUARIO"]);
+            SenhaUsuario = Convert.ToString(linha["CEM_SENHA"]);
+            Dominio = Convert.ToString(linha["CEM_DOMINIO"]);
+            Autenticacao = Convert.ToInt32(linha["CEM_AUTENTICACAO"]) == 1;
+            SSL = Convert.ToInt32(linha["CEM_SSL"]) == 1;
+            CredenciaisUsuario = Convert.ToInt32(linha["CEM_CREDENCIAIS"]) == 1;
+            EmailRemetente = Convert.ToString(linha["CEM_REMETENTE"]);
+            EmailDestinatario = Convert.ToString(linha["CEM_DESTINATARIO"]);
+            NotificaEntrega = Convert.ToInt32(linha["CEM_NOTIFICAENTREGA"]) == 1;
         }
 
         protected override SqlParameter[] ObtemParametros()

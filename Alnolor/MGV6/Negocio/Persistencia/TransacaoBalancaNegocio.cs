@@ -83,24 +83,40 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             throw new NotImplementedException();
         }
 
+        /// <summary>Transações ainda não vencidas cujo produto vence até amanhã.</summary>
         public List<TransacaoBalancaTO> RetornaTransacoesQueEstaoParaVencer()
         {
-            throw new NotImplementedException();
+            return SelecionaValidade("TRA_VENCIDA = 0 AND TRA_VALIDADE <= @LIMITE", "A vencer", new SqlParameter("@LIMITE", DateTime.Now.AddDays(1)));
         }
 
         public void MarcaTransacoesComoVencidas()
         {
-            throw new NotImplementedException();
+            Executa("UPDATE TBTRANSACAOBALANCA SET TRA_VENCIDA = 1 WHERE TRA_VENCIDA = 0 AND TRA_VALIDADE < @AGORA", new SqlParameter("@AGORA", DateTime.Now));
         }
 
         public List<TransacaoBalancaTO> RetornaTransacoesVencidasSemEnvioEmail()
         {
-            throw new NotImplementedException();
+            return SelecionaValidade("TRA_VENCIDA = 1 AND TRA_EMAIL_ENVIADO = 0", "Vencida");
         }
 
         public void MarcaFlagEmailEnviadoNasTransacoes()
         {
-            throw new NotImplementedException();
+            Executa("UPDATE TBTRANSACAOBALANCA SET TRA_EMAIL_ENVIADO = 1 WHERE TRA_VENCIDA = 1 AND TRA_EMAIL_ENVIADO = 0");
+        }
+
+        private List<TransacaoBalancaTO> SelecionaValidade(string condicao, string situacao, params SqlParameter[] parametros)
+        {
+            return Consulta("SELECT * FROM TBTRANSACAOBALANCA WHERE TRA_VALIDADE IS NOT NULL AND " + condicao + " ORDER BY TRA_VALIDADE", parametros).Tables[0].Rows.Cast<DataRow>().Select(r => new TransacaoBalancaTO
+            {
+                Codigo = Convert.ToInt32(r["TRA_CODIGO"]),
+                Balanca = Convert.ToInt32(r["TRA_BALANCA"]),
+                Item = Convert.ToInt32(r["TRA_ITEM"]),
+                Descritivo = Convert.ToString(r["TRA_DESCRITIVO"]),
+                SequenciaBalanca = Convert.ToInt32(r["TRA_SEQUENCIAL"]),
+                DataValidade = Convert.ToDateTime(r["TRA_VALIDADE"]),
+                DescricaoDeptoItem = string.Empty,
+                SituacaoTransacaoTraduzida = situacao
+            }).ToList();
         }
     }
 }
