@@ -117,6 +117,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 EmiteAvisoSonoroVencimento = Flag(linha, "CAP_AVISO_SONORO_VENCIMENTO"),
                 ArquivoSomParaAvisoVencimento = Texto(linha, "CAP_ARQUIVO_SOM_VENCIMENTO") ?? string.Empty,
                 EmiteAvisoVencimentoMonitor = Flag(linha, "CAP_AVISO_VENCIMENTO_MONITOR"),
+                AvisaVencimentoPorEmail = Flag(linha, "CAP_AVISA_VENCIMENTO_EMAIL"),
+                CodigoEmailAvisoProdVencido = linha["CAP_EMAIL_AVISO_VENCIDO"] as int?,
+                EnviaEmailProdVencidoParSupervisor = Flag(linha, "CAP_ENVIA_EMAIL_VENCIDO_SUPERVISOR"),
+                CodigoEmailAvisoProdVencidoSupervisor = linha["CAP_EMAIL_VENCIDO_SUPERVISOR"] as int?,
                 OpcoesAgendamentoExportacaoAcumulados = new OpcoesAgendamentoExportacaoAcumuladosTO
                 {
                     HoraParaExportar = Texto(linha, "CAP_HORAEXPORTACAOACUMULADOS"),

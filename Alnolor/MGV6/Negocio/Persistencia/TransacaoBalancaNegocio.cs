@@ -83,31 +83,25 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             throw new NotImplementedException();
         }
 
-        /// <summary>
-        /// Transações ainda não marcadas como vencidas cujo produto vence até amanhã.
-        /// </summary>
+        /// <summary>Transações ainda não vencidas cujo produto vence até amanhã.</summary>
         public List<TransacaoBalancaTO> RetornaTransacoesQueEstaoParaVencer()
         {
-            List<TransacaoBalancaTO> transacoes = new List<TransacaoBalancaTO>();
-            DataSet dados = Consulta("SELECT TRA_VALIDADE FROM TBTRANSACAOBALANCA WHERE TRA_VENCIDA = 0 AND TRA_VALIDADE <= @LIMITE", new SqlParameter("@LIMITE", DateTime.Now.AddDays(1)));
-            foreach (DataRow linha in dados.Tables[0].Rows)
-                transacoes.Add(new TransacaoBalancaTO { DataValidade = linha["TRA_VALIDADE"] as DateTime? });
-            return transacoes;
+            return SelecionaValidade("TRA_VENCIDA = 0 AND TRA_VALIDADE <= @LIMITE", "A vencer", new SqlParameter("@LIMITE", DateTime.Now.AddDays(1)));
         }
 
         public void MarcaTransacoesComoVencidas()
         {
-            throw new NotImplementedException();
+            Executa("UPDATE TBTRANSACAOBALANCA SET TRA_VENCIDA = 1 WHERE TRA_VENCIDA = 0 AND TRA_VALIDADE < @AGORA", new SqlParameter("@AGORA", DateTime.Now));
         }
 
         public List<TransacaoBalancaTO> RetornaTransacoesVencidasSemEnvioEmail()
         {
-            throw new NotImplementedException();
+            return SelecionaValidade("TRA_VENCIDA = 1 AND TRA_EMAIL_ENVIADO = 0", "Vencida");
         }
 
         public void MarcaFlagEmailEnviadoNasTransacoes()
         {
-            throw new NotImplementedException();
+            Executa("UPDATE TBTRANSACAOBALANCA SET TRA_EMAIL_ENVIADO = 1 WHERE TRA_VENCIDA = 1 AND TRA_EMAIL_ENVIADO = 0");
         }
 
         public void MarcaVendida(long codigoDaTransacao, DateTime dataVenda)
@@ -130,6 +124,21 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public DataTable SelecionaTotaisPorItem()
         {
             return Consulta("SELECT TRA_ITEM AS ITEM, COUNT(*) AS QUANTIDADE, SUM(TRA_VENDIDA) AS VENDIDAS FROM TBTRANSACAOBALANCA GROUP BY TRA_ITEM ORDER BY TRA_ITEM").Tables[0];
+        }
+
+        private List<TransacaoBalancaTO> SelecionaValidade(string condicao, string situacao, params SqlParameter[] parametros)
+        {
+            return Consulta("SELECT * FROM TBTRANSACAOBALANCA WHERE TRA_VALIDADE IS NOT NULL AND " + condicao + " ORDER BY TRA_VALIDADE", parametros).Tables[0].Rows.Cast<DataRow>().Select(r => new TransacaoBalancaTO
+            {
+                Codigo = Convert.ToInt32(r["TRA_CODIGO"]),
+                Balanca = Convert.ToInt32(r["TRA_BALANCA"]),
+                Item = Convert.ToInt32(r["TRA_ITEM"]),
+                Descritivo = Convert.ToString(r["TRA_DESCRITIVO"]),
+                SequenciaBalanca = Convert.ToInt32(r["TRA_SEQUENCIAL"]),
+                DataValidade = Convert.ToDateTime(r["TRA_VALIDADE"]),
+                DescricaoDeptoItem = string.Empty,
+                SituacaoTransacaoTraduzida = situacao
+            }).ToList();
         }
     }
 }
