@@ -1,5 +1,6 @@
 // Stands in for a scale (balança). "Balanca.exe <servidor> <porta> <pedido> [args]" sends one request to the
 // Gerenciador Web and prints the answer (see ClienteGerenciadorWeb.Envia for the requests).
+// "Balanca.exe servidor <porta> <pasta>" acts as a TCP scale of 008 Controle (see ServidorBalanca).
 using System;
 
 namespace Balanca
@@ -8,6 +9,11 @@ namespace Balanca
     {
         public static int Main(string[] args)
         {
+            if (args.Length == 3 && args[0] == "servidor")
+            {
+                ServidorBalanca.Executa(int.Parse(args[1]), args[2]);
+                return 0;
+            }
             if (args.Length < 3)
             {
                 Console.Error.WriteLine("uso: Balanca.exe <servidor> <porta> <pedido> [argumentos]");

@@ -1,4 +1,10 @@
 using System;
+using System.Collections.Generic;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comunicacao.Balancas;
+using Alnolor.MGV6.Comunicacao.RedeFast;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Negocio.Persistencia;
 
 namespace Controle.Controller
 {
@@ -10,7 +16,62 @@ namespace Controle.Controller
         /// </summary>
         private bool PreparaBalancas()
         {
-            throw new NotImplementedException();
+            dataPreparacao = DateTime.Now;
+            balancasPrix.Clear();
+            codigoBalancasPrix.Clear();
+            List<ConfComunicacaoBalancaNegocio> registros;
+            using (ConfComunicacaoBalancaNegocio neg = new ConfComunicacaoBalancaNegocio(CodigoLojaInt))
+                registros = neg.ConsultaConfComunicacaoBalanca(cfgComunicacao);
+            foreach (ConfComunicacaoBalancaNegocio registro in registros)
+            {
+                BalancaTO dados;
+                using (BalancaNegocio neg = new BalancaNegocio(CodigoLojaInt))
+                    dados = neg.SelecionaPorCodigo(registro.CodigoBalanca, true);
+                if (dados == null || !dados.Ativa)
+                {
+                    InformaEstadoBalanca(registro.CodigoBalanca, registro.Codigo, EstadoComunicacaoBalancaEnum.BalancaInativa);
+                    continue;
+                }
+                BalancaPrixRedeFast balanca = new BalancaPrixRedeFast();
+                balanca.Codigo = registro.CodigoBalanca;
+                balanca.CodigoConfiguracaoBalanca = Convert.ToInt32(registro.Codigo);
+                balanca.CodigoTipoBalanca = dados.CodTipoBalanca;
+                balanca.EnderecoIP = dados.EnderecoIP;
+                balanca.Porta = dados.Porta;
+                using (ConfiguracaoComunicacaoNegocio neg = new ConfiguracaoComunicacaoNegocio(CodigoLojaInt))
+                    balanca.ConfiguracaoComunicacao = neg.SelecionaPorCodigo(cfgComunicacao.Codigo);
+                balanca.DadosFast = new DadosRedeFast { Balanca = balanca.Codigo, ObjetoBalanca = balanca, Loja = CodigoLojaInt, Departamento = dados.CodDepartamento };
+                LigaEventos(balanca, balanca.DadosFast);
+                balancasPrix.Add(balanca);
+                codigoBalancasPrix.Add(balanca.Codigo);
+            }
+            return balancasPrix.Count > 0;
+        }
+
+        private void LigaEventos(BalancaPrix balanca, DadosRedeFast dados)
+        {
+            balanca.OnComunicacaoUpdate += balanca_OnComunicacaoUpdate;
+            balanca.OnSucessoTransmissao += balanca_OnSucessoTransmissao;
+            balanca.OnFalhaComunicacao += balanca_OnFalhaComunicacao;
+            balanca.OnBalancaCancelada += balanca_OnBalancaCancelada;
+            balanca.OnVerificaComunicacaoCancelada += Balanca_OnVerificaComunicacaoCancelada;
+            dados.OnPedidoItens += DadosFast_OnPedidoItens;
+            dados.OnPedidoMensagem += DadosFast_OnPedidoMensagem;
+            dados.OnPedidoConfiguracao += DadosFast_OnPedidoConfiguracao;
+            dados.OnPedidoTeclado += DadosFast_OnPedidoTeclado;
+            dados.OnPedidoMidias += DadosFast_OnPedidoMidias;
+            dados.OnPedidoImagem += DadosFast_OnPedidoImagem;
+            dados.OnPedidoCamposExtra1 += DadosFast_OnPedidoCamposExtra1;
+            dados.OnPedidoCamposExtra2 += DadosFast_OnPedidoCamposExtra2;
+            dados.OnPedidoCamposExtra3 += DadosFast_OnPedidoCamposExtra3;
+            dados.OnPedidoCamposExtra4 += DadosFast_OnPedidoCamposExtra4;
+            dados.OnPedidoTaras += DadosFast_OnPedidoTaras;
+            dados.OnPedidoFracionadores += DadosFast_OnPedidoFracionadores;
+            dados.OnPedidoConservacoes += DadosFast_OnPedidoConservacoes;
+            dados.OnPedidoFornecedores += DadosFast_OnPedidoFornecedores;
+            dados.OnPedidoInformacoesNutricionais += DadosFast_OnPedidoInformacoesNutricionais;
+            dados.OnPedidoInformacoesExtras += DadosFast_OnPedidoInformacoesExtras;
+            dados.OnPedidoTextoGenerico += DadosFast_OnPedidoTextoGenerico;
         }
     }
 }

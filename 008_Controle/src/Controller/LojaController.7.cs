@@ -19,8 +19,7 @@ namespace Controle.Controller
         /// Handles a successful transmission to one scale. For every data type the scale's
         /// communication options enable, it marks the local records as updated for that scale and
         /// writes one process log entry. It then records the transfer rate and the communication
-        /// state. The sender must be a BalancaPrix; the log calls also cast it to
-        /// BalancaPrixRedeFast.
+        /// state. The sender must be a BalancaPrix.
         /// </summary>
         private void balanca_OnSucessoTransmissao(object sender, AtualizacaoComunicacao e)
         {
@@ -44,10 +43,7 @@ namespace Controle.Controller
                         // the other configuration types.
                         if (this.cfgComunicacao.Tipo == TipoConfiguracaoComunicacaoEnum.ENC || this.cfgComunicacao.Tipo == TipoConfiguracaoComunicacaoEnum.Pipe)
                             _negocio.MarcaItensParaAtualizados((sender as BalancaPrix).Codigo, dataPreparacao);
-                        // The scale code in every log entry comes from casting the sender to
-                        // BalancaPrixRedeFast. With the as operator, a sender of another type
-                        // makes that cast null, and reading Codigo then throws inside the try.
-                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComDadosCadastrados : EventosLogEnumP11.AtualizaProcessoComDadosCadastradosParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComDadosCadastrados : EventosLogEnumP11.AtualizaProcessoComDadosCadastradosParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
                     // The load number and last-communication state exist only for
@@ -97,7 +93,7 @@ namespace Controle.Controller
                             // preparation date used for items, so every data type in one
                             // transmission carries one shared timestamp.
                             _negocio.MarcaIEsParaAtualizadas((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComComInformacaoExtra : EventosLogEnumP11.AtualizaProcessoComComInformacaoExtraParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComComInformacaoExtra : EventosLogEnumP11.AtualizaProcessoComComInformacaoExtraParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -107,7 +103,7 @@ namespace Controle.Controller
                         using (InformacaoNutricionalNegocio _negocio = new InformacaoNutricionalNegocio(CodigoLojaInt))
                         {
                             _negocio.MarcaINsParaAtualizadas((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComInformacaoNutricional : EventosLogEnumP11.AtualizaProcessoComInformacaoNutricionalParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComInformacaoNutricional : EventosLogEnumP11.AtualizaProcessoComInformacaoNutricionalParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -117,7 +113,7 @@ namespace Controle.Controller
                         using (FornecedorNegocio _negocio = new FornecedorNegocio(CodigoLojaInt))
                         {
                             _negocio.MarcaFornsParaAtualizados((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComFornecedor : EventosLogEnumP11.AtualizaProcessoComFornecedorParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComFornecedor : EventosLogEnumP11.AtualizaProcessoComFornecedorParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -127,7 +123,7 @@ namespace Controle.Controller
                         using (ConservacaoNegocio _negocio = new ConservacaoNegocio(CodigoLojaInt))
                         {
                             _negocio.MarcaConservacoesParaAtualizadas((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComConservacao : EventosLogEnumP11.AtualizaProcessoComConservacaoParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComConservacao : EventosLogEnumP11.AtualizaProcessoComConservacaoParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -137,7 +133,7 @@ namespace Controle.Controller
                         using (FracionadorNegocio _negocio = new FracionadorNegocio(CodigoLojaInt))
                         {
                             _negocio.MarcaFracionadoresParaAtualizados((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComFracionador : EventosLogEnumP11.AtualizaProcessoComFracionadorParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComFracionador : EventosLogEnumP11.AtualizaProcessoComFracionadorParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -147,7 +143,7 @@ namespace Controle.Controller
                         using (CampoExtra1Negocio _negocio = new CampoExtra1Negocio(CodigoLojaInt))
                         {
                             _negocio.MarcaCamposExtra1ParaAtualizados((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra1 : EventosLogEnumP11.AtualizaProcessoComCampoExtra1Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra1 : EventosLogEnumP11.AtualizaProcessoComCampoExtra1Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -157,7 +153,7 @@ namespace Controle.Controller
                         using (CampoExtra2Negocio _negocio = new CampoExtra2Negocio(CodigoLojaInt))
                         {
                             _negocio.MarcaCamposExtra2ParaAtualizados((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra2 : EventosLogEnumP11.AtualizaProcessoComCampoExtra2Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra2 : EventosLogEnumP11.AtualizaProcessoComCampoExtra2Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -167,7 +163,7 @@ namespace Controle.Controller
                         using (CampoExtra3Negocio _negocio = new CampoExtra3Negocio(CodigoLojaInt))
                         {
                             _negocio.MarcaCamposExtra3ParaAtualizados((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra3 : EventosLogEnumP11.AtualizaProcessoComCampoExtra3Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra3 : EventosLogEnumP11.AtualizaProcessoComCampoExtra3Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -177,7 +173,7 @@ namespace Controle.Controller
                         using (CampoExtra4Negocio _negocio = new CampoExtra4Negocio(CodigoLojaInt))
                         {
                             _negocio.MarcaCamposExtra4ParaAtualizados((sender as BalancaPrix).Codigo, dataPreparacao);
-                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra4 : EventosLogEnumP11.AtualizaProcessoComCampoExtra4Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                            LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComCampoExtra4 : EventosLogEnumP11.AtualizaProcessoComCampoExtra4Parcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                         }
                     }
 
@@ -187,7 +183,7 @@ namespace Controle.Controller
                         // Text blocks have no records to mark, so only the log entry is written.
                         // The event is always the full variant; opcao is read but does not choose
                         // between full and partial here.
-                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoConservacao, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoConservacao, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
                     if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoLivre) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoLivre] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
@@ -195,14 +191,14 @@ namespace Controle.Controller
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoLivre];
                         // Like the other text blocks, this writes only the log entry, always with
                         // the full event.
-                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoLivre, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoLivre, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
                     if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoPerecibilidade) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoPerecibilidade] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoPerecibilidade];
                         // Writes only the log entry, always with the full event.
-                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoPerecibilidade, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoPerecibilidade, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
                     if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Teclado) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Teclado] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
@@ -210,7 +206,7 @@ namespace Controle.Controller
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Teclado];
                         // The keyboard is only logged here; no records are marked, and the event
                         // does not depend on opcao.
-                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTeclado, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTeclado, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
                     if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Ofertas) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Ofertas] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
@@ -223,14 +219,14 @@ namespace Controle.Controller
                         }
                         // Unlike the other blocks, the offer log entry is written after the media
                         // business object has been disposed, outside its using block.
-                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComPromocao : EventosLogEnumP11.AtualizaProcessoComPromocaoParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComPromocao : EventosLogEnumP11.AtualizaProcessoComPromocaoParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
                     if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TabelaGrade) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TabelaGrade] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TabelaGrade];
                         // The grid table is only logged here, always with the full event.
-                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTabelaGrade, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrixRedeFast).Codigo);
+                        LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTabelaGrade, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
                 }
                 // The transfer rate is stored after all the marking and logging steps. An

@@ -123,14 +123,13 @@ namespace Controle.Controller
         /// </summary>
         private ConfComunicacaoBalancaNegocio ObtemConfigBalanca(int codigoConfig, int codigoBalanca)
         {
-            using(ConfComunicacaoBalancaNegocio neg = new ConfComunicacaoBalancaNegocio(CodigoLojaInt))
+            ConfComunicacaoBalancaNegocio neg = new ConfComunicacaoBalancaNegocio(CodigoLojaInt);
+            neg.Filtro = string.Format("{0}={1} and {2}={3}", "CCB_CODIGO", codigoConfig, "BAL_CODIGO", codigoBalanca);
+            if (neg.Localiza("BAL_CODIGO", codigoBalanca.ToString()))
             {
-                neg.Filtro = string.Format("{0}={1} and {2}={3}", "CCB_CODIGO", codigoConfig, "BAL_CODIGO", codigoBalanca);
-                if (neg.Localiza("BAL_CODIGO", codigoBalanca.ToString()))
-                {
-                    return neg;
-                }
+                return neg;
             }
+            neg.Dispose();
             return null;
         }
 

@@ -13,34 +13,37 @@ namespace Alnolor.MGV6.Comunicacao
 
         public event LogComunicacaoHandler OnLogComunicacao;
 
+        private bool utiliza;
+
         public void Inicializa(bool utiliza, int portaSerial)
         {
-            throw new NotImplementedException();
+            this.utiliza = utiliza;
+            if (utiliza)
+                throw new NotSupportedException("Gerenciador de rede serial COM" + portaSerial + " não escrito");
         }
 
+        /// <summary>Versão do gerenciador; vazia quando não há gerenciador.</summary>
         public string SolicitaVersao()
         {
-            throw new NotImplementedException();
+            return string.Empty;
         }
 
         public void Encerra()
         {
-            throw new NotImplementedException();
         }
 
         public void Fecha()
         {
-            throw new NotImplementedException();
         }
 
+        /// <summary>Balanças que o gerenciador viu mudar; nenhuma sem gerenciador.</summary>
         public List<int> ObtemBalancasParaAtualizar()
         {
-            throw new NotImplementedException();
+            return new List<int>();
         }
 
         public void AtualizaNumeroCarga(System.Collections.Hashtable numerosCarga)
         {
-            throw new NotImplementedException();
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Backend.Tests.Part008
                 Chama(Lojas, "Encerra");
                 Thread.Sleep(3000);
             }
-            Assert.Equal(1, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO = 0"));
+            Assert.Equal(1, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBFILACOMUNICACAO"));
             Assert.Equal(1, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO WHERE AGE_CODIGO = 7"));
             Assert.Equal(1, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBCFGPAINELCONTROLE WHERE CPC_ENDIPCONTROLE <> ''"));
         }

@@ -1,12 +1,19 @@
 using System;
-using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 using Alnolor.Componentes;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comunicacao.Handlers;
 
 namespace Alnolor.MGV6.Comunicacao.Balancas
 {
+    /// <summary>
+    /// Uma balança de uma comunicação: IniciaThread transmite numa thread própria e informa andamento,
+    /// sucesso, falha ou cancelamento pelos eventos; a transmissão de cada tipo de balança fica em Transmite.
+    /// </summary>
     public class BalancaPrix : Periferico
     {
         public static class CONSTANTES
@@ -28,15 +35,76 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
 
         public ConfiguracaoComunicacaoTO ConfiguracaoComunicacao { get; set; }
 
-        public EstadoComunicacaoBalancaEnum EstadoBalanca { get; set; }
+        public EstadoComunicacaoBalancaEnum EstadoBalanca { get; set; } = EstadoComunicacaoBalancaEnum.Inicio;
 
         public Handlers.EstadoBalanca InformacoesBalanca { get; set; }
 
         public long TempoTranmissao { get; set; }
 
+        public string EnderecoIP { get; set; }
+
+        public int Porta { get; set; }
+
+        public event EventHandler<AtualizacaoComunicacao> OnComunicacaoUpdate;
+
+        public event EventHandler<AtualizacaoComunicacao> OnSucessoTransmissao;
+
+        public event EventHandler<AtualizacaoComunicacao> OnFalhaComunicacao;
+
+        public event EventHandler<AtualizacaoComunicacao> OnBalancaCancelada;
+
+        public event EventHandler OnVerificaComunicacaoCancelada;
+
         public void IniciaThread(int codigoLoja, bool limitaThreads)
         {
-            throw new NotImplementedException();
+            EstadoBalanca = EstadoComunicacaoBalancaEnum.IniciaEmAndamento;
+            new Thread(Executa) { IsBackground = true }.Start();
+        }
+
+        private void Executa()
+        {
+            Stopwatch cronometro = Stopwatch.StartNew();
+            AtualizacaoComunicacao atualizacao = new AtualizacaoComunicacao { Balanca = Codigo, ConfiguracaoBalanca = CodigoConfiguracaoBalanca.ToString(), Tentativa = 1, Estado = EstadoComunicacaoBalancaEnum.EmAndamento };
+            try
+            {
+                OnComunicacaoUpdate?.Invoke(this, atualizacao);
+                atualizacao.QuantidadeBytes = Transmite(atualizacao);
+                OnVerificaComunicacaoCancelada?.Invoke(this, EventArgs.Empty);
+                TempoTranmissao = cronometro.ElapsedMilliseconds;
+                atualizacao.QuantidadeMilissegundos = (int)TempoTranmissao;
+                atualizacao.Porcentagem = 100;
+                if (ComunicacaoCancelada)
+                {
+                    atualizacao.Estado = EstadoComunicacaoBalancaEnum.CancelandoPorTeclado;
+                    OnBalancaCancelada?.Invoke(this, atualizacao);
+                }
+                else
+                {
+                    atualizacao.Estado = EstadoComunicacaoBalancaEnum.Sincronizada;
+                    OnSucessoTransmissao?.Invoke(this, atualizacao);
+                }
+            }
+            catch (Exception erro)
+            {
+                LoggerApp.GeraLog(CategoriaLogAplicacao.ERROR_COMUNICACAO, erro, GetType().ToString(), "Executa");
+                atualizacao.Estado = EstadoComunicacaoBalancaEnum.Erro;
+                atualizacao.QuantidadeMilissegundos = (int)cronometro.ElapsedMilliseconds;
+                OnFalhaComunicacao?.Invoke(this, atualizacao);
+            }
+            EstadoBalanca = atualizacao.Estado;
+        }
+
+        /// <summary>Envia à balança os dados pedidos; devolve a quantidade de bytes enviados.</summary>
+        protected virtual int Transmite(AtualizacaoComunicacao atualizacao)
+        {
+            throw new NotSupportedException("Tipo de balança sem transmissão: " + GetType().Name);
+        }
+
+        /// <summary>Informa o andamento da comunicação em porcentagem.</summary>
+        protected void InformaAndamento(AtualizacaoComunicacao atualizacao, int porcentagem)
+        {
+            atualizacao.Porcentagem = porcentagem;
+            OnComunicacaoUpdate?.Invoke(this, atualizacao);
         }
     }
 }

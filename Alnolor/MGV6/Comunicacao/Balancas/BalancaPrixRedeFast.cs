@@ -1,10 +1,49 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comunicacao.Handlers;
 using Alnolor.MGV6.Comunicacao.RedeFast;
 
 namespace Alnolor.MGV6.Comunicacao.Balancas
 {
+    /// <summary>
+    /// Balança na rede TCP/IP (EnderecoIP:Porta). Protocolo em linhas de texto UTF-8: "CARGA|balança", os dados
+    /// (DadosRedeFast.Linhas), "FIM"; a balança responde "OK|número da carga".
+    /// </summary>
     public class BalancaPrixRedeFast : BalancaPrix
     {
         public DadosRedeFast DadosFast { get; set; }
+
+        protected override int Transmite(AtualizacaoComunicacao atualizacao)
+        {
+            List<KeyValuePair<TipoDadoEnum, OpcoesComunicacaoEnum>> opcoes = ConfiguracaoComunicacao.ListaOpcoesComunicacao.ToList();
+            for (int i = 0; i < opcoes.Count; i++)
+            {
+                if (opcoes[i].Value != OpcoesComunicacaoEnum.NaoTransmite)
+                    DadosFast.Pede(opcoes[i].Key, new PedidoMessage { Balanca = Codigo, OpcaoComunicacao = opcoes[i].Value, ObjBalanca = this });
+                InformaAndamento(atualizacao, 10 + 60 * (i + 1) / opcoes.Count);
+            }
+            List<string> linhas = new List<string> { "CARGA|" + Codigo };
+            linhas.AddRange(DadosFast.Linhas());
+            linhas.Add("FIM");
+            using (TcpClient cliente = new TcpClient())
+            {
+                cliente.ReceiveTimeout = cliente.SendTimeout = CONSTANTES.TIMEOUT_COMUNICACAO > 0 ? CONSTANTES.TIMEOUT_COMUNICACAO : 30000;
+                cliente.Connect(EnderecoIP, Porta);
+                byte[] dados = Encoding.UTF8.GetBytes(string.Join("\n", linhas) + "\n");
+                NetworkStream fluxo = cliente.GetStream();
+                fluxo.Write(dados, 0, dados.Length);
+                InformaAndamento(atualizacao, 90);
+                string resposta = new StreamReader(fluxo, Encoding.UTF8).ReadLine() ?? string.Empty;
+                if (!resposta.StartsWith("OK|"))
+                    throw new IOException("Balança " + Codigo + " recusou a carga: " + resposta);
+                DadosFast.NCargaBalanca = Convert.ToInt32(resposta.Substring(3));
+                return dados.Length;
+            }
+        }
     }
 }

@@ -1,5 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Alnolor.MGV6.Comunicacao.Handlers;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.Componentes;
@@ -120,5 +125,95 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
         public List<AbstractTO> EtiquetasBalanca { get; set; } = new List<AbstractTO>();
 
         public List<AbstractTO> OperadoresBalanca { get; set; } = new List<AbstractTO>();
+
+        public event EventHandler<PedidoMessage> OnPedidoItens;
+
+        public event EventHandler<PedidoMessage> OnPedidoMensagem;
+
+        public event EventHandler<PedidoMessage> OnPedidoConfiguracao;
+
+        public event EventHandler<PedidoMessage> OnPedidoTeclado;
+
+        public event EventHandler<PedidoMessage> OnPedidoMidias;
+
+        public event EventHandler<PedidoMessage> OnPedidoImagem;
+
+        public event EventHandler<PedidoMessage> OnPedidoCamposExtra1;
+
+        public event EventHandler<PedidoMessage> OnPedidoCamposExtra2;
+
+        public event EventHandler<PedidoMessage> OnPedidoCamposExtra3;
+
+        public event EventHandler<PedidoMessage> OnPedidoCamposExtra4;
+
+        public event EventHandler<PedidoMessage> OnPedidoTaras;
+
+        public event EventHandler<PedidoMessage> OnPedidoFracionadores;
+
+        public event EventHandler<PedidoMessage> OnPedidoConservacoes;
+
+        public event EventHandler<PedidoMessage> OnPedidoFornecedores;
+
+        public event EventHandler<PedidoMessage> OnPedidoInformacoesNutricionais;
+
+        public event EventHandler<PedidoMessage> OnPedidoInformacoesExtras;
+
+        public event EventHandler<PedidoMessage> OnPedidoTextoGenerico;
+
+        /// <summary>Pede ao dono dos dados (pelo evento do tipo) os dados de um tipo para a balança.</summary>
+        public void Pede(TipoDadoEnum tipo, PedidoMessage pedido)
+        {
+            EventHandler<PedidoMessage> evento = null;
+            switch (tipo)
+            {
+                case TipoDadoEnum.Itens: evento = OnPedidoItens; break;
+                case TipoDadoEnum.Mensagens: evento = OnPedidoMensagem; break;
+                case TipoDadoEnum.SetUp: evento = OnPedidoConfiguracao; break;
+                case TipoDadoEnum.Teclado: evento = OnPedidoTeclado; break;
+                case TipoDadoEnum.Midias: evento = OnPedidoMidias; break;
+                case TipoDadoEnum.TabelaImagem1: evento = OnPedidoImagem; break;
+                case TipoDadoEnum.CampoExtra1: evento = OnPedidoCamposExtra1; break;
+                case TipoDadoEnum.CampoExtra2: evento = OnPedidoCamposExtra2; break;
+                case TipoDadoEnum.CampoExtra3: evento = OnPedidoCamposExtra3; break;
+                case TipoDadoEnum.CampoExtra4: evento = OnPedidoCamposExtra4; break;
+                case TipoDadoEnum.PesoTara: evento = OnPedidoTaras; break;
+                case TipoDadoEnum.Fracionador: evento = OnPedidoFracionadores; break;
+                case TipoDadoEnum.Conservacao: evento = OnPedidoConservacoes; break;
+                case TipoDadoEnum.Fornecedor: evento = OnPedidoFornecedores; break;
+                case TipoDadoEnum.InformacaoNutricional: evento = OnPedidoInformacoesNutricionais; break;
+                case TipoDadoEnum.InformacaoExtra: evento = OnPedidoInformacoesExtras; break;
+                case TipoDadoEnum.TextoLivre: evento = OnPedidoTextoGenerico; break;
+            }
+            evento?.Invoke(this, pedido);
+        }
+
+        /// <summary>
+        /// Os dados preenchidos, em linhas de texto: "LISTA|nome" antes de cada lista não vazia e, por registro,
+        /// "Tipo|Propriedade=valor;..." com as propriedades simples.
+        /// </summary>
+        public List<string> Linhas()
+        {
+            List<string> linhas = new List<string>();
+            foreach (PropertyInfo propriedade in GetType().GetProperties().Where(p => p.PropertyType == typeof(List<AbstractTO>)))
+            {
+                List<AbstractTO> lista = (List<AbstractTO>)propriedade.GetValue(this);
+                if (lista == null || lista.Count == 0)
+                    continue;
+                linhas.Add("LISTA|" + propriedade.Name);
+                linhas.AddRange(lista.Select(Linha));
+            }
+            foreach (object objeto in new object[] { MensagemBalanca, TextoGenericoBalanca })
+                if (objeto != null)
+                    linhas.Add(Linha(objeto));
+            return linhas;
+        }
+
+        private static string Linha(object registro)
+        {
+            IEnumerable<string> campos = registro.GetType().GetProperties()
+                .Where(p => p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string) || p.PropertyType == typeof(decimal) || p.PropertyType == typeof(DateTime))
+                .Select(p => p.Name + "=" + Convert.ToString(p.GetValue(registro), CultureInfo.InvariantCulture).Replace("\n", " ").Replace(";", ","));
+            return registro.GetType().Name + "|" + string.Join(";", campos);
+        }
     }
 }

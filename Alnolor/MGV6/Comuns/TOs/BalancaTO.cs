@@ -31,5 +31,7 @@ namespace Alnolor.MGV6.Comuns.TOs
         public InformacoesDMPTO InformacoesDMP { get; set; }
 
         public bool PossuiDadosDMP { get; set; }
+
+        public int Porta { get; set; }
     }
 }

@@ -69,7 +69,12 @@ namespace Alnolor.MGV6.Comuns.Utils
         /// <summary>Verdadeiro enquanto o programa está ativado no banco da string de conexão.</summary>
         public static bool ProgramaAtivo(string stringConexao)
         {
-            throw new NotImplementedException();
+            using (System.Data.SqlClient.SqlConnection conexao = new System.Data.SqlClient.SqlConnection(stringConexao))
+            using (System.Data.SqlClient.SqlCommand comando = new System.Data.SqlClient.SqlCommand("SELECT COUNT(*) FROM VERSAO_BANCO", conexao))
+            {
+                conexao.Open();
+                return Convert.ToInt32(comando.ExecuteScalar()) > 0;
+            }
         }
 
         /// <summary>

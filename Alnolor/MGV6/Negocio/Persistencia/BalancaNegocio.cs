@@ -12,7 +12,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
     {
         public BalancaNegocio(int codigoLoja) : base(codigoLoja)
         {
+            Tabela = "TBBALANCA";
+            ChavePrimaria = "BAL_CODIGO";
         }
+
+        private int codigo;
 
         public BalancaTO SelecionaPorCodigo(int codigo, bool carregaDetalhes = false)
         {
@@ -23,6 +27,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return new BalancaTO
             {
                 Codigo = Convert.ToString(r["BAL_CODIGO"]),
+                EnderecoIP = Convert.ToString(r["BAL_ENDERECOIP"]),
+                Porta = Convert.ToInt32(r["BAL_PORTA"]),
+                MeioComunicacao = Convert.ToInt32(r["BAL_MEIOCOMUNICACAO"]),
+                Ativa = Convert.ToInt32(r["BAL_ATIVA"]) != 0,
+                CodDepartamento = Convert.ToInt32(r["BAL_CODDEPARTAMENTO"]),
                 NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]),
                 CodTipoBalanca = Convert.ToInt32(r["BAL_CODTIPOBALANCA"]),
                 DeviceId = r["BAL_DEVICEID"] as string,
@@ -69,11 +78,27 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void AtualizaDados(DataSet dados)
         {
+            DataRow r = dados.Tables[0].Rows[0];
+            codigo = Convert.ToInt32(r["BAL_CODIGO"]);
+            Ativa = Convert.ToInt32(r["BAL_ATIVA"]) != 0;
+            CodDepartamento = Convert.ToInt32(r["BAL_CODDEPARTAMENTO"]);
+            EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(r["BAL_ESTADOULTIMACOM"]);
+            NumeroCargaBalanca = Convert.ToInt32(r["BAL_NUMEROCARGABALANCA"]);
+            NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]);
+            NumeroEtiquetaImpressa = Convert.ToInt32(r["BAL_NUMEROETIQUETAIMPRESSA"]);
+            VersaoBalanca = Convert.ToString(r["BAL_VERSAO"]);
         }
 
         protected override SqlParameter[] ObtemParametros()
         {
-            return new SqlParameter[0];
+            return new SqlParameter[]
+            {
+                new SqlParameter("@BAL_CODIGO", codigo),
+                new SqlParameter("@BAL_ESTADOULTIMACOM", (int)EstadoUltimaCom),
+                new SqlParameter("@BAL_NUMEROCARGABALANCA", NumeroCargaBalanca),
+                new SqlParameter("@BAL_NUMEROETIQUETAIMPRESSA", NumeroEtiquetaImpressa),
+                new SqlParameter("@BAL_VERSAO", VersaoBalanca ?? string.Empty)
+            };
         }
 
         public BalancaNegocio()

@@ -15,9 +15,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             Tabela = "TBCANCELACARGA";
         }
 
-        public CancelaCargaTO SelecionaPorCodigo(int codigo)
+        /// <summary>O pedido de cancelamento do item da fila dado; null quando não há.</summary>
+        public CancelaCargaTO SelecionaPorCodigo(int codigoFila)
         {
-            throw new NotImplementedException();
+            DataTable linhas = Consulta("SELECT CCA_CODIGO FROM TBCANCELACARGA WHERE FCO_CODIGO = @FILA", new SqlParameter("@FILA", codigoFila)).Tables[0];
+            return linhas.Rows.Count == 0 ? null : new CancelaCargaTO();
         }
 
         /// <summary>Apaga os pedidos de cancelamento com mais de 1 dia.</summary>

@@ -34,9 +34,25 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@DATA", configuracao.Data), new SqlParameter("@ESTADO", (object)(int)EstadoComunicacaoEnum.Pendente));
         }
 
+        /// <summary>O pedido com o código dado e suas opções por tipo de dado (TBOPCOESCOMUNICACAO); null quando não há.</summary>
         public ConfiguracaoComunicacaoTO SelecionaPorCodigo(string codigo)
         {
-            throw new NotImplementedException();
+            DataTable linhas = Consulta("SELECT * FROM TBCONFCOMUNICACAO WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@CODIGO", codigo)).Tables[0];
+            if (linhas.Rows.Count == 0)
+                return null;
+            DataRow linha = linhas.Rows[0];
+            ConfiguracaoComunicacaoTO configuracao = new ConfiguracaoComunicacaoTO
+            {
+                Codigo = Convert.ToString(linha["CFC_CODIGO"]).Trim(),
+                Data = Convert.ToDateTime(linha["CFC_DATA"]),
+                Tipo = (TipoConfiguracaoComunicacaoEnum)Convert.ToInt32(linha["CFC_TIPO"]),
+                Programa = Convert.ToString(linha["CFC_PROGRAMA"]),
+                Solicitante = Convert.ToString(linha["CFC_SOLICITANTE"]),
+                Simultaneidade = Convert.ToInt32(linha["CFC_SIMULTANEIDADE"]) != 0
+            };
+            foreach (DataRow opcao in Consulta("SELECT OPC_TIPODADO, OPC_OPCAO FROM TBOPCOESCOMUNICACAO WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@CODIGO", codigo)).Tables[0].Rows)
+                configuracao.ListaOpcoesComunicacao[(TipoDadoEnum)Convert.ToInt32(opcao[0])] = (OpcoesComunicacaoEnum)Convert.ToInt32(opcao[1]);
+            return configuracao;
         }
 
         public void SalvaPedidoCargaAutomatica(List<int> balancas, int codigoAgendamento, bool agendado)

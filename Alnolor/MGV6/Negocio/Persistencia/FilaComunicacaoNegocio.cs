@@ -35,9 +35,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return lista.Take(maximo).ToList();
         }
 
+        /// <summary>Volta ao início o estado das balanças dos pedidos da fila com a data dada.</summary>
         public void LimpaFalhasComunicacao(DateTime data)
         {
-            throw new NotImplementedException();
+            Executa("UPDATE TBCONFCOMUNICACAOBALANCA SET CCB_ESTADO = @INICIO, CCB_TENTATIVAS = 0, CCB_PROGRESSO = 0 WHERE CFC_CODIGO IN (SELECT CFC_CODIGO FROM TBFILACOMUNICACAO WHERE FCO_DATA = @DATA)",
+                new SqlParameter("@INICIO", (int)EstadoComunicacaoBalancaEnum.Inicio), new SqlParameter("@DATA", data));
         }
 
         private List<AbstractTO> Seleciona(string condicao, params SqlParameter[] parametros)

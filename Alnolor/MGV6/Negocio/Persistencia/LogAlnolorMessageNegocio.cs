@@ -24,12 +24,21 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public static LogAlnolorMessageNegocio ObtemInstancia(int codigoLoja)
         {
-            throw new NotImplementedException();
+            return new LogAlnolorMessageNegocio(codigoLoja);
         }
 
+        /// <summary>Grava um evento do processo 11 da balança (TBLOGPROCESSO11) e fecha a conexão.</summary>
         public void GeraLogProcesso11(EventosLogEnumP11 evento, RetornoMsgLogEnum retorno, SituacaoEnum situacao, int codBalanca)
         {
-            throw new NotImplementedException();
+            try
+            {
+                Executa("INSERT INTO TBLOGPROCESSO11 (LPO_DATA, LPO_EVENTO, LPO_RETORNO, LPO_SITUACAO, BAL_CODIGO) VALUES (CURRENT_TIMESTAMP, @EVENTO, @RETORNO, @SITUACAO, @BALANCA)",
+                    new SqlParameter("@EVENTO", (int)evento), new SqlParameter("@RETORNO", (int)retorno), new SqlParameter("@SITUACAO", (int)situacao), new SqlParameter("@BALANCA", codBalanca));
+            }
+            finally
+            {
+                FinalizaConexao();
+            }
         }
 
         public override void LimpaCampos()

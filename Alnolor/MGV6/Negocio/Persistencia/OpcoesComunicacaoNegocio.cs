@@ -18,9 +18,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
         }
 
-        public void SalvaOpcoes(Dictionary<TipoDadoEnum, OpcoesComunicacaoEnum> opcoes, int codigoBalanca)
+        /// <summary>Regrava as opções por tipo de dado da configuração de comunicação dada (TBOPCOESCOMUNICACAO).</summary>
+        public void SalvaOpcoes(Dictionary<TipoDadoEnum, OpcoesComunicacaoEnum> opcoes, int codigoConfiguracao)
         {
-            throw new NotImplementedException();
+            Executa("DELETE FROM TBOPCOESCOMUNICACAO WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@CODIGO", codigoConfiguracao.ToString()));
+            foreach (KeyValuePair<TipoDadoEnum, OpcoesComunicacaoEnum> opcao in opcoes)
+                Executa("INSERT INTO TBOPCOESCOMUNICACAO (CFC_CODIGO, OPC_TIPODADO, OPC_OPCAO) VALUES (@CODIGO, @TIPO, @OPCAO)",
+                    new SqlParameter("@CODIGO", codigoConfiguracao.ToString()), new SqlParameter("@TIPO", (int)opcao.Key), new SqlParameter("@OPCAO", (int)opcao.Value));
         }
 
         public override void LimpaCampos()

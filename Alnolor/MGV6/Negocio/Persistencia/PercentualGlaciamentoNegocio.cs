@@ -20,7 +20,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public List<AbstractTO> SelecionaTOs()
         {
-            throw new NotImplementedException();
+            List<AbstractTO> lista = new List<AbstractTO>();
+            foreach (DataRow linha in Consulta("SELECT PGL_CODIGO, PGL_PERCENTUAL FROM TBPERCENTUALGLACIAMENTO ORDER BY PGL_CODIGO").Tables[0].Rows)
+                lista.Add(new PercentualGlaciamentoTO { Codigo = Convert.ToString(linha[0]), Percentual = Convert.ToDecimal(linha[1]) });
+            return lista;
         }
 
         public override void LimpaCampos()

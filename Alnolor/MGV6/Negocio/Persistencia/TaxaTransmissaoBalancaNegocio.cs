@@ -16,6 +16,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public TaxaTransmissaoBalancaNegocio(int codigoLoja)
             : base(codigoLoja)
         {
+            Tabela = "TBTAXATRANSMISSAOBALANCA";
+            NovoRegistro = true;
         }
 
         public TaxaTransmissaoBalancaTO FTaxaTransmissaoBalancaTO { get; set; } = new TaxaTransmissaoBalancaTO();
@@ -30,7 +32,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         protected override SqlParameter[] ObtemParametros()
         {
-            return new SqlParameter[0];
+            return new SqlParameter[]
+            {
+                new SqlParameter("@BAL_CODIGO", FTaxaTransmissaoBalancaTO.CodBalanca),
+                new SqlParameter("@TTB_DATA", DateTime.Now),
+                new SqlParameter("@TTB_MILISSEGUNDOS", FTaxaTransmissaoBalancaTO.Milissegundos),
+                new SqlParameter("@TTB_BYTES", FTaxaTransmissaoBalancaTO.Bytes)
+            };
         }
     }
 }
