@@ -1,6 +1,8 @@
 // Stands in for a scale on the TCP network (what Alnolor.MGV6.Comunicacao.Balancas.BalancaPrixRedeFast talks to).
-// Listens on 127.0.0.1:<porta>; a load ("CARGA|n", data lines, "FIM") is appended to <pasta>/balanca_<porta>.txt and
-// answered "OK|<load number>" (one more per load).
+// Listens on 127.0.0.1:<porta>. "ESTADO" is answered "ESTADO|version|load number|labels printed", then the report
+// lines of <pasta>/balanca_<porta>.relatorios ("SOBRECARGA|weight", "ETIQUETAS|count"; the file is then deleted), then
+// "FIM". A load ("CARGA|n", data lines, "FIM") is appended to <pasta>/balanca_<porta>.txt and answered
+// "OK|<load number>" (one more per load).
 using System;
 using System.IO;
 using System.Net;
@@ -14,7 +16,8 @@ namespace Balanca
         public static void Executa(int porta, string pasta)
         {
             string arquivo = Path.Combine(pasta, "balanca_" + porta + ".txt");
-            int numeroCarga = 0;
+            string relatorios = Path.Combine(pasta, "balanca_" + porta + ".relatorios");
+            int numeroCarga = 0, etiquetas = 0;
             TcpListener ouvinte = new TcpListener(IPAddress.Loopback, porta);
             ouvinte.Start();
             Console.WriteLine("ouvindo " + porta);
@@ -27,15 +30,27 @@ namespace Balanca
                         NetworkStream fluxo = cliente.GetStream();
                         StreamReader leitor = new StreamReader(fluxo, Encoding.UTF8);
                         StringBuilder recebido = new StringBuilder();
-                        string linha;
+                        string linha = leitor.ReadLine();
+                        if (linha == "ESTADO")
+                        {
+                            string[] linhas = File.Exists(relatorios) ? File.ReadAllLines(relatorios) : new string[0];
+                            File.Delete(relatorios);
+                            foreach (string relatorio in linhas)
+                                if (relatorio.StartsWith("ETIQUETAS|"))
+                                    etiquetas += int.Parse(relatorio.Substring(10));
+                            Responde(fluxo, "ESTADO|PRIX STAND-IN 1.0|" + numeroCarga + "|" + etiquetas + "\n" + string.Join("", Array.ConvertAll(linhas, l => l + "\n")) + "FIM\n");
+                            linha = leitor.ReadLine();
+                        }
+                        if (linha == null)
+                            continue;
+                        recebido.AppendLine(linha);
                         while ((linha = leitor.ReadLine()) != null && linha != "FIM")
                             recebido.AppendLine(linha);
                         if (linha == null)
                             continue;
                         numeroCarga++;
                         File.AppendAllText(arquivo, recebido.ToString() + "FIM " + numeroCarga + "\n");
-                        byte[] resposta = Encoding.UTF8.GetBytes("OK|" + numeroCarga + "\n");
-                        fluxo.Write(resposta, 0, resposta.Length);
+                        Responde(fluxo, "OK|" + numeroCarga + "\n");
                     }
                     catch (IOException erro)
                     {
@@ -43,6 +58,12 @@ namespace Balanca
                     }
                 }
             }
+        }
+
+        private static void Responde(NetworkStream fluxo, string texto)
+        {
+            byte[] resposta = Encoding.UTF8.GetBytes(texto);
+            fluxo.Write(resposta, 0, resposta.Length);
         }
     }
 }

@@ -55,6 +55,9 @@ namespace Controle.Controller
             balanca.OnFalhaComunicacao += balanca_OnFalhaComunicacao;
             balanca.OnBalancaCancelada += balanca_OnBalancaCancelada;
             balanca.OnVerificaComunicacaoCancelada += Balanca_OnVerificaComunicacaoCancelada;
+            balanca.OnEstadoDetalhadoBalanca += balanca_OnEstadoDetalhadoBalanca;
+            balanca.OnSobrecargaBalanca += LojaController_OnSobrecargaBalanca;
+            balanca.OnEtiquetasBalanca += LojaController_OnEtiquetasBalanca;
             dados.OnPedidoItens += DadosFast_OnPedidoItens;
             dados.OnPedidoMensagem += DadosFast_OnPedidoMensagem;
             dados.OnPedidoConfiguracao += DadosFast_OnPedidoConfiguracao;

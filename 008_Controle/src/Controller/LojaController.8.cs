@@ -79,15 +79,10 @@ namespace Controle.Controller
                             int cargAssociadosUni = itens.ConsultaQtdItensBalanca(e.Balanca, "SELECT COUNT(IB.ITN_CODIGO) FROM tbSupervisaoItemBalanca AS IB WHERE (IB.BAL_CODIGO = @BAL_CODIGO)  AND not exists(select bid.BID_CODIGO from tbBalItemDesativado BID where bid.BAL_CODIGO = ib.BAL_CODIGO and bid.ITN_CODIGO = ib.ITN_CODIGO)");
                             int itnAlterados = itens.ConsultaQtdItensBalanca(e.Balanca, "SELECT COUNT(IB.ITN_CODIGO) FROM tbSupervisaoItemBalanca AS IB WHERE (IB.BAL_CODIGO = @BAL_CODIGO) AND (ITB_ESTADO = 2 OR ITB_ESTADO = 3) AND not exists(select bid.BID_CODIGO from tbBalItemDesativado BID where bid.BAL_CODIGO = ib.BAL_CODIGO and bid.ITN_CODIGO = ib.ITN_CODIGO)");
                             int itnExcluidos = itens.ConsultaQtdItensBalanca(e.Balanca, "SELECT COUNT(ITN_CODIGO) FROM tbExclusaoItemBalanca WHERE (BAL_CODIGO = @BAL_CODIGO)");
-                            int itnSupervisaoPreco = itens.ConsultaQtdItensBalanca(e.Balanca, @"SELECT COUNT(IB.ITN_CODIGO) FROM tbSupervisaoItemBalanca AS IB INNER JOIN
-                         tbSupervisaoItens AS I ON IB.ITN_CODIGO = I.ITN_CODIGO
-                        WHERE(IB.BAL_CODIGO = @BAL_CODIGO) AND (IB.ITB_ESTADO = 3) and
-                        not exists(select bid.BID_CODIGO from tbBalItemDesativado BID where bid.BAL_CODIGO = ib.BAL_CODIGO and bid.ITN_CODIGO = ib.ITN_CODIGO)");
 
-                            // Excluded items and price changes are counted on top of the changed
-                            // items. A row in state 3 is counted both in itnAlterados and in
-                            // itnSupervisaoPreco, so it adds two to the total.
-                            int itnPendentesSupervisao = itnAlterados + itnExcluidos + itnSupervisaoPreco;
+                            // Excluded items are counted on top of the changed items (price
+                            // changes, state 3, are among these).
+                            int itnPendentesSupervisao = itnAlterados + itnExcluidos;
 
                             // A full load replaces the list of changed items when there is at
                             // least one pending item, the pending count is at least half of the

@@ -5,9 +5,10 @@ namespace Alnolor.Componentes.Atributos
 {
     public static class LeitorAtributo
     {
-        public static int? RecuperaTraducaoTagAttribute(TipoDadoEnum tipoDado)
+        /// <summary>Tag de Traducao.XML com o nome do tipo de dado: 300000 + o código do tipo.</summary>
+        public static int RecuperaTraducaoTagAttribute(TipoDadoEnum tipoDado)
         {
-            throw new NotImplementedException();
+            return 300000 + (int)tipoDado;
         }
     }
 }

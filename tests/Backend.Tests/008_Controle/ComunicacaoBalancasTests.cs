@@ -65,15 +65,30 @@ namespace Backend.Tests.Part008
             }
         }
 
-        [Fact]
-        public void CargaCompletaChegaNaBalanca()
+        /// <summary>Loja 1 com a balança TCP 1 na porta dada e quatro itens associados a ela.</summary>
+        private static string CriaLoja(int porta)
         {
             Banco.Cria("i6_loja1");
             string pasta = Banco.PastaDados("i6_cargas", "1|Loja 1|" + Banco.StringConexao("i6_loja1"));
-            Banco.Executa("i6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', 47101); " +
-                "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, DEP_CODIGO) VALUES (10, 'PAO FRANCES', 12.90, 1), (11, 'QUEIJO', 45.50, 2); " +
-                "INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10), (1, 11); INSERT INTO TBPERCENTUALGLACIAMENTO VALUES (1, 5)");
-            PoeNaFila(1, "('501', 1, 1)");
+            Banco.Executa("i6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', " + porta + "); " +
+                "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, DEP_CODIGO) VALUES (10, 'PAO FRANCES', 12.90, 1), (11, 'QUEIJO', 45.50, 2), (12, 'PRESUNTO', 39.90, 2), (13, 'MORTADELA', 19.90, 2); " +
+                "INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10), (1, 11), (1, 12), (1, 13)");
+            return pasta;
+        }
+
+        private static string Recebido(string pasta, int porta)
+        {
+            return File.ReadAllText(Path.Combine(pasta, "balanca_" + porta + ".txt"));
+        }
+
+        [Fact]
+        public void CargaCompletaChegaNaBalanca()
+        {
+            string pasta = CriaLoja(47101);
+            Banco.Executa("i6_loja1", "INSERT INTO TBPERCENTUALGLACIAMENTO VALUES (1, 5); " +
+                "INSERT INTO TBSUPERVISAOINFONUTRI VALUES (7, 'PAO', '50 g', 135); INSERT INTO TBSUPERVISAOBALIN (BAL_CODIGO, IN_CODIGO) VALUES (1, 7); " +
+                "INSERT INTO TBCAMPOEXTRA1 VALUES (3, 'CONTEM GLUTEN'); INSERT INTO TBSUPERVISAOBALCE1 (BAL_CODIGO, CE1_CODIGO) VALUES (1, 3)");
+            PoeNaFila(1, "('501', 1, 1), ('501', 2, 1), ('501', 10, 1)");
             using (Process balanca = Balanca(47101, pasta))
             {
                 try
@@ -85,15 +100,83 @@ namespace Backend.Tests.Part008
                     balanca.Kill();
                 }
             }
-            string recebido = File.ReadAllText(Path.Combine(pasta, "balanca_47101.txt"));
+            string recebido = Recebido(pasta, 47101);
             Assert.Contains("ItemTO|Preco=12.90;CodDepartamento=1;Descricao=PAO FRANCES", recebido);
-            Assert.Contains("Descricao=QUEIJO", recebido);
+            Assert.Contains("Descricao=MORTADELA", recebido);
             Assert.Contains("PercentualGlaciamentoTO|Percentual=5", recebido);
+            Assert.Contains("InformacaoNutricionalTO|Descricao=PAO;Porcao=50 g;ValorEnergetico=135.00;ValorDiario=7", recebido);
+            Assert.Contains("CampoExtraTO|Texto=CONTEM GLUTEN", recebido);
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO = 10"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBCONFCOMUNICACAOBALANCA WHERE CCB_ESTADO = 20 AND CCB_PROGRESSO = 100"));
             Assert.Equal(1, Conta("SELECT BAL_NUMEROCARGABALANCA FROM TBBALANCA"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBTAXATRANSMISSAOBALANCA WHERE TTB_BYTES > 0"));
             Assert.Contains(File.ReadAllLines(Path.Combine(pasta, "TXTRES.TXT")), l => l.StartsWith("S;01;"));
+        }
+    
+        /// <summary>
+        /// Carga de alterados: com 1 de 4 itens de preço alterado vão só os alterados; com 2 de 4, a carga vira completa.
+        /// </summary>
+        [Fact]
+        public void CargaDeAlteradosViraCompletaComMetadeAlterada()
+        {
+            string pasta = CriaLoja(47102);
+            Banco.Executa("i6_loja1", "UPDATE TBSUPERVISAOITEMBALANCA SET ITB_ESTADO = 3 WHERE ITN_CODIGO = 11");
+            PoeNaFila(1, "('501', 1, 2)");
+            using (Process balanca = Balanca(47102, pasta))
+            {
+                try
+                {
+                    Executa("carga de alterados executada");
+                    Assert.Equal("CARGA|1\nLISTA|PrecosItensBalanca\nItemTO|Preco=45.50;CodDepartamento=2;Descricao=QUEIJO;PrecoPromocional=0.00;Codigo=11\nFIM 1\n", Recebido(pasta, 47102));
+                    Banco.Executa("i6_loja1", "UPDATE TBSUPERVISAOITEMBALANCA SET ITB_ESTADO = 2 WHERE ITN_CODIGO = 12; UPDATE TBCONFCOMUNICACAO SET CFC_CODIGO = '500'; UPDATE TBOPCOESCOMUNICACAO SET CFC_CODIGO = '500'; UPDATE TBCONFCOMUNICACAOBALANCA SET CFC_CODIGO = '500'");
+                    PoeNaFila(1, "('501', 1, 2)");
+                    Executa("carga de alterados que vira completa executada");
+                }
+                finally
+                {
+                    balanca.Kill();
+                }
+            }
+            string segunda = Recebido(pasta, 47102).Split(new[] { "FIM 1\n" }, StringSplitOptions.None)[1];
+            Assert.Contains("LISTA|ItensBalanca", segunda);
+            Assert.Contains("Descricao=MORTADELA", segunda);
+            Assert.DoesNotContain("PrecosItensBalanca", segunda);
+        }
+    
+        /// <summary>
+        /// A consulta periódica de estado põe um pedido sem dados na fila; a balança informa versão, carga,
+        /// etiquetas e sobrecarga, que ficam no banco.
+        /// </summary>
+        [Fact]
+        public void ConsultaDeEstadoGuardaEstadoERelatorios()
+        {
+            string pasta = CriaLoja(47103);
+            Banco.Executa("i6_loja1", "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS, CMO_INTERVALOREFRESH) VALUES (1, 1, 60, 0)");
+            File.WriteAllLines(Path.Combine(pasta, "balanca_47103.relatorios"), new[] { "SOBRECARGA|31.5", "ETIQUETAS|12" });
+            using (Process balanca = Balanca(47103, pasta))
+            {
+                Chama("Inicializa");
+                try
+                {
+                    DateTime limite = DateTime.Now.AddSeconds(60);
+                    while (Conta("SELECT COUNT(*) FROM TBETQSIMPRESSAS") == 0)
+                    {
+                        Assert.True(DateTime.Now < limite, "estado da balança no banco");
+                        Thread.Sleep(500);
+                    }
+                    Thread.Sleep(2000);
+                }
+                finally
+                {
+                    Chama("Encerra");
+                    balanca.Kill();
+                    Thread.Sleep(3000);
+                }
+            }
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_VERSAO = 'PRIX STAND-IN 1.0' AND BAL_NUMEROETIQUETAIMPRESSA = 12"));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBSOBRECARGA WHERE BAL_CODIGO = 1 AND SOB_PESO = 31.5"));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBETQSIMPRESSAS WHERE BAL_CODIGO = 1 AND ETI_VALOR = 12"));
+            Assert.False(File.Exists(Path.Combine(pasta, "balanca_47103.txt")));
         }
     }
 }

@@ -55,6 +55,12 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
 
         public event EventHandler OnVerificaComunicacaoCancelada;
 
+        public event EventHandler<Handlers.EstadoBalanca> OnEstadoDetalhadoBalanca;
+
+        public event EventHandler<SobrecargaBalanca> OnSobrecargaBalanca;
+
+        public event EventHandler<EtiquetaBalanca> OnEtiquetasBalanca;
+
         public void IniciaThread(int codigoLoja, bool limitaThreads)
         {
             EstadoBalanca = EstadoComunicacaoBalancaEnum.IniciaEmAndamento;
@@ -98,6 +104,28 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
         protected virtual int Transmite(AtualizacaoComunicacao atualizacao)
         {
             throw new NotSupportedException("Tipo de balança sem transmissão: " + GetType().Name);
+        }
+
+        /// <summary>
+        /// Trata uma linha da resposta de estado da balança: "ESTADO|versão|número da carga|etiquetas impressas",
+        /// "SOBRECARGA|peso" ou "ETIQUETAS|quantidade do dia".
+        /// </summary>
+        protected void TrataRelatorio(string linha)
+        {
+            string[] campos = linha.Split('|');
+            switch (campos[0])
+            {
+                case "ESTADO":
+                    InformacoesBalanca = new Handlers.EstadoBalanca { Balanca = Codigo, Versao = campos[1], NumeroCargaBalanca = Convert.ToInt32(campos[2]), NumeroEtiquetasImpressas = Convert.ToInt32(campos[3]) };
+                    OnEstadoDetalhadoBalanca?.Invoke(this, InformacoesBalanca);
+                    break;
+                case "SOBRECARGA":
+                    OnSobrecargaBalanca?.Invoke(this, new SobrecargaBalanca { Balanca = Codigo, Data = DateTime.Now, ValorSobrecarga = Convert.ToDecimal(campos[1], System.Globalization.CultureInfo.InvariantCulture) });
+                    break;
+                case "ETIQUETAS":
+                    OnEtiquetasBalanca?.Invoke(this, new EtiquetaBalanca { Balanca = Codigo, Data = DateTime.Now, EtiquetasImpressas = Convert.ToInt32(campos[1]) });
+                    break;
+            }
         }
 
         /// <summary>Informa o andamento da comunicação em porcentagem.</summary>

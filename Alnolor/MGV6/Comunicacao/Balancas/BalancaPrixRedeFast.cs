@@ -11,14 +11,48 @@ using Alnolor.MGV6.Comunicacao.RedeFast;
 namespace Alnolor.MGV6.Comunicacao.Balancas
 {
     /// <summary>
-    /// Balança na rede TCP/IP (EnderecoIP:Porta). Protocolo em linhas de texto UTF-8: "CARGA|balança", os dados
-    /// (DadosRedeFast.Linhas), "FIM"; a balança responde "OK|número da carga".
+    /// Balança na rede TCP/IP (EnderecoIP:Porta). Protocolo em linhas de texto UTF-8: "ESTADO", a que a balança
+    /// responde com o estado e os relatórios (BalancaPrix.TrataRelatorio) e "FIM"; depois, havendo dados pedidos,
+    /// "CARGA|balança", os dados (DadosRedeFast.Linhas) e "FIM", a que a balança responde "OK|número da carga".
     /// </summary>
     public class BalancaPrixRedeFast : BalancaPrix
     {
         public DadosRedeFast DadosFast { get; set; }
 
         protected override int Transmite(AtualizacaoComunicacao atualizacao)
+        {
+            using (TcpClient cliente = new TcpClient())
+            {
+                cliente.ReceiveTimeout = cliente.SendTimeout = CONSTANTES.TIMEOUT_COMUNICACAO > 0 ? CONSTANTES.TIMEOUT_COMUNICACAO : 30000;
+                cliente.Connect(EnderecoIP, Porta);
+                NetworkStream fluxo = cliente.GetStream();
+                StreamReader leitor = new StreamReader(fluxo, Encoding.UTF8);
+                int bytes = Envia(fluxo, new List<string> { "ESTADO" });
+                string linha;
+                while ((linha = leitor.ReadLine()) != null && linha != "FIM")
+                    TrataRelatorio(linha);
+                if (InformacoesBalanca != null)
+                    DadosFast.NCargaBalanca = InformacoesBalanca.NumeroCargaBalanca;
+                InformaAndamento(atualizacao, 10);
+                if (ConfiguracaoComunicacao.ListaOpcoesComunicacao.Count == 0)
+                    return bytes;
+                bytes += EnviaCarga(atualizacao, fluxo);
+                string resposta = leitor.ReadLine() ?? string.Empty;
+                if (!resposta.StartsWith("OK|"))
+                    throw new IOException("Balança " + Codigo + " recusou a carga: " + resposta);
+                DadosFast.NCargaBalanca = Convert.ToInt32(resposta.Substring(3));
+                return bytes;
+            }
+        }
+
+        private static int Envia(NetworkStream fluxo, List<string> linhas)
+        {
+            byte[] dados = Encoding.UTF8.GetBytes(string.Join("\n", linhas) + "\n");
+            fluxo.Write(dados, 0, dados.Length);
+            return dados.Length;
+        }
+
+        private int EnviaCarga(AtualizacaoComunicacao atualizacao, NetworkStream fluxo)
         {
             List<KeyValuePair<TipoDadoEnum, OpcoesComunicacaoEnum>> opcoes = ConfiguracaoComunicacao.ListaOpcoesComunicacao.ToList();
             for (int i = 0; i < opcoes.Count; i++)
@@ -30,20 +64,9 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
             List<string> linhas = new List<string> { "CARGA|" + Codigo };
             linhas.AddRange(DadosFast.Linhas());
             linhas.Add("FIM");
-            using (TcpClient cliente = new TcpClient())
-            {
-                cliente.ReceiveTimeout = cliente.SendTimeout = CONSTANTES.TIMEOUT_COMUNICACAO > 0 ? CONSTANTES.TIMEOUT_COMUNICACAO : 30000;
-                cliente.Connect(EnderecoIP, Porta);
-                byte[] dados = Encoding.UTF8.GetBytes(string.Join("\n", linhas) + "\n");
-                NetworkStream fluxo = cliente.GetStream();
-                fluxo.Write(dados, 0, dados.Length);
-                InformaAndamento(atualizacao, 90);
-                string resposta = new StreamReader(fluxo, Encoding.UTF8).ReadLine() ?? string.Empty;
-                if (!resposta.StartsWith("OK|"))
-                    throw new IOException("Balança " + Codigo + " recusou a carga: " + resposta);
-                DadosFast.NCargaBalanca = Convert.ToInt32(resposta.Substring(3));
-                return dados.Length;
-            }
+            int bytes = Envia(fluxo, linhas);
+            InformaAndamento(atualizacao, 90);
+            return bytes;
         }
     }
 }

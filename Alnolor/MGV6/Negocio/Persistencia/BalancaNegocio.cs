@@ -143,7 +143,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public List<AbstractTO> SelecionaTOs(bool ativas)
         {
-            throw new NotImplementedException();
+            List<AbstractTO> lista = new List<AbstractTO>();
+            foreach (DataRow linha in Consulta("SELECT BAL_CODIGO FROM TBBALANCA" + (ativas ? " WHERE BAL_ATIVA <> 0" : "") + " ORDER BY BAL_CODIGO").Tables[0].Rows)
+                lista.Add(SelecionaPorCodigo(Convert.ToInt32(linha[0])));
+            return lista;
         }
 
         public List<AbstractTO> SelecionaTOs(string consulta, bool ativas)

@@ -18,9 +18,16 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
         }
 
+        /// <summary>Põe na fila um pedido sem dados para as balanças dadas: a comunicação só lê o estado de cada uma.</summary>
         public void ConsultaDetalhesBalanca(List<int> balancas, string origem)
         {
-            throw new NotImplementedException();
+            if (balancas.Count == 0)
+                return;
+            ConfiguracaoComunicacaoTO configuracao = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = origem, Solicitante = origem, Simultaneidade = true };
+            using (ConfiguracaoComunicacaoNegocio neg = new ConfiguracaoComunicacaoNegocio(NumeroUnidadeNegocio))
+                neg.ProcessaPedidoComunicacao(configuracao, false, 0, 0);
+            foreach (int balanca in balancas)
+                Executa("INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES (@CODIGO, @BALANCA)", new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@BALANCA", balanca));
         }
 
         public override void LimpaCampos()

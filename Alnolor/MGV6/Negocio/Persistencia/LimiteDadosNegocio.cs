@@ -18,9 +18,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
         }
 
+        /// <summary>O limite de linhas do tipo de dado no tipo de balança (TBLIMITEDADOS); lista vazia quando não há.</summary>
         public List<AbstractTO> ConsultaPorTipoDadoECodTipoBalanca(TipoDadoEnum tipoDado, int codTipoBalanca)
         {
-            throw new NotImplementedException();
+            List<AbstractTO> lista = new List<AbstractTO>();
+            foreach (DataRow linha in Consulta("SELECT LDA_NUMMAXLINHAS FROM TBLIMITEDADOS WHERE TDA_CODIGO = @TIPO AND TBA_CODIGO = @BALANCA", new SqlParameter("@TIPO", (int)tipoDado), new SqlParameter("@BALANCA", codTipoBalanca)).Tables[0].Rows)
+                lista.Add(new LimiteDadoTO { NumMaxLinhas = Convert.ToInt32(linha[0]) });
+            return lista;
         }
 
         public override void LimpaCampos()

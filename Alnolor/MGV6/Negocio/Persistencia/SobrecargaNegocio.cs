@@ -16,7 +16,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public SobrecargaNegocio(int codigoLoja)
             : base(codigoLoja)
         {
+            Tabela = "TBSOBRECARGA";
+            ChavePrimaria = "SOB_CODIGO";
         }
+
+        private int codigo;
 
         public int CodBalanca { get; set; }
 
@@ -24,22 +28,39 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public decimal Peso { get; set; }
 
+        /// <summary>Localiza limita-se aos registros do dia da data dada.</summary>
         public void DefineFiltroDataBalanca(DateTime data)
         {
-            throw new NotImplementedException();
+            Filtro = string.Format("SOB_DATA >= '{0:yyyy-MM-dd}' AND SOB_DATA < '{1:yyyy-MM-dd}'", data.Date, data.Date.AddDays(1));
+        }
+
+        /// <summary>Localiza pela balança (coluna INT) com o código em texto.</summary>
+        public new bool Localiza(string campo, string valor, SqlTransaction transacao)
+        {
+            return Localiza(campo, (object)Convert.ToInt32(valor));
         }
 
         public override void LimpaCampos()
         {
+            codigo = 0;
+            Peso = 0;
         }
 
         public override void AtualizaDados(DataSet dados)
         {
+            DataRow linha = dados.Tables[0].Rows[0];
+            codigo = Convert.ToInt32(linha["SOB_CODIGO"]);
+            CodBalanca = Convert.ToInt32(linha["BAL_CODIGO"]);
+            Data = Convert.ToDateTime(linha["SOB_DATA"]);
+            Peso = Convert.ToDecimal(linha["SOB_PESO"]);
         }
 
         protected override SqlParameter[] ObtemParametros()
         {
-            return new SqlParameter[0];
+            List<SqlParameter> parametros = new List<SqlParameter> { new SqlParameter("@BAL_CODIGO", CodBalanca), new SqlParameter("@SOB_DATA", Data), new SqlParameter("@SOB_PESO", Peso) };
+            if (!NovoRegistro)
+                parametros.Add(new SqlParameter("@SOB_CODIGO", codigo));
+            return parametros.ToArray();
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace Alnolor.MGV6.Comuns.TOs
+{
+    public class CampoExtraTO : AbstractTO
+    {
+        public string Texto { get; set; }
+    }
+}
