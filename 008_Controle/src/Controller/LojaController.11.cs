@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Alnolor.Componentes;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comunicacao.Balancas;
 using Alnolor.MGV6.Comunicacao.RedeFast;
@@ -32,16 +33,25 @@ namespace Controle.Controller
                     InformaEstadoBalanca(registro.CodigoBalanca, registro.Codigo, EstadoComunicacaoBalancaEnum.BalancaInativa);
                     continue;
                 }
-                BalancaPrixRedeFast balanca = new BalancaPrixRedeFast();
+                DadosRedeFast dadosFast = new DadosRedeFast { Balanca = registro.CodigoBalanca, Loja = CodigoLojaInt, Departamento = dados.CodDepartamento };
+                BalancaPrix balanca;
+                if (dados.MeioComunicacao == (int)MeioComunicacaoBalancaEnum.FTP)
+                {
+                    dadosFast.ComunicacaoViaArquivo = true;
+                    dadosFast.PastaParaSalvarArquivosFTP = System.IO.Path.Combine(InfoProduto.AreaSalvacaoDadosComum(), "FTP", registro.CodigoBalanca.ToString("000"));
+                    BalancaPrixTransferenciaArquivo balancaArquivo = new BalancaPrixTransferenciaArquivo { DadosFast = dadosFast };
+                    balancaArquivo.OnTrataRecepcaoBalancaTransferencia += LojaController_OnTrataRecepcaoBalancaTransferencia;
+                    balanca = balancaArquivo;
+                }
+                else
+                    balanca = new BalancaPrixRedeFast { DadosFast = dadosFast, EnderecoIP = dados.EnderecoIP, Porta = dados.Porta };
+                dadosFast.ObjetoBalanca = balanca;
                 balanca.Codigo = registro.CodigoBalanca;
                 balanca.CodigoConfiguracaoBalanca = Convert.ToInt32(registro.Codigo);
                 balanca.CodigoTipoBalanca = dados.CodTipoBalanca;
-                balanca.EnderecoIP = dados.EnderecoIP;
-                balanca.Porta = dados.Porta;
                 using (ConfiguracaoComunicacaoNegocio neg = new ConfiguracaoComunicacaoNegocio(CodigoLojaInt))
                     balanca.ConfiguracaoComunicacao = neg.SelecionaPorCodigo(cfgComunicacao.Codigo);
-                balanca.DadosFast = new DadosRedeFast { Balanca = balanca.Codigo, ObjetoBalanca = balanca, Loja = CodigoLojaInt, Departamento = dados.CodDepartamento };
-                LigaEventos(balanca, balanca.DadosFast);
+                LigaEventos(balanca, dadosFast);
                 balancasPrix.Add(balanca);
                 codigoBalancasPrix.Add(balanca.Codigo);
             }
@@ -75,6 +85,8 @@ namespace Controle.Controller
             dados.OnPedidoInformacoesNutricionais += DadosFast_OnPedidoInformacoesNutricionais;
             dados.OnPedidoInformacoesExtras += DadosFast_OnPedidoInformacoesExtras;
             dados.OnPedidoTextoGenerico += DadosFast_OnPedidoTextoGenerico;
+            dados.onPedidoExportacao += DadosFast_onPedidoExportacao;
+            dados.OnPedidoExportacaoNCarga += DadosFast_OnPedidoExportacaoNCarga;
         }
     }
 }

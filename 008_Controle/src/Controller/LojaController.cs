@@ -591,6 +591,8 @@ namespace Controle.Controller
 
                 VerificaAgendamentos();
 
+                VerificaBalancasComIpsIguais();
+
             }
             catch (Exception e)
             {

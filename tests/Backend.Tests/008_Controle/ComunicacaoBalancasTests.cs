@@ -178,5 +178,54 @@ namespace Backend.Tests.Part008
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBETQSIMPRESSAS WHERE BAL_CODIGO = 1 AND ETI_VALOR = 12"));
             Assert.False(File.Exists(Path.Combine(pasta, "balanca_47103.txt")));
         }
+    
+        /// <summary>
+        /// Balança FTP: a carga completa vira arquivos na pasta da balança, com o número da carga em NCARGA.TXT; as vendas
+        /// que a balança deixou na pasta entram no banco.
+        /// </summary>
+        [Fact]
+        public void CargaDeBalancaFtpViraArquivos()
+        {
+            string pasta = CriaLoja(47104);
+            Banco.Executa("i6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_MEIOCOMUNICACAO) VALUES (2, 2); INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (2, 10)");
+            PoeNaFila(1, "('501', 1, 1)");
+            Banco.Executa("i6_loja1", "UPDATE TBCONFCOMUNICACAOBALANCA SET BAL_CODIGO = 2");
+            string pastaFtp = Path.Combine(pasta, "FTP", "002");
+            Directory.CreateDirectory(pastaFtp);
+            File.WriteAllText(Path.Combine(pastaFtp, "TRANSACOES.TXT"), "10|0.512|12.90|6.60|13/12/2026 10:15:00\n");
+            Executa("carga FTP executada");
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBTRANSACAOBALANCA WHERE TRA_BALANCA = 2 AND TRA_ITEM = 10 AND TRA_TOTAL = 6.60"));
+            Assert.Equal(new[] { "10|1|12.90|0.00|PAO FRANCES" }, File.ReadAllLines(Path.Combine(pastaFtp, "ITENS.TXT")));
+            Assert.Equal("0001", File.ReadAllText(Path.Combine(pastaFtp, "NCARGA.TXT")).Trim());
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBCONFCOMUNICACAOBALANCA WHERE CCB_ESTADO = 20"));
+        }
+    
+        /// <summary>No modo central, o serviço registra no log o endereço usado por balanças de mais de uma loja.</summary>
+        [Fact]
+        public void ModoCentralApontaIpsRepetidos()
+        {
+            Banco.Cria("i6_central");
+            Banco.Cria("i6_loja1");
+            Banco.Cria("i6_loja2");
+            string pasta = Banco.PastaDados("i6_ips", "-1|Central|" + Banco.StringConexao("i6_central"), "1|Loja 1|" + Banco.StringConexao("i6_loja1"), "2|Loja 2|" + Banco.StringConexao("i6_loja2"));
+            Banco.Executa("i6_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1')");
+            Banco.Executa("i6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP) VALUES (1, '127.0.0.1')");
+            Banco.Executa("i6_loja2", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP) VALUES (4, '127.0.0.1'), (5, '')");
+            Chama("Inicializa");
+            try
+            {
+                DateTime limite = DateTime.Now.AddSeconds(40);
+                while (!File.ReadAllText(Path.Combine(pasta, "LOG.TXT")).Contains("Tag 2002051: 127.0.0.1"))
+                {
+                    Assert.True(DateTime.Now < limite, "IP repetido no log");
+                    Thread.Sleep(500);
+                }
+            }
+            finally
+            {
+                Chama("Encerra");
+                Thread.Sleep(3000);
+            }
+        }
     }
 }

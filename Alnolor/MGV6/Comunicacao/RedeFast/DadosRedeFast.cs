@@ -160,6 +160,23 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
 
         public event EventHandler<PedidoMessage> OnPedidoTextoGenerico;
 
+        public event EventHandler<DadosExportacao> onPedidoExportacao;
+
+        public event EventHandler<DadosExportacao> OnPedidoExportacaoNCarga;
+
+        /// <summary>Pede a exportação da lista (quando há) para a pasta FTP da balança.</summary>
+        public void Exporta(EntidadeExportacaoEnum entidade, DadosExportacao.TipoExportacaoEnum tipo, List<AbstractTO> lista)
+        {
+            if (lista != null && lista.Count > 0)
+                onPedidoExportacao?.Invoke(this, new DadosExportacao { ListaVO = lista, PastaParaExportar = PastaParaSalvarArquivosFTP, TipoExportacao = tipo, EntidadeExportacao = entidade, NumeroCarga = NCargaBalanca });
+        }
+
+        /// <summary>Pede a gravação do número da carga (NCargaBalanca) na pasta FTP da balança.</summary>
+        public void ExportaNumeroCarga()
+        {
+            OnPedidoExportacaoNCarga?.Invoke(this, new DadosExportacao { PastaParaExportar = PastaParaSalvarArquivosFTP, EntidadeExportacao = EntidadeExportacaoEnum.NumeroCarga, NumeroCarga = NCargaBalanca });
+        }
+
         /// <summary>Pede ao dono dos dados (pelo evento do tipo) os dados de um tipo para a balança.</summary>
         public void Pede(TipoDadoEnum tipo, PedidoMessage pedido)
         {

@@ -2,6 +2,8 @@ namespace Alnolor.MGV6.Comuns.Enums
 {
     public enum MeioComunicacaoBalancaEnum
     {
-        SERIAL232Balanca
+        SERIAL232Balanca,
+        TCPIP,
+        FTP
     }
 }

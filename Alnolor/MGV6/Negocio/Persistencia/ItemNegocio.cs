@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
@@ -76,9 +77,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return lista;
         }
 
+        /// <summary>Grava os itens no arquivo da exportação, um por linha: "código|departamento|preço|promoção|descrição".</summary>
         public void ExportaParaBalancaFTP(ExportaArquivoTO exportacao, List<AbstractTO> lista)
         {
-            throw new NotImplementedException();
+            System.IO.File.WriteAllLines(exportacao.CaminhoArquivo, lista.Cast<ItemTO>().Select(i => string.Join("|", i.Codigo, i.CodDepartamento,
+                i.Preco.ToString(System.Globalization.CultureInfo.InvariantCulture), i.PrecoPromocional.ToString(System.Globalization.CultureInfo.InvariantCulture), i.Descricao)));
         }
 
         public override void LimpaCampos()

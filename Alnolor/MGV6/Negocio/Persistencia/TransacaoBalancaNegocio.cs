@@ -78,9 +78,22 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             Executa("DELETE FROM TBTRANSACAOBALANCA WHERE TRA_DATA < @LIMITE", new SqlParameter("@LIMITE", DateTime.Now.AddDays(-90)));
         }
 
+        /// <summary>
+        /// Lê as vendas que a balança FTP deixou na pasta (TRANSACOES.TXT, uma por linha:
+        /// "item|peso|preço|total|dd/MM/yyyy HH:mm:ss") para TBTRANSACAOBALANCA e apaga o arquivo.
+        /// </summary>
         public void TrataRecepcaoDadosBalancasFTP(int codigoBalanca, string pasta, bool formatoZip)
         {
-            throw new NotImplementedException();
+            string arquivo = System.IO.Path.Combine(pasta ?? string.Empty, "TRANSACOES.TXT");
+            if (!System.IO.File.Exists(arquivo))
+                return;
+            System.Globalization.CultureInfo invariante = System.Globalization.CultureInfo.InvariantCulture;
+            foreach (string[] campos in System.IO.File.ReadAllLines(arquivo).Where(l => l.Trim().Length > 0).Select(l => l.Split('|')))
+                Executa("INSERT INTO TBTRANSACAOBALANCA (TRA_BALANCA, TRA_ITEM, TRA_PESO, TRA_PRECO, TRA_TOTAL, TRA_DATA) VALUES (@BALANCA, @ITEM, @PESO, @PRECO, @TOTAL, @DATA)",
+                    new SqlParameter("@BALANCA", codigoBalanca), new SqlParameter("@ITEM", Convert.ToInt32(campos[0])),
+                    new SqlParameter("@PESO", decimal.Parse(campos[1], invariante)), new SqlParameter("@PRECO", decimal.Parse(campos[2], invariante)),
+                    new SqlParameter("@TOTAL", decimal.Parse(campos[3], invariante)), new SqlParameter("@DATA", DateTime.ParseExact(campos[4], "dd/MM/yyyy HH:mm:ss", invariante)));
+            System.IO.File.Delete(arquivo);
         }
 
         public List<TransacaoBalancaTO> RetornaTransacoesQueEstaoParaVencer()
