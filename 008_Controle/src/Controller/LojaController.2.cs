@@ -399,7 +399,7 @@ namespace Controle.Controller
                                 List<AbstractTO> listBalancas = neg.SelecionaTOs("selecionarTodosSupervisao", true);
                                 foreach (BalancaTO balanca in listBalancas)
                                 {
-                                    if (!htBalancas.Contains(balanca.Codigo))
+                                    if (!htBalancas.Contains(Convert.ToInt32(balanca.Codigo)))
                                         htBalancas.Add(Convert.ToInt32(balanca.Codigo), balanca.NumeroCargaPrograma);
                                 }
                             }

@@ -227,5 +227,33 @@ namespace Backend.Tests.Part008
                 Thread.Sleep(3000);
             }
         }
+    
+        /// <summary>Com ITENS.GERA na pasta do MIT Manager, a comunicação pela rede grava ITENS.MIT, BALANCAS.MIT e ITENS.OK.</summary>
+        [Fact]
+        public void ArquivosDoMitManager()
+        {
+            string pasta = CriaLoja(47105);
+            Banco.Executa("i6_loja1", "INSERT INTO TBDEPARTAMENTO VALUES (1, 'PADARIA'), (2, 'FRIOS'); UPDATE TBSUPERVISAOITENS SET ITN_PRECOPROMOCIONAL = 9.90, ITN_DESCRITIVO = 'PRESUNTO$#$COZIDO' WHERE ITN_CODIGO = 12; " +
+                "UPDATE TBBALANCA SET BAL_CODDEPARTAMENTO = 2, BAL_OBSERVACAO = 'FRIOS 1'; INSERT INTO TBCONFIGURACAOAPLICACAO VALUES (1, 5, '', 2)");
+            string pastaMit = Path.Combine(pasta, "MIT");
+            Directory.CreateDirectory(pastaMit);
+            File.WriteAllText(Path.Combine(pastaMit, "ITENS.GERA"), "");
+            PoeNaFila(10, "('501', 1, 1)");
+            using (Process balanca = Balanca(47105, pasta))
+            {
+                try
+                {
+                    Executa("comunicação pela rede executada");
+                }
+                finally
+                {
+                    balanca.Kill();
+                }
+            }
+            Assert.Contains("12|2|FRIOS|PRESUNTO|3990.00|990.00|1", File.ReadAllLines(Path.Combine(pastaMit, "ITENS.MIT")));
+            Assert.Contains("10|1|PADARIA|PAO FRANCES|1290.00|0.00|0", File.ReadAllLines(Path.Combine(pastaMit, "ITENS.MIT")));
+            Assert.Equal(new[] { "1|2|127.0.0.1|FRIOS 1" }, File.ReadAllLines(Path.Combine(pastaMit, "BALANCAS.MIT")));
+            Assert.True(File.Exists(Path.Combine(pastaMit, "ITENS.OK")));
+        }
     }
 }

@@ -2,10 +2,8 @@ using System;
 
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class LojaTO
+    public class LojaTO : AbstractTO
     {
-        public string Codigo { get; set; }
-
         public int CodigoInt
         {
             get { return Convert.ToInt32(Codigo); }

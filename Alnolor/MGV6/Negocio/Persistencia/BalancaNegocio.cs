@@ -32,6 +32,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 MeioComunicacao = Convert.ToInt32(r["BAL_MEIOCOMUNICACAO"]),
                 Ativa = Convert.ToInt32(r["BAL_ATIVA"]) != 0,
                 CodDepartamento = Convert.ToInt32(r["BAL_CODDEPARTAMENTO"]),
+                Observacao = Convert.ToString(r["BAL_OBSERVACAO"]),
                 NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]),
                 CodTipoBalanca = Convert.ToInt32(r["BAL_CODTIPOBALANCA"]),
                 DeviceId = r["BAL_DEVICEID"] as string,
@@ -149,9 +150,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return lista;
         }
 
+        /// <summary>A consulta nomeada "selecionarTodosSupervisao": as balanças (ativas, se pedido).</summary>
         public List<AbstractTO> SelecionaTOs(string consulta, bool ativas)
         {
-            throw new NotImplementedException();
+            return SelecionaTOs(ativas);
         }
 
         public Tuple<int, int> SelecionaNumeroCargaProgramaPorBalancaTabelaSupervisao(int codigoBalanca, bool alterados)

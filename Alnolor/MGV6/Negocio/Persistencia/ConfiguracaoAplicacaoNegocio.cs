@@ -28,14 +28,20 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             throw new NotImplementedException();
         }
 
+        /// <summary>A codificação dos arquivos de texto (a do sistema).</summary>
         public ConfiguracaoAplicacaoTO CarregaDadosEncoding(SqlTransaction transacao)
         {
-            throw new NotImplementedException();
+            return new ConfiguracaoAplicacaoTO { EncodingAlnolor = System.Text.Encoding.Default };
         }
 
+        /// <summary>Codificação e uso do preço promocional (CAP_PRECOPROMOCIONAL) para os arquivos do MIT Manager.</summary>
         public ConfiguracaoAplicacaoTO CarregaDadosIntegracaoMIT(SqlTransaction transacao)
         {
-            throw new NotImplementedException();
+            ConfiguracaoAplicacaoTO configuracao = CarregaDadosEncoding(transacao);
+            DataTable linhas = Consulta("SELECT CAP_PRECOPROMOCIONAL FROM TBCONFIGURACAOAPLICACAO").Tables[0];
+            if (linhas.Rows.Count > 0)
+                configuracao.PrecoPromocional = (Comuns.Enums.PrecoPromocionalEnum)Convert.ToInt32(linhas.Rows[0][0]);
+            return configuracao;
         }
 
         public static List<CampoEtiquetaTO> ObtemOrdemCamposEtiqueta(string ordemCamposEtiqueta)

@@ -20,7 +20,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public List<AbstractTO> SelecionaTOs()
         {
-            throw new NotImplementedException();
+            List<AbstractTO> lista = new List<AbstractTO>();
+            foreach (DataRow linha in Consulta("SELECT DEP_CODIGO, DEP_DESCRICAO FROM TBDEPARTAMENTO ORDER BY DEP_CODIGO").Tables[0].Rows)
+                lista.Add(new DepartamentoTO { Codigo = Convert.ToString(linha[0]), Descricao = Convert.ToString(linha[1]) });
+            return lista;
         }
 
         public DepartamentoTO SelecionaPorCodigo(int codigo)

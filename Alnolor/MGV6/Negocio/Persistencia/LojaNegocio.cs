@@ -123,9 +123,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
         }
 
+        /// <summary>As lojas do arquivo de lojas, sem a central.</summary>
         public List<AbstractTO> SelecionaTOs()
         {
-            throw new NotImplementedException();
+            return RetornaListaSomenteLojas().ConvertAll(l => (AbstractTO)l);
         }
 
         private static LojaTO lojaConectada;
