@@ -41,7 +41,7 @@ namespace Backend.Tests.Part008
         /// <summary>Põe na fila o pedido 501 para a balança 1 com as opções dadas (tipo de dado, opção).</summary>
         private static void PoeNaFila(int tipoConfiguracao, string opcoes)
         {
-            Banco.Executa("i6_loja1", "INSERT INTO TBCONFCOMUNICACAO VALUES ('501', CURRENT_TIMESTAMP, " + tipoConfiguracao + ", 'TESTE', 'TESTE', 0, 0, 0); " +
+            Banco.Executa("i6_loja1", "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES ('501', CURRENT_TIMESTAMP, " + tipoConfiguracao + ", 'TESTE', 'TESTE', 0, 0, 0); " +
                 "INSERT INTO TBOPCOESCOMUNICACAO VALUES " + opcoes + "; INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('501', 1); " +
                 "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('501', CURRENT_TIMESTAMP, 0)");
         }
@@ -173,7 +173,7 @@ namespace Backend.Tests.Part008
                     Thread.Sleep(3000);
                 }
             }
-            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_VERSAO = 'PRIX STAND-IN 1.0' AND BAL_NUMEROETIQUETAIMPRESSA = 12"));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_VERSAO = 'PRIX STAND-IN 1.0' AND BAL_NUMERO_ETIQUETA_IMPRESSA = 12"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBSOBRECARGA WHERE BAL_CODIGO = 1 AND SOB_PESO = 31.5"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBETQSIMPRESSAS WHERE BAL_CODIGO = 1 AND ETI_VALOR = 12"));
             Assert.False(File.Exists(Path.Combine(pasta, "balanca_47103.txt")));
@@ -234,7 +234,7 @@ namespace Backend.Tests.Part008
         {
             string pasta = CriaLoja(47105);
             Banco.Executa("i6_loja1", "INSERT INTO TBDEPARTAMENTO VALUES (1, 'PADARIA'), (2, 'FRIOS'); UPDATE TBSUPERVISAOITENS SET ITN_PRECOPROMOCIONAL = 9.90, ITN_DESCRITIVO = 'PRESUNTO$#$COZIDO' WHERE ITN_CODIGO = 12; " +
-                "UPDATE TBBALANCA SET BAL_CODDEPARTAMENTO = 2, BAL_OBSERVACAO = 'FRIOS 1'; INSERT INTO TBCONFIGURACAOAPLICACAO VALUES (1, 5, '', 2)");
+                "UPDATE TBBALANCA SET BAL_CODDEPARTAMENTO = 2, BAL_OBSERVACAO = 'FRIOS 1'; INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_TEMPOVERIFICACARGAAUTOMATICA, CAP_PASTACOMUNICACAOMITMANAGER, CAP_PRECOPROMOCIONAL) VALUES (1, 5, '', 2)");
             string pastaMit = Path.Combine(pasta, "MIT");
             Directory.CreateDirectory(pastaMit);
             File.WriteAllText(Path.Combine(pastaMit, "ITENS.GERA"), "");

@@ -83,10 +83,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             codigo = Convert.ToInt32(r["BAL_CODIGO"]);
             Ativa = Convert.ToInt32(r["BAL_ATIVA"]) != 0;
             CodDepartamento = Convert.ToInt32(r["BAL_CODDEPARTAMENTO"]);
-            EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(r["BAL_ESTADOULTIMACOM"]);
+            EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(r["BAL_ESTADO_ULTIMA_COM"]);
             NumeroCargaBalanca = Convert.ToInt32(r["BAL_NUMEROCARGABALANCA"]);
             NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]);
-            NumeroEtiquetaImpressa = Convert.ToInt32(r["BAL_NUMEROETIQUETAIMPRESSA"]);
+            NumeroEtiquetaImpressa = Convert.ToInt32(r["BAL_NUMERO_ETIQUETA_IMPRESSA"]);
             VersaoBalanca = Convert.ToString(r["BAL_VERSAO"]);
         }
 
@@ -95,9 +95,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return new SqlParameter[]
             {
                 new SqlParameter("@BAL_CODIGO", codigo),
-                new SqlParameter("@BAL_ESTADOULTIMACOM", (int)EstadoUltimaCom),
+                new SqlParameter("@BAL_ESTADO_ULTIMA_COM", (int)EstadoUltimaCom),
                 new SqlParameter("@BAL_NUMEROCARGABALANCA", NumeroCargaBalanca),
-                new SqlParameter("@BAL_NUMEROETIQUETAIMPRESSA", NumeroEtiquetaImpressa),
+                new SqlParameter("@BAL_NUMERO_ETIQUETA_IMPRESSA", NumeroEtiquetaImpressa),
                 new SqlParameter("@BAL_VERSAO", VersaoBalanca ?? string.Empty)
             };
         }
