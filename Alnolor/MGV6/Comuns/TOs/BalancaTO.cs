@@ -35,5 +35,6 @@ namespace Alnolor.MGV6.Comuns.TOs
         public EstadoBalancaControleEnum EstadoUltimaCom { get; set; }
 
         public DateTime? DataUltimaComunicacaoGW { get; set; }
+        public int Porta { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class PercentualGlaciamentoTO
+    public class PercentualGlaciamentoTO : AbstractTO
     {
+        public decimal Percentual { get; set; }
     }
 }

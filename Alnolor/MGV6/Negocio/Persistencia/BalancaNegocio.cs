@@ -16,6 +16,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             ChavePrimaria = "BAL_CODIGO";
         }
 
+        private int codigo;
+
         public BalancaTO SelecionaPorCodigo(int codigo, bool carregaDetalhes = false)
         {
             DataTable linhas = Consulta("SELECT * FROM TBBALANCA WHERE BAL_CODIGO = @codigo", new SqlParameter("@codigo", codigo)).Tables[0];
@@ -25,10 +27,18 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return new BalancaTO
             {
                 Codigo = Convert.ToString(r["BAL_CODIGO"]),
+                EnderecoIP = Convert.ToString(r["BAL_ENDERECOIP"]),
+                Porta = Convert.ToInt32(r["BAL_PORTA"]),
+                MeioComunicacao = Convert.ToInt32(r["BAL_MEIOCOMUNICACAO"]),
+                Ativa = Convert.ToInt32(r["BAL_ATIVA"]) != 0,
+                CodDepartamento = Convert.ToInt32(r["BAL_CODDEPARTAMENTO"]),
+                Observacao = Convert.ToString(r["BAL_OBSERVACAO"]),
                 NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]),
                 CodTipoBalanca = Convert.ToInt32(r["BAL_CODTIPOBALANCA"]),
                 DeviceId = r["BAL_DEVICEID"] as string,
-                SharedKey = r["BAL_SHAREDKEY"] as string
+                SharedKey = r["BAL_SHAREDKEY"] as string,
+                EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(r["BAL_ESTADO_ULTIMA_COM"]),
+                DataUltimaComunicacaoGW = r["BAL_DATAULTIMACOMUNICACAOGW"] as DateTime?
             };
         }
 
@@ -71,7 +81,14 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         protected override SqlParameter[] ObtemParametros()
         {
-            return new SqlParameter[0];
+            return new SqlParameter[]
+            {
+                new SqlParameter("@BAL_CODIGO", codigo),
+                new SqlParameter("@BAL_ESTADO_ULTIMA_COM", (int)EstadoUltimaCom),
+                new SqlParameter("@BAL_NUMEROCARGABALANCA", NumeroCargaBalanca),
+                new SqlParameter("@BAL_NUMERO_ETIQUETA_IMPRESSA", NumeroEtiquetaImpressa),
+                new SqlParameter("@BAL_VERSAO", VersaoBalanca ?? string.Empty)
+            };
         }
 
         public BalancaNegocio()
@@ -116,23 +133,16 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public List<AbstractTO> SelecionaTOs(bool somenteAtivas)
         {
-            List<AbstractTO> balancas = new List<AbstractTO>();
-            DataSet dados = Consulta("SELECT BAL_CODIGO, BAL_ESTADO_ULTIMA_COM, BAL_DATAULTIMACOMUNICACAOGW FROM TBBALANCA" + (somenteAtivas ? " WHERE BAL_ATIVA = 1" : "") + " ORDER BY BAL_CODIGO");
-            foreach (DataRow linha in dados.Tables[0].Rows)
-            {
-                balancas.Add(new BalancaTO
-                {
-                    Codigo = linha["BAL_CODIGO"].ToString(),
-                    EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(linha["BAL_ESTADO_ULTIMA_COM"]),
-                    DataUltimaComunicacaoGW = linha["BAL_DATAULTIMACOMUNICACAOGW"] as DateTime?
-                });
-            }
-            return balancas;
+            List<AbstractTO> lista = new List<AbstractTO>();
+            foreach (DataRow linha in Consulta("SELECT BAL_CODIGO FROM TBBALANCA" + (somenteAtivas ? " WHERE BAL_ATIVA <> 0" : "") + " ORDER BY BAL_CODIGO").Tables[0].Rows)
+                lista.Add(SelecionaPorCodigo(Convert.ToInt32(linha[0])));
+            return lista;
         }
 
+        /// <summary>A consulta nomeada "selecionarTodosSupervisao": as balanças (ativas, se pedido).</summary>
         public List<AbstractTO> SelecionaTOs(string consulta, bool ativas)
         {
-            throw new NotImplementedException();
+            return SelecionaTOs(ativas);
         }
 
         /// <summary>
@@ -172,6 +182,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             NumeroEtiquetaImpressa = Convert.ToInt32(linha["BAL_NUMERO_ETIQUETA_IMPRESSA"]);
             VersaoBalanca = linha["BAL_VERSAO"].ToString();
             DataUltimaComunicacaoGW = linha["BAL_DATAULTIMACOMUNICACAOGW"] as DateTime?;
+            codigo = Codigo;
+            Ativa = Convert.ToInt32(linha["BAL_ATIVA"]) != 0;
+            CodDepartamento = Convert.ToInt32(linha["BAL_CODDEPARTAMENTO"]);
+            EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(linha["BAL_ESTADO_ULTIMA_COM"]);
         }
 
         private TipoBalancaNegocio tipoBalanca;
