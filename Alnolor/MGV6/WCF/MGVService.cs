@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Reflection;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns;
 using Alnolor.MGV6.Comuns.EntidadesImportacao;
 using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Persistencia;
 
 namespace Alnolor.MGV6.WCF
 {
@@ -12,24 +17,67 @@ namespace Alnolor.MGV6.WCF
     /// </summary>
     public class MGVService : IMGVService, IDisposable
     {
+        /// <summary>
+        /// Abre uma importação para a loja (um registro em TBIMPORTACAOWS do banco de gerenciamento); Codigo do
+        /// retorno é o número da importação. A palavra-chave não é conferida pelo serviço.
+        /// </summary>
         public ERetornoImp IniciaImportacao(int loja, string palavraChave, int total, int tipo)
         {
-            throw new NotImplementedException();
+            try
+            {
+                using (ImportacaoWSNegocio negocio = new ImportacaoWSNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
+                {
+                    return new ERetornoImp { Importado = true, Codigo = negocio.Inicia(loja, total, tipo) };
+                }
+            }
+            catch (Exception ex)
+            {
+                LoggerApp.GeraLog(CategoriaLogAplicacao.SincronizacaoControleSync, ex, GetType().ToString(), MethodBase.GetCurrentMethod().Name);
+                return new ERetornoImp { Importado = false, Msg = ex.Message };
+            }
         }
 
+        /// <summary>As transações brutas da loja da importação vão para TBTRANSACAOBALANCARAW do banco de gerenciamento.</summary>
         public void ImportaTransacoesLoja(int numeroImportacao, byte[][] transacoes)
         {
-            throw new NotImplementedException();
+            int loja = LojaDaImportacao(numeroImportacao);
+            using (TransacoesBalRawNegocio negocio = new TransacoesBalRawNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
+            {
+                negocio.ImportaTransacoes(loja, transacoes ?? new byte[0][]);
+            }
         }
 
         public void FinalizaImportacao(int numeroImportacao)
         {
-            throw new NotImplementedException();
+            using (ImportacaoWSNegocio negocio = new ImportacaoWSNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
+            {
+                negocio.Finaliza(numeroImportacao);
+            }
         }
 
+        /// <summary>
+        /// Carga automática pedida por uma balança da loja: guarda o número de carga que a balança informou e devolve o
+        /// número de carga do programa para ela; uma balança sem cadastro na loja fica com o número que informou.
+        /// </summary>
         public int VerificaCargaAutomatica(int loja, string palavraChave, string balancaIP, int numCarga)
         {
-            throw new NotImplementedException();
+            using (BalancaNegocio negocio = new BalancaNegocio(loja))
+            {
+                int codigo = negocio.SelecionaCodigoPorIP(balancaIP);
+                if (codigo == 0)
+                    return numCarga;
+                negocio.MarcaNumeroCargaBalanca(codigo, numCarga);
+                return negocio.SelecionaNumeroCargaProgramaPorBalanca(codigo);
+            }
+        }
+
+        /// <summary>Loja para a qual a importação aberta por IniciaImportacao foi pedida.</summary>
+        private static int LojaDaImportacao(int numeroImportacao)
+        {
+            using (ImportacaoWSNegocio negocio = new ImportacaoWSNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
+            {
+                return negocio.LojaDaImportacao(numeroImportacao);
+            }
         }
 
         public void ExportaBalanca(string palavraChave, int lojaOrigem, out IEnumerable<BalancaTO> dados)

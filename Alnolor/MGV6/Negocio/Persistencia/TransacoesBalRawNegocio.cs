@@ -1,3 +1,4 @@
+using Alnolor.Componentes;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -13,7 +14,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public TransacoesBalRawNegocio(int codigoLoja)
             : base(codigoLoja)
         {
-            Tabela = "TBTRANSACAOBALRAW";
+            Tabela = "TBTRANSACAOBALANCARAW";
         }
 
         /// <summary>Apaga as transações brutas já enviadas com mais de 7 dias.</summary>
@@ -37,14 +38,22 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public List<TransacaoBalancaRawTO> SelecionaTransacaosPendentesDeEnvio()
         {
-            return Consulta("SELECT TBR_CODIGO, TBR_DADOORIGINAL FROM TBTRANSACAOBALRAW WHERE TBR_ENVIADA = 0 ORDER BY TBR_CODIGO").Tables[0].Rows.Cast<DataRow>()
-                .Select(l => new TransacaoBalancaRawTO { Codigo = Texto(l, "TBR_CODIGO"), DadoOriginal = Convert.ToString(l["TBR_DADOORIGINAL"]) }).ToList();
+            return Consulta("SELECT TBR_CODIGO, TBR_DADOS FROM TBTRANSACAOBALANCARAW WHERE TBR_ENVIADA = 0 ORDER BY TBR_CODIGO").Tables[0].Rows.Cast<DataRow>()
+                .Select(l => new TransacaoBalancaRawTO { Codigo = Texto(l, "TBR_CODIGO"), DadoOriginal = Convert.ToString(l["TBR_DADOS"]) }).ToList();
         }
 
         public void MarcaTransacoesComoEnviadas(List<TransacaoBalancaRawTO> transacoes)
         {
             foreach (TransacaoBalancaRawTO transacao in transacoes)
-                Executa("UPDATE TBTRANSACAOBALRAW SET TBR_ENVIADA = 1 WHERE TBR_CODIGO = @CODIGO", new SqlParameter("@CODIGO", int.Parse(transacao.Codigo)));
+                Executa("UPDATE TBTRANSACAOBALANCARAW SET TBR_ENVIADA = 1 WHERE TBR_CODIGO = @CODIGO", new SqlParameter("@CODIGO", int.Parse(transacao.Codigo)));
+        }
+
+        /// <summary>Guarda as transações brutas que uma loja enviou ao serviço web, como chegaram (já enviadas).</summary>
+        public void ImportaTransacoes(int loja, byte[][] transacoes)
+        {
+            foreach (byte[] transacao in transacoes)
+                Executa("INSERT INTO TBTRANSACAOBALANCARAW (TBR_DADOS, TBR_DATA, TBR_ENVIADA, TBR_LOJA) VALUES (@DADOS, CURRENT_TIMESTAMP, 1, @LOJA)",
+                    new SqlParameter("@DADOS", Metodos.ConvertByteListToString(transacao)), new SqlParameter("@LOJA", loja));
         }
     }
 }
