@@ -88,7 +88,7 @@ namespace CargaRemota.Controller
                 //Faz indefinidamente a verificação e mantem a conexão ativa
                 while (_threadMonitoramentoAtiva)
                 {
-                    if (_host == null)
+                    if (_host == null || _host.State == CommunicationState.Faulted)
                         InicializaWCF();
 
                     Thread.Sleep(CONSTANTES_WFC._timeOut);
@@ -115,6 +115,8 @@ namespace CargaRemota.Controller
                 var timeOut = new TimeSpan(0, TimeOut, 0);
                 if (uri != null)
                 {
+                    if (_host != null)
+                        _host.Abort();
                     _host = new ServiceHost(typeof(MGVService), new Uri[] { uri });
 
                     if (Protocolo == EnumProtocolo.Tcp)
@@ -163,6 +165,9 @@ namespace CargaRemota.Controller
             catch (Exception ex)
             {
                 LoggerApp.GeraLogCRTXT(MethodBase.GetCurrentMethod().Name, this.GetType().ToString(), ex.Message, CategoriaLogAplicacao.SincronizacaoControleSync);
+                if (_host != null)
+                    _host.Abort();
+                _host = null;
             }
         }
 

@@ -9,21 +9,12 @@ namespace Alnolor.MGV6.WebService.Negocio
 {
     public static class WSClientHelper
     {
-        /// <summary>Cliente do web service na URL e porta da loja (HTTP básico); guid identifica a sessão.</summary>
+        /// <summary>Cliente do web service na URL, porta e protocolo da loja; guid identifica a sessão.</summary>
         public static bool InicialServico(LojaTO loja, out MGVServiceClient cliente, out string guid)
         {
             guid = Guid.NewGuid().ToString();
-            try
-            {
-                UriBuilder uri = new UriBuilder(loja.UrlDoWebService) { Port = loja.Porta };
-                cliente = new MGVServiceClient(new BasicHttpBinding(), new EndpointAddress(uri.Uri));
-                return true;
-            }
-            catch (Exception)
-            {
-                cliente = null;
-                return false;
-            }
+            string local;
+            return InicialServico((EnumProtocolo)loja.Protocolo, loja.UrlDoWebService, loja.Porta, loja.Nome, out cliente, out local);
         }
 
         /// <summary>

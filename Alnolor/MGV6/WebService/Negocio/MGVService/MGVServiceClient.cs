@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -9,10 +8,9 @@ using Alnolor.MGV6.WCF;
 namespace Alnolor.MGV6.WebService.Negocio.MGVService
 {
     /// <summary>
-    /// Cliente do serviço web do MGV 6 (de uma loja ou do MGV 6 Global, que o GerenciadorWeb consulta na carga automática). As importações de dados por lote são do
-    /// próximo passo da carga remota.
+    /// Cliente do serviço web do MGV 6 (de uma loja ou do MGV 6 Global, que o GerenciadorWeb consulta na carga automática).
     /// </summary>
-    public class MGVServiceClient : ClientBase<IMGVService>, IMGVService
+    public class MGVServiceClient : ClientBase<IMGVService>
     {
         public MGVServiceClient(Binding binding, EndpointAddress endereco) : base(binding, endereco)
         {
@@ -33,11 +31,6 @@ namespace Alnolor.MGV6.WebService.Negocio.MGVService
             Channel.FinalizaImportacao(numeroImportacao);
         }
 
-        public int VerificaCargaAutomatica(int loja, string palavraChave, string balancaIP, int numCarga)
-        {
-            return Channel.VerificaCargaAutomatica(loja, palavraChave, balancaIP, numCarga);
-        }
-
         public void VerificaCargaAutomatica(out int numeroCarga, int loja, string palavraChave, string balancaIP, int numCarga)
         {
             numeroCarga = Channel.VerificaCargaAutomatica(loja, palavraChave, balancaIP, numCarga);
@@ -45,117 +38,117 @@ namespace Alnolor.MGV6.WebService.Negocio.MGVService
 
         public ERetornoImp[] ImportaBalanca(int numeroImportacao, BalancaTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaBalanca(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaCampoExtra1(int numeroImportacao, CampoExtra1TO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaCampoExtra1(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaCampoExtra2(int numeroImportacao, CampoExtra2TO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaCampoExtra2(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaCampoExtra3(int numeroImportacao, CampoExtra3TO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaCampoExtra3(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaCampoExtra4(int numeroImportacao, CampoExtra4TO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaCampoExtra4(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaConservacao(int numeroImportacao, ConservacaoTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaConservacao(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaDepartamento(int numeroImportacao, DepartamentoTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaDepartamento(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaFornecedor(int numeroImportacao, FornecedorTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaFornecedor(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaFracionador(int numeroImportacao, FracionadorTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaFracionador(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaImagem(int numeroImportacao, ImagemTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaImagem(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaInformacaoExtra(int numeroImportacao, InformacaoExtraTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaInformacaoExtra(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaInformacaoNutricional(int numeroImportacao, InformacaoNutricionalTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaInformacaoNutricional(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaItem(int numeroImportacao, ItemTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaItem(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaMensagensPromocionais(int numeroImportacao, MensagemPublicitariaTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaMensagensPromocionais(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaOperador(int numeroImportacao, OperadorTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaOperador(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaParametrosBalanca(int numeroImportacao, ParametroBalancaTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaParametrosBalanca(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaPercentualGlaciamento(int numeroImportacao, PercentualGlaciamentoTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaPercentualGlaciamento(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaTaraPre(int numeroImportacao, TaraTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaTaraPre(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaTeclado(int numeroImportacao, TecladoTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaTeclado(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaTextoGenerico(int numeroImportacao, TextoGenericoTO[] dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaTextoGenerico(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaMidia(int numeroImportacao, MidiaTO midia)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaMidia(numeroImportacao, midia);
         }
 
         public ERetornoImp[] ImportaConfiguracaoMGV(int numeroImportacao, DataSet dados)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaConfiguracaoMGV(numeroImportacao, dados);
         }
 
         public ERetornoImp[] ImportaWizardGlobal(int numeroImportacao, string base64)
         {
-            throw new NotImplementedException();
+            return Channel.ImportaWizardGlobal(numeroImportacao, base64);
         }
     }
 }
