@@ -12,7 +12,8 @@ using Alnolor.MGV6.Negocio.Persistencia;
 namespace CargaRemota.Controller
 {
 	/// <summary>
-	/// Schedules synchronization requests for the main-store replication by checking, once per
+	/// Schedules synchronization requests for the main-store replication and the network
+	/// contingency by checking, once per
 	/// monitoring pass, whether the configured interval has elapsed.
 	/// </summary>
 	public class AgendamentoDoPedidoController : IDisposable
@@ -160,6 +161,7 @@ namespace CargaRemota.Controller
                             if (resolve.Contains(ipCargaRemota))
                             {
                                 VerificaAgendamentoDaLojaPrincipal(swAgendamentoLojaPrincipal);
+                                VerificaAgendamentoDaContingenciaDeRede(swAgendamentoContingenciaDeRede);
                             }
                         }
 					}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Alnolor.MGV6.Comuns.TOs;
 
 namespace Alnolor.MGV6.Negocio.TOs
@@ -7,5 +8,8 @@ namespace Alnolor.MGV6.Negocio.TOs
         public ConfiguracaoBasicaDeContingenciaTO ConfiguracaoBasicaDeContingencia { get; set; }
 
         public bool HabilitaConfiguracaoDeContingenciaDeRede { get; set; }
+
+        /// <summary>Tipos de dados (TipoDadoTO) que a contingência de rede envia às lojas.</summary>
+        public IEnumerable<AbstractTO> TipoDeDados { get; set; } = new List<AbstractTO>();
     }
 }
