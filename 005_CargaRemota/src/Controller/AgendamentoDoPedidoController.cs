@@ -13,8 +13,7 @@ namespace CargaRemota.Controller
 {
 	/// <summary>
 	/// Schedules synchronization requests for the main-store replication and the network
-	/// contingency by checking, once per
-	/// monitoring pass, whether the configured interval has elapsed.
+	/// contingency by checking, once per monitoring pass, whether the configured interval has elapsed.
 	/// </summary>
 	public class AgendamentoDoPedidoController : IDisposable
 	{

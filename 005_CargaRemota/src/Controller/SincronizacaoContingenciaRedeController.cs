@@ -51,6 +51,15 @@ namespace CargaRemota.Controller
                         : ex.Message;
                     argumento.Resultado = false;
                 }
+                finally
+                {
+                    argumento.Detalhe.StatusPedidoMonitor = argumento.Resultado ? StatusPedidoSincronizacaoEnum.Sucesso : StatusPedidoSincronizacaoEnum.FinalizadoComInconsistencias;
+                    using (PedidoSincronizacaoDetalheNegocio negocio = new PedidoSincronizacaoDetalheNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
+                    {
+                        negocio.AtualizaPercentual(argumento.Detalhe);
+                        negocio.AtualizaStatus(argumento.Detalhe);
+                    }
+                }
             });
             return argumentos.Any() && argumentos.All(a => a.Resultado);
         }
@@ -84,23 +93,16 @@ namespace CargaRemota.Controller
                 }
 
                 bool retorno = true;
-                using (PedidoSincronizacaoDetalheNegocio negocio = new PedidoSincronizacaoDetalheNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
+                foreach (SincronizacaoDados dados in argument.SincronizacoesDados)
                 {
-                    foreach (SincronizacaoDados dados in argument.SincronizacoesDados)
-                    {
-                        dados.Parametro.NumeroDaImportacao = inicio.Codigo;
-                        if (dados.Sincroniza())
-                            detalhe.AtualizaPercentual(argument.Total, dados.Total);
-                        else
-                            retorno = false;
-                    }
-                    cliente.FinalizaImportacao(inicio.Codigo);
-
-                    detalhe.Mensagem = argument.Mensagens;
-                    detalhe.StatusPedidoMonitor = retorno ? StatusPedidoSincronizacaoEnum.Sucesso : StatusPedidoSincronizacaoEnum.FinalizadoComInconsistencias;
-                    negocio.AtualizaPercentual(detalhe);
-                    negocio.AtualizaStatus(detalhe);
+                    dados.Parametro.NumeroDaImportacao = inicio.Codigo;
+                    if (dados.Sincroniza())
+                        detalhe.AtualizaPercentual(argument.Total, dados.Total);
+                    else
+                        retorno = false;
                 }
+                cliente.FinalizaImportacao(inicio.Codigo);
+                detalhe.Mensagem = argument.Mensagens;
                 argument.Resultado = retorno;
             }
             finally

@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using Alnolor.MGV6.Comuns.Enums;
+using Xunit;
+
+namespace Backend.Tests.Part005
+{
+    /// <summary>O serviço web que a carga remota hospeda, usado pela loja, pelo Gerenciador Web e pela central.</summary>
+    [Collection("Registro")]
+    public class ServicoWebTests : IClassFixture<ServicoWebGlobal>
+    {
+        public ServicoWebTests(ServicoWebGlobal global)
+        {
+        }
+
+        private static int Conta(string banco, string sql)
+        {
+            return Convert.ToInt32(Banco.Executa(banco, sql));
+        }
+
+        private static void Espera(Func<bool> condicao, string oQue)
+        {
+            for (Stopwatch relogio = Stopwatch.StartNew(); relogio.Elapsed.TotalSeconds < 120; Thread.Sleep(500))
+            {
+                if (condicao())
+                    return;
+            }
+            Assert.Fail("não aconteceu: " + oQue);
+        }
+
+        [Fact]
+        public void LojaEnviaAsTransacoesBrutasAoGlobal()
+        {
+            Espera(() => Conta("w9_loja1", "SELECT COUNT(*) FROM TBTRANSACAOBALANCARAW WHERE TBR_ENVIADA = 0") == 0, "transações marcadas como enviadas");
+            Assert.Equal(2, Conta("w9_central", "SELECT COUNT(*) FROM TBTRANSACAOBALANCARAW WHERE TBR_LOJA = 1 AND TBR_DADOS IN ('T1', 'T2')"));
+            Assert.Equal(1, Conta("w9_central", "SELECT COUNT(*) FROM TBIMPORTACAOWS WHERE IMW_LOJA = 1 AND IMW_FINALIZADA = 1"));
+        }
+
+        [Fact]
+        public void GerenciadorWebPedeAoGlobalONumeroDeCarga()
+        {
+            Assert.Equal("50:0456", Balanca.ClienteGerenciadorWeb.Envia("127.0.0.1", 24004, new[] { "carga", "07", "0042" }));
+            Assert.Equal(42, Conta("w9_global3", "SELECT BAL_NUMEROCARGABALANCA FROM TBBALANCA WHERE BAL_CODIGO = 7"));
+        }
+
+        [Fact]
+        public void CentralAgendaEEnviaAContingenciaDeRedeAoServicoDaLoja()
+        {
+            Espera(() => Conta("w9_loja1", "SELECT COUNT(*) FROM TBIMPORTACAOWS WHERE IMW_LOJA = 1 AND IMW_FINALIZADA = 1") > 0, "importação da central aberta e finalizada no serviço da loja");
+            Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE D JOIN TBPEDIDOSINCRONIZACAO P ON P.PSI_CODIGO = D.CODIGO_PEDIDO " +
+                "WHERE P.PSI_TIPODESINCRONIZACAO = 'ViaContingenciaDeRede' AND D.LOJA = 1 AND D.STATUS = 'Sucesso'") > 0, "loja 1 do pedido de contingência com sucesso");
+            Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAO P JOIN TBPEDIDOSINCRONIZACAODETALHE D ON P.PSI_CODIGO = D.CODIGO_PEDIDO WHERE D.LOJA = 3 " +
+                "AND D.STATUS = 'FinalizadoComInconsistencias' AND D.MENSAGEM <> '' AND P.PSI_STATUS = " + (int)StatusPedidoSincronizacaoEnum.Finalizado) > 0, "loja 3, sem serviço web, com falha e o pedido finalizado sem sucesso");
+        }
+    }
+}
