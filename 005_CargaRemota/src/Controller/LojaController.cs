@@ -1170,6 +1170,7 @@ namespace CargaRemota.Controller
                             {
                                 // The timestamp is updated and saved only when the connection
                                 // succeeds.
+                                CfgSistemaCache.CarregaConfiguracaoAtual(); // Salva grava o registro todo: sem recarregar, desfaria o que mudou nele desde a última leitura
                                 CfgSistemaCache.DataUltimaVerificaoWSGlobal = DateTime.Now;                                
                                 CfgSistemaCache.Salva();
                             }

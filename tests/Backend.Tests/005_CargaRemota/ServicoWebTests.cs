@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.WebService.Negocio;
+using Alnolor.MGV6.WebService.Negocio.MGVService;
 using Xunit;
 
 namespace Backend.Tests.Part005
@@ -35,6 +37,30 @@ namespace Backend.Tests.Part005
             Espera(() => Conta("w9_loja1", "SELECT COUNT(*) FROM TBTRANSACAOBALANCARAW WHERE TBR_ENVIADA = 0") == 0, "transações marcadas como enviadas");
             Assert.Equal(2, Conta("w9_central", "SELECT COUNT(*) FROM TBTRANSACAOBALANCARAW WHERE TBR_LOJA = 1 AND TBR_DADOS IN ('T1', 'T2')"));
             Assert.Equal(1, Conta("w9_central", "SELECT COUNT(*) FROM TBIMPORTACAOWS WHERE IMW_LOJA = 1 AND IMW_FINALIZADA = 1"));
+        }
+
+        [Fact]
+        public void LojaReabreOServicoEmNetTcpQuandoPortaEProtocoloMudam()
+        {
+            // A contingência de rede lê porta e protocolo do banco da loja: segue funcionando depois da troca.
+            Banco.Executa("w9_loja1", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTAWS = 24005, CSI_TIPOPROTOCOLOWS = " + (int)EnumProtocolo.Tcp);
+            string local = null;
+            Espera(() =>
+            {
+                MGVServiceClient cliente;
+                WSClientHelper.InicialServico(EnumProtocolo.Tcp, "127.0.0.1", 24005, "Loja 1", out cliente, out local);
+                try
+                {
+                    bool importado = cliente.IniciaImportacao(1, "", 0, 3).Importado;
+                    cliente.Close();
+                    return importado;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }, "serviço reaberto em net.tcp na porta 24005");
+            Assert.Equal("net.tcp://127.0.0.1:24005/MGV6/tcp", local);
         }
 
         [Fact]
