@@ -1,6 +1,7 @@
 // Stands in for a scale (balança). "Balanca.exe <servidor> <porta> <pedido> [args]" sends one request to the
 // Gerenciador Web and prints the answer (see ClienteGerenciadorWeb.Envia for the requests).
 // "Balanca.exe servidor <porta> <pasta>" acts as a TCP scale of 008 Controle (see ServidorBalanca).
+// "Balanca.exe gerenciador <pty> <pasta>" acts as the serial network manager of 008 Controle (see ServidorGerenciador).
 using System;
 
 namespace Balanca
@@ -12,6 +13,11 @@ namespace Balanca
             if (args.Length == 3 && args[0] == "servidor")
             {
                 ServidorBalanca.Executa(int.Parse(args[1]), args[2]);
+                return 0;
+            }
+            if (args.Length == 3 && args[0] == "gerenciador")
+            {
+                ServidorGerenciador.Executa(args[1], args[2]);
                 return 0;
             }
             if (args.Length < 3)

@@ -9,9 +9,30 @@ namespace Alnolor.MGV6.Negocio.Controller
 {
     public class PedidoDeSincronizacaoController : IDisposable
     {
+        /// <summary>
+        /// Registra o pedido de sincronização (pendente) da loja dada; mensagem recebe o erro quando não foi registrado.
+        /// </summary>
         public bool FazPedidoDeSincronizacaoCargaBalanca(LojaTO loja, TipoDeSincronizacaoEnum tipo, ref string mensagem, TipoDePedidoEnum tipoPedido)
         {
-            throw new NotImplementedException();
+            try
+            {
+                using (PedidoSincronizacaoNegocio negocio = new PedidoSincronizacaoNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
+                {
+                    negocio.Entidade.TipoDePedido = tipoPedido;
+                    negocio.Entidade.TipoDeSincronizacao = tipo;
+                    negocio.Entidade.DataSolicitacao = DateTime.Now;
+                    negocio.Entidade.Solicitante = Environment.MachineName;
+                    negocio.Entidade.Adicionar(d => { d.Loja = loja; d.DataUltimaAtualizacao = DateTime.Now; d.Mensagem = ""; });
+                    negocio.NovoRegistro = true;
+                    negocio.Salva();
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                mensagem = e.Message;
+                return false;
+            }
         }
 
         /// <summary>Pede a sincronização das demais lojas a partir da loja principal; numeroPedido recebe o código do pedido.</summary>

@@ -48,16 +48,25 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 Tipo = (TipoConfiguracaoComunicacaoEnum)Convert.ToInt32(linha["CFC_TIPO"]),
                 Programa = Convert.ToString(linha["CFC_PROGRAMA"]),
                 Solicitante = Convert.ToString(linha["CFC_SOLICITANTE"]),
-                Simultaneidade = Convert.ToInt32(linha["CFC_SIMULTANEIDADE"]) != 0
+                Simultaneidade = Convert.ToInt32(linha["CFC_SIMULTANEIDADE"]) != 0,
+                PortaSerialGerencRede = Convert.ToInt32(linha["CFC_PORTASERIALGERENCREDE"])
             };
             foreach (DataRow opcao in Consulta("SELECT OPC_TIPODADO, OPC_OPCAO FROM TBOPCOESCOMUNICACAO WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@CODIGO", codigo)).Tables[0].Rows)
                 configuracao.ListaOpcoesComunicacao[(TipoDadoEnum)Convert.ToInt32(opcao[0])] = (OpcoesComunicacaoEnum)Convert.ToInt32(opcao[1]);
             return configuracao;
         }
 
+        /// <summary>
+        /// Enfileira a carga automática completa de itens das balanças dadas (as que o gerenciador de rede viu mudar).
+        /// </summary>
         public void SalvaPedidoCargaAutomatica(List<int> balancas, int codigoAgendamento, bool agendado)
         {
-            throw new NotImplementedException();
+            ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = "CARGA AUTOMATICA", Solicitante = "GERENCIADOR DE REDE" };
+            ProcessaPedidoComunicacao(pedido, agendado, codigoAgendamento, 0);
+            Executa("INSERT INTO TBOPCOESCOMUNICACAO (CFC_CODIGO, OPC_TIPODADO, OPC_OPCAO) VALUES (@CODIGO, @TIPODADO, @OPCAO)",
+                new SqlParameter("@CODIGO", pedido.Codigo), new SqlParameter("@TIPODADO", (int)TipoDadoEnum.Itens), new SqlParameter("@OPCAO", (int)OpcoesComunicacaoEnum.Full));
+            foreach (int balanca in balancas)
+                Executa("INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES (@CODIGO, @BALANCA)", new SqlParameter("@CODIGO", pedido.Codigo), new SqlParameter("@BALANCA", balanca));
         }
 
         /// <summary>

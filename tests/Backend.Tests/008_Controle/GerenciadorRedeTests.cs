@@ -1,0 +1,168 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Xunit;
+
+namespace Backend.Tests.Part008
+{
+    /// <summary>
+    /// Gerenciador de rede serial (stand-in stubs/Balanca num pseudo-terminal do socat) e pedido de sincronização global,
+    /// pelo LojaController que o serviço inicia.
+    /// </summary>
+    [Collection("Registro")]
+    public class GerenciadorRedeTests
+    {
+        private static readonly Type TipoLojas = typeof(Controle.srvControle).Assembly.GetType("Controle.Controller.LojasController");
+
+        public GerenciadorRedeTests()
+        {
+            Alnolor.Componentes.Logger.Logger.ArquivoLog = "LOG.TXT";
+        }
+
+        private static void Chama(string metodo)
+        {
+            object lojas = TipoLojas.GetProperty("Instancia").GetValue(null);
+            TipoLojas.GetMethod(metodo, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(lojas, new object[0]);
+        }
+
+        private static int Conta(string banco, string sql)
+        {
+            return Convert.ToInt32(Banco.Executa(banco, sql));
+        }
+
+        private static void Espera(Func<bool> condicao, string oQue)
+        {
+            DateTime limite = DateTime.Now.AddSeconds(60);
+            while (!condicao())
+            {
+                Assert.True(DateTime.Now < limite, oQue);
+                Thread.Sleep(500);
+            }
+        }
+
+        private static Process Inicia(string programa, string argumentos)
+        {
+            return Process.Start(new ProcessStartInfo(programa, argumentos) { UseShellExecute = false, RedirectStandardOutput = true });
+        }
+
+        /// <summary>Loja r6_loja1 com a balança TCP 1 (número de carga 7) e o gerenciador de rede na COM1.</summary>
+        private static string CriaLoja(int porta)
+        {
+            Banco.Cria("r6_loja1");
+            string pasta = Banco.PastaDados("r6_gerenciador", "1|Loja 1|" + Banco.StringConexao("r6_loja1"));
+            Banco.Executa("r6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA, BAL_NUMEROCARGAPROGRAMA) VALUES (1, '127.0.0.1', " + porta + ", 7); " +
+                "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, DEP_CODIGO) VALUES (10, 'PAO FRANCES', 12.90, 1); INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10); " +
+                "INSERT INTO TBCFGPAINELCONTROLE (CPC_CODIGO, CPC_ENDIPCONTROLE, CPC_UTILIZAGERENCREDE, CPC_PORTASERIALGERENCREDE) VALUES (1, '127.0.0.1', 1, 1); " +
+                "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_TEMPOVERIFICACARGAAUTOMATICA, CAP_PASTACOMUNICACAOMITMANAGER) VALUES (1, 1, '')");
+            return pasta;
+        }
+
+        private static void PoeNaFila(string banco, string codigo, int tipo, bool comBalanca)
+        {
+            Banco.Executa(banco, "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PORTASERIALGERENCREDE) VALUES ('" + codigo + "', CURRENT_TIMESTAMP, " + tipo + ", 1); " +
+                (comBalanca ? "INSERT INTO TBOPCOESCOMUNICACAO VALUES ('" + codigo + "', 1, 1); INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('" + codigo + "', 1); " : "") +
+                "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('" + codigo + "', CURRENT_TIMESTAMP, 0)");
+        }
+
+        private static int Estado(string banco, string codigo)
+        {
+            return Conta(banco, "SELECT FCO_ESTADO FROM TBFILACOMUNICACAO WHERE CFC_CODIGO = '" + codigo + "'");
+        }
+
+        /// <summary>
+        /// A versão do gerenciador fica na configuração; a balança que ele viu mudar recebe uma carga automática; depois de uma
+        /// comunicação pela rede ele recebe os números de carga; o teste do gerenciador pela fila dá certo.
+        /// </summary>
+        [Fact]
+        public void GerenciadorPedeCargaERecebeNumerosDeCarga()
+        {
+            string pasta = CriaLoja(22001);
+            File.WriteAllText(Path.Combine(pasta, "gerenciador.alteradas"), "1\n");
+            string pty = Path.Combine(pasta, "gerenciador.pty");
+            using (Process socat = Inicia("socat", "pty,raw,echo=0,link=" + Path.Combine(pasta, "COM1") + " pty,raw,echo=0,link=" + pty))
+            {
+                Process gerenciador = null, balanca = null;
+                try
+                {
+                    Espera(() => File.Exists(pty) && File.Exists(Path.Combine(pasta, "COM1")), "pseudo-terminais do socat");
+                    gerenciador = Inicia("mono", "Balanca.exe gerenciador " + pty + " " + pasta);
+                    gerenciador.StandardOutput.ReadLine();
+                    balanca = Inicia("mono", "Balanca.exe servidor 22001 " + pasta);
+                    balanca.StandardOutput.ReadLine();
+                    Chama("Inicializa");
+                    try
+                    {
+                        Espera(() => Conta("r6_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO C JOIN TBFILACOMUNICACAO F ON F.CFC_CODIGO = C.CFC_CODIGO WHERE C.CFC_PROGRAMA = 'CARGA AUTOMATICA' AND F.FCO_ESTADO = 10") == 1, "carga automática executada");
+                        PoeNaFila("r6_loja1", "501", 10, true);
+                        Espera(() => File.Exists(Path.Combine(pasta, "gerenciador.txt")), "números de carga no gerenciador");
+                        PoeNaFila("r6_loja1", "502", 8, false);
+                        Espera(() => Estado("r6_loja1", "502") > 8, "teste do gerenciador");
+                    }
+                    finally
+                    {
+                        Chama("Encerra");
+                        Thread.Sleep(3000);
+                    }
+                }
+                finally
+                {
+                    foreach (Process processo in new[] { gerenciador, balanca, socat })
+                        if (processo != null && !processo.HasExited)
+                            processo.Kill();
+                }
+            }
+            Assert.Equal(1, Conta("r6_loja1", "SELECT COUNT(*) FROM TBCFGPAINELCONTROLE WHERE CPC_VERSAOGERENCIADORREDE = 'GERENCIADOR STAND-IN 1.0'"));
+            Assert.Contains("ItemTO|Preco=12.90", File.ReadAllText(Path.Combine(pasta, "balanca_22001.txt")));
+            Assert.Equal("CARGA|1=7", File.ReadAllLines(Path.Combine(pasta, "gerenciador.txt"))[0]);
+            Assert.Equal(10, Estado("r6_loja1", "502"));
+        }
+
+        /// <summary>Sem o gerenciador na porta, o teste pela fila termina em erro.</summary>
+        [Fact]
+        public void TesteDoGerenciadorSemRespostaFalha()
+        {
+            CriaLoja(22002);
+            PoeNaFila("r6_loja1", "502", 8, false);
+            Chama("Inicializa");
+            try
+            {
+                Espera(() => Estado("r6_loja1", "502") > 8, "teste do gerenciador");
+            }
+            finally
+            {
+                Chama("Encerra");
+                Thread.Sleep(3000);
+            }
+            Assert.Equal(9, Estado("r6_loja1", "502"));
+        }
+
+        /// <summary>No modo central, depois de uma comunicação pela rede, o pedido de sincronização de itens da loja fica pendente na central.</summary>
+        [Fact]
+        public void ModoCentralRegistraPedidoDeSincronizacao()
+        {
+            Banco.Cria("r6_central");
+            Banco.Cria("r6_loja1");
+            string pasta = Banco.PastaDados("r6_sincronizacao", "-1|Central|" + Banco.StringConexao("r6_central"), "1|Loja 1|" + Banco.StringConexao("r6_loja1"));
+            Banco.Executa("r6_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1'); " +
+                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (4, 1)");
+            Banco.Executa("r6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_MEIOCOMUNICACAO) VALUES (1, 2)");
+            Directory.CreateDirectory(Path.Combine(pasta, "FTP", "001"));
+            PoeNaFila("r6_loja1", "501", 10, true);
+            Chama("Inicializa");
+            try
+            {
+                Espera(() => Estado("r6_loja1", "501") > 8, "comunicação pela rede executada");
+                Thread.Sleep(1000);
+            }
+            finally
+            {
+                Chama("Encerra");
+                Thread.Sleep(3000);
+            }
+            Assert.Equal(1, Conta("r6_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAO WHERE PSI_STATUS = 0 AND PSI_TIPODEPEDIDO = 'Automatico' AND PSI_TIPODESINCRONIZACAO = 'Itens'"));
+            Assert.Equal(1, Conta("r6_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 1 AND STATUS = 'Pendente'"));
+        }
+    }
+}
