@@ -229,16 +229,16 @@ namespace Controle.Controller
                                     if (!InformacoesMGV.ModoCentral)
                                     {
                                         // The manager is rebuilt only when the use flag or the
-                                        // serial port changes. Both tracking fields start as null,
-                                        // so the first pass as control server always creates it.
-                                        if (comunicacaoRedeAtiva != cfgPainelControleNegocioTO.UtilizaGerencRede ||
+                                        // serial port changes, or when it was closed on losing the
+                                        // control-server role, as on the first pass.
+                                        if (gerenciadorRede == null || comunicacaoRedeAtiva != cfgPainelControleNegocioTO.UtilizaGerencRede ||
                                             portaComRedeAtiva != cfgPainelControleNegocioTO.PortaSerialGerencRede)
                                         {
                                             comunicacaoRedeAtiva = cfgPainelControleNegocioTO.UtilizaGerencRede;
                                             portaComRedeAtiva = cfgPainelControleNegocioTO.PortaSerialGerencRede;
 
                                             //Se estiver relacionado, mata o relacionamento para criar outro na sequencia.
-                                            if (thJaEstavaRodandoEcontraGerenciador)
+                                            if (gerenciadorRede != null)
                                                 gerenciadorRede.Encerra();
 
                                             //No caso de execução centralizada, estes parâmetros são bloqueados.
