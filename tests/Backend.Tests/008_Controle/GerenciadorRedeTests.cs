@@ -72,14 +72,11 @@ namespace Backend.Tests.Part008
         }
 
         /// <summary>
-        /// A versão do gerenciador fica na configuração; a balança que ele viu mudar recebe uma carga automática; depois de uma
-        /// comunicação pela rede ele recebe os números de carga; o teste do gerenciador pela fila dá certo.
+        /// Com o gerenciador do stand-in num pseudo-terminal do socat ligado à COM1 da pasta e a balança TCP na porta dada,
+        /// o serviço atende a loja até a condição valer.
         /// </summary>
-        [Fact]
-        public void GerenciadorPedeCargaERecebeNumerosDeCarga()
+        private static void ComGerenciador(string pasta, int porta, Func<bool> condicao, string oQue)
         {
-            string pasta = CriaLoja(22001);
-            File.WriteAllText(Path.Combine(pasta, "gerenciador.alteradas"), "1\n");
             string pty = Path.Combine(pasta, "gerenciador.pty");
             using (Process socat = Inicia("socat", "pty,raw,echo=0,link=" + Path.Combine(pasta, "COM1") + " pty,raw,echo=0,link=" + pty))
             {
@@ -89,16 +86,12 @@ namespace Backend.Tests.Part008
                     Espera(() => File.Exists(pty) && File.Exists(Path.Combine(pasta, "COM1")), "pseudo-terminais do socat");
                     gerenciador = Inicia("mono", "Balanca.exe gerenciador " + pty + " " + pasta);
                     gerenciador.StandardOutput.ReadLine();
-                    balanca = Inicia("mono", "Balanca.exe servidor 22001 " + pasta);
+                    balanca = Inicia("mono", "Balanca.exe servidor " + porta + " " + pasta);
                     balanca.StandardOutput.ReadLine();
                     Chama("Inicializa");
                     try
                     {
-                        Espera(() => Conta("r6_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO C JOIN TBFILACOMUNICACAO F ON F.CFC_CODIGO = C.CFC_CODIGO WHERE C.CFC_PROGRAMA = 'CARGA AUTOMATICA' AND F.FCO_ESTADO = 10") == 1, "carga automática executada");
-                        PoeNaFila("r6_loja1", "501", 10, true);
-                        Espera(() => File.Exists(Path.Combine(pasta, "gerenciador.txt")), "números de carga no gerenciador");
-                        PoeNaFila("r6_loja1", "502", 8, false);
-                        Espera(() => Estado("r6_loja1", "502") > 8, "teste do gerenciador");
+                        Espera(condicao, oQue);
                     }
                     finally
                     {
@@ -113,9 +106,37 @@ namespace Backend.Tests.Part008
                             processo.Kill();
                 }
             }
+        }
+
+        /// <summary>A versão do gerenciador fica na configuração; a balança que ele viu mudar recebe a carga automática dos itens.</summary>
+        [Fact]
+        public void BalancaAlteradaNoGerenciadorRecebeCargaAutomatica()
+        {
+            string pasta = CriaLoja(22001);
+            File.WriteAllText(Path.Combine(pasta, "gerenciador.alteradas"), "1\n");
+            ComGerenciador(pasta, 22001, () => Conta("r6_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO C JOIN TBFILACOMUNICACAO F ON F.CFC_CODIGO = C.CFC_CODIGO WHERE C.CFC_PROGRAMA = 'CARGA AUTOMATICA' AND F.FCO_ESTADO = 10") == 1, "carga automática executada");
             Assert.Equal(1, Conta("r6_loja1", "SELECT COUNT(*) FROM TBCFGPAINELCONTROLE WHERE CPC_VERSAOGERENCIADORREDE = 'GERENCIADOR STAND-IN 1.0'"));
             Assert.Contains("ItemTO|Preco=12.90", File.ReadAllText(Path.Combine(pasta, "balanca_22001.txt")));
+        }
+
+        /// <summary>Depois de uma comunicação pela rede, o gerenciador recebe o número da carga de cada balança; sem balanças alteradas não há carga automática.</summary>
+        [Fact]
+        public void GerenciadorRecebeNumerosDeCarga()
+        {
+            string pasta = CriaLoja(22002);
+            PoeNaFila("r6_loja1", "501", 10, true);
+            ComGerenciador(pasta, 22002, () => File.Exists(Path.Combine(pasta, "gerenciador.txt")), "números de carga no gerenciador");
             Assert.Equal("CARGA|1=7", File.ReadAllLines(Path.Combine(pasta, "gerenciador.txt"))[0]);
+            Assert.Equal(0, Conta("r6_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO WHERE CFC_PROGRAMA = 'CARGA AUTOMATICA'"));
+        }
+
+        /// <summary>O teste do gerenciador pela fila (tipo Gerenciamento) dá certo quando ele responde.</summary>
+        [Fact]
+        public void TesteDoGerenciadorPelaFila()
+        {
+            string pasta = CriaLoja(22003);
+            PoeNaFila("r6_loja1", "502", 8, false);
+            ComGerenciador(pasta, 22003, () => Estado("r6_loja1", "502") > 8, "teste do gerenciador");
             Assert.Equal(10, Estado("r6_loja1", "502"));
         }
 
@@ -123,7 +144,7 @@ namespace Backend.Tests.Part008
         [Fact]
         public void TesteDoGerenciadorSemRespostaFalha()
         {
-            CriaLoja(22002);
+            CriaLoja(22004);
             PoeNaFila("r6_loja1", "502", 8, false);
             Chama("Inicializa");
             try
