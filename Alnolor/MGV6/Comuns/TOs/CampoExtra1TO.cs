@@ -1,6 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class CampoExtra1TO
+    public class CampoExtra1TO : CampoExtraTO
     {
     }
 }

@@ -1,6 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class CampoExtra2TO
+    public class CampoExtra2TO : CampoExtraTO
     {
     }
 }

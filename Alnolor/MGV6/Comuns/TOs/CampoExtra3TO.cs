@@ -1,6 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class CampoExtra3TO
+    public class CampoExtra3TO : CampoExtraTO
     {
     }
 }

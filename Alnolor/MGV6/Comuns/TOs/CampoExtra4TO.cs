@@ -1,6 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class CampoExtra4TO
+    public class CampoExtra4TO : CampoExtraTO
     {
     }
 }

@@ -1,6 +1,7 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class ConservacaoTO
+    public class ConservacaoTO : AbstractTO
     {
+        public string Texto { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class FornecedorTO
+    public class FornecedorTO : AbstractTO
     {
+        public string Texto { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class FracionadorTO
+    public class FracionadorTO : AbstractTO
     {
+        public string Texto { get; set; }
     }
 }

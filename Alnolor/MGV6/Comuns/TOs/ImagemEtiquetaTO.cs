@@ -22,6 +22,6 @@ namespace Alnolor.MGV6.Comuns.TOs
 
         public PosicionamentoImagemEnum TipoImagem { get; set; }
 
-        public List<byte[]> DadosTransmissao { get; set; }
+        public List<byte[]> DadosTransmissao { get; set; } = new List<byte[]>();
     }
 }

@@ -1,6 +1,7 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class InformacaoExtraTO
+    public class InformacaoExtraTO : AbstractTO
     {
+        public string Texto { get; set; }
     }
 }

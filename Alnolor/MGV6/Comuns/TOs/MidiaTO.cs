@@ -1,6 +1,9 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class MidiaTO
+    public class MidiaTO : AbstractTO
     {
+        public string Descricao { get; set; }
+
+        public string Arquivo { get; set; }
     }
 }

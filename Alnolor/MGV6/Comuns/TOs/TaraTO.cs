@@ -1,6 +1,9 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class TaraTO
+    public class TaraTO : AbstractTO
     {
+        public string Descricao { get; set; }
+
+        public decimal Peso { get; set; }
     }
 }

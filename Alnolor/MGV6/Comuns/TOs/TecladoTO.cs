@@ -1,6 +1,7 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class TecladoTO
+    public class TecladoTO : AbstractTO
     {
+        public string Descricao { get; set; }
     }
 }
