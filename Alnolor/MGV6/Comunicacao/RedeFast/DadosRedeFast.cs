@@ -222,6 +222,8 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
             foreach (object objeto in new object[] { MensagemBalanca, TextoGenericoBalanca })
                 if (objeto != null)
                     linhas.Add(Linha(objeto));
+            if (MensagemBalanca != null && MensagemBalanca.ListaMensagemLinha != null)
+                linhas.AddRange(MensagemBalanca.ListaMensagemLinha.Select(Linha));
             return linhas;
         }
 

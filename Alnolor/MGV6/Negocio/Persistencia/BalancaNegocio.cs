@@ -186,6 +186,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             Ativa = Convert.ToInt32(linha["BAL_ATIVA"]) != 0;
             CodDepartamento = Convert.ToInt32(linha["BAL_CODDEPARTAMENTO"]);
             EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(linha["BAL_ESTADO_ULTIMA_COM"]);
+            CodTeclado = linha["BAL_CODTECLADO"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODTECLADO"]);
+            CodMsgPublicitaria = linha["BAL_CODMSGPUBLICITARIA"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODMSGPUBLICITARIA"]);
+            CodTexto = linha["BAL_CODTEXTO"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODTEXTO"]);
         }
 
         private TipoBalancaNegocio tipoBalanca;

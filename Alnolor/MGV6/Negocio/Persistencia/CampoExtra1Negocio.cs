@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 
@@ -49,7 +50,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public void ExportaParaBalancaFTP(ExportaArquivoTO exportacao, List<AbstractTO> lista)
         {
-            throw new NotImplementedException();
+            System.IO.File.WriteAllLines(exportacao.CaminhoArquivo, lista.Cast<CampoExtraTO>().Select(r => string.IsNullOrEmpty(r.Texto) ? r.Codigo : r.Codigo + "|" + r.Texto));
         }
 
         public override void LimpaCampos()

@@ -20,7 +20,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public List<InfLayerTecladoTO> SelecionaLayersMaisVendidos(int codTeclado)
         {
-            throw new NotImplementedException();
+            List<InfLayerTecladoTO> lista = new List<InfLayerTecladoTO>();
+            foreach (DataRow linha in Consulta("SELECT ILT_LAYER, ILT_DESCRICAO FROM TBINFLAYERTECLADO WHERE TEC_CODIGO = @TEC_CODIGO AND ILT_MAISVENDIDO = 1 ORDER BY ILT_LAYER",
+                new SqlParameter("@TEC_CODIGO", codTeclado)).Tables[0].Rows)
+                lista.Add(new InfLayerTecladoTO { Codigo = Convert.ToString(codTeclado), Layer = Convert.ToInt32(linha[0]), Descricao = Convert.ToString(linha[1]), MaisVendido = true });
+            return lista;
         }
 
         public override void LimpaCampos()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 
@@ -20,7 +21,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public void ExportaParaBalancaFTP(ExportaArquivoTO exportacao, List<AbstractTO> lista)
         {
-            throw new NotImplementedException();
+            System.IO.File.WriteAllLines(exportacao.CaminhoArquivo, lista.OfType<TeclaTO>().Select(t => t.Layer + "|" + t.Posicao + "|" + t.CodItem));
         }
 
         public override void LimpaCampos()

@@ -16,6 +16,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public TextoGenericoNegocio(int codigoLoja)
             : base(codigoLoja)
         {
+            Tabela = "TBTEXTOGENERICO";
+            ChavePrimaria = "TXG_CODIGO";
         }
 
         public int Codigo { get; set; }
@@ -30,6 +32,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void AtualizaDados(DataSet dados)
         {
+            DataRow linha = dados.Tables[0].Rows[0];
+            Codigo = Convert.ToInt32(linha["TXG_CODIGO"]);
+            Data = Convert.ToDateTime(linha["TXG_DATA"]);
+            TextoGenerico = Convert.ToString(linha["TXG_TEXTO"]);
         }
 
         protected override SqlParameter[] ObtemParametros()

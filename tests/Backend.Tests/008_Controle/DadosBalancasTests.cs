@@ -1,0 +1,109 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Xunit;
+
+namespace Backend.Tests.Part008
+{
+    /// <summary>
+    /// Os demais tipos de dado (campos extras 2-4, fracionadores, conservação, fornecedores, informação extra, taras,
+    /// mídias, teclado, mensagem, texto genérico) numa carga na fila, e os relatórios das balanças, pelo LojaController
+    /// que o srvControle inicia, com balanças do stand-in stubs/Balanca.
+    /// </summary>
+    [Collection("Registro")]
+    public class DadosBalancasTests
+    {
+        private static readonly Type TipoLojas = typeof(Controle.srvControle).Assembly.GetType("Controle.Controller.LojasController");
+
+        public DadosBalancasTests()
+        {
+            Alnolor.Componentes.Logger.Logger.ArquivoLog = "LOG.TXT";
+        }
+
+        private static void Chama(string metodo)
+        {
+            object lojas = TipoLojas.GetProperty("Instancia").GetValue(null);
+            TipoLojas.GetMethod(metodo, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(lojas, new object[0]);
+        }
+
+        private static int Conta(string sql)
+        {
+            return Convert.ToInt32(Banco.Executa("d6_loja1", sql));
+        }
+
+        /// <summary>Loja 1 com a balança TCP 1 (na porta dada) e a balança FTP 2, ambas no pedido 501 (do tipo dado; 6 = ENC marca os enviados).</summary>
+        private static string CriaLoja(int porta, int tipo, string opcoes)
+        {
+            Banco.Cria("d6_loja1");
+            string pasta = Banco.PastaDados("d6_cargas", "1|Loja 1|" + Banco.StringConexao("d6_loja1"));
+            Banco.Executa("d6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', " + porta + "); INSERT INTO TBBALANCA (BAL_CODIGO, BAL_MEIOCOMUNICACAO) VALUES (2, 2); " +
+                "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES ('501', CURRENT_TIMESTAMP, " + tipo + ", 'TESTE', 'TESTE', 0, 0, 0); " +
+                "INSERT INTO TBOPCOESCOMUNICACAO VALUES " + opcoes + "; INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('501', 1), ('501', 2)");
+            return pasta;
+        }
+
+        private static void Executa(Process balanca, string oQue)
+        {
+            Banco.Executa("d6_loja1", "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('501', CURRENT_TIMESTAMP, 0)");
+            Chama("Inicializa");
+            try
+            {
+                DateTime limite = DateTime.Now.AddSeconds(60);
+                while (Conta("SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO IN (0, 8)") > 0)
+                {
+                    Assert.True(DateTime.Now < limite, oQue);
+                    Thread.Sleep(500);
+                }
+            }
+            finally
+            {
+                Chama("Encerra");
+                balanca.Kill();
+                Thread.Sleep(3000);
+            }
+        }
+
+        private static Process Balanca(int porta, string pasta)
+        {
+            Process processo = Process.Start(new ProcessStartInfo("mono", "Balanca.exe servidor " + porta + " " + pasta) { UseShellExecute = false, RedirectStandardOutput = true });
+            processo.StandardOutput.ReadLine();
+            return processo;
+        }
+
+        /// <summary>
+        /// Carga completa de todos os tipos de dado: a balança TCP recebe os registros, a FTP os arquivos de cada entidade;
+        /// os registros alterados ficam marcados como enviados e as exclusões pendentes somem.
+        /// </summary>
+        [Fact]
+        public void CargaCompletaLevaOsDemaisTiposDeDado()
+        {
+            string pasta = CriaLoja(21001, 6, "('501', 3, 1), ('501', 4, 1), ('501', 5, 1), ('501', 6, 1), ('501', 7, 1), ('501', 8, 1), ('501', 9, 1), ('501', 11, 1), ('501', 21, 1), ('501', 22, 1), ('501', 25, 1), ('501', 42, 1)");
+            string[] tabelas = { "CAMPOEXTRA2|BALCE2|CE2", "CAMPOEXTRA3|BALCE3|CE3", "CAMPOEXTRA4|BALCE4|CE4", "FRACIONADOR|BALFRA|FRA", "CONSERVACAO|BALCON|CON", "FORNECEDOR|BALFOR|FOR", "INFOEXTRA|BALIE|IE" };
+            foreach (string t in tabelas)
+            {
+                string[] n = t.Split('|');
+                Banco.Executa("d6_loja1", "INSERT INTO TB" + n[0] + " VALUES (5, 'TEXTO " + n[2] + "'); INSERT INTO TBSUPERVISAO" + n[1] + " VALUES (1, 5, 2), (2, 5, 2); INSERT INTO TBEXCLUSAO" + n[1] + " VALUES (1, 9)");
+            }
+            Banco.Executa("d6_loja1", "UPDATE TBBALANCA SET BAL_CODTECLADO = 1, BAL_CODMSGPUBLICITARIA = 1, BAL_CODTEXTO = 1; INSERT INTO TBTECLA VALUES (1, 1, 1, 10), (1, 2, 5, 11); " +
+                "INSERT INTO TBTARA VALUES (1, 'BANDEJA', 0.015); INSERT INTO TBSUPERVISAOBALTARA VALUES (1, 1), (2, 1); INSERT INTO TBMIDIA VALUES (7, 'OFERTA', 'oferta.jpg'); INSERT INTO TBSUPERVISAOBALMIDIA VALUES (1, 7, 0), (2, 7, 0); " +
+                "INSERT INTO TBMENSAGEMPUBLICITARIA VALUES (1, CURRENT_TIMESTAMP); INSERT INTO TBMENSAGEMLINHA VALUES (1, 1, 'LEVE 3 PAGUE 2'); INSERT INTO TBTEXTOGENERICO VALUES (1, CURRENT_TIMESTAMP, 'BOM DIA')");
+            string pastaFtp = Path.Combine(pasta, "FTP", "002");
+            Executa(Balanca(21001, pasta), "carga completa executada");
+
+            string recebido = File.ReadAllText(Path.Combine(pasta, "balanca_21001.txt"));
+            foreach (string esperado in new[] { "CampoExtra2TO|Texto=TEXTO CE2;Codigo=5", "CampoExtra4TO|Texto=TEXTO CE4", "FracionadorTO|Texto=TEXTO FRA", "ConservacaoTO|Texto=TEXTO CON",
+                "FornecedorTO|Texto=TEXTO FOR", "InformacaoExtraTO|Texto=TEXTO IE", "TaraTO|Descricao=BANDEJA;Peso=0.015", "MidiaTO|Descricao=OFERTA;Arquivo=oferta.jpg",
+                "TeclaTO|Layer=2;Posicao=5;CodItem=11", "MensagemLinhaTO|Linha=1;Texto=LEVE 3 PAGUE 2", "TextoGenericoTO|Codigo=1", "TextoGenerico=BOM DIA" })
+                Assert.Contains(esperado, recebido);
+            Assert.Equal(new[] { "5|TEXTO CE3" }, File.ReadAllLines(Path.Combine(pastaFtp, "CE3.TXT")));
+            Assert.Equal(new[] { "5|TEXTO FOR" }, File.ReadAllLines(Path.Combine(pastaFtp, "FRN.TXT")));
+            Assert.Equal(new[] { "1|BANDEJA|0.015" }, File.ReadAllLines(Path.Combine(pastaFtp, "TARA.TXT")));
+            Assert.Equal(new[] { "7|OFERTA|oferta.jpg" }, File.ReadAllLines(Path.Combine(pastaFtp, "MIDIAS.TXT")));
+            Assert.Equal(0, Conta("SELECT COUNT(*) FROM TBSUPERVISAOBALCE2 WHERE BCE_ESTADO = 2") + Conta("SELECT COUNT(*) FROM TBSUPERVISAOBALFOR WHERE BFO_ESTADO = 2"));
+            Assert.Equal(0, Conta("SELECT COUNT(*) FROM TBEXCLUSAOBALCON"));
+            Assert.Equal(2, Conta("SELECT COUNT(*) FROM TBCONFCOMUNICACAOBALANCA WHERE CCB_ESTADO = 20"));
+        }
+    }
+}
