@@ -68,6 +68,11 @@ namespace Controle.Controller
             balanca.OnEstadoDetalhadoBalanca += balanca_OnEstadoDetalhadoBalanca;
             balanca.OnSobrecargaBalanca += LojaController_OnSobrecargaBalanca;
             balanca.OnEtiquetasBalanca += LojaController_OnEtiquetasBalanca;
+            balanca.OnCapturaZeroBalanca += LojaController_OnCapturaZeroBalanca;
+            balanca.OnTransacaoBalanca += LojaController_OnTransacaoBalanca;
+            balanca.OnItemAcumuladoBalanca += LojaController_OnItemAcumuladoBalanca;
+            balanca.onAutorizaComunicacao += balanca_onAutorizaComunicacao;
+            balanca.onLimpaDadosDMP += balanca_onLimpaDadosDMP;
             dados.OnPedidoItens += DadosFast_OnPedidoItens;
             dados.OnPedidoMensagem += DadosFast_OnPedidoMensagem;
             dados.OnPedidoConfiguracao += DadosFast_OnPedidoConfiguracao;

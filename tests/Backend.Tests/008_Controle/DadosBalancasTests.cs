@@ -105,5 +105,34 @@ namespace Backend.Tests.Part008
             Assert.Equal(0, Conta("SELECT COUNT(*) FROM TBEXCLUSAOBALCON"));
             Assert.Equal(2, Conta("SELECT COUNT(*) FROM TBCONFCOMUNICACAOBALANCA WHERE CCB_ESTADO = 20"));
         }
+
+        /// <summary>
+        /// Relatórios que a balança manda antes da carga (captura de zero, transações, vendas acumuladas, DMP) ficam no banco;
+        /// a balança com dados DMP de outra loja não recebe a carga, e com os desta loja recebe e deixa de ter dados DMP.
+        /// </summary>
+        [Fact]
+        public void RelatoriosEAutorizacaoPorDadosDMP()
+        {
+            string pasta = CriaLoja(21002, 1, "('501', 1, 1)");
+            Banco.Executa("d6_loja1", "DELETE FROM TBCONFCOMUNICACAOBALANCA WHERE BAL_CODIGO = 2; INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, ITN_TIPOVENDA) VALUES (10, 'PAO', 12.90, 0), (11, 'BOLO', 45.50, 2); " +
+                "INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10)");
+            string relatorios = Path.Combine(pasta, "balanca_21002.relatorios");
+            File.WriteAllLines(relatorios, new[] { "DMP|7", "CAPTURAZERO|0.25", "TRANSACOES|10|42", "ACUMULADO|10|12.90|0|1.500|3", "ACUMULADO|11|45.50|2|0|2" });
+            Process balanca = Balanca(21002, pasta);
+            Executa(balanca, "carga recusada");
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBTOLERANCIA WHERE BAL_CODIGO = 1 AND TOL_VALOR = 0.25"));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBTRANSACOES WHERE BAL_CODIGO = 1 AND TRS_HORA = 10 AND TRS_TRANSACOES = 42"));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBACUMULADOS WHERE ITN_CODIGO = 10 AND ACM_PESO = 1.5 AND ACM_QUANTIDADE = 0 AND ACM_TRANSACOES = 3"));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBACUMULADOS WHERE ITN_CODIGO = 11 AND ACM_QUANTIDADE = 2 AND ACM_PESO = 0"));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_POSSUIDADOSDMP = 1 AND BAL_LOJADMP = 7"));
+            Assert.False(File.Exists(Path.Combine(pasta, "balanca_21002.txt")));
+
+            File.WriteAllLines(relatorios, new[] { "DMP|1" });
+            Banco.Executa("d6_loja1", "DELETE FROM TBFILACOMUNICACAO");
+            balanca = Balanca(21002, pasta);
+            Executa(balanca, "carga autorizada");
+            Assert.Contains("Descricao=PAO", File.ReadAllText(Path.Combine(pasta, "balanca_21002.txt")));
+            Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_CODIGO = 1 AND BAL_POSSUIDADOSDMP = 0"));
+        }
     }
 }

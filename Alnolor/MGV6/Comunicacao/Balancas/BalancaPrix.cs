@@ -61,6 +61,18 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
 
         public event EventHandler<EtiquetaBalanca> OnEtiquetasBalanca;
 
+        public event EventHandler<CapturaZeroBalanca> OnCapturaZeroBalanca;
+
+        public event EventHandler<TransacaoBalanca> OnTransacaoBalanca;
+
+        public event EventHandler<ItemAcumuladoBalanca> OnItemAcumuladoBalanca;
+
+        /// <summary>Pede a autorização da balança para comunicar (Arg5: bool, true = autorizada).</summary>
+        public event EventHandler<Alnolor.Componentes.Eventos.EventoPadrao> onAutorizaComunicacao;
+
+        /// <summary>Informa que a balança (Arg1: código) não guarda mais os dados DMP.</summary>
+        public event EventHandler<Alnolor.Componentes.Eventos.EventoPadrao> onLimpaDadosDMP;
+
         public void IniciaThread(int codigoLoja, bool limitaThreads)
         {
             EstadoBalanca = EstadoComunicacaoBalancaEnum.IniciaEmAndamento;
@@ -107,8 +119,9 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
         }
 
         /// <summary>
-        /// Trata uma linha da resposta de estado da balança: "ESTADO|versão|número da carga|etiquetas impressas",
-        /// "SOBRECARGA|peso" ou "ETIQUETAS|quantidade do dia".
+        /// Trata uma linha da resposta de estado da balança: "ESTADO|versão|número da carga|etiquetas impressas[|loja dos
+        /// dados DMP, 0 = nenhum]", "SOBRECARGA|peso", "ETIQUETAS|quantidade do dia", "CAPTURAZERO|valor",
+        /// "TRANSACOES|hora|quantidade" ou "ACUMULADO|item|preço|quantidade|peso|transações".
         /// </summary>
         protected void TrataRelatorio(string linha)
         {
@@ -117,6 +130,11 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
             {
                 case "ESTADO":
                     InformacoesBalanca = new Handlers.EstadoBalanca { Balanca = Codigo, Versao = campos[1], NumeroCargaBalanca = Convert.ToInt32(campos[2]), NumeroEtiquetasImpressas = Convert.ToInt32(campos[3]) };
+                    if (campos.Length > 4 && campos[4] != "0")
+                    {
+                        InformacoesBalanca.ConteudoDMP = true;
+                        InformacoesBalanca.InformacoesDMP = new InformacoesDMPTO { Loja = Convert.ToInt32(campos[4]) };
+                    }
                     OnEstadoDetalhadoBalanca?.Invoke(this, InformacoesBalanca);
                     break;
                 case "SOBRECARGA":
@@ -125,7 +143,40 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
                 case "ETIQUETAS":
                     OnEtiquetasBalanca?.Invoke(this, new EtiquetaBalanca { Balanca = Codigo, Data = DateTime.Now, EtiquetasImpressas = Convert.ToInt32(campos[1]) });
                     break;
+                case "CAPTURAZERO":
+                    OnCapturaZeroBalanca?.Invoke(this, new CapturaZeroBalanca { Balanca = Codigo, ValorCaptura = Decimal(campos[1]) });
+                    break;
+                case "TRANSACOES":
+                    OnTransacaoBalanca?.Invoke(this, new TransacaoBalanca { Balanca = Codigo, Data = DateTime.Now, Hora = Convert.ToInt32(campos[1]), Transacao = Convert.ToInt32(campos[2]) });
+                    break;
+                case "ACUMULADO":
+                    ItemAcumulado acumulado = new ItemAcumulado { Item = new ItemTO { Codigo = campos[1] }, Preco = Decimal(campos[2]), Quantidade = Decimal(campos[3]), Peso = Decimal(campos[4]), Transacoes = Convert.ToInt32(campos[5]) };
+                    OnItemAcumuladoBalanca?.Invoke(this, new ItemAcumuladoBalanca { Balanca = Codigo, Acumulado = acumulado });
+                    break;
             }
+        }
+
+        private static decimal Decimal(string valor)
+        {
+            return Convert.ToDecimal(valor, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Pergunta se a balança, com os dados DMP que informou, está autorizada a receber carga desta loja; sem resposta,
+        /// está.
+        /// </summary>
+        protected bool AutorizadaParaComunicar()
+        {
+            Alnolor.Componentes.Eventos.EventoPadrao pedido = new Alnolor.Componentes.Eventos.EventoPadrao { Arg1 = Codigo, Arg5 = true };
+            onAutorizaComunicacao?.Invoke(this, pedido);
+            return Convert.ToBoolean(pedido.Arg5);
+        }
+
+        /// <summary>Com a carga recebida, a balança não guarda mais dados DMP.</summary>
+        protected void InformaDadosDMPLimpos()
+        {
+            if (InformacoesBalanca != null && InformacoesBalanca.ConteudoDMP)
+                onLimpaDadosDMP?.Invoke(this, new Alnolor.Componentes.Eventos.EventoPadrao { Arg1 = Codigo });
         }
 
         /// <summary>Informa o andamento da comunicação em porcentagem.</summary>

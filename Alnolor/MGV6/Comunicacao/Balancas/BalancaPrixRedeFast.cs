@@ -12,8 +12,8 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
 {
     /// <summary>
     /// Balança na rede TCP/IP (EnderecoIP:Porta). Protocolo em linhas de texto UTF-8: "ESTADO", a que a balança
-    /// responde com o estado e os relatórios (BalancaPrix.TrataRelatorio) e "FIM"; depois, havendo dados pedidos,
-    /// "CARGA|balança", os dados (DadosRedeFast.Linhas) e "FIM", a que a balança responde "OK|número da carga".
+    /// responde com o estado e os relatórios (BalancaPrix.TrataRelatorio) e "FIM"; depois, havendo dados pedidos e estando
+    /// a balança autorizada, "CARGA|balança", os dados (DadosRedeFast.Linhas) e "FIM", a que a balança responde "OK|número da carga".
     /// </summary>
     public class BalancaPrixRedeFast : BalancaPrix
     {
@@ -36,11 +36,14 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
                 InformaAndamento(atualizacao, 10);
                 if (ConfiguracaoComunicacao.ListaOpcoesComunicacao.Count == 0)
                     return bytes;
+                if (InformacoesBalanca != null && !AutorizadaParaComunicar())
+                    throw new IOException("Balança " + Codigo + " não autorizada: guarda dados DMP de outra loja");
                 bytes += EnviaCarga(atualizacao, fluxo);
                 string resposta = leitor.ReadLine() ?? string.Empty;
                 if (!resposta.StartsWith("OK|"))
                     throw new IOException("Balança " + Codigo + " recusou a carga: " + resposta);
                 DadosFast.NCargaBalanca = Convert.ToInt32(resposta.Substring(3));
+                InformaDadosDMPLimpos();
                 return bytes;
             }
         }

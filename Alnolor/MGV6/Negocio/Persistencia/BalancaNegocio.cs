@@ -32,6 +32,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 MeioComunicacao = Convert.ToInt32(r["BAL_MEIOCOMUNICACAO"]),
                 Ativa = Convert.ToInt32(r["BAL_ATIVA"]) != 0,
                 CodDepartamento = Convert.ToInt32(r["BAL_CODDEPARTAMENTO"]),
+                PossuiDadosDMP = Convert.ToInt32(r["BAL_POSSUIDADOSDMP"]) != 0,
                 Observacao = Convert.ToString(r["BAL_OBSERVACAO"]),
                 NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]),
                 CodTipoBalanca = Convert.ToInt32(r["BAL_CODTIPOBALANCA"]),
@@ -87,7 +88,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 new SqlParameter("@BAL_ESTADO_ULTIMA_COM", (int)EstadoUltimaCom),
                 new SqlParameter("@BAL_NUMEROCARGABALANCA", NumeroCargaBalanca),
                 new SqlParameter("@BAL_NUMERO_ETIQUETA_IMPRESSA", NumeroEtiquetaImpressa),
-                new SqlParameter("@BAL_VERSAO", VersaoBalanca ?? string.Empty)
+                new SqlParameter("@BAL_VERSAO", VersaoBalanca ?? string.Empty),
+                new SqlParameter("@BAL_POSSUIDADOSDMP", PossuiDadosDMP ? 1 : 0),
+                new SqlParameter("@BAL_LOJADMP", InformacoesDMP == null ? 0 : InformacoesDMP.Loja)
             };
         }
 
@@ -164,9 +167,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             throw new NotImplementedException();
         }
 
+        /// <summary>A balança que guarda dados de outra loja não está autorizada a comunicar com esta.</summary>
         public static bool VerificaSeBalancaEstaAutorizadaParaComunicar(bool conteudoDMP, InformacoesDMPTO informacoesDMP, short codLoja)
         {
-            throw new NotImplementedException();
+            return !conteudoDMP || informacoesDMP == null || informacoesDMP.Loja == 0 || informacoesDMP.Loja == codLoja;
         }
 
         public override void AtualizaDados(DataSet dados)
@@ -189,6 +193,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             CodTeclado = linha["BAL_CODTECLADO"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODTECLADO"]);
             CodMsgPublicitaria = linha["BAL_CODMSGPUBLICITARIA"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODMSGPUBLICITARIA"]);
             CodTexto = linha["BAL_CODTEXTO"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODTEXTO"]);
+            PossuiDadosDMP = Convert.ToInt32(linha["BAL_POSSUIDADOSDMP"]) != 0;
+            InformacoesDMP = new InformacoesDMPTO { Loja = Convert.ToInt32(linha["BAL_LOJADMP"]) };
         }
 
         private TipoBalancaNegocio tipoBalanca;
@@ -245,9 +251,12 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return Localiza("BAL_CODIGO", codigo);
         }
 
+        /// <summary>Carrega a balança do registro e toma dele os dados DMP, para Salva.</summary>
         public void AtualizaDados(BalancaTO balanca)
         {
-            throw new NotImplementedException();
+            Localiza(Convert.ToInt32(balanca.Codigo));
+            PossuiDadosDMP = balanca.PossuiDadosDMP;
+            InformacoesDMP = balanca.InformacoesDMP;
         }
     }
 }

@@ -37,6 +37,16 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             { "itensExcluidosBalancaTx", "SELECT ITN_CODIGO FROM TBEXCLUSAOITEMBALANCA WHERE BAL_CODIGO = @BAL_CODIGO" }
         };
 
+        /// <summary>Localiza o item da supervisão (TBSUPERVISAOITENS) pela coluna dada, com o código em texto, e carrega o tipo de venda.</summary>
+        public new bool Localiza(string campo, string valor, SqlTransaction transacao)
+        {
+            DataRow linha = ConsultaLinha("SELECT * FROM TBSUPERVISAOITENS WHERE " + campo + " = @VALOR", new SqlParameter("@VALOR", Convert.ToInt32(valor)));
+            if (linha == null)
+                return false;
+            TipoVenda = (TipoVendaEnum)Inteiro(linha, "ITN_TIPOVENDA");
+            return true;
+        }
+
         public List<AbstractTO> SelecionaTOs()
         {
             return Itens(Consulta("SELECT * FROM TBSUPERVISAOITENS ORDER BY ITN_CODIGO"));

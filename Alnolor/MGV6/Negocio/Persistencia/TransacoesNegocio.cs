@@ -16,7 +16,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public TransacoesNegocio(int codigoLoja)
             : base(codigoLoja)
         {
+            Tabela = "TBTRANSACOES";
+            ChavePrimaria = "TRS_CODIGO";
         }
+
+        private int codigo;
 
         public int CodBalanca { get; set; }
 
@@ -26,22 +30,41 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public int Hora { get; set; }
 
+
+        /// <summary>Localiza limita-se aos registros do dia da data dada e da hora dada.</summary>
         public void DefineFiltroDataHora(DateTime data, int hora)
         {
-            throw new NotImplementedException();
+            Filtro = string.Format("TRS_DATA >= '{0:yyyy-MM-dd}' AND TRS_DATA < '{1:yyyy-MM-dd}' AND TRS_HORA = {2}", data.Date, data.Date.AddDays(1), hora);
+        }
+
+        /// <summary>Localiza pela coluna INT dada, com o valor em texto.</summary>
+        public new bool Localiza(string campo, string valor, SqlTransaction transacao)
+        {
+            return Localiza(campo, (object)Convert.ToInt32(valor));
         }
 
         public override void LimpaCampos()
         {
+            codigo = 0;
+            Transacoes = 0;
         }
 
         public override void AtualizaDados(DataSet dados)
         {
+            DataRow linha = dados.Tables[0].Rows[0];
+            codigo = Convert.ToInt32(linha["TRS_CODIGO"]);
+            CodBalanca = Convert.ToInt32(linha["BAL_CODIGO"]);
+            Data = Convert.ToDateTime(linha["TRS_DATA"]);
+            Hora = Convert.ToInt32(linha["TRS_HORA"]);
+            Transacoes = Convert.ToInt32(linha["TRS_TRANSACOES"]);
         }
 
         protected override SqlParameter[] ObtemParametros()
         {
-            return new SqlParameter[0];
+            List<SqlParameter> parametros = new List<SqlParameter> { new SqlParameter("@BAL_CODIGO", CodBalanca), new SqlParameter("@TRS_DATA", Data), new SqlParameter("@TRS_HORA", Hora), new SqlParameter("@TRS_TRANSACOES", Transacoes) };
+            if (!NovoRegistro)
+                parametros.Add(new SqlParameter("@TRS_CODIGO", codigo));
+            return parametros.ToArray();
         }
     }
 }
