@@ -667,7 +667,8 @@ namespace Controle.Controller
                     if (e.ListaVO.Count == 0)
                         return;
 
-                    string caminhoRedeComArqExportar = RecuperaArquivoExportarFTP(e.PastaParaExportar, e.TipoExportacao, e.EntidadeExportacao);
+                    // A code list goes to the entity's deletion file, the one that holds codes only.
+                    string caminhoRedeComArqExportar = RecuperaArquivoExportarFTP(e.PastaParaExportar, e.TipoExportacao == Alnolor.MGV6.Comunicacao.Handlers.DadosExportacao.TipoExportacaoEnum.CodigoListaAlnolor ? Alnolor.MGV6.Comunicacao.Handlers.DadosExportacao.TipoExportacaoEnum.EXCLUSAO : e.TipoExportacao, e.EntidadeExportacao);
 
                     // Code lists are written directly and return before the progress bar bypass is
                     // switched on.
