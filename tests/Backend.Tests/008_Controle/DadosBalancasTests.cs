@@ -9,7 +9,7 @@ namespace Backend.Tests.Part008
 {
     /// <summary>
     /// Os demais tipos de dado (campos extras 2-4, fracionadores, conservação, fornecedores, informação extra, taras,
-    /// mídias, teclado, mensagem, texto genérico) numa carga na fila, e os relatórios das balanças, pelo LojaController
+    /// mídias, teclado, mensagem, configuração, texto genérico) numa carga na fila, e os relatórios das balanças, pelo LojaController
     /// que o srvControle inicia, com balanças do stand-in stubs/Balanca.
     /// </summary>
     [Collection("Registro")]
@@ -73,13 +73,13 @@ namespace Backend.Tests.Part008
         }
 
         /// <summary>
-        /// Carga completa de todos os tipos de dado: a balança TCP recebe os registros, a FTP os arquivos de cada entidade;
+        /// Carga completa de todos os tipos de dado e da configuração: a balança TCP recebe os registros, a FTP os arquivos de cada entidade;
         /// os registros alterados ficam marcados como enviados e as exclusões pendentes somem.
         /// </summary>
         [Fact]
         public void CargaCompletaLevaOsDemaisTiposDeDado()
         {
-            string pasta = CriaLoja(21001, 6, "('501', 3, 1), ('501', 4, 1), ('501', 5, 1), ('501', 6, 1), ('501', 7, 1), ('501', 8, 1), ('501', 9, 1), ('501', 11, 1), ('501', 21, 1), ('501', 22, 1), ('501', 25, 1), ('501', 42, 1)");
+            string pasta = CriaLoja(21001, 6, "('501', 3, 1), ('501', 4, 1), ('501', 5, 1), ('501', 6, 1), ('501', 7, 1), ('501', 8, 1), ('501', 9, 1), ('501', 11, 1), ('501', 21, 1), ('501', 22, 1), ('501', 25, 1), ('501', 42, 1), ('501', 29, 1)");
             string[] tabelas = { "CAMPOEXTRA2|BALCE2|CE2", "CAMPOEXTRA3|BALCE3|CE3", "CAMPOEXTRA4|BALCE4|CE4", "FRACIONADOR|BALFRA|FRA", "CONSERVACAO|BALCON|CON", "FORNECEDOR|BALFOR|FOR", "INFOEXTRA|BALIE|IE" };
             foreach (string t in tabelas)
             {
@@ -88,6 +88,7 @@ namespace Backend.Tests.Part008
             }
             Banco.Executa("d6_loja1", "UPDATE TBBALANCA SET BAL_CODTECLADO = 1, BAL_CODMSGPUBLICITARIA = 1, BAL_CODTEXTO = 1; INSERT INTO TBTECLA VALUES (1, 1, 1, 10), (1, 2, 5, 11); " +
                 "INSERT INTO TBTARA VALUES (1, 'BANDEJA', 0.015); INSERT INTO TBSUPERVISAOBALTARA VALUES (1, 1), (2, 1); INSERT INTO TBMIDIA VALUES (7, 'OFERTA', 'oferta.jpg'); INSERT INTO TBSUPERVISAOBALMIDIA VALUES (1, 7, 0), (2, 7, 0); " +
+                "UPDATE TBBALANCA SET BAL_CODPARAMETRO = 3; INSERT INTO TBPARAMETROBALANCA VALUES (3, 'PADRAO'); INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('OPE1', 'S1'); " +
                 "INSERT INTO TBMENSAGEMPUBLICITARIA VALUES (1, CURRENT_TIMESTAMP); INSERT INTO TBMENSAGEMLINHA VALUES (1, 1, 'LEVE 3 PAGUE 2'); INSERT INTO TBTEXTOGENERICO VALUES (1, CURRENT_TIMESTAMP, 'BOM DIA')");
             string pastaFtp = Path.Combine(pasta, "FTP", "002");
             Executa(Balanca(21001, pasta), "carga completa executada");
@@ -95,7 +96,7 @@ namespace Backend.Tests.Part008
             string recebido = File.ReadAllText(Path.Combine(pasta, "balanca_21001.txt"));
             foreach (string esperado in new[] { "CampoExtra2TO|Texto=TEXTO CE2;Codigo=5", "CampoExtra4TO|Texto=TEXTO CE4", "FracionadorTO|Texto=TEXTO FRA", "ConservacaoTO|Texto=TEXTO CON",
                 "FornecedorTO|Texto=TEXTO FOR", "InformacaoExtraTO|Texto=TEXTO IE", "TaraTO|Descricao=BANDEJA;Peso=0.015", "MidiaTO|Descricao=OFERTA;Arquivo=oferta.jpg",
-                "TeclaTO|Layer=2;Posicao=5;CodItem=11", "MensagemLinhaTO|Linha=1;Texto=LEVE 3 PAGUE 2", "TextoGenericoTO|Codigo=1", "TextoGenerico=BOM DIA" })
+                "TeclaTO|Layer=2;Posicao=5;CodItem=11", "ParametroBalancaTO|Descricao=PADRAO;Codigo=3", "OperadorTO|Operador=OPE1", "DadosParaRedeFastTO|", "MensagemLinhaTO|Linha=1;Texto=LEVE 3 PAGUE 2", "TextoGenericoTO|Codigo=1", "TextoGenerico=BOM DIA" })
                 Assert.Contains(esperado, recebido);
             Assert.Equal(new[] { "5|TEXTO CE3" }, File.ReadAllLines(Path.Combine(pastaFtp, "CE3.TXT")));
             Assert.Equal(new[] { "5|TEXTO FOR" }, File.ReadAllLines(Path.Combine(pastaFtp, "FRN.TXT")));

@@ -206,7 +206,8 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
 
         /// <summary>
         /// Os dados preenchidos, em linhas de texto: "LISTA|nome" antes de cada lista não vazia e, por registro,
-        /// "Tipo|Propriedade=valor;..." com as propriedades simples.
+        /// "Tipo|Propriedade=valor;..." com as propriedades simples; depois, os objetos preenchidos (mensagem, texto genérico,
+        /// configuração) do mesmo modo.
         /// </summary>
         public List<string> Linhas()
         {
@@ -219,7 +220,7 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
                 linhas.Add("LISTA|" + propriedade.Name);
                 linhas.AddRange(lista.Select(Linha));
             }
-            foreach (object objeto in new object[] { MensagemBalanca, TextoGenericoBalanca })
+            foreach (object objeto in new object[] { MensagemBalanca, TextoGenericoBalanca, ParametrosBalanca, ConfiguracaoAplicacao, PoliticaSeguranca, DadosParaRedeFast })
                 if (objeto != null)
                     linhas.Add(Linha(objeto));
             if (MensagemBalanca != null && MensagemBalanca.ListaMensagemLinha != null)

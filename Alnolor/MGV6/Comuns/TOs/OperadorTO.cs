@@ -2,7 +2,7 @@ using Alnolor.MGV6.Comuns.Enums;
 
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class OperadorTO
+    public class OperadorTO : AbstractTO
     {
         public string Operador { get; set; }
 

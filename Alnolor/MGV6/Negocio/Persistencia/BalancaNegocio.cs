@@ -33,6 +33,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 Ativa = Convert.ToInt32(r["BAL_ATIVA"]) != 0,
                 CodDepartamento = Convert.ToInt32(r["BAL_CODDEPARTAMENTO"]),
                 PossuiDadosDMP = Convert.ToInt32(r["BAL_POSSUIDADOSDMP"]) != 0,
+                CodParametro = Convert.ToInt32(r["BAL_CODPARAMETRO"]),
                 Observacao = Convert.ToString(r["BAL_OBSERVACAO"]),
                 NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]),
                 CodTipoBalanca = Convert.ToInt32(r["BAL_CODTIPOBALANCA"]),
@@ -194,6 +195,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             CodMsgPublicitaria = linha["BAL_CODMSGPUBLICITARIA"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODMSGPUBLICITARIA"]);
             CodTexto = linha["BAL_CODTEXTO"] == DBNull.Value ? (int?)null : Convert.ToInt32(linha["BAL_CODTEXTO"]);
             PossuiDadosDMP = Convert.ToInt32(linha["BAL_POSSUIDADOSDMP"]) != 0;
+            CodParametro = Convert.ToInt32(linha["BAL_CODPARAMETRO"]);
             InformacoesDMP = new InformacoesDMPTO { Loja = Convert.ToInt32(linha["BAL_LOJADMP"]) };
         }
 

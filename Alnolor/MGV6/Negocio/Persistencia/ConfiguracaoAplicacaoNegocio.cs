@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
+using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
@@ -56,7 +57,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public static List<CampoEtiquetaTO> ObtemOrdemCamposEtiqueta(string ordemCamposEtiqueta)
         {
-            throw new NotImplementedException();
+            // A ordem é a lista dos códigos dos tipos de dado separados por ';'.
+            List<CampoEtiquetaTO> campos = new List<CampoEtiquetaTO>();
+            foreach (string codigo in (ordemCamposEtiqueta ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                campos.Add(new CampoEtiquetaTO { TipoDado = (TipoDadoEnum)Convert.ToInt32(codigo) });
+            return campos;
         }
 
         public override void LimpaCampos()

@@ -28,7 +28,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public DepartamentoTO SelecionaPorCodigo(int codigo)
         {
-            throw new NotImplementedException();
+            DataRow linha = ConsultaLinha("SELECT DEP_CODIGO, DEP_DESCRICAO, DEP_ATIVAMODOAUDITORIA FROM TBDEPARTAMENTO WHERE DEP_CODIGO = @DEP_CODIGO", new SqlParameter("@DEP_CODIGO", codigo));
+            return linha == null ? null : new DepartamentoTO { Codigo = Convert.ToString(linha[0]), Descricao = Convert.ToString(linha[1]), AtivaModoAuditoria = Convert.ToInt32(linha[2]) != 0 };
         }
 
         public override void LimpaCampos()

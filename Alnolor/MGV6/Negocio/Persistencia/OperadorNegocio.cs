@@ -30,9 +30,14 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void AtualizaDados(DataSet dados)
         {
-            DataRow r = dados.Tables[0].Rows[0];
-            Entidade = new OperadorTO
+            Entidade = Operador(dados.Tables[0].Rows[0]);
+        }
+
+        private static OperadorTO Operador(DataRow r)
+        {
+            return new OperadorTO
             {
+                Codigo = Convert.ToString(r["OPE_OPERADOR"]),
                 Operador = Convert.ToString(r["OPE_OPERADOR"]),
                 Senha = Convert.ToString(r["OPE_SENHA"]),
                 Estado = (EstadoOperador)Convert.ToInt32(r["OPE_ESTADO"]),
@@ -65,7 +70,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public List<AbstractTO> SelecionaTOs()
         {
-            throw new NotImplementedException();
+            List<AbstractTO> lista = new List<AbstractTO>();
+            foreach (DataRow r in Consulta("SELECT * FROM TBOPERADOR ORDER BY OPE_OPERADOR").Tables[0].Rows)
+                lista.Add(Operador(r));
+            return lista;
         }
     }
 }

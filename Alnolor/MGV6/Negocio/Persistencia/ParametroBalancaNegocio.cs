@@ -20,7 +20,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public ParametroBalancaTO SelecionaPorCodigo(int codigo)
         {
-            throw new NotImplementedException();
+            DataRow linha = ConsultaLinha("SELECT PBA_CODIGO, PBA_DESCRICAO FROM TBPARAMETROBALANCA WHERE PBA_CODIGO = @PBA_CODIGO", new SqlParameter("@PBA_CODIGO", codigo));
+            return linha == null ? null : new ParametroBalancaTO { Codigo = Convert.ToString(linha[0]), Descricao = Convert.ToString(linha[1]) };
         }
 
         public override void LimpaCampos()
