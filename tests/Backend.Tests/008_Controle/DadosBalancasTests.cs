@@ -9,7 +9,7 @@ namespace Backend.Tests.Part008
 {
     /// <summary>
     /// Os demais tipos de dado (campos extras 2-4, fracionadores, conservação, fornecedores, informação extra, taras,
-    /// mídias, teclado, mensagem, configuração, texto genérico) numa carga na fila, e os relatórios das balanças, pelo LojaController
+    /// mídias, teclado, mensagem, configuração, texto genérico, imagens das etiquetas) numa carga na fila, e os relatórios das balanças, pelo LojaController
     /// que o srvControle inicia, com balanças do stand-in stubs/Balanca.
     /// </summary>
     [Collection("Registro")]
@@ -79,7 +79,7 @@ namespace Backend.Tests.Part008
         [Fact]
         public void CargaCompletaLevaOsDemaisTiposDeDado()
         {
-            string pasta = CriaLoja(21001, 6, "('501', 3, 1), ('501', 4, 1), ('501', 5, 1), ('501', 6, 1), ('501', 7, 1), ('501', 8, 1), ('501', 9, 1), ('501', 11, 1), ('501', 21, 1), ('501', 22, 1), ('501', 25, 1), ('501', 42, 1), ('501', 29, 1)");
+            string pasta = CriaLoja(21001, 6, "('501', 3, 1), ('501', 4, 1), ('501', 5, 1), ('501', 6, 1), ('501', 7, 1), ('501', 8, 1), ('501', 9, 1), ('501', 11, 1), ('501', 21, 1), ('501', 22, 1), ('501', 25, 1), ('501', 42, 1), ('501', 29, 1), ('501', 33, 3)");
             string[] tabelas = { "CAMPOEXTRA2|BALCE2|CE2", "CAMPOEXTRA3|BALCE3|CE3", "CAMPOEXTRA4|BALCE4|CE4", "FRACIONADOR|BALFRA|FRA", "CONSERVACAO|BALCON|CON", "FORNECEDOR|BALFOR|FOR", "INFOEXTRA|BALIE|IE" };
             foreach (string t in tabelas)
             {
@@ -90,18 +90,27 @@ namespace Backend.Tests.Part008
                 "INSERT INTO TBTARA VALUES (1, 'BANDEJA', 0.015); INSERT INTO TBSUPERVISAOBALTARA VALUES (1, 1), (2, 1); INSERT INTO TBMIDIA VALUES (7, 'OFERTA', 'oferta.jpg'); INSERT INTO TBSUPERVISAOBALMIDIA VALUES (1, 7, 0), (2, 7, 0); " +
                 "UPDATE TBBALANCA SET BAL_CODPARAMETRO = 3; INSERT INTO TBPARAMETROBALANCA VALUES (3, 'PADRAO'); INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('OPE1', 'S1'); " +
                 "INSERT INTO TBMENSAGEMPUBLICITARIA VALUES (1, CURRENT_TIMESTAMP); INSERT INTO TBMENSAGEMLINHA VALUES (1, 1, 'LEVE 3 PAGUE 2'); INSERT INTO TBTEXTOGENERICO VALUES (1, CURRENT_TIMESTAMP, 'BOM DIA')");
+            Banco.Executa("d6_loja1", "UPDATE TBBALANCA SET ETL_CODIGO = 1; INSERT INTO TBETIQUETALOJA VALUES (1, 'PADRAO', 5); INSERT INTO TBETIQUETA (ETQ_CODIGO, ETQ_NUMERO, ETQ_TIPO, ETQ_PRINCIPAL, ETQ_XIMGCABECALHO) VALUES (5, 2, 1, 0, 40), (6, 3, 0, 5, 50); " +
+                "INSERT INTO TBIMAGEM VALUES (1, 'LOGO', 0, 'logo.bmp'); INSERT INTO TBSUPERVISAOBALIMAGEM VALUES (1, 1), (2, 1)");
+            byte[] bitmap = new byte[30];
+            bitmap[0] = (byte)'B';
+            bitmap[1] = (byte)'M';
+            bitmap[18] = 8;
+            bitmap[22] = 4;
+            File.WriteAllBytes(Path.Combine(pasta, "logo.bmp"), bitmap);
             string pastaFtp = Path.Combine(pasta, "FTP", "002");
             Executa(Balanca(21001, pasta), "carga completa executada");
 
             string recebido = File.ReadAllText(Path.Combine(pasta, "balanca_21001.txt"));
             foreach (string esperado in new[] { "CampoExtra2TO|Texto=TEXTO CE2;Codigo=5", "CampoExtra4TO|Texto=TEXTO CE4", "FracionadorTO|Texto=TEXTO FRA", "ConservacaoTO|Texto=TEXTO CON",
                 "FornecedorTO|Texto=TEXTO FOR", "InformacaoExtraTO|Texto=TEXTO IE", "TaraTO|Descricao=BANDEJA;Peso=0.015", "MidiaTO|Descricao=OFERTA;Arquivo=oferta.jpg",
-                "TeclaTO|Layer=2;Posicao=5;CodItem=11", "ParametroBalancaTO|Descricao=PADRAO;Codigo=3", "OperadorTO|Operador=OPE1", "DadosParaRedeFastTO|", "MensagemLinhaTO|Linha=1;Texto=LEVE 3 PAGUE 2", "TextoGenericoTO|Codigo=1", "TextoGenerico=BOM DIA" })
+                "TeclaTO|Layer=2;Posicao=5;CodItem=11", "ParametroBalancaTO|Descricao=PADRAO;Codigo=3", "ImagemEtiquetaTO|Largura=8;Altura=4;CodigoDaImagemNaTabelaImagem=1;EtiquetaCodigo=6;ImagemCodigo=246;PosX=50", "OperadorTO|Operador=OPE1", "DadosParaRedeFastTO|", "MensagemLinhaTO|Linha=1;Texto=LEVE 3 PAGUE 2", "TextoGenericoTO|Codigo=1", "TextoGenerico=BOM DIA" })
                 Assert.Contains(esperado, recebido);
             Assert.Equal(new[] { "5|TEXTO CE3" }, File.ReadAllLines(Path.Combine(pastaFtp, "CE3.TXT")));
             Assert.Equal(new[] { "5|TEXTO FOR" }, File.ReadAllLines(Path.Combine(pastaFtp, "FRN.TXT")));
             Assert.Equal(new[] { "1|BANDEJA|0.015" }, File.ReadAllLines(Path.Combine(pastaFtp, "TARA.TXT")));
             Assert.Equal(new[] { "7|OFERTA|oferta.jpg" }, File.ReadAllLines(Path.Combine(pastaFtp, "MIDIAS.TXT")));
+            Assert.Equal("245|5|0|40|0|8|4|" + Convert.ToBase64String(bitmap), File.ReadAllLines(Path.Combine(pastaFtp, "TRANSFERENCIAIMAGEM.TXT"))[0]);
             Assert.Equal(0, Conta("SELECT COUNT(*) FROM TBSUPERVISAOBALCE2 WHERE BCE_ESTADO = 2") + Conta("SELECT COUNT(*) FROM TBSUPERVISAOBALFOR WHERE BFO_ESTADO = 2"));
             Assert.Equal(0, Conta("SELECT COUNT(*) FROM TBEXCLUSAOBALCON"));
             Assert.Equal(2, Conta("SELECT COUNT(*) FROM TBCONFCOMUNICACAOBALANCA WHERE CCB_ESTADO = 20"));

@@ -233,6 +233,9 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
             IEnumerable<string> campos = registro.GetType().GetProperties()
                 .Where(p => p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string) || p.PropertyType == typeof(decimal) || p.PropertyType == typeof(DateTime))
                 .Select(p => p.Name + "=" + Convert.ToString(p.GetValue(registro), CultureInfo.InvariantCulture).Replace("\n", " ").Replace(";", ","));
+            // Dados binários (a imagem para transmissão) vão em base 64.
+            campos = campos.Concat(registro.GetType().GetProperties().Where(p => p.PropertyType == typeof(List<byte[]>))
+                .Select(p => p.Name + "=" + Convert.ToBase64String(((List<byte[]>)p.GetValue(registro) ?? new List<byte[]>()).SelectMany(b => b).ToArray())));
             return registro.GetType().Name + "|" + string.Join(";", campos);
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns.TOs;
@@ -37,7 +38,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void AtualizaDados(DataSet dados)
         {
-            etiqueta = new EtiquetaLojaTO { DescricaoEtiqueta = dados.Tables[0].Rows[0]["ETL_DESCRICAO"].ToString() };
+            etiqueta = new EtiquetaLojaTO { DescricaoEtiqueta = dados.Tables[0].Rows[0]["ETL_DESCRICAO"].ToString(), CodigoEtiqueta = Convert.ToInt32(dados.Tables[0].Rows[0]["ETQ_CODIGO"]) };
+            FEtiquetaLojaTO = etiqueta;
         }
 
         protected override SqlParameter[] ObtemParametros()

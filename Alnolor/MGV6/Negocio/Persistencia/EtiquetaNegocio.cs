@@ -16,13 +16,20 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public EtiquetaNegocio(int codigoLoja)
             : base(codigoLoja)
         {
+            Tabela = "TBETIQUETA";
+            ChavePrimaria = "ETQ_CODIGO";
         }
 
         public EtiquetaTO etiquetaTO { get; set; }
 
         public IEnumerable<AbstractTO> SelecionaEtiquetasSecundarias(int codigoEtiqueta, bool ativas)
         {
-            throw new NotImplementedException();
+            // As secundárias de uma etiqueta são as que a têm como principal.
+            List<AbstractTO> lista = new List<AbstractTO>();
+            foreach (DataRow linha in Consulta("SELECT * FROM TBETIQUETA WHERE ETQ_PRINCIPAL = @ETQ_PRINCIPAL" + (ativas ? " AND ETQ_ATIVA = 1" : "") + " ORDER BY ETQ_CODIGO",
+                new SqlParameter("@ETQ_PRINCIPAL", codigoEtiqueta)).Tables[0].Rows)
+                lista.Add(Etiqueta(linha));
+            return lista;
         }
 
         public AbstractTO SelecionaEtqPorNumero(int numero, bool ativas)
@@ -36,6 +43,24 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void AtualizaDados(DataSet dados)
         {
+            etiquetaTO = Etiqueta(dados.Tables[0].Rows[0]);
+        }
+
+        private static EtiquetaTO Etiqueta(DataRow linha)
+        {
+            return new EtiquetaTO
+            {
+                Codigo = Convert.ToString(linha["ETQ_CODIGO"]),
+                Numero = Convert.ToInt32(linha["ETQ_NUMERO"]),
+                NumeroEtiqueta = Convert.ToInt32(linha["ETQ_NUMERO"]),
+                Tipo = Convert.ToInt32(linha["ETQ_TIPO"]),
+                XImgCabecalho = Convert.ToInt32(linha["ETQ_XIMGCABECALHO"]),
+                YImgCabecalho = Convert.ToInt32(linha["ETQ_YIMGCABECALHO"]),
+                XImgItem = Convert.ToInt32(linha["ETQ_XIMGITEM"]),
+                YImgItem = Convert.ToInt32(linha["ETQ_YIMGITEM"]),
+                XImgRodape = Convert.ToInt32(linha["ETQ_XIMGRODAPE"]),
+                YImgRodape = Convert.ToInt32(linha["ETQ_YIMGRODAPE"])
+            };
         }
 
         protected override SqlParameter[] ObtemParametros()
