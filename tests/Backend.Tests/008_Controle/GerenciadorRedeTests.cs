@@ -175,7 +175,7 @@ namespace Backend.Tests.Part008
             try
             {
                 Espera(() => Estado("r6_loja1", "501") > 8, "comunicação pela rede executada");
-                Thread.Sleep(1000);
+                Espera(() => Conta("r6_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE") > 0, "pedido registrado");
             }
             finally
             {
