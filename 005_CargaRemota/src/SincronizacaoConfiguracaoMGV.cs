@@ -23,7 +23,7 @@ namespace CargaRemota
             var retorno = true;
             // Only the first table's row count is checked, and a single row is enough to import
             // the whole DataSet.
-            if (ds != null && ds.Tables != null && ds.Tables[0].Rows.Count > 0 && Parametro.VerificaTipo(TipoDadoEnum.MGVTecnico))
+            if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 && Parametro.VerificaTipo(TipoDadoEnum.MGVTecnico))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
                 // With no store client, the import goes to the global service object; otherwise it
@@ -55,7 +55,7 @@ namespace CargaRemota
             {
                 Parametro.MGVServiceGlobal.ExportaConfiguracaoMGV(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out ds);
                 Total = 0;
-                if (ds != null && ds.Tables != null && ds.Tables[0].Rows.Count > 0)
+                if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     Total = 1;
             }
         }

@@ -21,8 +21,6 @@ namespace CargaRemota
         public override bool Sincroniza()
         {
             var retorno = true;
-            // The import still requires Teclado itself to be selected, even when the data was
-            // loaded because Balanca was selected.
             if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Teclado))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
@@ -45,8 +43,7 @@ namespace CargaRemota
 
         public override void CarregaDados()
         {
-            // Keyboards are exported when either Teclado or Balanca is selected.
-            if (Parametro.VerificaTipo(TipoDadoEnum.Teclado) || Parametro.VerificaTipo(TipoDadoEnum.Balanca))
+            if (Parametro.VerificaTipo(TipoDadoEnum.Teclado))
             {
                 Parametro.MGVServiceGlobal.ExportaTeclado(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
                 Total = 0;

@@ -110,7 +110,7 @@ namespace CargaRemota.Controller
 			if (_threadMonitoramentoAtiva)
 			{
 				_threadMonitoramentoAtiva = false;
-				if (_threadMonitoramento.Join(_timeOutAbort))
+				if (!_threadMonitoramento.Join(_timeOutAbort))
 					_threadMonitoramento.Abort();
 			}
 		}

@@ -113,7 +113,7 @@ namespace CargaRemota.Controller
 			if (_threadMonitoramentoAtiva)
 			{
 				_threadMonitoramentoAtiva = false;
-				if (_threadMonitoramento.Join(_timeOutAbort))
+				if (!_threadMonitoramento.Join(_timeOutAbort))
 					_threadMonitoramento.Abort();
 			}
 		}
@@ -271,6 +271,12 @@ namespace CargaRemota.Controller
 							AtualizaPedidosPendentes(resultado, pedidoSincronizacao);
 						}
 					}
+					else
+					{
+						// Replication off or no trigger: the order is closed as failed, not left in progress.
+						AtualizaDetalhePedidoError(pedidoSincronizacao, ConstantesMSG.TAG_ESPELHO_LOJA_DESABILITADO);
+						AtualizaPedidosPendentes(false, pedidoSincronizacao);
+					}
 				}
 				else
 				{
@@ -330,7 +336,7 @@ namespace CargaRemota.Controller
                         <td>" + TraducaoAlnolor.TraduzTagCache(ConstantesMSG.TAG_DATA_ULTIMA_ATUALIZACAO) + @"</td>        
                         <td>" + TraducaoAlnolor.TraduzTagCache(ConstantesMSG.TAG_DATA_MENSAGEM) + @"</td>        
                     </tr>
-                <thead>";
+                </thead>";
 
 			if (detalhes != null && detalhes.Any())
 			{

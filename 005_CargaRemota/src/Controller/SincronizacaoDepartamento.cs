@@ -49,13 +49,12 @@ namespace CargaRemota.Controller
 		}
 
 		/// <summary>
-		/// Departments are also loaded for a full load or a generic-product request. Total is 0 on
+		/// Departments are also loaded for a generic-product request, as they are sent. Total is 0 on
 		/// an empty export.
 		/// </summary>
 		public override void CarregaDados()
 		{
 			if (Parametro.VerificaTipo(TipoDadoEnum.Departamento) ||
-				Parametro.VerificaTipo(TipoDadoEnum.TodosCarga) ||
 				Parametro.VerificaTipo(TipoDadoEnum.ProdutoGenerico))
 			{
 				Parametro.MGVServiceGlobal.ExportaDepartamento(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);

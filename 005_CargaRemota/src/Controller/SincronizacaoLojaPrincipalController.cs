@@ -57,6 +57,8 @@ namespace CargaRemota.Controller
                 // Cleared here because an earlier call leaves it set; without this the wait below
                 // would return at once.
                 _pedidoFinalizado.Reset();
+                // Any branch that fails turns it false; workers only ever write false.
+                retorno = true;
 
                 for (int index = 0; index < detalhes.Count(); index++)
                 {
@@ -100,9 +102,8 @@ namespace CargaRemota.Controller
 
                             var retornoDaImportacao = MGVService.IniciaImportacao(detalhe.CodiogoDaLoja, ConfiguracaoSistemaNegocio.PalavraChaveWS, total, 3);
 
-                            // Every worker writes this shared flag, so the value returned is
-                            // whichever branch wrote it last.
-                            retorno = retornoDaImportacao.Importado;
+                            if (!retornoDaImportacao.Importado)
+                                retorno = false;
 
                             if (retornoDaImportacao.Importado)
                             {
@@ -112,6 +113,8 @@ namespace CargaRemota.Controller
                                 argument.SincronizacoesDados = sincronizacoesDados;
 
                                 SincronizaDadosDaLoja(argument);
+                                if (!argument.Resultado)
+                                    retorno = false;
 
                                 // Reached only when every group has been sent without throwing; an
                                 // exception leaves the session open.
@@ -127,9 +130,11 @@ namespace CargaRemota.Controller
                             string mensagem = ex.Message;
 
                             // An unreachable endpoint is reported with the translated "could not
-                            // connect" message, naming the branch.
-                            if (ex is EndpointNotFoundException || ex is EndpointNotFoundException)
+                            // connect" message, an invalid address with its own, naming the branch.
+                            if (ex is EndpointNotFoundException)
                                 mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(CONSTANTES.NAO_FOI_POSSIVEL_ESTABELECER_CONEXAO), detalhe.CodiogoDaLoja);
+                            else if (ex is UriFormatException)
+                                mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(CONSTANTES.EDERECO_INFORMADO_INVALIDO), detalhe.CodiogoDaLoja);
 
                             TrataErro(ex, System.Reflection.MethodBase.GetCurrentMethod().Name);
 

@@ -48,7 +48,7 @@ namespace CargaRemota.Controller
 
 		public override void CarregaDados()
 		{
-			if (Parametro.VerificaTipo(TipoDadoEnum.Texto) || Parametro.VerificaTipo(TipoDadoEnum.TodosCarga))
+			if (Parametro.VerificaTipo(TipoDadoEnum.TextoGenerico))
 			{
 				Parametro.MGVServiceGlobal.ExportaTextoGenerico(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
 				// Total becomes 0 when the export returns nothing. It is left unchanged when the

@@ -55,13 +55,12 @@ namespace CargaRemota.Controller.Sincronizacao
         }
 
         /// <summary>
-        /// Images are exported only when generic data or all data is selected; otherwise Total
-        /// keeps its current value.
+        /// Images are exported only when images are selected, the same gate as the send; otherwise
+        /// Total keeps its current value.
         /// </summary>
         public override void CarregaDados()
         {
-            if (Parametro.VerificaTipo(TipoDadoEnum.DadoGenerico) ||
-                Parametro.VerificaTipo(TipoDadoEnum.TodosOsDados))
+            if (Parametro.VerificaTipo(TipoDadoEnum.Imagem))
             {
                 Parametro.MGVServiceGlobal.ExportaImagem(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
                 
