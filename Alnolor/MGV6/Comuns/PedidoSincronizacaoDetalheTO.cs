@@ -6,6 +6,9 @@ namespace Alnolor.MGV6.Comuns
 {
     public class PedidoSincronizacaoDetalheTO
     {
+        /// <summary>Pedido do detalhe (CODIGO_PEDIDO), para gravar o andamento só nele.</summary>
+        public int CodigoPedido { get; set; }
+
         public decimal Percentual { get; set; }
 
         public StatusPedidoSincronizacaoEnum StatusPedidoMonitor { get; set; }

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Text;
 using System.Reflection;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns;
 using Alnolor.MGV6.Comuns.EntidadesImportacao;
+using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comuns.Utils;
 using Alnolor.MGV6.Negocio.Persistencia;
@@ -80,240 +84,376 @@ namespace Alnolor.MGV6.WCF
             }
         }
 
+        #region exportação e importação dos grupos de dados
+
+        private static SqlParameter P(string coluna, object valor)
+        {
+            return new SqlParameter("@" + coluna, valor ?? string.Empty);
+        }
+
+        private static DataTable Tabela(int loja, string tabela)
+        {
+            using (SincronizacaoDadosNegocio negocio = new SincronizacaoDadosNegocio(loja))
+            {
+                return negocio.Seleciona(tabela);
+            }
+        }
+
+        /// <summary>Os registros da tabela da loja de origem convertidos em TOs.</summary>
+        private static IEnumerable<T> Exporta<T>(int lojaOrigem, string tabela, Func<DataRow, T> converte)
+        {
+            return Tabela(lojaOrigem, tabela).Rows.Cast<DataRow>().Select(converte).ToList();
+        }
+
+        /// <summary>
+        /// Grava cada registro na loja da importação; devolve um retorno por erro diferente (vazio: tudo importado).
+        /// Um registro que falha não impede os outros.
+        /// </summary>
+        private ERetornoImp[] Importa<T>(int numeroImportacao, IEnumerable<T> dados, Action<SincronizacaoDadosNegocio, T> grava)
+        {
+            List<ERetornoImp> erros = new List<ERetornoImp>();
+            try
+            {
+                using (SincronizacaoDadosNegocio negocio = new SincronizacaoDadosNegocio(LojaDaImportacao(numeroImportacao)))
+                {
+                    foreach (T dado in dados ?? new T[0])
+                    {
+                        try
+                        {
+                            grava(negocio, dado);
+                        }
+                        catch (Exception ex)
+                        {
+                            if (!erros.Any(e => e.Msg == ex.Message))
+                                erros.Add(new ERetornoImp { Importado = false, Codigo = numeroImportacao, Msg = ex.Message });
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                erros.Add(new ERetornoImp { Importado = false, Codigo = numeroImportacao, Msg = ex.Message });
+            }
+            foreach (ERetornoImp erro in erros)
+                LoggerApp.GeraLog("Importação " + numeroImportacao + " (" + typeof(T).Name + "): " + erro.Msg, CategoriaLogAplicacao.SincronizacaoControleSync);
+            return erros.ToArray();
+        }
+
+        private static string Texto(DataRow linha, string coluna)
+        {
+            return linha[coluna] == DBNull.Value ? string.Empty : Convert.ToString(linha[coluna]).Trim();
+        }
+
+        private static T ExportaTexto<T>(DataRow linha, string prefixo) where T : AbstractTO, new()
+        {
+            T to = new T();
+            to.Codigo = Texto(linha, prefixo + "_CODIGO");
+            typeof(T).GetProperty("Texto").SetValue(to, Texto(linha, prefixo + "_TEXTO"));
+            return to;
+        }
+
+        private ERetornoImp[] ImportaTexto<T>(int numeroImportacao, IEnumerable<T> dados, string tabela, string prefixo) where T : AbstractTO
+        {
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava(tabela, 1, P(prefixo + "_CODIGO", int.Parse(d.Codigo)), P(prefixo + "_TEXTO", typeof(T).GetProperty("Texto").GetValue(d))));
+        }
+
         public void ExportaBalanca(string palavraChave, int lojaOrigem, out IEnumerable<BalancaTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBBALANCA", l => new BalancaTO
+            {
+                Codigo = Texto(l, "BAL_CODIGO"),
+                EnderecoIP = Texto(l, "BAL_ENDERECOIP"),
+                CodTipoBalanca = Convert.ToInt32(l["TBA_CODIGO"]),
+                CodEtiquetLoja = l["ETL_CODIGO"] == DBNull.Value ? (int?)null : Convert.ToInt32(l["ETL_CODIGO"]),
+                Ativa = Convert.ToInt32(l["BAL_ATIVA"]) != 0,
+                Observacao = Texto(l, "BAL_OBSERVACAO"),
+                DeviceId = Texto(l, "BAL_DEVICEID"),
+                SharedKey = Texto(l, "BAL_SHAREDKEY")
+            });
         }
 
         public void ExportaCampoExtra1(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra1TO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA1", l => ExportaTexto<CampoExtra1TO>(l, "CE1"));
         }
 
         public void ExportaCampoExtra2(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra2TO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA2", l => ExportaTexto<CampoExtra2TO>(l, "CE2"));
         }
 
         public void ExportaCampoExtra3(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra3TO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA3", l => ExportaTexto<CampoExtra3TO>(l, "CE3"));
         }
 
         public void ExportaCampoExtra4(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra4TO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA4", l => ExportaTexto<CampoExtra4TO>(l, "CE4"));
         }
 
         public void ExportaConservacao(string palavraChave, int lojaOrigem, out IEnumerable<ConservacaoTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBCONSERVACAO", l => ExportaTexto<ConservacaoTO>(l, "CON"));
         }
 
         public void ExportaDepartamento(string palavraChave, int lojaOrigem, out IEnumerable<DepartamentoTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBDEPARTAMENTO", l => new DepartamentoTO { Codigo = Texto(l, "DEP_CODIGO"), Descricao = Texto(l, "DEP_DESCRICAO") });
         }
 
         public void ExportaFornecedor(string palavraChave, int lojaOrigem, out IEnumerable<FornecedorTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBFORNECEDOR", l => ExportaTexto<FornecedorTO>(l, "FOR"));
         }
 
         public void ExportaFracionador(string palavraChave, int lojaOrigem, out IEnumerable<FracionadorTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBFRACIONADOR", l => ExportaTexto<FracionadorTO>(l, "FRA"));
         }
 
         public void ExportaImagem(string palavraChave, int lojaOrigem, out IEnumerable<ImagemTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBIMAGEM", l => new ImagemTO
+            {
+                Codigo = Texto(l, "IMG_CODIGO"),
+                Descricao = Texto(l, "IMG_DESCRICAO"),
+                Posicionamento = (PosicionamentoImagemEnum)Convert.ToInt32(l["IMG_POSICIONAMENTO"]),
+                Arquivo = Texto(l, "IMG_ARQUIVO")
+            });
         }
 
         public void ExportaInformacaoExtra(string palavraChave, int lojaOrigem, out IEnumerable<InformacaoExtraTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBINFOEXTRA", l => ExportaTexto<InformacaoExtraTO>(l, "IE"));
         }
 
         public void ExportaInformacaoNutricional(string palavraChave, int lojaOrigem, out IEnumerable<InformacaoNutricionalTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBSUPERVISAOINFONUTRI", l => new InformacaoNutricionalTO
+            {
+                Codigo = Texto(l, "IN_CODIGO"),
+                Descricao = Texto(l, "IN_DESCRICAO"),
+                Porcao = Texto(l, "IN_PORCAO"),
+                ValorEnergetico = Convert.ToDecimal(l["IN_VALORENERGETICO"])
+            });
         }
 
         public void ExportaItem(string palavraChave, int lojaOrigem, out IEnumerable<ItemTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "ITEM", l => new ItemTO { Codigo = Texto(l, "CODIGO"), Descricao = Texto(l, "DESCRICAO"), Preco = Convert.ToDecimal(l["PRECO"]) });
         }
 
         public void ExportaMensagensPromocionais(string palavraChave, int lojaOrigem, out IEnumerable<MensagemPublicitariaTO> dados)
         {
-            throw new NotImplementedException();
+            DataTable linhas = Tabela(lojaOrigem, "TBMENSAGEMLINHA");
+            dados = Exporta(lojaOrigem, "TBMENSAGEMPUBLICITARIA", l => new MensagemPublicitariaTO
+            {
+                Codigo = Convert.ToInt32(l["MPU_CODIGO"]),
+                Data = Convert.ToDateTime(l["MPU_DATA"]),
+                ListaMensagemLinha = linhas.Rows.Cast<DataRow>().Where(m => Convert.ToInt32(m["MPU_CODIGO"]) == Convert.ToInt32(l["MPU_CODIGO"]))
+                    .Select(m => new MensagemLinhaTO { Linha = Convert.ToInt32(m["MLI_LINHA"]), Texto = Texto(m, "MLI_TEXTO") }).ToList()
+            });
         }
 
         public void ExportaOperadores(string palavraChave, int lojaOrigem, out IEnumerable<OperadorTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBOPERADOR", l => new OperadorTO
+            {
+                Operador = Texto(l, "OPE_OPERADOR"),
+                Senha = Texto(l, "OPE_SENHA"),
+                Bloqueado = Convert.ToInt32(l["OPE_BLOQUEADO"]) != 0,
+                TipoUsuario = Convert.ToInt32(l["OPE_TIPOUSUARIO"]),
+                Logoff = Convert.ToInt32(l["OPE_LOGOFF"]) != 0,
+                TempoLogoff = Convert.ToInt32(l["OPE_TEMPOLOGOFF"])
+            });
         }
 
         public void ExportaParametrosBalanca(string palavraChave, int lojaOrigem, out IEnumerable<ParametroBalancaTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBPARAMETROBALANCA", l => new ParametroBalancaTO { Codigo = Texto(l, "PBA_CODIGO"), Descricao = Texto(l, "PBA_DESCRICAO") });
         }
 
         public void ExportaPercentualGlaciamento(string palavraChave, int lojaOrigem, out IEnumerable<PercentualGlaciamentoTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBPERCENTUALGLACIAMENTO", l => new PercentualGlaciamentoTO { Codigo = Texto(l, "PGL_CODIGO"), Percentual = Convert.ToDecimal(l["PGL_PERCENTUAL"]) });
         }
 
         public void ExportaTaraPre(string palavraChave, int lojaOrigem, out IEnumerable<TaraTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBTARA", l => new TaraTO { Codigo = Texto(l, "TAR_CODIGO"), Descricao = Texto(l, "TAR_DESCRICAO"), Peso = Convert.ToDecimal(l["TAR_PESO"]) });
         }
 
         public void ExportaTeclado(string palavraChave, int lojaOrigem, out IEnumerable<TecladoTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBTECLADO", l => new TecladoTO { Codigo = Texto(l, "TEC_CODIGO"), Descricao = Texto(l, "TEC_DESCRICAO") });
         }
 
         public void ExportaTextoGenerico(string palavraChave, int lojaOrigem, out IEnumerable<TextoGenericoTO> dados)
         {
-            throw new NotImplementedException();
+            dados = Exporta(lojaOrigem, "TBTEXTOGENERICO", l => new TextoGenericoTO { Codigo = Convert.ToInt32(l["TXG_CODIGO"]), Data = Convert.ToDateTime(l["TXG_DATA"]), TextoGenerico = Texto(l, "TXG_TEXTO") });
         }
 
+        /// <summary>Os códigos das mídias da loja.</summary>
         public void ExportaMidias(string palavraChave, int lojaOrigem, out IEnumerable<int> midias)
         {
-            throw new NotImplementedException();
+            midias = Exporta(lojaOrigem, "TBMIDIA", l => Convert.ToInt32(l["MID_CODIGO"]));
         }
 
+        /// <summary>Uma mídia da loja; sem ela, o retorno diz qual falta.</summary>
         public ERetornoExp ExportaMidia(string palavraChave, int lojaOrigem, int codMidia, out MidiaTO midia)
         {
-            throw new NotImplementedException();
+            midia = Exporta(lojaOrigem, "TBMIDIA", l => new MidiaTO { Codigo = Texto(l, "MID_CODIGO"), Descricao = Texto(l, "MID_DESCRICAO"), Arquivo = Texto(l, "MID_ARQUIVO") })
+                .FirstOrDefault(m => m.Codigo == codMidia.ToString());
+            return midia == null ? new ERetornoExp { Msg = "Mídia " + codMidia + " não encontrada na loja " + lojaOrigem } : null;
         }
+
+        /// <summary>Tabelas técnicas do MGV: tipos de balança e limites de dados por tipo.</summary>
+        private static readonly string[] TabelasConfiguracaoMGV = { "TBTIPOBALANCA", "TBLIMITEDADOS" };
 
         public void ExportaConfiguracaoMGV(string palavraChave, int lojaOrigem, out DataSet dados)
         {
-            throw new NotImplementedException();
+            dados = new DataSet();
+            foreach (string tabela in TabelasConfiguracaoMGV)
+                dados.Tables.Add(Tabela(lojaOrigem, tabela));
         }
 
+        /// <summary>As configurações do assistente do painel (base64 do texto UTF-8).</summary>
         public void ExportaConfiguracoesWizard(string palavraChave, int lojaOrigem, out string base64)
         {
-            throw new NotImplementedException();
+            DataRow painel = Tabela(lojaOrigem, "CONFIGURACAO_WIZARD").Rows.Cast<DataRow>().FirstOrDefault(l => Convert.ToInt32(l["TIPO_APP"]) == (int)TipoAppEnum.Painel);
+            base64 = painel == null ? string.Empty : Convert.ToBase64String(Encoding.UTF8.GetBytes(Texto(painel, "CONFIGURACOES")));
         }
 
         public ERetornoImp[] ImportaBalanca(int numeroImportacao, IEnumerable<BalancaTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBBALANCA", 1, P("BAL_CODIGO", int.Parse(d.Codigo)), P("BAL_ENDERECOIP", d.EnderecoIP),
+                P("TBA_CODIGO", d.CodTipoBalanca), new SqlParameter("@ETL_CODIGO", SqlDbType.Int) { Value = (object)d.CodEtiquetLoja ?? DBNull.Value },
+                P("BAL_ATIVA", d.Ativa ? 1 : 0), P("BAL_OBSERVACAO", d.Observacao), P("BAL_DEVICEID", d.DeviceId), P("BAL_SHAREDKEY", d.SharedKey)));
         }
 
         public ERetornoImp[] ImportaCampoExtra1(int numeroImportacao, IEnumerable<CampoExtra1TO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA1", "CE1");
         }
 
         public ERetornoImp[] ImportaCampoExtra2(int numeroImportacao, IEnumerable<CampoExtra2TO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA2", "CE2");
         }
 
         public ERetornoImp[] ImportaCampoExtra3(int numeroImportacao, IEnumerable<CampoExtra3TO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA3", "CE3");
         }
 
         public ERetornoImp[] ImportaCampoExtra4(int numeroImportacao, IEnumerable<CampoExtra4TO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA4", "CE4");
         }
 
         public ERetornoImp[] ImportaConservacao(int numeroImportacao, IEnumerable<ConservacaoTO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBCONSERVACAO", "CON");
         }
 
         public ERetornoImp[] ImportaDepartamento(int numeroImportacao, IEnumerable<DepartamentoTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBDEPARTAMENTO", 1, P("DEP_CODIGO", int.Parse(d.Codigo)), P("DEP_DESCRICAO", d.Descricao)));
         }
 
         public ERetornoImp[] ImportaFornecedor(int numeroImportacao, IEnumerable<FornecedorTO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBFORNECEDOR", "FOR");
         }
 
         public ERetornoImp[] ImportaFracionador(int numeroImportacao, IEnumerable<FracionadorTO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBFRACIONADOR", "FRA");
         }
 
         public ERetornoImp[] ImportaImagem(int numeroImportacao, IEnumerable<ImagemTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBIMAGEM", 1, P("IMG_CODIGO", int.Parse(d.Codigo)), P("IMG_DESCRICAO", d.Descricao),
+                P("IMG_POSICIONAMENTO", (int)d.Posicionamento), P("IMG_ARQUIVO", d.Arquivo)));
         }
 
         public ERetornoImp[] ImportaInformacaoExtra(int numeroImportacao, IEnumerable<InformacaoExtraTO> dados)
         {
-            throw new NotImplementedException();
+            return ImportaTexto(numeroImportacao, dados, "TBINFOEXTRA", "IE");
         }
 
         public ERetornoImp[] ImportaInformacaoNutricional(int numeroImportacao, IEnumerable<InformacaoNutricionalTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBSUPERVISAOINFONUTRI", 1, P("IN_CODIGO", int.Parse(d.Codigo)), P("IN_DESCRICAO", d.Descricao),
+                P("IN_PORCAO", d.Porcao), P("IN_VALORENERGETICO", d.ValorEnergetico)));
         }
 
         public ERetornoImp[] ImportaItem(int numeroImportacao, IEnumerable<ItemTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("ITEM", 1, P("CODIGO", int.Parse(d.Codigo)), P("DESCRICAO", d.Descricao), P("PRECO", d.Preco)));
         }
 
+        /// <summary>Cada mensagem com suas linhas (as linhas antigas da mensagem saem).</summary>
         public ERetornoImp[] ImportaMensagensPromocionais(int numeroImportacao, IEnumerable<MensagemPublicitariaTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) =>
+            {
+                n.Grava("TBMENSAGEMPUBLICITARIA", 1, P("MPU_CODIGO", d.Codigo), P("MPU_DATA", d.Data));
+                n.Apaga("TBMENSAGEMLINHA", P("MPU_CODIGO", d.Codigo));
+                foreach (MensagemLinhaTO linha in d.ListaMensagemLinha ?? new List<MensagemLinhaTO>())
+                    n.Grava("TBMENSAGEMLINHA", 2, P("MPU_CODIGO", d.Codigo), P("MLI_LINHA", linha.Linha), P("MLI_TEXTO", linha.Texto));
+            });
         }
 
         public ERetornoImp[] ImportaOperador(int numeroImportacao, IEnumerable<OperadorTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBOPERADOR", 1, P("OPE_OPERADOR", d.Operador), P("OPE_SENHA", d.Senha), P("OPE_BLOQUEADO", d.Bloqueado ? 1 : 0),
+                P("OPE_TIPOUSUARIO", d.TipoUsuario), P("OPE_LOGOFF", d.Logoff ? 1 : 0), P("OPE_TEMPOLOGOFF", d.TempoLogoff)));
         }
 
         public ERetornoImp[] ImportaParametrosBalanca(int numeroImportacao, IEnumerable<ParametroBalancaTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBPARAMETROBALANCA", 1, P("PBA_CODIGO", int.Parse(d.Codigo)), P("PBA_DESCRICAO", d.Descricao)));
         }
 
         public ERetornoImp[] ImportaPercentualGlaciamento(int numeroImportacao, IEnumerable<PercentualGlaciamentoTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBPERCENTUALGLACIAMENTO", 1, P("PGL_CODIGO", int.Parse(d.Codigo)), P("PGL_PERCENTUAL", d.Percentual)));
         }
 
         public ERetornoImp[] ImportaTaraPre(int numeroImportacao, IEnumerable<TaraTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBTARA", 1, P("TAR_CODIGO", int.Parse(d.Codigo)), P("TAR_DESCRICAO", d.Descricao), P("TAR_PESO", d.Peso)));
         }
 
         public ERetornoImp[] ImportaTeclado(int numeroImportacao, IEnumerable<TecladoTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBTECLADO", 1, P("TEC_CODIGO", int.Parse(d.Codigo)), P("TEC_DESCRICAO", d.Descricao)));
         }
 
         public ERetornoImp[] ImportaTextoGenerico(int numeroImportacao, IEnumerable<TextoGenericoTO> dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBTEXTOGENERICO", 1, P("TXG_CODIGO", d.Codigo), P("TXG_DATA", d.Data), P("TXG_TEXTO", d.TextoGenerico)));
         }
 
         public ERetornoImp[] ImportaMidia(int numeroImportacao, MidiaTO midia)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, new[] { midia }, (n, d) => n.Grava("TBMIDIA", 1, P("MID_CODIGO", int.Parse(d.Codigo)), P("MID_DESCRICAO", d.Descricao), P("MID_ARQUIVO", d.Arquivo)));
         }
 
+        /// <summary>As tabelas técnicas da loja da importação passam a ser as do DataSet.</summary>
         public ERetornoImp[] ImportaConfiguracaoMGV(int numeroImportacao, DataSet dados)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, dados.Tables.Cast<DataTable>().Where(t => TabelasConfiguracaoMGV.Contains(t.TableName)), (n, d) => n.Substitui(d));
         }
 
         public ERetornoImp[] ImportaWizardGlobal(int numeroImportacao, string base64)
         {
-            throw new NotImplementedException();
+            return Importa(numeroImportacao, new[] { base64 }, (n, d) => n.Grava("CONFIGURACAO_WIZARD", 1, P("TIPO_APP", (int)TipoAppEnum.Painel), P("CONFIGURACOES", Encoding.UTF8.GetString(Convert.FromBase64String(d)))));
         }
+
+        #endregion
 
         public void Dispose()
         {

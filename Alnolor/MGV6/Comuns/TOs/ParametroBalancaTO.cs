@@ -1,6 +1,7 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class ParametroBalancaTO
+    public class ParametroBalancaTO : AbstractTO
     {
+        public string Descricao { get; set; }
     }
 }

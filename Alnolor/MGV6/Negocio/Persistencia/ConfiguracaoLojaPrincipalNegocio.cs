@@ -27,6 +27,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             if (principal != null)
                 Entidade.CodigoDaLojaPrincipal = principal.CodigoInt;
             DataRow linha = ConsultaLinha("SELECT * FROM TBCONFIGURACAOLOJAPRINCIPAL WHERE CLP_CODIGO = 1");
+            FinalizaConexao();
             if (linha == null)
                 return;
             Entidade.HabilitaReplicacaoViaLojaPrincipal = Flag(linha, "CLP_HABILITAREPLICACAO");

@@ -27,6 +27,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         internal static void Preenche(PedidoSincronizacaoDetalheTO detalhe, DataRow linha)
         {
+            detalhe.CodigoPedido = Inteiro(linha, "CODIGO_PEDIDO");
             detalhe.Loja = LojaNegocio.RetornaLoja(Inteiro(linha, "LOJA"));
             detalhe.Percentual = Convert.ToDecimal(linha["PERCENTUAL"]);
             detalhe.StatusPedidoMonitor = (StatusPedidoSincronizacaoEnum)Enum.Parse(typeof(StatusPedidoSincronizacaoEnum), Texto(linha, "STATUS"));
@@ -37,14 +38,21 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public void AtualizaPercentual(PedidoSincronizacaoDetalheTO detalhe)
         {
-            Executa("UPDATE TBPEDIDOSINCRONIZACAODETALHE SET PERCENTUAL = @PERCENTUAL, MENSAGEM = @MENSAGEM, DATA_ULTIMA_ATUALIZACAO = CURRENT_TIMESTAMP WHERE LOJA = @LOJA AND STATUS <> @FINALIZADO",
-                new SqlParameter("@PERCENTUAL", detalhe.Percentual), new SqlParameter("@MENSAGEM", detalhe.Mensagem ?? ""), new SqlParameter("@LOJA", detalhe.CodiogoDaLoja), new SqlParameter("@FINALIZADO", StatusPedidoSincronizacaoEnum.Finalizado.ToString()));
+            Executa("UPDATE TBPEDIDOSINCRONIZACAODETALHE SET PERCENTUAL = @PERCENTUAL, MENSAGEM = @MENSAGEM, DATA_ULTIMA_ATUALIZACAO = CURRENT_TIMESTAMP WHERE CODIGO_PEDIDO = @PEDIDO AND LOJA = @LOJA AND STATUS <> @FINALIZADO",
+                new SqlParameter("@PERCENTUAL", detalhe.Percentual), new SqlParameter("@MENSAGEM", Limita(detalhe.Mensagem)), new SqlParameter("@PEDIDO", detalhe.CodigoPedido), new SqlParameter("@LOJA", detalhe.CodiogoDaLoja), new SqlParameter("@FINALIZADO", StatusPedidoSincronizacaoEnum.Finalizado.ToString()));
+        }
+
+        /// <summary>A mensagem cabe na coluna MENSAGEM (1000).</summary>
+        private static string Limita(string mensagem)
+        {
+            mensagem = mensagem ?? "";
+            return mensagem.Length > 1000 ? mensagem.Substring(0, 1000) : mensagem;
         }
 
         public void AtualizaStatus(PedidoSincronizacaoDetalheTO detalhe)
         {
-            Executa("UPDATE TBPEDIDOSINCRONIZACAODETALHE SET STATUS = @STATUS WHERE LOJA = @LOJA AND STATUS <> @FINALIZADO",
-                new SqlParameter("@STATUS", (detalhe.Percentual >= 100 ? StatusPedidoSincronizacaoEnum.Finalizado : detalhe.StatusPedidoMonitor).ToString()), new SqlParameter("@LOJA", detalhe.CodiogoDaLoja), new SqlParameter("@FINALIZADO", StatusPedidoSincronizacaoEnum.Finalizado.ToString()));
+            Executa("UPDATE TBPEDIDOSINCRONIZACAODETALHE SET STATUS = @STATUS WHERE CODIGO_PEDIDO = @PEDIDO AND LOJA = @LOJA AND STATUS <> @FINALIZADO",
+                new SqlParameter("@STATUS", (detalhe.Percentual >= 100 ? StatusPedidoSincronizacaoEnum.Finalizado : detalhe.StatusPedidoMonitor).ToString()), new SqlParameter("@PEDIDO", detalhe.CodigoPedido), new SqlParameter("@LOJA", detalhe.CodiogoDaLoja), new SqlParameter("@FINALIZADO", StatusPedidoSincronizacaoEnum.Finalizado.ToString()));
         }
 
         public override void LimpaCampos()

@@ -70,7 +70,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public IEnumerable<PedidoSincronizacaoTO> SelecionaPedidosPendentes()
         {
             List<PedidoSincronizacaoTO> pedidos = new List<PedidoSincronizacaoTO>();
-            foreach (DataRow linha in Consulta("SELECT * FROM TBPEDIDOSINCRONIZACAO WHERE PSI_STATUS = @STATUS ORDER BY PSI_CODIGO", new SqlParameter("@STATUS", (int)StatusPedidoSincronizacaoEnum.Pendente)).Tables[0].Rows)
+            foreach (DataRow linha in Consulta("SELECT * FROM TBPEDIDOSINCRONIZACAO WHERE PSI_STATUS = @STATUS ORDER BY PSI_CODIGO", new SqlParameter("@STATUS", (object)(int)StatusPedidoSincronizacaoEnum.Pendente)).Tables[0].Rows)
             {
                 PedidoSincronizacaoTO pedido = new PedidoSincronizacaoTO
                 {

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.WCF;
+using Backend.Tests.Part008;
+using CargaRemota;
+using Xunit;
+
+namespace Backend.Tests.Part005
+{
+    /// <summary>
+    /// Pedidos de sincronização via loja principal: o serviço na central agenda e processa o pedido; cada grupo de
+    /// dados sai do banco da loja principal pelo MGVService e entra no banco de cada filial.
+    /// </summary>
+    [Collection("Registro")]
+    public class SincronizacaoLojaPrincipalTests
+    {
+        public SincronizacaoLojaPrincipalTests()
+        {
+            Logger.VersaoApp = "1.6.222";
+            Logger.NomeAplicacao = "CargaRemota";
+            Logger.ArquivoLog = "LOG.TXT";
+            InformacoesMGV.ModoCentral = false;
+            InformacoesMGV.LojaLogada = null;
+        }
+
+        private static string Consulta(string banco, string sql)
+        {
+            return Convert.ToString(Banco.Executa(banco, sql));
+        }
+
+        private static void Espera(Func<bool> condicao, string oQue)
+        {
+            for (Stopwatch relogio = Stopwatch.StartNew(); relogio.Elapsed.TotalSeconds < 150; Thread.Sleep(500))
+            {
+                try
+                {
+                    if (condicao())
+                        return;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            Assert.Fail("não aconteceu: " + oQue);
+        }
+
+        [Fact]
+        public void PedidoAgendadoCopiaOsGruposParaAsFiliaisEAvisaAFalhaPorEmail()
+        {
+            foreach (string banco in new[] { "s9_central", "s9_loja1", "s9_loja2", "s9_loja3" })
+                Banco.Cria(banco);
+            Banco.PastaDados("s9-sincronizacao", "-1|Central|" + Banco.StringConexao("s9_central"), "1|Principal|" + Banco.StringConexao("s9_loja1") + "|P",
+                "2|Filial 2|" + Banco.StringConexao("s9_loja2"), "3|Filial 3|" + Banco.StringConexao("s9_loja3"));
+            string tipos = string.Join(";", Enum.GetValues(typeof(TipoDadoEnum)).Cast<int>().Distinct());
+            Banco.Executa("s9_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCARGAREMOTA, CSI_PALAVRACHAVEWS) VALUES (1, 1, '127.0.0.1', 'chave'); " +
+                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (" + (int)FuncionalidadesSistemaEnum.EspelhoLojaPrincipal + ", 1); " +
+                "INSERT INTO TBCONTAEMAIL (CEM_CODIGO, CEM_SERVIDOR, CEM_PORTA, CEM_REMETENTE, CEM_DESTINATARIO) VALUES (7, '127.0.0.1', 23001, 'mgv@central', 'gerente@central'); " +
+                "INSERT INTO TBCONFIGURACAOLOJAPRINCIPAL (CLP_CODIGO, CLP_HABILITAREPLICACAO, CLP_TIPOSDEDADOS, CLP_ATUALIZAPORINTERVALO, CLP_INTERVALOFIXO, CLP_MINUTOS, CLP_ENVIAREMAILFALHA, CLP_CODIGOEMAIL) " +
+                "VALUES (1, 1, '" + tipos + "', 1, 1, 0, 1, 7)");
+            Banco.Executa("s9_loja1", "INSERT INTO ITEM VALUES (10, 'Banana', 5.00); INSERT INTO TBDEPARTAMENTO VALUES (1, 'Hortifruti'); INSERT INTO TBCAMPOEXTRA1 VALUES (1, 'Extra um'); " +
+                "INSERT INTO TBPERCENTUALGLACIAMENTO VALUES (1, 12.50); INSERT INTO TBSUPERVISAOINFONUTRI VALUES (1, 'Fruta', '100 g', 89); INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('ana', '1'); " +
+                "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP) VALUES (1, '127.0.0.1'); INSERT INTO CONFIGURACAO_WIZARD VALUES (1, 'IDIOMA=1'); INSERT INTO TBPARAMETROBALANCA VALUES (1, 'Padrão')");
+            Banco.Executa("s9_loja2", "INSERT INTO ITEM VALUES (10, 'Velha', 1.00)");
+            Banco.Executa("s9_loja3", "DROP TABLE TBCAMPOEXTRA1");
+
+            using (ServidorSmtp smtp = new ServidorSmtp(23001))
+            {
+                srvCargaRemota servico = new srvCargaRemota();
+                MethodInfo evento = typeof(srvCargaRemota).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance);
+                evento.Invoke(servico, new object[] { new string[0] });
+                try
+                {
+                    Espera(() => Consulta("s9_central", "SELECT PSI_STATUS FROM TBPEDIDOSINCRONIZACAO WHERE PSI_CODIGO = 1") == ((int)StatusPedidoSincronizacaoEnum.Finalizado).ToString(), "pedido agendado e processado");
+                    foreach (string filial in new[] { "s9_loja2", "s9_loja3" })
+                    {
+                        Assert.Equal("Banana|5.00", Consulta(filial, "SELECT DESCRICAO || '|' || CAST(PRECO AS VARCHAR(20)) FROM ITEM WHERE CODIGO = 10"));
+                        Assert.Equal("Hortifruti|12.50|Fruta|ana|127.0.0.1|IDIOMA=1|Padrão", Consulta(filial, "SELECT (SELECT DEP_DESCRICAO FROM TBDEPARTAMENTO) || '|' || (SELECT CAST(PGL_PERCENTUAL AS VARCHAR(20)) FROM TBPERCENTUALGLACIAMENTO) || '|' || " +
+                            "(SELECT IN_DESCRICAO FROM TBSUPERVISAOINFONUTRI) || '|' || (SELECT OPE_OPERADOR FROM TBOPERADOR) || '|' || (SELECT BAL_ENDERECOIP FROM TBBALANCA) || '|' || " +
+                            "(SELECT CONFIGURACOES FROM CONFIGURACAO_WIZARD WHERE TIPO_APP = 1) || '|' || (SELECT PBA_DESCRICAO FROM TBPARAMETROBALANCA)"));
+                    }
+                    Assert.Equal("Extra um", Consulta("s9_loja2", "SELECT CE1_TEXTO FROM TBCAMPOEXTRA1"));
+                    Assert.Equal("Finalizado", Consulta("s9_central", "SELECT STATUS FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 2"));
+                    Assert.Contains("tbcampoextra1", Consulta("s9_central", "SELECT MENSAGEM FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 3"));
+                    string email = smtp.Espera(1, 60).Single().Decodificado;
+                    Assert.Contains("gerente@central", email);
+                    Assert.Contains("</thead>", email);
+                    Assert.Contains("tbcampoextra1", email);
+                }
+                finally
+                {
+                    typeof(srvCargaRemota).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(servico, null);
+                }
+            }
+        }
+
+        /// <summary>Bancos das duas lojas da ida e volta; a importação é aberta na loja 2.</summary>
+        private static int AbreImportacao(MGVService servico)
+        {
+            Banco.Cria("s9_rt1");
+            Banco.Cria("s9_rt2");
+            Banco.PastaDados("s9-idaevolta", "1|Origem|" + Banco.StringConexao("s9_rt1"), "2|Destino|" + Banco.StringConexao("s9_rt2"));
+            Alnolor.MGV6.Negocio.Persistencia.LojaNegocio.ObtemLojasConfiguradas();
+            return servico.IniciaImportacao(2, "chave", 1, 3).Codigo;
+        }
+
+        [Fact]
+        public void TextosEMensagensComLinhasVaoDeUmaLojaParaOutra()
+        {
+            using (MGVService servico = new MGVService())
+            {
+                int importacao = AbreImportacao(servico);
+                Banco.Executa("s9_rt1", "INSERT INTO TBCAMPOEXTRA2 VALUES (3, 'Lote'); INSERT INTO TBMENSAGEMPUBLICITARIA VALUES (4, '2026-12-01'); " +
+                    "INSERT INTO TBMENSAGEMLINHA VALUES (4, 1, 'Oferta'); INSERT INTO TBMENSAGEMLINHA VALUES (4, 2, 'do dia')");
+                Banco.Executa("s9_rt2", "INSERT INTO TBMENSAGEMLINHA VALUES (4, 3, 'antiga')");
+                IEnumerable<CampoExtra2TO> textos;
+                IEnumerable<MensagemPublicitariaTO> mensagens;
+                servico.ExportaCampoExtra2("chave", 1, out textos);
+                servico.ExportaMensagensPromocionais("chave", 1, out mensagens);
+                Assert.Empty(servico.ImportaCampoExtra2(importacao, textos));
+                Assert.Empty(servico.ImportaMensagensPromocionais(importacao, mensagens));
+                Assert.Equal("Lote", Consulta("s9_rt2", "SELECT CE2_TEXTO FROM TBCAMPOEXTRA2 WHERE CE2_CODIGO = 3"));
+                Assert.Equal("Oferta do dia", Consulta("s9_rt2", "SELECT STRING_AGG(MLI_TEXTO, ' ' ORDER BY MLI_LINHA) FROM TBMENSAGEMLINHA WHERE MPU_CODIGO = 4"));
+            }
+        }
+
+        [Fact]
+        public void MidiasConfiguracaoEWizardVaoDeUmaLojaParaOutra()
+        {
+            using (MGVService servico = new MGVService())
+            {
+                int importacao = AbreImportacao(servico);
+                Banco.Executa("s9_rt1", "INSERT INTO TBMIDIA VALUES (501, 'Vídeo', 'v.mp4'); INSERT INTO TBTIPOBALANCA VALUES (5, 'Prix 5'); INSERT INTO TBLIMITEDADOS VALUES (1, 5, 3000); " +
+                    "INSERT INTO CONFIGURACAO_WIZARD VALUES (1, 'IDIOMA=2')");
+                Banco.Executa("s9_rt2", "INSERT INTO TBTIPOBALANCA VALUES (9, 'Sobra')");
+                IEnumerable<int> codigos;
+                MidiaTO midia, inexistente;
+                DataSet configuracao;
+                string wizard;
+                servico.ExportaMidias("chave", 1, out codigos);
+                Assert.Null(servico.ExportaMidia("chave", 1, codigos.Single(), out midia));
+                Assert.Contains("999", servico.ExportaMidia("chave", 1, 999, out inexistente).Msg);
+                servico.ExportaConfiguracaoMGV("chave", 1, out configuracao);
+                servico.ExportaConfiguracoesWizard("chave", 1, out wizard);
+                Assert.Empty(servico.ImportaMidia(importacao, midia));
+                Assert.Empty(servico.ImportaConfiguracaoMGV(importacao, configuracao));
+                Assert.Empty(servico.ImportaWizardGlobal(importacao, wizard));
+                Assert.Equal("v.mp4", Consulta("s9_rt2", "SELECT MID_ARQUIVO FROM TBMIDIA WHERE MID_CODIGO = 501"));
+                Assert.Equal("Prix 5|3000", Consulta("s9_rt2", "SELECT STRING_AGG(TBA_NOME, ',') || '|' || (SELECT CAST(LDA_NUMMAXLINHAS AS VARCHAR(10)) FROM TBLIMITEDADOS) FROM TBTIPOBALANCA"));
+                Assert.Equal("IDIOMA=2", Consulta("s9_rt2", "SELECT CONFIGURACOES FROM CONFIGURACAO_WIZARD WHERE TIPO_APP = 1"));
+            }
+        }
+    }
+}
