@@ -286,7 +286,16 @@ namespace Alnolor.MGV6.WCF
 
         public void ExportaTeclado(string palavraChave, int lojaOrigem, out IEnumerable<TecladoTO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBTECLADO", l => new TecladoTO { Codigo = Texto(l, "TEC_CODIGO"), Descricao = Texto(l, "TEC_DESCRICAO") });
+            DataTable teclas = Tabela(lojaOrigem, "TBTECLA"), camadas = Tabela(lojaOrigem, "TBINFLAYERTECLADO");
+            dados = Exporta(lojaOrigem, "TBTECLADO", l => new TecladoTO
+            {
+                Codigo = Texto(l, "TEC_CODIGO"),
+                Descricao = Texto(l, "TEC_DESCRICAO"),
+                Teclas = teclas.Rows.Cast<DataRow>().Where(t => Texto(t, "TEC_CODIGO") == Texto(l, "TEC_CODIGO"))
+                    .Select(t => new TeclaTO { Layer = Convert.ToInt32(t["TCL_LAYER"]), Posicao = Convert.ToInt32(t["TCL_POSICAO"]), CodItem = Convert.ToInt32(t["ITN_CODIGO"]) }).ToList(),
+                Camadas = camadas.Rows.Cast<DataRow>().Where(c => Texto(c, "TEC_CODIGO") == Texto(l, "TEC_CODIGO"))
+                    .Select(c => new InfLayerTecladoTO { Layer = Convert.ToInt32(c["ILT_LAYER"]), Descricao = Texto(c, "ILT_DESCRICAO"), MaisVendido = Convert.ToInt32(c["ILT_MAISVENDIDO"]) != 0 }).ToList()
+            });
         }
 
         public void ExportaTextoGenerico(string palavraChave, int lojaOrigem, out IEnumerable<TextoGenericoTO> dados)
@@ -427,9 +436,20 @@ namespace Alnolor.MGV6.WCF
             return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBTARA", 1, P("TAR_CODIGO", int.Parse(d.Codigo)), P("TAR_DESCRICAO", d.Descricao), P("TAR_PESO", d.Peso)));
         }
 
+        /// <summary>Cada teclado com suas teclas e camadas (as antigas do teclado saem).</summary>
         public ERetornoImp[] ImportaTeclado(int numeroImportacao, IEnumerable<TecladoTO> dados)
         {
-            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBTECLADO", 1, P("TEC_CODIGO", int.Parse(d.Codigo)), P("TEC_DESCRICAO", d.Descricao)));
+            return Importa(numeroImportacao, dados, (n, d) =>
+            {
+                int codigo = int.Parse(d.Codigo);
+                n.Grava("TBTECLADO", 1, P("TEC_CODIGO", codigo), P("TEC_DESCRICAO", d.Descricao));
+                n.Apaga("TBTECLA", P("TEC_CODIGO", codigo));
+                foreach (TeclaTO tecla in d.Teclas ?? new List<TeclaTO>())
+                    n.Grava("TBTECLA", 3, P("TEC_CODIGO", codigo), P("TCL_LAYER", tecla.Layer), P("TCL_POSICAO", tecla.Posicao), P("ITN_CODIGO", tecla.CodItem));
+                n.Apaga("TBINFLAYERTECLADO", P("TEC_CODIGO", codigo));
+                foreach (InfLayerTecladoTO camada in d.Camadas ?? new List<InfLayerTecladoTO>())
+                    n.Grava("TBINFLAYERTECLADO", 2, P("TEC_CODIGO", codigo), P("ILT_LAYER", camada.Layer), P("ILT_DESCRICAO", camada.Descricao), P("ILT_MAISVENDIDO", camada.MaisVendido ? 1 : 0));
+            });
         }
 
         public ERetornoImp[] ImportaTextoGenerico(int numeroImportacao, IEnumerable<TextoGenericoTO> dados)

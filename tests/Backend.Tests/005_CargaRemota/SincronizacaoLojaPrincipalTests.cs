@@ -113,22 +113,27 @@ namespace Backend.Tests.Part005
         }
 
         [Fact]
-        public void TextosEMensagensComLinhasVaoDeUmaLojaParaOutra()
+        public void TextosMensagensETecladosComSuasLinhasVaoDeUmaLojaParaOutra()
         {
             using (MGVService servico = new MGVService())
             {
                 int importacao = AbreImportacao(servico);
                 Banco.Executa("s9_rt1", "INSERT INTO TBCAMPOEXTRA2 VALUES (3, 'Lote'); INSERT INTO TBMENSAGEMPUBLICITARIA VALUES (4, '2026-12-01'); " +
-                    "INSERT INTO TBMENSAGEMLINHA VALUES (4, 1, 'Oferta'); INSERT INTO TBMENSAGEMLINHA VALUES (4, 2, 'do dia')");
-                Banco.Executa("s9_rt2", "INSERT INTO TBMENSAGEMLINHA VALUES (4, 3, 'antiga')");
+                    "INSERT INTO TBMENSAGEMLINHA VALUES (4, 1, 'Oferta'); INSERT INTO TBMENSAGEMLINHA VALUES (4, 2, 'do dia'); " +
+                    "INSERT INTO TBTECLADO VALUES (2, 'Frutas'); INSERT INTO TBTECLA VALUES (2, 1, 5, 10); INSERT INTO TBINFLAYERTECLADO VALUES (2, 1, 'Base', 1)");
+                Banco.Executa("s9_rt2", "INSERT INTO TBMENSAGEMLINHA VALUES (4, 3, 'antiga'); INSERT INTO TBTECLA VALUES (2, 1, 9, 99)");
                 IEnumerable<CampoExtra2TO> textos;
                 IEnumerable<MensagemPublicitariaTO> mensagens;
+                IEnumerable<TecladoTO> teclados;
                 servico.ExportaCampoExtra2("chave", 1, out textos);
                 servico.ExportaMensagensPromocionais("chave", 1, out mensagens);
+                servico.ExportaTeclado("chave", 1, out teclados);
                 Assert.Empty(servico.ImportaCampoExtra2(importacao, textos));
                 Assert.Empty(servico.ImportaMensagensPromocionais(importacao, mensagens));
+                Assert.Empty(servico.ImportaTeclado(importacao, teclados));
                 Assert.Equal("Lote", Consulta("s9_rt2", "SELECT CE2_TEXTO FROM TBCAMPOEXTRA2 WHERE CE2_CODIGO = 3"));
                 Assert.Equal("Oferta do dia", Consulta("s9_rt2", "SELECT STRING_AGG(MLI_TEXTO, ' ' ORDER BY MLI_LINHA) FROM TBMENSAGEMLINHA WHERE MPU_CODIGO = 4"));
+                Assert.Equal("Frutas|5:10|Base", Consulta("s9_rt2", "SELECT TEC_DESCRICAO || '|' || (SELECT STRING_AGG(TCL_POSICAO || ':' || ITN_CODIGO, ',') FROM TBTECLA) || '|' || (SELECT ILT_DESCRICAO FROM TBINFLAYERTECLADO WHERE ILT_MAISVENDIDO = 1) FROM TBTECLADO"));
             }
         }
 
