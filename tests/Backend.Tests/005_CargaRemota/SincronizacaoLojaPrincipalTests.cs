@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
@@ -11,14 +10,16 @@ using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comuns.Utils;
 using Alnolor.MGV6.WCF;
 using Backend.Tests.Part008;
-using CargaRemota;
+using CargaRemota.Controller;
 using Xunit;
 
 namespace Backend.Tests.Part005
 {
     /// <summary>
     /// Pedidos de sincronização via loja principal: o serviço na central agenda e processa o pedido; cada grupo de
-    /// dados sai do banco da loja principal pelo MGVService e entra no banco de cada filial.
+    /// dados sai do banco da loja principal pelo MGVService e entra no banco de cada filial. Os controladores de
+    /// pedidos são ligados como o LojasController do serviço os liga na central; são únicos no processo e o serviço não
+    /// os para, por isso o teste os para antes e depois.
     /// </summary>
     [Collection("Registro")]
     public class SincronizacaoLojaPrincipalTests
@@ -60,6 +61,10 @@ namespace Backend.Tests.Part005
                 Banco.Cria(banco);
             Banco.PastaDados("s9-sincronizacao", "-1|Central|" + Banco.StringConexao("s9_central"), "1|Principal|" + Banco.StringConexao("s9_loja1") + "|P",
                 "2|Filial 2|" + Banco.StringConexao("s9_loja2"), "3|Filial 3|" + Banco.StringConexao("s9_loja3"));
+            Alnolor.MGV6.Negocio.Persistencia.LojaNegocio.ObtemLojasConfiguradas();
+            InformacoesMGV.VerificaSeEModoCentral();
+            PedidoSincronizacaoController.Instancia.Encerra();
+            AgendamentoDoPedidoController.Instancia.Encerra();
             string tipos = string.Join(";", Enum.GetValues(typeof(TipoDadoEnum)).Cast<int>().Distinct());
             Banco.Executa("s9_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCARGAREMOTA, CSI_PALAVRACHAVEWS) VALUES (1, 1, '127.0.0.1', 'chave'); " +
                 "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (" + (int)FuncionalidadesSistemaEnum.EspelhoLojaPrincipal + ", 1); " +
@@ -74,9 +79,8 @@ namespace Backend.Tests.Part005
 
             using (ServidorSmtp smtp = new ServidorSmtp(23001))
             {
-                srvCargaRemota servico = new srvCargaRemota();
-                MethodInfo evento = typeof(srvCargaRemota).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance);
-                evento.Invoke(servico, new object[] { new string[0] });
+                AgendamentoDoPedidoController.Instancia.Inicializa();
+                PedidoSincronizacaoController.Instancia.Inicializa();
                 try
                 {
                     Espera(() => Consulta("s9_central", "SELECT PSI_STATUS FROM TBPEDIDOSINCRONIZACAO WHERE PSI_CODIGO = 1") == ((int)StatusPedidoSincronizacaoEnum.Finalizado).ToString(), "pedido agendado e processado");
@@ -97,7 +101,8 @@ namespace Backend.Tests.Part005
                 }
                 finally
                 {
-                    typeof(srvCargaRemota).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(servico, null);
+                    PedidoSincronizacaoController.Instancia.Encerra();
+                    AgendamentoDoPedidoController.Instancia.Encerra();
                 }
             }
         }
