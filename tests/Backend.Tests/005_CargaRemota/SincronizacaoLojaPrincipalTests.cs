@@ -71,9 +71,17 @@ namespace Backend.Tests.Part005
                 "INSERT INTO TBCONTAEMAIL (CEM_CODIGO, CEM_SERVIDOR, CEM_PORTA, CEM_REMETENTE, CEM_DESTINATARIO) VALUES (7, '127.0.0.1', 23001, 'mgv@central', 'gerente@central'); " +
                 "INSERT INTO TBCONFIGURACAOLOJAPRINCIPAL (CLP_CODIGO, CLP_HABILITAREPLICACAO, CLP_TIPOSDEDADOS, CLP_ATUALIZAPORINTERVALO, CLP_INTERVALOFIXO, CLP_MINUTOS, CLP_ENVIAREMAILFALHA, CLP_CODIGOEMAIL) " +
                 "VALUES (1, 1, '" + tipos + "', 1, 1, 0, 1, 7)");
-            Banco.Executa("s9_loja1", "INSERT INTO ITEM VALUES (10, 'Banana', 5.00); INSERT INTO TBDEPARTAMENTO VALUES (1, 'Hortifruti'); INSERT INTO TBCAMPOEXTRA1 VALUES (1, 'Extra um'); " +
-                "INSERT INTO TBPERCENTUALGLACIAMENTO VALUES (1, 12.50); INSERT INTO TBSUPERVISAOINFONUTRI VALUES (1, 'Fruta', '100 g', 89); INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('ana', '1'); " +
-                "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP) VALUES (1, '127.0.0.1'); INSERT INTO CONFIGURACAO_WIZARD VALUES (1, 'IDIOMA=1'); INSERT INTO TBPARAMETROBALANCA VALUES (1, 'Padrão')");
+            // Um registro de cada grupo de dados na loja principal, pela tabela (com as colunas que não têm valor padrão).
+            string[] grupos = { "TBTIPOBALANCA VALUES (5, 'Prix 5')", "TBLIMITEDADOS VALUES (1, 5, 3000)", "TBDEPARTAMENTO VALUES (1, 'Hortifruti')",
+                "TBPARAMETROBALANCA VALUES (1, 'Padrão')", "TBMENSAGEMPUBLICITARIA VALUES (4, '2026-12-01')", "TBMENSAGEMLINHA VALUES (4, 1, 'Oferta')",
+                "TBMIDIA VALUES (501, 'Vídeo', 'v.mp4')", "TBCAMPOEXTRA2 VALUES (1, 'b')", "TBCAMPOEXTRA3 VALUES (1, 'c')", "TBCAMPOEXTRA4 VALUES (1, 'd')",
+                "TBINFOEXTRA VALUES (1, 'e')", "TBCONSERVACAO VALUES (1, 'f')", "TBFORNECEDOR VALUES (1, 'g')", "TBFRACIONADOR VALUES (1, 'h')",
+                "TBTARA VALUES (1, 'Pote', 0.05)", "TBSUPERVISAOINFONUTRI VALUES (1, 'Fruta', '100 g', 89)", "TBPERCENTUALGLACIAMENTO VALUES (1, 12.50)",
+                "TBIMAGEM VALUES (1, 'Logo', 0, 'logo.bmp')", "TBTECLADO VALUES (1, 'Frutas')", "TBTECLA VALUES (1, 1, 1, 10)",
+                "TBTEXTOGENERICO VALUES (1, CURRENT_TIMESTAMP, 'Bom dia')", "TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP) VALUES (1, '127.0.0.1')",
+                "CONFIGURACAO_WIZARD VALUES (1, 'IDIOMA=1')", "TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('ana', '1')" };
+            Banco.Executa("s9_loja1", "INSERT INTO ITEM VALUES (10, 'Banana', 5.00); INSERT INTO TBCAMPOEXTRA1 VALUES (1, 'Extra um'); INSERT INTO " + string.Join("; INSERT INTO ", grupos));
+            string contagens = "SELECT " + string.Join(" || ", grupos.Select(g => "CAST((SELECT COUNT(*) FROM " + g.Split(' ')[0] + ") AS VARCHAR(5))"));
             Banco.Executa("s9_loja2", "INSERT INTO ITEM VALUES (10, 'Velha', 1.00)");
             Banco.Executa("s9_loja3", "DROP TABLE TBCAMPOEXTRA1");
 
@@ -87,9 +95,7 @@ namespace Backend.Tests.Part005
                     foreach (string filial in new[] { "s9_loja2", "s9_loja3" })
                     {
                         Assert.Equal("Banana|5.00", Consulta(filial, "SELECT DESCRICAO || '|' || CAST(PRECO AS VARCHAR(20)) FROM ITEM WHERE CODIGO = 10"));
-                        Assert.Equal("Hortifruti|12.50|Fruta|ana|127.0.0.1|IDIOMA=1|Padrão", Consulta(filial, "SELECT (SELECT DEP_DESCRICAO FROM TBDEPARTAMENTO) || '|' || (SELECT CAST(PGL_PERCENTUAL AS VARCHAR(20)) FROM TBPERCENTUALGLACIAMENTO) || '|' || " +
-                            "(SELECT IN_DESCRICAO FROM TBSUPERVISAOINFONUTRI) || '|' || (SELECT OPE_OPERADOR FROM TBOPERADOR) || '|' || (SELECT BAL_ENDERECOIP FROM TBBALANCA) || '|' || " +
-                            "(SELECT CONFIGURACOES FROM CONFIGURACAO_WIZARD WHERE TIPO_APP = 1) || '|' || (SELECT PBA_DESCRICAO FROM TBPARAMETROBALANCA)"));
+                        Assert.Equal(new string('1', grupos.Length), Consulta(filial, contagens));
                     }
                     Assert.Equal("Extra um", Consulta("s9_loja2", "SELECT CE1_TEXTO FROM TBCAMPOEXTRA1"));
                     Assert.Equal("Finalizado", Consulta("s9_central", "SELECT STATUS FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 2"));
