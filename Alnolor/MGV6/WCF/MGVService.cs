@@ -144,17 +144,10 @@ namespace Alnolor.MGV6.WCF
             return linha[coluna] == DBNull.Value ? string.Empty : Convert.ToString(linha[coluna]).Trim();
         }
 
-        private static T ExportaTexto<T>(DataRow linha, string prefixo) where T : AbstractTO, new()
+        /// <summary>Grupos de um texto por código (tabela com as colunas prefixo_CODIGO e prefixo_TEXTO).</summary>
+        private ERetornoImp[] ImportaTexto<T>(int numeroImportacao, IEnumerable<T> dados, string tabela, string prefixo, Func<T, string> texto) where T : AbstractTO
         {
-            T to = new T();
-            to.Codigo = Texto(linha, prefixo + "_CODIGO");
-            typeof(T).GetProperty("Texto").SetValue(to, Texto(linha, prefixo + "_TEXTO"));
-            return to;
-        }
-
-        private ERetornoImp[] ImportaTexto<T>(int numeroImportacao, IEnumerable<T> dados, string tabela, string prefixo) where T : AbstractTO
-        {
-            return Importa(numeroImportacao, dados, (n, d) => n.Grava(tabela, 1, P(prefixo + "_CODIGO", int.Parse(d.Codigo)), P(prefixo + "_TEXTO", typeof(T).GetProperty("Texto").GetValue(d))));
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava(tabela, 1, P(prefixo + "_CODIGO", int.Parse(d.Codigo)), P(prefixo + "_TEXTO", texto(d))));
         }
 
         public void ExportaBalanca(string palavraChave, int lojaOrigem, out IEnumerable<BalancaTO> dados)
@@ -174,27 +167,27 @@ namespace Alnolor.MGV6.WCF
 
         public void ExportaCampoExtra1(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra1TO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA1", l => ExportaTexto<CampoExtra1TO>(l, "CE1"));
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA1", l => new CampoExtra1TO { Codigo = Texto(l, "CE1_CODIGO"), Texto = Texto(l, "CE1_TEXTO") });
         }
 
         public void ExportaCampoExtra2(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra2TO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA2", l => ExportaTexto<CampoExtra2TO>(l, "CE2"));
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA2", l => new CampoExtra2TO { Codigo = Texto(l, "CE2_CODIGO"), Texto = Texto(l, "CE2_TEXTO") });
         }
 
         public void ExportaCampoExtra3(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra3TO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA3", l => ExportaTexto<CampoExtra3TO>(l, "CE3"));
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA3", l => new CampoExtra3TO { Codigo = Texto(l, "CE3_CODIGO"), Texto = Texto(l, "CE3_TEXTO") });
         }
 
         public void ExportaCampoExtra4(string palavraChave, int lojaOrigem, out IEnumerable<CampoExtra4TO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA4", l => ExportaTexto<CampoExtra4TO>(l, "CE4"));
+            dados = Exporta(lojaOrigem, "TBCAMPOEXTRA4", l => new CampoExtra4TO { Codigo = Texto(l, "CE4_CODIGO"), Texto = Texto(l, "CE4_TEXTO") });
         }
 
         public void ExportaConservacao(string palavraChave, int lojaOrigem, out IEnumerable<ConservacaoTO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBCONSERVACAO", l => ExportaTexto<ConservacaoTO>(l, "CON"));
+            dados = Exporta(lojaOrigem, "TBCONSERVACAO", l => new ConservacaoTO { Codigo = Texto(l, "CON_CODIGO"), Texto = Texto(l, "CON_TEXTO") });
         }
 
         public void ExportaDepartamento(string palavraChave, int lojaOrigem, out IEnumerable<DepartamentoTO> dados)
@@ -204,12 +197,12 @@ namespace Alnolor.MGV6.WCF
 
         public void ExportaFornecedor(string palavraChave, int lojaOrigem, out IEnumerable<FornecedorTO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBFORNECEDOR", l => ExportaTexto<FornecedorTO>(l, "FOR"));
+            dados = Exporta(lojaOrigem, "TBFORNECEDOR", l => new FornecedorTO { Codigo = Texto(l, "FOR_CODIGO"), Texto = Texto(l, "FOR_TEXTO") });
         }
 
         public void ExportaFracionador(string palavraChave, int lojaOrigem, out IEnumerable<FracionadorTO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBFRACIONADOR", l => ExportaTexto<FracionadorTO>(l, "FRA"));
+            dados = Exporta(lojaOrigem, "TBFRACIONADOR", l => new FracionadorTO { Codigo = Texto(l, "FRA_CODIGO"), Texto = Texto(l, "FRA_TEXTO") });
         }
 
         public void ExportaImagem(string palavraChave, int lojaOrigem, out IEnumerable<ImagemTO> dados)
@@ -225,7 +218,7 @@ namespace Alnolor.MGV6.WCF
 
         public void ExportaInformacaoExtra(string palavraChave, int lojaOrigem, out IEnumerable<InformacaoExtraTO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBINFOEXTRA", l => ExportaTexto<InformacaoExtraTO>(l, "IE"));
+            dados = Exporta(lojaOrigem, "TBINFOEXTRA", l => new InformacaoExtraTO { Codigo = Texto(l, "IE_CODIGO"), Texto = Texto(l, "IE_TEXTO") });
         }
 
         public void ExportaInformacaoNutricional(string palavraChave, int lojaOrigem, out IEnumerable<InformacaoNutricionalTO> dados)
@@ -343,27 +336,27 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaCampoExtra1(int numeroImportacao, IEnumerable<CampoExtra1TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA1", "CE1");
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA1", "CE1", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaCampoExtra2(int numeroImportacao, IEnumerable<CampoExtra2TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA2", "CE2");
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA2", "CE2", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaCampoExtra3(int numeroImportacao, IEnumerable<CampoExtra3TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA3", "CE3");
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA3", "CE3", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaCampoExtra4(int numeroImportacao, IEnumerable<CampoExtra4TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA4", "CE4");
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA4", "CE4", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaConservacao(int numeroImportacao, IEnumerable<ConservacaoTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCONSERVACAO", "CON");
+            return ImportaTexto(numeroImportacao, dados, "TBCONSERVACAO", "CON", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaDepartamento(int numeroImportacao, IEnumerable<DepartamentoTO> dados)
@@ -373,12 +366,12 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaFornecedor(int numeroImportacao, IEnumerable<FornecedorTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBFORNECEDOR", "FOR");
+            return ImportaTexto(numeroImportacao, dados, "TBFORNECEDOR", "FOR", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaFracionador(int numeroImportacao, IEnumerable<FracionadorTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBFRACIONADOR", "FRA");
+            return ImportaTexto(numeroImportacao, dados, "TBFRACIONADOR", "FRA", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaImagem(int numeroImportacao, IEnumerable<ImagemTO> dados)
@@ -389,7 +382,7 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaInformacaoExtra(int numeroImportacao, IEnumerable<InformacaoExtraTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBINFOEXTRA", "IE");
+            return ImportaTexto(numeroImportacao, dados, "TBINFOEXTRA", "IE", d => d.Texto);
         }
 
         public ERetornoImp[] ImportaInformacaoNutricional(int numeroImportacao, IEnumerable<InformacaoNutricionalTO> dados)
