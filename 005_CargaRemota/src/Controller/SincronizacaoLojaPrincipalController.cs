@@ -102,9 +102,6 @@ namespace CargaRemota.Controller
 
                             var retornoDaImportacao = MGVService.IniciaImportacao(detalhe.CodiogoDaLoja, ConfiguracaoSistemaNegocio.PalavraChaveWS, total, 3);
 
-                            if (!retornoDaImportacao.Importado)
-                                retorno = false;
-
                             if (retornoDaImportacao.Importado)
                             {
                                 SincronizacaoDeLojaArgument argument = new SincronizacaoDeLojaArgument();
@@ -123,6 +120,7 @@ namespace CargaRemota.Controller
                             else
                             {
                                 detalhe.Mensagem = retornoDaImportacao.Msg;
+                                retorno = false;
                             }
                         }
                         catch (Exception ex)
