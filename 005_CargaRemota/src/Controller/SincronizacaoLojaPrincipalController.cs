@@ -186,6 +186,7 @@ namespace CargaRemota.Controller
                     else
                     {
                         data.Detalhe.Mensagem = data.Mensagens;
+                        data.Detalhe.StatusPedidoMonitor = StatusPedidoSincronizacaoEnum.FinalizadoComInconsistencias;
                         retorno = false;
                     }
 

@@ -99,7 +99,7 @@ namespace Backend.Tests.Part005
                     }
                     Assert.Equal("Extra um", Consulta("s9_loja2", "SELECT CE1_TEXTO FROM TBCAMPOEXTRA1"));
                     Assert.Equal("Finalizado", Consulta("s9_central", "SELECT STATUS FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 2"));
-                    Assert.Contains("tbcampoextra1", Consulta("s9_central", "SELECT MENSAGEM FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 3"));
+                    Assert.StartsWith("FinalizadoComInconsistencias|relation \"tbcampoextra1\"", Consulta("s9_central", "SELECT STATUS || '|' || MENSAGEM FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 3"));
                     string email = smtp.Espera(1, 60).Single().Decodificado;
                     Assert.Contains("gerente@central", email);
                     Assert.Contains("</thead>", email);
