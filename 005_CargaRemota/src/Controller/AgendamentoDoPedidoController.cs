@@ -12,8 +12,8 @@ using Alnolor.MGV6.Negocio.Persistencia;
 namespace CargaRemota.Controller
 {
 	/// <summary>
-	/// Schedules synchronization requests for the main-store replication by checking, once per
-	/// monitoring pass, whether the configured interval has elapsed.
+	/// Schedules synchronization requests for the main-store replication and the network
+	/// contingency by checking, once per monitoring pass, whether the configured interval has elapsed.
 	/// </summary>
 	public class AgendamentoDoPedidoController : IDisposable
 	{
@@ -110,7 +110,7 @@ namespace CargaRemota.Controller
 			if (_threadMonitoramentoAtiva)
 			{
 				_threadMonitoramentoAtiva = false;
-				if (_threadMonitoramento.Join(_timeOutAbort))
+				if (!_threadMonitoramento.Join(_timeOutAbort))
 					_threadMonitoramento.Abort();
 			}
 		}
@@ -160,6 +160,7 @@ namespace CargaRemota.Controller
                             if (resolve.Contains(ipCargaRemota))
                             {
                                 VerificaAgendamentoDaLojaPrincipal(swAgendamentoLojaPrincipal);
+                                VerificaAgendamentoDaContingenciaDeRede(swAgendamentoContingenciaDeRede);
                             }
                         }
 					}
