@@ -111,6 +111,7 @@ namespace Backend.Tests.Part008
             Assert.Equal(1, Conta("SELECT BAL_NUMEROCARGABALANCA FROM TBBALANCA"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBTAXATRANSMISSAOBALANCA WHERE TTB_BYTES > 0"));
             Assert.Contains(File.ReadAllLines(Path.Combine(pasta, "TXTRES.TXT")), l => l.StartsWith("S;01;"));
+            Assert.Equal(4, Conta("SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_TEXTO LIKE '%;1;TERMINAL;%' OR AMM_TEXTO LIKE '%;1;BALANCA;1;127.0.0.1' OR AMM_TEXTO LIKE '%;1;DADOSBALANCA;1;PRIX STAND-IN 1.0;1;%' OR AMM_TEXTO LIKE '%;1;INVENTARIO;1'"));
         }
     
         /// <summary>

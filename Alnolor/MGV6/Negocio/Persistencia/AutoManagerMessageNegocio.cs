@@ -32,19 +32,33 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             ApagaAnteriores("AMM_DATA", 30, "AMM_TIPOMSG = " + (int)tipo);
         }
 
-        public void RegistraAberturaTerminal(int codigoBalanca)
+        /// <summary>
+        /// Registra, para o AutoManager, uma linha "data hora;loja;texto" (sem aplicativo: exportada como está).
+        /// </summary>
+        public void RegistraTexto(string texto)
         {
-            throw new NotImplementedException();
+            Executa("INSERT INTO TBAUTOMANAGERMESSAGE (AMM_DATA, AMM_TIPOMSG, LOJ_CODIGO, AMM_TEXTO, AMM_EXPORTADA) VALUES (CURRENT_TIMESTAMP, @TIPO, @LOJA, @TEXTO, 0)",
+                new SqlParameter("@TIPO", (object)(int)TipoMsgLogEnum.AutoManager), new SqlParameter("@LOJA", NumeroUnidadeNegocio),
+                new SqlParameter("@TEXTO", string.Join(";", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), NumeroUnidadeNegocio, texto)));
         }
 
+        /// <summary>Abertura deste computador como terminal da loja.</summary>
+        public void RegistraAberturaTerminal(int codigoLoja)
+        {
+            RegistraTexto("TERMINAL;" + Environment.MachineName);
+        }
+
+        /// <summary>Abertura de cada balança ativa da loja (código e endereço).</summary>
         public void FazAberturaTodasAsBalancas()
         {
-            throw new NotImplementedException();
+            foreach (DataRow balanca in Consulta("SELECT BAL_CODIGO, BAL_ENDERECOIP FROM TBBALANCA WHERE BAL_ATIVA <> 0 ORDER BY BAL_CODIGO").Tables[0].Rows)
+                RegistraTexto("BALANCA;" + balanca[0] + ";" + balanca[1]);
         }
 
-        public void RegistraInventario(int codigoBalanca)
+        /// <summary>Detecção do AutoManager: quantas balanças ativas a loja tem.</summary>
+        public void RegistraInventario(int codigoLoja)
         {
-            throw new NotImplementedException();
+            RegistraTexto("INVENTARIO;" + Consulta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_ATIVA <> 0").Tables[0].Rows[0][0]);
         }
     }
 }

@@ -163,9 +163,16 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             return Tuple.Create(Convert.ToInt32(linha["SBA_NUMERO_CARGA_PROGRAMA"]), linha["SBA_DATA"] as DateTime?);
         }
 
+        /// <summary>
+        /// Passa ao AutoManager os dados de cada balança ativa: versão, números de carga da balança e do programa e estado da última comunicação.
+        /// </summary>
         public void AtualizaDadosAutoManager()
         {
-            throw new NotImplementedException();
+            using (AutoManagerMessageNegocio registro = new AutoManagerMessageNegocio(NumeroUnidadeNegocio))
+            {
+                foreach (DataRow b in Consulta("SELECT BAL_CODIGO, BAL_VERSAO, BAL_NUMEROCARGABALANCA, BAL_NUMEROCARGAPROGRAMA, BAL_ESTADO_ULTIMA_COM FROM TBBALANCA WHERE BAL_ATIVA <> 0 ORDER BY BAL_CODIGO").Tables[0].Rows)
+                    registro.RegistraTexto(string.Join(";", "DADOSBALANCA", b[0], b[1], b[2], b[3], (EstadoBalancaControleEnum)Convert.ToInt32(b[4])));
+            }
         }
 
         /// <summary>A balança que guarda dados de outra loja não está autorizada a comunicar com esta.</summary>
