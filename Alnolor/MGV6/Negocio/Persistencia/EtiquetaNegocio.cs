@@ -34,7 +34,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public AbstractTO SelecionaEtqPorNumero(int numero, bool ativas)
         {
-            throw new NotImplementedException();
+            DataTable linhas = Consulta("SELECT * FROM TBETIQUETA WHERE ETQ_NUMERO = @ETQ_NUMERO" + (ativas ? " AND ETQ_ATIVA = 1" : "") + " ORDER BY ETQ_CODIGO",
+                new SqlParameter("@ETQ_NUMERO", numero)).Tables[0];
+            return linhas.Rows.Count == 0 ? null : Etiqueta(linhas.Rows[0]);
         }
 
         public override void LimpaCampos()
