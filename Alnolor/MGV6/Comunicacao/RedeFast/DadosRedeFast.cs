@@ -206,7 +206,8 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
 
         /// <summary>
         /// Os dados preenchidos, em linhas de texto: "LISTA|nome" antes de cada lista não vazia e, por registro,
-        /// "Tipo|Propriedade=valor;..." com as propriedades simples.
+        /// "Tipo|Propriedade=valor;..." com as propriedades simples; depois, os objetos preenchidos (mensagem, texto genérico,
+        /// configuração) do mesmo modo.
         /// </summary>
         public List<string> Linhas()
         {
@@ -219,9 +220,11 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
                 linhas.Add("LISTA|" + propriedade.Name);
                 linhas.AddRange(lista.Select(Linha));
             }
-            foreach (object objeto in new object[] { MensagemBalanca, TextoGenericoBalanca })
+            foreach (object objeto in new object[] { MensagemBalanca, TextoGenericoBalanca, ParametrosBalanca, ConfiguracaoAplicacao, PoliticaSeguranca, DadosParaRedeFast })
                 if (objeto != null)
                     linhas.Add(Linha(objeto));
+            if (MensagemBalanca != null && MensagemBalanca.ListaMensagemLinha != null)
+                linhas.AddRange(MensagemBalanca.ListaMensagemLinha.Select(Linha));
             return linhas;
         }
 
@@ -230,6 +233,9 @@ namespace Alnolor.MGV6.Comunicacao.RedeFast
             IEnumerable<string> campos = registro.GetType().GetProperties()
                 .Where(p => p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string) || p.PropertyType == typeof(decimal) || p.PropertyType == typeof(DateTime))
                 .Select(p => p.Name + "=" + Convert.ToString(p.GetValue(registro), CultureInfo.InvariantCulture).Replace("\n", " ").Replace(";", ","));
+            // Dados binários (a imagem para transmissão) vão em base 64.
+            campos = campos.Concat(registro.GetType().GetProperties().Where(p => p.PropertyType == typeof(List<byte[]>))
+                .Select(p => p.Name + "=" + Convert.ToBase64String(((List<byte[]>)p.GetValue(registro) ?? new List<byte[]>()).SelectMany(b => b).ToArray())));
             return registro.GetType().Name + "|" + string.Join(";", campos);
         }
     }
