@@ -73,9 +73,9 @@ namespace Backend.Tests.Part005
         [Fact]
         public void CentralAgendaEEnviaAContingenciaDeRedeAoServicoDaLoja()
         {
-            Espera(() => Conta("w9_loja1", "SELECT COUNT(*) FROM TBIMPORTACAOWS WHERE IMW_LOJA = 1 AND IMW_FINALIZADA = 1") > 0, "importação da central aberta e finalizada no serviço da loja");
+            Espera(() => Conta("w9_loja1", "SELECT COUNT(*) FROM TBDEPARTAMENTO WHERE DEP_CODIGO = 5 AND DEP_DESCRICAO = 'Frios'") == 1, "departamento da central importado pelo serviço da loja");
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE D JOIN TBPEDIDOSINCRONIZACAO P ON P.PSI_CODIGO = D.CODIGO_PEDIDO " +
-                "WHERE P.PSI_TIPODESINCRONIZACAO = 'ViaContingenciaDeRede' AND D.LOJA = 1 AND D.STATUS = 'Sucesso'") > 0, "loja 1 do pedido de contingência com sucesso");
+                "WHERE P.PSI_TIPODESINCRONIZACAO = 'ViaContingenciaDeRede' AND D.LOJA = 1 AND D.PERCENTUAL = 100 AND D.STATUS <> 'FinalizadoComInconsistencias'") > 0, "loja 1 do pedido de contingência completa");
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAO P JOIN TBPEDIDOSINCRONIZACAODETALHE D ON P.PSI_CODIGO = D.CODIGO_PEDIDO WHERE D.LOJA = 3 " +
                 "AND D.STATUS = 'FinalizadoComInconsistencias' AND D.MENSAGEM <> '' AND P.PSI_STATUS = " + (int)StatusPedidoSincronizacaoEnum.Finalizado) > 0, "loja 3, sem serviço web, com falha e o pedido finalizado sem sucesso");
         }
