@@ -46,9 +46,11 @@ namespace CargaRemota.Controller
                 catch (Exception ex)
                 {
                     LoggerApp.GeraLog(Alnolor.Componentes.Logger.CategoriaLogAplicacao.Fatal, ex, GetType().ToString(), "SincronizaDadosDasLojas", false, false);
-                    argumento.Detalhe.Mensagem = ex is EndpointNotFoundException
-                        ? string.Format(TraducaoAlnolor.TraduzTagCache(SincronizacaoLojaPrincipalController.CONSTANTES.NAO_FOI_POSSIVEL_ESTABELECER_CONEXAO), argumento.Detalhe.CodiogoDaLoja)
-                        : ex.Message;
+                    argumento.Detalhe.Mensagem = ex.Message;
+                    if (ex is EndpointNotFoundException)
+                        argumento.Detalhe.Mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(SincronizacaoLojaPrincipalController.CONSTANTES.NAO_FOI_POSSIVEL_ESTABELECER_CONEXAO), argumento.Detalhe.CodiogoDaLoja);
+                    else if (ex is UriFormatException)
+                        argumento.Detalhe.Mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(SincronizacaoLojaPrincipalController.CONSTANTES.EDERECO_INFORMADO_INVALIDO), argumento.Detalhe.CodiogoDaLoja);
                     argumento.Resultado = false;
                 }
                 finally

@@ -81,7 +81,7 @@ namespace Backend.Tests.Part005
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE D JOIN TBPEDIDOSINCRONIZACAO P ON P.PSI_CODIGO = D.CODIGO_PEDIDO " +
                 "WHERE P.PSI_TIPODESINCRONIZACAO = 'ViaContingenciaDeRede' AND D.LOJA = 1 AND D.PERCENTUAL = 100 AND D.STATUS <> 'FinalizadoComInconsistencias'") > 0, "loja 1 do pedido de contingência completa");
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAO P JOIN TBPEDIDOSINCRONIZACAODETALHE D ON P.PSI_CODIGO = D.CODIGO_PEDIDO WHERE D.LOJA = 3 " +
-                "AND D.STATUS = 'FinalizadoComInconsistencias' AND D.MENSAGEM <> '' AND P.PSI_STATUS = " + (int)StatusPedidoSincronizacaoEnum.Finalizado) > 0, "loja 3, sem serviço web, com falha e o pedido finalizado sem sucesso");
+                "AND D.STATUS = 'FinalizadoComInconsistencias' AND D.MENSAGEM = 'O endereço informado da loja 3 é inválido.' AND P.PSI_STATUS = " + (int)StatusPedidoSincronizacaoEnum.Finalizado) > 0, "loja 3, sem serviço web, com falha e o pedido finalizado sem sucesso");
         }
     }
 }
