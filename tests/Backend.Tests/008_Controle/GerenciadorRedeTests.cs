@@ -163,6 +163,7 @@ namespace Backend.Tests.Part008
         [Fact]
         public void ModoCentralRegistraPedidoDeSincronizacao()
         {
+            Alnolor.MGV6.Comuns.Utils.InformacoesMGV.LojaLogada = null;
             Banco.Cria("r6_central");
             Banco.Cria("r6_loja1");
             string pasta = Banco.PastaDados("r6_sincronizacao", "-1|Central|" + Banco.StringConexao("r6_central"), "1|Loja 1|" + Banco.StringConexao("r6_loja1"));
