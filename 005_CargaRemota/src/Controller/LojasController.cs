@@ -683,7 +683,8 @@ namespace CargaRemota.Controller
 
         /// <summary>
         /// The web service is stopped first, then the flag is cleared and the control thread
-        /// joined, so the stores are closed inside ControleThread before this returns.
+        /// joined, so the stores are closed inside ControleThread before this returns; the sync-order
+        /// controllers stop last.
         /// </summary>
         public void Encerra()
         {
@@ -694,6 +695,8 @@ namespace CargaRemota.Controller
                 if (threadControle != null)
                     threadControle.Join();
                 threadControle = null;
+                AgendamentoDoPedidoController.Instancia.Encerra();
+                PedidoSincronizacaoController.Instancia.Encerra();
             }
             catch (Exception ex)
             {

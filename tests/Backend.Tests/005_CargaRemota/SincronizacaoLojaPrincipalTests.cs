@@ -18,8 +18,8 @@ namespace Backend.Tests.Part005
     /// <summary>
     /// Pedidos de sincronização via loja principal: o serviço na central agenda e processa o pedido; cada grupo de
     /// dados sai do banco da loja principal pelo MGVService e entra no banco de cada filial. Os controladores de
-    /// pedidos são ligados como o LojasController do serviço os liga na central; são únicos no processo e o serviço não
-    /// os para, por isso o teste os para antes e depois.
+    /// pedidos são ligados como o LojasController do serviço os liga na central; são únicos no processo, por isso o teste
+    /// os para antes e depois.
     /// </summary>
     [Collection("Registro")]
     public class SincronizacaoLojaPrincipalTests

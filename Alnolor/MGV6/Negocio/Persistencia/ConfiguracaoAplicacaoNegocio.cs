@@ -66,7 +66,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         public override void LimpaCampos()
         {
-            FConfiguracaoAplicacaoTO = new ConfiguracaoAplicacaoTO { PastaComunicacaoComMitManager = string.Empty };
+            // Sem a linha da loja: nada agendado (sem horários de carga remota nem relatórios a exportar).
+            FConfiguracaoAplicacaoTO = new ConfiguracaoAplicacaoTO
+            {
+                PastaComunicacaoComMitManager = string.Empty,
+                ListaHorariosCargaRemota = new List<HorarioCargaRemotaTO>(),
+                OpcoesAgendamentoExportacaoAcumulados = new OpcoesAgendamentoExportacaoAcumuladosTO { ListaRelatorios = new List<int>() }
+            };
         }
 
         public override void AtualizaDados(DataSet dados)
