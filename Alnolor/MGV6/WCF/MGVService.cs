@@ -145,9 +145,9 @@ namespace Alnolor.MGV6.WCF
         }
 
         /// <summary>Grupos de um texto por código (tabela com as colunas prefixo_CODIGO e prefixo_TEXTO).</summary>
-        private ERetornoImp[] ImportaTexto<T>(int numeroImportacao, IEnumerable<T> dados, string tabela, string prefixo, Func<T, string> texto) where T : AbstractTO
+        private ERetornoImp[] ImportaTexto<T>(int numeroImportacao, IEnumerable<T> dados, string tabela, string prefixo) where T : CampoExtraTO
         {
-            return Importa(numeroImportacao, dados, (n, d) => n.Grava(tabela, 1, P(prefixo + "_CODIGO", int.Parse(d.Codigo)), P(prefixo + "_TEXTO", texto(d))));
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava(tabela, 1, P(prefixo + "_CODIGO", int.Parse(d.Codigo)), P(prefixo + "_TEXTO", d.Texto)));
         }
 
         public void ExportaBalanca(string palavraChave, int lojaOrigem, out IEnumerable<BalancaTO> dados)
@@ -336,27 +336,27 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaCampoExtra1(int numeroImportacao, IEnumerable<CampoExtra1TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA1", "CE1", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA1", "CE1");
         }
 
         public ERetornoImp[] ImportaCampoExtra2(int numeroImportacao, IEnumerable<CampoExtra2TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA2", "CE2", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA2", "CE2");
         }
 
         public ERetornoImp[] ImportaCampoExtra3(int numeroImportacao, IEnumerable<CampoExtra3TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA3", "CE3", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA3", "CE3");
         }
 
         public ERetornoImp[] ImportaCampoExtra4(int numeroImportacao, IEnumerable<CampoExtra4TO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA4", "CE4", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBCAMPOEXTRA4", "CE4");
         }
 
         public ERetornoImp[] ImportaConservacao(int numeroImportacao, IEnumerable<ConservacaoTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBCONSERVACAO", "CON", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBCONSERVACAO", "CON");
         }
 
         public ERetornoImp[] ImportaDepartamento(int numeroImportacao, IEnumerable<DepartamentoTO> dados)
@@ -366,12 +366,12 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaFornecedor(int numeroImportacao, IEnumerable<FornecedorTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBFORNECEDOR", "FOR", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBFORNECEDOR", "FOR");
         }
 
         public ERetornoImp[] ImportaFracionador(int numeroImportacao, IEnumerable<FracionadorTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBFRACIONADOR", "FRA", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBFRACIONADOR", "FRA");
         }
 
         public ERetornoImp[] ImportaImagem(int numeroImportacao, IEnumerable<ImagemTO> dados)
@@ -382,7 +382,7 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaInformacaoExtra(int numeroImportacao, IEnumerable<InformacaoExtraTO> dados)
         {
-            return ImportaTexto(numeroImportacao, dados, "TBINFOEXTRA", "IE", d => d.Texto);
+            return ImportaTexto(numeroImportacao, dados, "TBINFOEXTRA", "IE");
         }
 
         public ERetornoImp[] ImportaInformacaoNutricional(int numeroImportacao, IEnumerable<InformacaoNutricionalTO> dados)

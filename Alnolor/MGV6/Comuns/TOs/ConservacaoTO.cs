@@ -1,7 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class ConservacaoTO : AbstractTO
+    public class ConservacaoTO : CampoExtraTO
     {
-        public string Texto { get; set; }
     }
 }

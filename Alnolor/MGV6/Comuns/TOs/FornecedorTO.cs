@@ -1,7 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class FornecedorTO : AbstractTO
+    public class FornecedorTO : CampoExtraTO
     {
-        public string Texto { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class FracionadorTO : AbstractTO
+    public class FracionadorTO : CampoExtraTO
     {
-        public string Texto { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 namespace Alnolor.MGV6.Comuns.TOs
 {
-    public class InformacaoExtraTO : AbstractTO
+    public class InformacaoExtraTO : CampoExtraTO
     {
-        public string Texto { get; set; }
     }
 }

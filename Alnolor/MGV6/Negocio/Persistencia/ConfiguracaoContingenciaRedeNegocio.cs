@@ -1,7 +1,5 @@
-using System;
 using System.Data;
 using System.Data.SqlClient;
-using System.Linq;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Negocio.TOs;
 
@@ -27,20 +25,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             if (linha == null)
                 return;
             Entidade.HabilitaConfiguracaoDeContingenciaDeRede = Flag(linha, "CCR_HABILITA");
-            Entidade.TipoDeDados = (Texto(linha, "CCR_TIPOSDEDADOS") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(c => (AbstractTO)new TipoDadoTO { Codigo = c.Trim() }).ToList();
-            ConfiguracaoBasicaDeContingenciaTO basica = Entidade.ConfiguracaoBasicaDeContingencia;
-            basica.AtualizaPorIntervalo = Flag(linha, "CCR_ATUALIZAPORINTERVALO");
-            basica.AtualizaAposCargaRemota = Flag(linha, "CCR_ATUALIZAAPOSCARGAREMOTA");
-            basica.AtualizaAposImportacaoManualMt1 = Flag(linha, "CCR_ATUALIZAAPOSIMPORTACAOMT1");
-            basica.IntevaloEstaFixo = Flag(linha, "CCR_INTERVALOFIXO");
-            basica.IntervaloFixo = Inteiro(linha, "CCR_MINUTOS");
-            basica.Horarios = Texto(linha, "CCR_HORARIOS");
-            basica.Simultaneidade = Flag(linha, "CCR_SIMULTANEIDADE");
-            basica.QuantidadeAtualizacaoSimultanea = Inteiro(linha, "CCR_QTDSIMULTANEA");
-            basica.EnviarEmailFalha = Flag(linha, "CCR_ENVIAREMAILFALHA");
-            basica.EnviarEmailSucesso = Flag(linha, "CCR_ENVIAREMAILSUCESSO");
-            basica.CodiogDoEMail = linha["CCR_CODIGOEMAIL"] == DBNull.Value ? (int?)null : Inteiro(linha, "CCR_CODIGOEMAIL");
+            Entidade.TipoDeDados = ConfiguracaoLojaPrincipalNegocio.TiposDeDados(linha, "CCR");
+            Entidade.ConfiguracaoBasicaDeContingencia = ConfiguracaoLojaPrincipalNegocio.ConfiguracaoBasica(linha, "CCR");
         }
 
         public override void LimpaCampos()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -31,20 +32,34 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             if (linha == null)
                 return;
             Entidade.HabilitaReplicacaoViaLojaPrincipal = Flag(linha, "CLP_HABILITAREPLICACAO");
-            Entidade.TipoDeDados = (Texto(linha, "CLP_TIPOSDEDADOS") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+            Entidade.TipoDeDados = TiposDeDados(linha, "CLP");
+            Entidade.ConfiguracaoBasicaDeContingencia = ConfiguracaoBasica(linha, "CLP");
+        }
+
+        /// <summary>Os tipos de dados (coluna prefixo_TIPOSDEDADOS: códigos de TipoDadoEnum separados por ';').</summary>
+        internal static List<AbstractTO> TiposDeDados(DataRow linha, string prefixo)
+        {
+            return (Texto(linha, prefixo + "_TIPOSDEDADOS") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(c => (AbstractTO)new TipoDadoTO { Codigo = c.Trim() }).ToList();
-            ConfiguracaoBasicaDeContingenciaTO basica = Entidade.ConfiguracaoBasicaDeContingencia;
-            basica.AtualizaPorIntervalo = Flag(linha, "CLP_ATUALIZAPORINTERVALO");
-            basica.AtualizaAposCargaRemota = Flag(linha, "CLP_ATUALIZAAPOSCARGAREMOTA");
-            basica.AtualizaAposImportacaoManualMt1 = Flag(linha, "CLP_ATUALIZAAPOSIMPORTACAOMT1");
-            basica.IntevaloEstaFixo = Flag(linha, "CLP_INTERVALOFIXO");
-            basica.IntervaloFixo = Inteiro(linha, "CLP_MINUTOS");
-            basica.Horarios = Texto(linha, "CLP_HORARIOS");
-            basica.Simultaneidade = Flag(linha, "CLP_SIMULTANEIDADE");
-            basica.QuantidadeAtualizacaoSimultanea = Inteiro(linha, "CLP_QTDSIMULTANEA");
-            basica.EnviarEmailFalha = Flag(linha, "CLP_ENVIAREMAILFALHA");
-            basica.EnviarEmailSucesso = Flag(linha, "CLP_ENVIAREMAILSUCESSO");
-            basica.CodiogDoEMail = linha["CLP_CODIGOEMAIL"] == DBNull.Value ? (int?)null : Inteiro(linha, "CLP_CODIGOEMAIL");
+        }
+
+        /// <summary>Gatilhos, agenda, simultaneidade e e-mails, das colunas com o prefixo dado (CLP aqui, CCR na contingência de rede).</summary>
+        internal static ConfiguracaoBasicaDeContingenciaTO ConfiguracaoBasica(DataRow linha, string prefixo)
+        {
+            return new ConfiguracaoBasicaDeContingenciaTO
+            {
+                AtualizaPorIntervalo = Flag(linha, prefixo + "_ATUALIZAPORINTERVALO"),
+                AtualizaAposCargaRemota = Flag(linha, prefixo + "_ATUALIZAAPOSCARGAREMOTA"),
+                AtualizaAposImportacaoManualMt1 = Flag(linha, prefixo + "_ATUALIZAAPOSIMPORTACAOMT1"),
+                IntevaloEstaFixo = Flag(linha, prefixo + "_INTERVALOFIXO"),
+                IntervaloFixo = Inteiro(linha, prefixo + "_MINUTOS"),
+                Horarios = Texto(linha, prefixo + "_HORARIOS"),
+                Simultaneidade = Flag(linha, prefixo + "_SIMULTANEIDADE"),
+                QuantidadeAtualizacaoSimultanea = Inteiro(linha, prefixo + "_QTDSIMULTANEA"),
+                EnviarEmailFalha = Flag(linha, prefixo + "_ENVIAREMAILFALHA"),
+                EnviarEmailSucesso = Flag(linha, prefixo + "_ENVIAREMAILSUCESSO"),
+                CodiogDoEMail = linha[prefixo + "_CODIGOEMAIL"] == DBNull.Value ? (int?)null : Inteiro(linha, prefixo + "_CODIGOEMAIL")
+            };
         }
 
         public override void LimpaCampos()

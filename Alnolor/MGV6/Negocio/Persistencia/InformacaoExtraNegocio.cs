@@ -1,83 +1,40 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
-using System.Data.SqlClient;
-using System.Linq;
-using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
-    public class InformacaoExtraNegocio : AbstractNegocio, IExportaDadosBalancaFTP
+    public class InformacaoExtraNegocio : TextoBalancaNegocio<InformacaoExtraTO>
     {
         public InformacaoExtraNegocio()
+            : base("TBINFOEXTRA", "IE", "BALIE", "BIE_ESTADO", "selecionarInfoExtraAssociadasTx", "selecionarInfoExtraAlteradasAssociadasTx", "selecionarInfoExtraExcluidasTx", "selecionarQtdInfoExtraAssociadasTx", "selecionarQtdInfoExtraAlteradasAssociadasTx", "selecionarQtdInfoExtraExcluidasTx")
         {
         }
 
         public InformacaoExtraNegocio(int codigoLoja)
-            : base(codigoLoja)
+            : this()
         {
-        }
-
-        private const string Associados = "SELECT C.IE_CODIGO, C.IE_TEXTO FROM TBINFOEXTRA C INNER JOIN TBSUPERVISAOBALIE B ON B.IE_CODIGO = C.IE_CODIGO WHERE B.BAL_CODIGO = @BAL_CODIGO";
-
-        /// <summary>Consultas nomeadas: os registros associados à balança, os alterados (estado 2) e os excluídos.</summary>
-        private static readonly Dictionary<string, string> Consultas = new Dictionary<string, string>
-        {
-            { "selecionarInfoExtraAssociadasTx", Associados },
-            { "selecionarInfoExtraAlteradasAssociadasTx", Associados + " AND B.BIE_ESTADO = 2" },
-            { "selecionarInfoExtraExcluidasTx", "SELECT IE_CODIGO, '' FROM TBEXCLUSAOBALIE WHERE BAL_CODIGO = @BAL_CODIGO" },
-            { "selecionarQtdInfoExtraAssociadasTx", "SELECT COUNT(*) FROM TBSUPERVISAOBALIE WHERE BAL_CODIGO = @BAL_CODIGO" },
-            { "selecionarQtdInfoExtraAlteradasAssociadasTx", "SELECT COUNT(*) FROM TBSUPERVISAOBALIE WHERE BAL_CODIGO = @BAL_CODIGO AND BIE_ESTADO = 2" },
-            { "selecionarQtdInfoExtraExcluidasTx", "SELECT COUNT(*) FROM TBEXCLUSAOBALIE WHERE BAL_CODIGO = @BAL_CODIGO" }
-        };
-
-        private List<AbstractTO> Registros(string sql, int codigoBalanca)
-        {
-            List<AbstractTO> lista = new List<AbstractTO>();
-            foreach (DataRow linha in Consulta(sql + " ORDER BY 1", new SqlParameter("@BAL_CODIGO", codigoBalanca)).Tables[0].Rows)
-                lista.Add(new InformacaoExtraTO { Codigo = Convert.ToString(linha[0]), Texto = Convert.ToString(linha[1]) });
-            return lista;
+            NumeroUnidadeNegocio = codigoLoja;
         }
 
         public List<AbstractTO> ConsultaInformacoesExtrasBalanca(int codigoBalanca, string sql)
         {
-            return Registros(Consultas[sql], codigoBalanca);
+            return Registros(codigoBalanca, sql);
         }
 
         public int ConsultaQtdInformacoesExtrasBalanca(int codigoBalanca, string sql)
         {
-            return Convert.ToInt32(Consulta(Consultas[sql], new SqlParameter("@BAL_CODIGO", codigoBalanca)).Tables[0].Rows[0][0]);
+            return Quantidade(codigoBalanca, sql);
         }
 
         public List<AbstractTO> ConsultaInformacaoAExcluir(int codigoBalanca, string sql, bool alterados)
         {
-            return Registros(Consultas[sql], codigoBalanca);
+            return Registros(codigoBalanca, sql);
         }
 
         public void MarcaIEsParaAtualizadas(int codigoBalanca, DateTime dataPreparacao)
         {
-            Executa("UPDATE TBSUPERVISAOBALIE SET BIE_ESTADO = 1 WHERE BAL_CODIGO = @BAL_CODIGO", new SqlParameter("@BAL_CODIGO", codigoBalanca));
-            Executa("DELETE FROM TBEXCLUSAOBALIE WHERE BAL_CODIGO = @BAL_CODIGO", new SqlParameter("@BAL_CODIGO", codigoBalanca));
-        }
-
-        /// <summary>Grava a lista no arquivo da pasta FTP da balança: "código|texto" por registro (só o código nas exclusões).</summary>
-        public void ExportaParaBalancaFTP(ExportaArquivoTO exportacao, List<AbstractTO> lista)
-        {
-            System.IO.File.WriteAllLines(exportacao.CaminhoArquivo, lista.Cast<InformacaoExtraTO>().Select(r => string.IsNullOrEmpty(r.Texto) ? r.Codigo : r.Codigo + "|" + r.Texto));
-        }
-
-        public override void LimpaCampos()
-        {
-        }
-
-        public override void AtualizaDados(DataSet dados)
-        {
-        }
-
-        protected override SqlParameter[] ObtemParametros()
-        {
-            return new SqlParameter[0];
+            MarcaAtualizados(codigoBalanca);
         }
     }
 }
