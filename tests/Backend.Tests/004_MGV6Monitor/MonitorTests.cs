@@ -182,7 +182,9 @@ namespace Backend.Tests.Part004
             File.WriteAllText(som, "");
             BancosMonitor.Dados("mon_loja1", string.Format(CONFIG_MONITOR, som));
             string chave = @"SYSTEM\CurrentControlSet\Services\srvControle";
-            string trava = "/tmp/Controle.exe.lock";
+            string controle = Path.Combine(Path.GetDirectoryName(som), "Controle.exe");
+            File.Copy("/bin/sleep", controle, true);
+            System.Diagnostics.Process servico = null;
             bool instalado = Registry.LocalMachine.OpenSubKey(chave) != null;
             Registry.LocalMachine.CreateSubKey(chave).Close();
             try
@@ -194,7 +196,7 @@ namespace Backend.Tests.Part004
                     Assert.Equal(EstadoMp3Player.Tocando, Campo<MP3Player>(form, "TocadorSom").Estado);
                     Assert.Contains(120037, Campo<List<int>>(form, "listaTagsHint"));
 
-                    File.WriteAllText(trava, System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+                    servico = System.Diagnostics.Process.Start(controle, "60");
                     Assert.True(Espera(() => !alarme.Enabled, 5));
                     Assert.Null(Campo<MP3Player>(form, "TocadorSom"));
                 });
@@ -202,7 +204,8 @@ namespace Backend.Tests.Part004
             }
             finally
             {
-                File.Delete(trava);
+                if (servico != null)
+                    servico.Kill();
                 if (!instalado)
                     Registry.LocalMachine.DeleteSubKey(chave, false);
             }

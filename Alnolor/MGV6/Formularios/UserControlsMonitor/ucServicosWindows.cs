@@ -67,7 +67,7 @@ namespace Alnolor.MGV6.Formularios.UserControlsMonitor
             {
                 if (!Funcoes.VerificaServicoInstalado(MonitorServicoNegocio.Servicos[i, 0]))
                     continue;
-                bool rodando = MonitorServicoNegocio.ServicoEmExecucao(MonitorServicoNegocio.Servicos[i, 1]);
+                bool rodando = Funcoes.VerificaSeProcessoEstaRodando(MonitorServicoNegocio.Servicos[i, 1], false);
                 parado |= !rodando;
                 texto.AppendLine(MonitorServicoNegocio.Servicos[i, 0] + ": " + (rodando ? "em execução" : "PARADO"));
             }

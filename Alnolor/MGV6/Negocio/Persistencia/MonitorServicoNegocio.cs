@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using System.IO;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns;
 using Alnolor.MGV6.Comuns.Utils;
@@ -11,7 +10,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 {
     /// <summary>
     /// Serviços do MGV 6 e a sincronização vista pelo monitor. Um serviço instalado (chave no registro)
-    /// está em execução enquanto vive o processo cujo número o mono-service deixa em /tmp/&lt;exe&gt;.lock.
+    /// está em execução enquanto há um processo do seu programa (Funcoes.VerificaSeProcessoEstaRodando).
     /// </summary>
     public class MonitorServicoNegocio : AbstractNegocio
     {
@@ -31,19 +30,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
         }
 
-        public static bool ServicoEmExecucao(string executavel)
-        {
-            try
-            {
-                string pid = File.ReadAllText("/tmp/" + executavel + ".lock").Trim();
-                return pid.Length > 0 && Directory.Exists("/proc/" + pid);
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
-
         /// <summary>
         /// Registra no log cada serviço instalado que parou ou voltou desde a última verificação.
         /// </summary>
@@ -54,7 +40,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 string nome = Servicos[i, 0];
                 if (!Funcoes.VerificaServicoInstalado(nome))
                     continue;
-                bool rodando = ServicoEmExecucao(Servicos[i, 1]);
+                bool rodando = Funcoes.VerificaSeProcessoEstaRodando(Servicos[i, 1], false);
                 bool anterior;
                 if (ultimoEstado.TryGetValue(nome, out anterior) ? anterior != rodando : !rodando)
                     LoggerApp.GeraLog(string.Format("Serviço {0} {1}", nome, rodando ? "em execução" : "parado"), CategoriaLogAplicacao.AVISO, true, true);
