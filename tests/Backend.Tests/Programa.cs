@@ -10,6 +10,23 @@ namespace Backend.Tests
     /// </summary>
     public static class Programa
     {
+        /// <summary>Espera a condição por até segundos (uma exceção dela conta como ainda não); falha dizendo o que não aconteceu.</summary>
+        public static void Espera(Func<bool> condicao, string oQue, int segundos = 150)
+        {
+            for (Stopwatch relogio = Stopwatch.StartNew(); relogio.Elapsed.TotalSeconds < segundos; Thread.Sleep(500))
+            {
+                try
+                {
+                    if (condicao())
+                        return;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            Xunit.Assert.Fail("não aconteceu: " + oQue);
+        }
+
         public static string Exe(string nome)
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, nome);

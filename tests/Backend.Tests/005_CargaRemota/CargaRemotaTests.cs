@@ -1,10 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using CargaRemota;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
@@ -12,6 +10,7 @@ using Alnolor.MGV6.Comuns.Utils;
 using CargaRemota.Controller;
 using Microsoft.Win32;
 using Xunit;
+using static Backend.Tests.Programa;
 
 namespace Backend.Tests.Part005
 {
@@ -43,24 +42,6 @@ namespace Backend.Tests.Part005
         private static string Consulta(string banco, string sql)
         {
             return Convert.ToString(Banco.Executa(banco, sql));
-        }
-
-        private static void Espera(Func<bool> condicao, string oQue)
-        {
-            Stopwatch relogio = Stopwatch.StartNew();
-            while (relogio.Elapsed.TotalSeconds < 90)
-            {
-                try
-                {
-                    if (condicao())
-                        return;
-                }
-                catch (Exception)
-                {
-                }
-                Thread.Sleep(500);
-            }
-            Assert.Fail("não aconteceu: " + oQue);
         }
 
         private static string Informativa(InformativaEnum informativa)

@@ -1,10 +1,9 @@
 using System;
-using System.Diagnostics;
-using System.Threading;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.WebService.Negocio;
 using Alnolor.MGV6.WebService.Negocio.MGVService;
 using Xunit;
+using static Backend.Tests.Programa;
 
 namespace Backend.Tests.Part005
 {
@@ -19,16 +18,6 @@ namespace Backend.Tests.Part005
         private static int Conta(string banco, string sql)
         {
             return Convert.ToInt32(Banco.Executa(banco, sql));
-        }
-
-        private static void Espera(Func<bool> condicao, string oQue)
-        {
-            for (Stopwatch relogio = Stopwatch.StartNew(); relogio.Elapsed.TotalSeconds < 120; Thread.Sleep(500))
-            {
-                if (condicao())
-                    return;
-            }
-            Assert.Fail("não aconteceu: " + oQue);
         }
 
         [Fact]

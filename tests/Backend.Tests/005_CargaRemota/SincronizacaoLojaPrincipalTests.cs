@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
@@ -12,6 +10,7 @@ using Alnolor.MGV6.WCF;
 using Backend.Tests.Part008;
 using CargaRemota.Controller;
 using Xunit;
+using static Backend.Tests.Programa;
 
 namespace Backend.Tests.Part005
 {
@@ -36,22 +35,6 @@ namespace Backend.Tests.Part005
         private static string Consulta(string banco, string sql)
         {
             return Convert.ToString(Banco.Executa(banco, sql));
-        }
-
-        private static void Espera(Func<bool> condicao, string oQue)
-        {
-            for (Stopwatch relogio = Stopwatch.StartNew(); relogio.Elapsed.TotalSeconds < 150; Thread.Sleep(500))
-            {
-                try
-                {
-                    if (condicao())
-                        return;
-                }
-                catch (Exception)
-                {
-                }
-            }
-            Assert.Fail("não aconteceu: " + oQue);
         }
 
         [Fact]

@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Xunit;
+using static Backend.Tests.Part008.ServicoControle;
 
 namespace Backend.Tests.Part008
 {
@@ -13,29 +13,15 @@ namespace Backend.Tests.Part008
     [Collection("Registro")]
     public class ComunicacaoBalancasTests
     {
-        private static readonly Type TipoLojas = typeof(Controle.srvControle).Assembly.GetType("Controle.Controller.LojasController");
 
         public ComunicacaoBalancasTests()
         {
             Alnolor.Componentes.Logger.Logger.ArquivoLog = "LOG.TXT";
         }
 
-        private static void Chama(string metodo)
-        {
-            object lojas = TipoLojas.GetProperty("Instancia").GetValue(null);
-            TipoLojas.GetMethod(metodo, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(lojas, new object[0]);
-        }
-
         private static int Conta(string sql)
         {
             return Convert.ToInt32(Banco.Executa("i6_loja1", sql));
-        }
-
-        private static Process Balanca(int porta, string pasta)
-        {
-            Process processo = Process.Start(new ProcessStartInfo("mono", "Balanca.exe servidor " + porta + " " + pasta) { UseShellExecute = false, RedirectStandardOutput = true });
-            processo.StandardOutput.ReadLine();
-            return processo;
         }
 
         /// <summary>Põe na fila o pedido 501 para a balança 1 com as opções dadas (tipo de dado, opção).</summary>
@@ -89,7 +75,7 @@ namespace Backend.Tests.Part008
                 "INSERT INTO TBSUPERVISAOINFONUTRI VALUES (7, 'PAO', '50 g', 135); INSERT INTO TBSUPERVISAOBALIN (BAL_CODIGO, IN_CODIGO) VALUES (1, 7); " +
                 "INSERT INTO TBCAMPOEXTRA1 VALUES (3, 'CONTEM GLUTEN'); INSERT INTO TBSUPERVISAOBALCE1 (BAL_CODIGO, CE1_CODIGO) VALUES (1, 3)");
             PoeNaFila(1, "('501', 1, 1), ('501', 2, 1), ('501', 10, 1)");
-            using (Process balanca = Balanca(47101, pasta))
+            using (Process balanca = IniciaBalanca(47101, pasta))
             {
                 try
                 {
@@ -123,7 +109,7 @@ namespace Backend.Tests.Part008
             string pasta = CriaLoja(47102);
             Banco.Executa("i6_loja1", "UPDATE TBSUPERVISAOITEMBALANCA SET ITB_ESTADO = 3 WHERE ITN_CODIGO = 11");
             PoeNaFila(1, "('501', 1, 2)");
-            using (Process balanca = Balanca(47102, pasta))
+            using (Process balanca = IniciaBalanca(47102, pasta))
             {
                 try
                 {
@@ -154,7 +140,7 @@ namespace Backend.Tests.Part008
             string pasta = CriaLoja(47103);
             Banco.Executa("i6_loja1", "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS, CMO_INTERVALOREFRESH) VALUES (1, 1, 60, 0)");
             File.WriteAllLines(Path.Combine(pasta, "balanca_47103.relatorios"), new[] { "SOBRECARGA|31.5", "ETIQUETAS|12" });
-            using (Process balanca = Balanca(47103, pasta))
+            using (Process balanca = IniciaBalanca(47103, pasta))
             {
                 Chama("Inicializa");
                 try
@@ -240,7 +226,7 @@ namespace Backend.Tests.Part008
             Directory.CreateDirectory(pastaMit);
             File.WriteAllText(Path.Combine(pastaMit, "ITENS.GERA"), "");
             PoeNaFila(10, "('501', 1, 1)");
-            using (Process balanca = Balanca(47105, pasta))
+            using (Process balanca = IniciaBalanca(47105, pasta))
             {
                 try
                 {

@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Xunit;
+using static Backend.Tests.Part008.ServicoControle;
 
 namespace Backend.Tests.Part008
 {
@@ -15,17 +15,10 @@ namespace Backend.Tests.Part008
     [Collection("Registro")]
     public class DadosBalancasTests
     {
-        private static readonly Type TipoLojas = typeof(Controle.srvControle).Assembly.GetType("Controle.Controller.LojasController");
 
         public DadosBalancasTests()
         {
             Alnolor.Componentes.Logger.Logger.ArquivoLog = "LOG.TXT";
-        }
-
-        private static void Chama(string metodo)
-        {
-            object lojas = TipoLojas.GetProperty("Instancia").GetValue(null);
-            TipoLojas.GetMethod(metodo, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(lojas, new object[0]);
         }
 
         private static int Conta(string sql)
@@ -65,13 +58,6 @@ namespace Backend.Tests.Part008
             }
         }
 
-        private static Process Balanca(int porta, string pasta)
-        {
-            Process processo = Process.Start(new ProcessStartInfo("mono", "Balanca.exe servidor " + porta + " " + pasta) { UseShellExecute = false, RedirectStandardOutput = true });
-            processo.StandardOutput.ReadLine();
-            return processo;
-        }
-
         /// <summary>
         /// Carga completa de todos os tipos de dado e da configuração: a balança TCP recebe os registros, a FTP os arquivos de cada entidade;
         /// os registros alterados ficam marcados como enviados e as exclusões pendentes somem.
@@ -99,7 +85,7 @@ namespace Backend.Tests.Part008
             bitmap[22] = 4;
             File.WriteAllBytes(Path.Combine(pasta, "logo.bmp"), bitmap);
             string pastaFtp = Path.Combine(pasta, "FTP", "002");
-            Executa(Balanca(21001, pasta), "carga completa executada");
+            Executa(IniciaBalanca(21001, pasta), "carga completa executada");
 
             string recebido = File.ReadAllText(Path.Combine(pasta, "balanca_21001.txt"));
             foreach (string esperado in new[] { "CampoExtra2TO|Texto=TEXTO CE2;Codigo=5", "CampoExtra4TO|Texto=TEXTO CE4", "FracionadorTO|Texto=TEXTO FRA", "ConservacaoTO|Texto=TEXTO CON",
@@ -128,7 +114,7 @@ namespace Backend.Tests.Part008
                 "INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10)");
             string relatorios = Path.Combine(pasta, "balanca_21002.relatorios");
             File.WriteAllLines(relatorios, new[] { "DMP|7", "CAPTURAZERO|0.25", "TRANSACOES|10|42", "ACUMULADO|10|12.90|0|1.500|3", "ACUMULADO|11|45.50|2|0|2" });
-            Process balanca = Balanca(21002, pasta);
+            Process balanca = IniciaBalanca(21002, pasta);
             Executa(balanca, "carga recusada");
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBTOLERANCIA WHERE BAL_CODIGO = 1 AND TOL_VALOR = 0.25"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBTRANSACOES WHERE BAL_CODIGO = 1 AND TRS_HORA = 10 AND TRS_TRANSACOES = 42"));
@@ -139,7 +125,7 @@ namespace Backend.Tests.Part008
 
             File.WriteAllLines(relatorios, new[] { "DMP|1" });
             Banco.Executa("d6_loja1", "DELETE FROM TBFILACOMUNICACAO");
-            balanca = Balanca(21002, pasta);
+            balanca = IniciaBalanca(21002, pasta);
             Executa(balanca, "carga autorizada");
             Assert.Contains("Descricao=PAO", File.ReadAllText(Path.Combine(pasta, "balanca_21002.txt")));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_CODIGO = 1 AND BAL_POSSUIDADOSDMP = 0"));

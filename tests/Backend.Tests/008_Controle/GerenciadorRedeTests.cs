@@ -1,9 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Xunit;
+using static Backend.Tests.Programa;
+using static Backend.Tests.Part008.ServicoControle;
 
 namespace Backend.Tests.Part008
 {
@@ -14,32 +15,15 @@ namespace Backend.Tests.Part008
     [Collection("Registro")]
     public class GerenciadorRedeTests
     {
-        private static readonly Type TipoLojas = typeof(Controle.srvControle).Assembly.GetType("Controle.Controller.LojasController");
 
         public GerenciadorRedeTests()
         {
             Alnolor.Componentes.Logger.Logger.ArquivoLog = "LOG.TXT";
         }
 
-        private static void Chama(string metodo)
-        {
-            object lojas = TipoLojas.GetProperty("Instancia").GetValue(null);
-            TipoLojas.GetMethod(metodo, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(lojas, new object[0]);
-        }
-
         private static int Conta(string banco, string sql)
         {
             return Convert.ToInt32(Banco.Executa(banco, sql));
-        }
-
-        private static void Espera(Func<bool> condicao, string oQue)
-        {
-            DateTime limite = DateTime.Now.AddSeconds(60);
-            while (!condicao())
-            {
-                Assert.True(DateTime.Now < limite, oQue);
-                Thread.Sleep(500);
-            }
         }
 
         private static Process Inicia(string programa, string argumentos)
