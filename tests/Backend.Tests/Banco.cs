@@ -29,9 +29,21 @@ namespace Backend.Tests
 
         public static object Executa(string banco, string sql, string usuario = "mgv6adm", string senha = "mgv6adm")
         {
-            using (SqlConnection conexao = new SqlConnection(StringConexao(banco, usuario, senha)))
+            return ExecutaEm(StringConexao(banco, usuario, senha), sql);
+        }
+
+        /// <summary>Executa o SQL no banco com os valores dados como parâmetros (@nome no texto).</summary>
+        public static object Executa(string banco, string sql, params SqlParameter[] parametros)
+        {
+            return ExecutaEm(StringConexao(banco), sql, parametros);
+        }
+
+        private static object ExecutaEm(string stringConexao, string sql, params SqlParameter[] parametros)
+        {
+            using (SqlConnection conexao = new SqlConnection(stringConexao))
             using (SqlCommand comando = new SqlCommand(sql, conexao))
             {
+                comando.Parameters.AddRange(parametros);
                 conexao.Open();
                 return comando.ExecuteScalar();
             }
