@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns.Enums;
@@ -6,14 +7,30 @@ using Alnolor.MGV6.Comuns.Utils;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
-    /// <summary>Funcionalidades ligadas na loja: linhas de TBFUNCIONALIDADESISTEMA com FUN_ATIVA = 1.</summary>
+    /// <summary>
+    /// Stand-in das permissões da licença do produto (as funcionalidades adquiridas): a licença não pode ser obtida aqui,
+    /// então toda funcionalidade responde "não permitida". Só a chamada de um teste (Permite) libera uma, no processo do teste.
+    /// </summary>
     public class FuncionalidadesSistemaNegocio : AbstractNegocio
     {
+        private static readonly HashSet<FuncionalidadesSistemaEnum> permitidasPorTeste = new HashSet<FuncionalidadesSistemaEnum>();
+
         public FuncionalidadesSistemaNegocio(int codigoLoja) : base(codigoLoja)
         {
         }
 
-        /// <summary>Na loja das tabelas de gerenciamento.</summary>
+        /// <summary>Só para os testes: libera (ou volta a negar) a funcionalidade neste processo.</summary>
+        internal static void Permite(FuncionalidadesSistemaEnum funcionalidade, bool permitida = true)
+        {
+            lock (typeof(FuncionalidadesSistemaNegocio))
+            {
+                if (permitida)
+                    permitidasPorTeste.Add(funcionalidade);
+                else
+                    permitidasPorTeste.Remove(funcionalidade);
+            }
+        }
+
         public static bool FuncionalidadeAtiva(FuncionalidadesSistemaEnum funcionalidade)
         {
             using (FuncionalidadesSistemaNegocio negocio = new FuncionalidadesSistemaNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
@@ -24,7 +41,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             lock (typeof(FuncionalidadesSistemaNegocio))
             {
-                return Consulta("SELECT FUN_CODIGO FROM TBFUNCIONALIDADESISTEMA WHERE FUN_CODIGO = @codigo AND FUN_ATIVA = 1", new SqlParameter("@codigo", (int)funcionalidade)).Tables[0].Rows.Count > 0;
+                return permitidasPorTeste.Contains(funcionalidade);
             }
         }
 
