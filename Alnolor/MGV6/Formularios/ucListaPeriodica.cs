@@ -4,12 +4,13 @@ using System.Windows.Forms;
 namespace Alnolor.MGV6.Formularios
 {
     /// <summary>
-    /// Painel do monitor com um título e uma lista de linhas relida a cada 2 s enquanto ativo.
+    /// Painel do monitor com um título e uma lista de linhas relida a cada 2 s enquanto ativo; título e uma linha
+    /// cabem nos 40 px que o formulário dá ao painel de importação.
     /// </summary>
     public abstract class ucListaPeriodica : UserControl
     {
-        protected readonly Label lblTitulo = new Label { Dock = DockStyle.Top, Height = 24, ForeColor = Color.White, Font = new Font(FontFamily.GenericSansSerif, 11, FontStyle.Bold) };
-        protected readonly ListBox lista = new ListBox { Dock = DockStyle.Fill, BackColor = Color.Black, ForeColor = Color.White, BorderStyle = BorderStyle.None, Font = new Font(FontFamily.GenericSansSerif, 10) };
+        protected readonly Label lblTitulo = new Label { Dock = DockStyle.Top, Height = 18, ForeColor = Color.White, Font = new Font(FontFamily.GenericSansSerif, 10, FontStyle.Bold) };
+        protected readonly ListBox lista = new ListBox { Dock = DockStyle.Fill, BackColor = Color.Black, ForeColor = Color.White, BorderStyle = BorderStyle.None, IntegralHeight = false, Font = new Font(FontFamily.GenericSansSerif, 9) };
         private readonly Timer timer = new Timer { Interval = 2000 };
 
         protected ucListaPeriodica(string titulo)

@@ -6,8 +6,13 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Alnolor.Componentes.Logger;
+using Alnolor.MGV6.Comuns;
 using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Controller;
+using Alnolor.MGV6.Negocio.Persistencia;
 using Microsoft.Win32;
 using MGV6Monitor;
 using Xunit;
@@ -15,7 +20,8 @@ using Xunit;
 namespace Backend.Tests.Part004
 {
     /// <summary>
-    /// Bancos da central e de duas lojas, criados uma vez; cada teste grava os dados que os serviços gravariam.
+    /// Bancos da central e de duas lojas, criados uma vez; cada teste grava a configuração e, pelas classes dos
+    /// serviços, o que eles gravam.
     /// </summary>
     public class BancosMonitor
     {
@@ -27,7 +33,7 @@ namespace Backend.Tests.Part004
 
         public static void Dados(string banco, string sql)
         {
-            string tabelas = "TBBALANCA, TBTIPOBALANCA, TBETIQUETALOJA, TBSUPERVISAOBALANCA, TBCONFIGURACAOMONITOR, TBCONFIGURACAOAPLICACAO, TBTRANSACAOBALANCA, TBLOGAPLICACAO, TBFUNCIONALIDADESISTEMA, TBPOLITICASEGURANCA, TBESTADOIMPORTACAO, TBFILACOMUNICACAO, TBLOGCARGAREMOTATCP, TBPEDIDOSINCRONIZACAO";
+            string tabelas = "TBBALANCA, TBTIPOBALANCA, TBETIQUETALOJA, TBSUPERVISAOBALANCA, TBCONFIGURACAOMONITOR, TBCONFIGURACAOAPLICACAO, TBTRANSACAOBALANCA, TBLOGAPLICACAO, TBPOLITICASEGURANCA, TBESTADOIMPORTACAO, TBFILACOMUNICACAO, TBCONFCOMUNICACAO, TBCONFCOMUNICACAOBALANCA, TBOPCOESCOMUNICACAO, TBLOGCARGAREMOTATCP, TBPEDIDOSINCRONIZACAO, TBPEDIDOSINCRONIZACAODETALHE";
             Banco.Executa(banco, string.Join("; ", tabelas.Split(',').Select(t => "DELETE FROM " + t.Trim())) + (sql.Length > 0 ? "; " + sql : ""));
         }
     }
@@ -96,11 +102,47 @@ namespace Backend.Tests.Part004
             }
         }
 
+        /// <summary>
+        /// A funcionalidade liberada neste processo durante a ação (a licença não a dá aqui).
+        /// </summary>
+        private static void ComPermissao(FuncionalidadesSistemaEnum funcionalidade, Action acao)
+        {
+            FuncionalidadesSistemaNegocio.Permite(funcionalidade);
+            try
+            {
+                acao();
+            }
+            finally
+            {
+                FuncionalidadesSistemaNegocio.Permite(funcionalidade, false);
+            }
+        }
+
+        /// <summary>
+        /// Um pedido de sincronização da loja 1, feito como o 008 o faz e terminado como o 005 o termina.
+        /// </summary>
+        private static void PedidoSincronizacao(StatusPedidoSincronizacaoEnum resultado)
+        {
+            string mensagem = null;
+            using (PedidoDeSincronizacaoController controle = new PedidoDeSincronizacaoController())
+                Assert.True(controle.FazPedidoDeSincronizacaoCargaBalanca(LojaNegocio.RetornaLoja(1), TipoDeSincronizacaoEnum.ViaLojaPrincipal, ref mensagem, TipoDePedidoEnum.Imediato), mensagem);
+            using (PedidoSincronizacaoNegocio negocio = new PedidoSincronizacaoNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
+            {
+                negocio.Entidade = negocio.SelecionaPedidosPendentes().Single();
+                negocio.AtualizaStatus(StatusPedidoSincronizacaoEnum.EmAndamentoSicronismo, negocio.Entidade.Codigo);
+                negocio.Codigo = negocio.Entidade.Codigo;
+                negocio.Entidade.StatusDoPedido = resultado;
+                negocio.Salva();
+            }
+        }
+
         [Fact]
         public void CentralMostraAsLojasEAvisaLojaComFalha()
         {
             Pasta(true, LOJA1, LOJA2);
-            BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, "") + "; INSERT INTO TBLOGAPLICACAO (CLG_SEQUENCIAL, LAP_DATA, LAP_INFO) VALUES (2, CURRENT_TIMESTAMP, 'Carga enviada'), (3, CURRENT_TIMESTAMP, 'Erro interno')");
+            BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, ""));
+            LoggerApp.GeraLog("Carga enviada", CategoriaLogAplicacao.AVISO, true, false);
+            LoggerApp.GeraLog("Erro interno", CategoriaLogAplicacao.ERRO, true, false);
             BancosMonitor.Dados("mon_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ESTADO_ULTIMA_COM) VALUES (1, 1), (2, 3)");
             BancosMonitor.Dados("mon_loja2", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ESTADO_ULTIMA_COM) VALUES (1, 1)");
             ComMonitor(form =>
@@ -148,8 +190,8 @@ namespace Backend.Tests.Part004
         public void ApresentaOcultaAoFecharEEncerraPeloMenuOuArquivo()
         {
             string pasta = Pasta(false, LOJA1);
-            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (2, 1)");
-            ComMonitor(form =>
+            BancosMonitor.Dados("mon_loja1", "");
+            ComPermissao(FuncionalidadesSistemaEnum.EncerrarMonitor, () => ComMonitor(form =>
             {
                 File.WriteAllText(Path.Combine(pasta, "ApresentarMonitor.txt"), "");
                 Assert.True(Espera(() => form.Visible));
@@ -165,7 +207,7 @@ namespace Backend.Tests.Part004
                 form.FormClosed += (s, e) => fechou = true;
                 Campo<ToolStripMenuItem>(form, "miSair").PerformClick();
                 Assert.True(fechou);
-            });
+            }));
             ComMonitor(form =>
             {
                 File.WriteAllText(Path.Combine(pasta, "FecharMonitor.txt"), "");
@@ -216,8 +258,8 @@ namespace Backend.Tests.Part004
         {
             string som = Path.Combine(Pasta(false, LOJA1), "vencimento.mp3");
             File.WriteAllText(som, "");
-            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (1, 1); INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_INTERVALO_VALIDADE, CAP_AVISO_SONORO_VENCIMENTO, CAP_ARQUIVO_SOM_VENCIMENTO, CAP_AVISO_VENCIMENTO_MONITOR) VALUES (1, 0, 1, '" + som + "', 1)");
-            ComMonitor(form =>
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_INTERVALO_VALIDADE, CAP_AVISO_SONORO_VENCIMENTO, CAP_ARQUIVO_SOM_VENCIMENTO, CAP_AVISO_VENCIMENTO_MONITOR) VALUES (1, 0, 1, '" + som + "', 1)");
+            ComPermissao(FuncionalidadesSistemaEnum.ConsultarValidade, () => ComMonitor(form =>
             {
                 Action verifica = () =>
                 {
@@ -228,26 +270,32 @@ namespace Backend.Tests.Part004
                 verifica();
                 Assert.False(tocando());
 
-                Banco.Executa("mon_loja1", "INSERT INTO TBTRANSACAOBALANCA (TRA_BALANCA, TRA_ITEM, TRA_DATA, TRA_VALIDADE) VALUES (1, 10, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP)");
+                using (TransacaoBalancaNegocio transacoes = new TransacaoBalancaNegocio(1))
+                    transacoes.Insere(new TransacaoBalancaTO { Balanca = 1, Item = 10, Descritivo = "", CodigoDoOperador = "", Data = DateTime.Now, DataValidade = DateTime.Now }, "", false, "127.0.0.1");
                 verifica();
                 Assert.True(tocando());
                 Assert.Contains(120024, Campo<List<int>>(form, "listaTagsHint"));
                 verifica();
                 Assert.True(tocando());
 
-                Banco.Executa("mon_loja1", "UPDATE TBTRANSACAOBALANCA SET TRA_VENCIDA = 1");
+                using (TransacaoBalancaNegocio transacoes = new TransacaoBalancaNegocio(1))
+                    transacoes.MarcaTransacoesComoVencidas();
                 verifica();
                 Assert.False(tocando());
                 Assert.DoesNotContain(120024, Campo<List<int>>(form, "listaTagsHint"));
-            });
+            }));
         }
 
         [Fact]
         public void PaineisDeSincronizacaoCargaRemotaImportacaoETransmissao()
         {
             Pasta(true, LOJA1);
-            BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, "") + "; INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ATIVA_CARGA_REMOTA_TCP) VALUES (1, 1); INSERT INTO TBPEDIDOSINCRONIZACAO (LOJ_CODIGO, PSI_DATA, PSI_STATUS) VALUES (1, '2026-12-13 09:00:00', 2), (1, '2026-12-13 10:00:00', 3)");
-            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ESTADO_ULTIMA_COM) VALUES (1, 1); INSERT INTO TBLOGCARGAREMOTATCP (LCR_DATA, LCR_INFO) VALUES (CURRENT_TIMESTAMP, 'Pedido de carga recebido')");
+            BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, "") + "; INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ATIVA_CARGA_REMOTA_TCP) VALUES (1, 1)");
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ESTADO_ULTIMA_COM) VALUES (1, 1)");
+            PedidoSincronizacao(StatusPedidoSincronizacaoEnum.Sucesso);
+            PedidoSincronizacao(StatusPedidoSincronizacaoEnum.Finalizado);
+            using (LogCargaRemotaTCPNegocio log = new LogCargaRemotaTCPNegocio(1))
+                log.Registra("127.0.0.1", "Arquivos importados; carga pedida.");
             ComMonitor(form =>
             {
                 ComboBox lojas = Campo<ComboBox>(form, "cbLojas");
@@ -255,20 +303,38 @@ namespace Backend.Tests.Part004
                 Assert.True(Espera(() => lista.Items.Count == 1, 20));
                 Assert.Equal("1 - Desatualizada|7", lista.Items[0].Text + "|" + lista.Items[0].ImageIndex);
 
-                Banco.Executa("mon_loja1", "INSERT INTO TBESTADOIMPORTACAO (EIM_EM_ANDAMENTO, EIM_TOTAL_ARQUIVOS, EIM_ARQUIVOS_PROCESSADOS, EIM_DATA_INICIO) VALUES (1, 3, 1, CURRENT_TIMESTAMP); INSERT INTO TBFILACOMUNICACAO (BAL_CODIGO, FCO_ESTADO, FCO_DATA) VALUES (1, 1, CURRENT_TIMESTAMP)");
-                Assert.True(Espera(() => form.Visible && Linhas(Campo<Control>(form, "ucImportacao")).FirstOrDefault() == "Importando arquivos: 1 de 3"));
-                Assert.True(Espera(() => Linhas(Campo<Control>(form, "ucEstadoTransmissao")).FirstOrDefault() == "Balança 01: transmitindo"));
+                Control importacao = Campo<Control>(form, "ucImportacao"), transmissao = Campo<Control>(form, "ucEstadoTransmissao");
+                using (EstadoImportacaoNegocio estado = new EstadoImportacaoNegocio(1))
+                {
+                    estado.MarcaInicioImportacao(3);
+                    estado.FimArquivo(false);
+                    using (ConfiguracaoComunicacaoNegocio comunicacao = new ConfiguracaoComunicacaoNegocio(1))
+                        comunicacao.SalvaPedidoCargaAutomatica(new List<int> { 1 }, 0, false);
+                    Assert.True(Espera(() => form.Visible && Linhas(importacao).FirstOrDefault() == "Importando arquivos: 1 de 3"));
+                    Assert.True(Espera(() => Linhas(transmissao).FirstOrDefault() == "Balança 01: aguardando"));
+                    using (FilaComunicacaoNegocio fila = new FilaComunicacaoNegocio(1))
+                    {
+                        Assert.True(fila.Localiza(Convert.ToInt32(((FilaComunicacaoTO)fila.SelecionaPendencias()[0]).Codigo)));
+                        fila.EstadoComunicacao = EstadoComunicacaoEnum.IniciaEmAndamento;
+                        fila.Salva();
+                    }
+                    Assert.True(Espera(() => Linhas(transmissao).FirstOrDefault() == "Balança 01: transmitindo 0%"));
+                    estado.FimArquivo(false);
+                    estado.FimArquivo(false);
+                    Assert.True(Espera(() => Linhas(importacao).FirstOrDefault() == "Nenhuma importação em andamento"));
+                }
 
                 lojas.SelectedIndex = 1;
                 Control pedidos = Campo<Control>(form, "ucPedidoSincronizacao"), situacao = Campo<Control>(form, "ucPedidoSincronizacaoStatus1");
                 Assert.True(Espera(() => Linhas(situacao).Length == 1 && Linhas(pedidos).Length == 2));
                 Assert.True(pedidos.Visible && !lista.Visible);
-                Assert.Equal("Loja 1: Falha  13/12/2026 10:00", Linhas(situacao)[0]);
+                Assert.StartsWith("Loja 1: Finalizado  ", Linhas(situacao)[0]);
+                Assert.EndsWith("Loja 1  Sucesso", Linhas(pedidos)[1]);
 
                 lojas.SelectedIndex = 2;
                 Control cargaRemota = Campo<Control>(form, "ucLogCargaRemotaTCP");
                 Assert.True(Espera(() => cargaRemota.Visible && Linhas(cargaRemota).Length == 1));
-                Assert.EndsWith("Pedido de carga recebido", Linhas(cargaRemota)[0]);
+                Assert.EndsWith("127.0.0.1: Arquivos importados; carga pedida.", Linhas(cargaRemota)[0]);
             });
         }
 

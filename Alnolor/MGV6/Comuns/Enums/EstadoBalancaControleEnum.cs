@@ -1,7 +1,8 @@
 namespace Alnolor.MGV6.Comuns.Enums
 {
     /// <summary>
-    /// Estado da última comunicação com a balança; os quatro primeiros valores são também o índice do ícone no monitor.
+    /// Estado da última comunicação com a balança (BAL_ESTADO_ULTIMA_COM), que o 008 grava e o monitor lê: o valor é
+    /// também o índice do ícone no monitor, e cada nome do 008 tem o valor do estado do monitor de mesmo texto.
     /// </summary>
     public enum EstadoBalancaControleEnum
     {
@@ -20,10 +21,10 @@ namespace Alnolor.MGV6.Comuns.Enums
         [TraducaoTag(120093)]
         FalhaComunicacao = 3,
         [TraducaoTag(120093)]
-        Cancelada = 5,
+        Cancelada = 3,
         [TraducaoTag(120091)]
-        Sim = 6,
+        Sim = 1,
         [TraducaoTag(120092)]
-        NaoIgual = 7
+        NaoIgual = 2
     }
 }

@@ -1,7 +1,8 @@
 namespace Alnolor.MGV6.Comuns.Enums
 {
     /// <summary>
-    /// Estado de um pedido de sincronização; o valor é PSI_STATUS (0 pendente, 1 em andamento, 2 concluído, 3 falha).
+    /// Estado de um pedido de sincronização; o valor é PSI_STATUS. O 005 termina o pedido como Finalizado, ou Sucesso
+    /// quando todas as lojas foram sincronizadas.
     /// </summary>
     public enum StatusPedidoSincronizacaoEnum
     {

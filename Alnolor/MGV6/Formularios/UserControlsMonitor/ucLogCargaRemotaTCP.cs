@@ -4,7 +4,7 @@ using System.Linq;
 namespace Alnolor.MGV6.Formularios.UserControlsMonitor
 {
     /// <summary>
-    /// As últimas linhas do log da carga remota por TCP da loja (TBLOGCARGAREMOTATCP).
+    /// As últimas linhas do log da carga remota por TCP da loja (TBLOGCARGAREMOTATCP: origem e mensagem).
     /// </summary>
     public class ucLogCargaRemotaTCP : ucListaPeriodica
     {
@@ -26,8 +26,8 @@ namespace Alnolor.MGV6.Formularios.UserControlsMonitor
 
         protected override string[] Linhas()
         {
-            DataTable dados = ConsultaLoja.Consulta(Loja, "SELECT LCR_DATA, LCR_INFO FROM TBLOGCARGAREMOTATCP ORDER BY LCR_CODIGO DESC");
-            return dados == null ? null : dados.Rows.Cast<DataRow>().Take(20).Select(l => l["LCR_DATA"] + "  " + l["LCR_INFO"]).ToArray();
+            DataTable dados = ConsultaLoja.Consulta(Loja, "SELECT LCR_DATA, LCR_ORIGEM, LCR_MENSAGEM FROM TBLOGCARGAREMOTATCP ORDER BY LCR_CODIGO DESC");
+            return dados == null ? null : dados.Rows.Cast<DataRow>().Take(20).Select(l => l["LCR_DATA"] + "  " + l["LCR_ORIGEM"] + ": " + l["LCR_MENSAGEM"]).ToArray();
         }
     }
 }

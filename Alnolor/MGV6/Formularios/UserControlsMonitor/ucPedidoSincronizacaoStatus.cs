@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using Alnolor.MGV6.Comuns.Utils;
@@ -5,7 +6,8 @@ using Alnolor.MGV6.Comuns.Utils;
 namespace Alnolor.MGV6.Formularios.UserControlsMonitor
 {
     /// <summary>
-    /// A situação da última sincronização de cada loja (TBPEDIDOSINCRONIZACAO da central), mostrada enquanto
+    /// A situação do último pedido de sincronização de cada loja (TBPEDIDOSINCRONIZACAO da central, as lojas em
+    /// TBPEDIDOSINCRONIZACAODETALHE), mostrada enquanto
     /// o controle está habilitado.
     /// </summary>
     public class ucPedidoSincronizacaoStatus : ucListaPeriodica
@@ -24,8 +26,8 @@ namespace Alnolor.MGV6.Formularios.UserControlsMonitor
         {
             if (!Enabled || InformacoesMGV.LojaCentral == null)
                 return null;
-            DataTable dados = ConsultaLoja.Consulta(InformacoesMGV.LojaCentral.CodigoInt, "SELECT LOJ_CODIGO, PSI_DATA, PSI_STATUS FROM TBPEDIDOSINCRONIZACAO ORDER BY PSI_CODIGO DESC");
-            return dados == null ? null : dados.Rows.Cast<DataRow>().GroupBy(l => l["LOJ_CODIGO"].ToString()).OrderBy(g => g.Key)
+            DataTable dados = ConsultaLoja.Consulta(InformacoesMGV.LojaCentral.CodigoInt, ucPedidoSincronizacao.CONSULTA);
+            return dados == null ? null : dados.Rows.Cast<DataRow>().GroupBy(l => Convert.ToInt32(l["LOJA"])).OrderBy(g => g.Key)
                 .Select(g => string.Format("Loja {0}: {1}  {2:dd/MM/yyyy HH:mm}", g.Key, ucPedidoSincronizacao.TextoStatus(g.First()["PSI_STATUS"]), g.First()["PSI_DATA"])).ToArray();
         }
     }

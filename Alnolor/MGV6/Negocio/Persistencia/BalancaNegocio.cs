@@ -36,7 +36,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 CodParametro = Convert.ToInt32(r["BAL_CODPARAMETRO"]),
                 Observacao = Convert.ToString(r["BAL_OBSERVACAO"]),
                 NumeroCargaPrograma = Convert.ToInt32(r["BAL_NUMEROCARGAPROGRAMA"]),
-                CodTipoBalanca = Convert.ToInt32(r["BAL_CODTIPOBALANCA"]),
+                CodTipoBalanca = Convert.ToInt32(r["TBA_CODIGO"]),
                 DeviceId = r["BAL_DEVICEID"] as string,
                 SharedKey = r["BAL_SHAREDKEY"] as string,
                 EstadoUltimaCom = (EstadoBalancaControleEnum)Convert.ToInt32(r["BAL_ESTADO_ULTIMA_COM"]),

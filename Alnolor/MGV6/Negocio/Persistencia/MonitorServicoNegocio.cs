@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns;
+using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.Utils;
 
 namespace Alnolor.MGV6.Negocio.Persistencia
@@ -14,9 +15,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
     /// </summary>
     public class MonitorServicoNegocio : AbstractNegocio
     {
-        /// <summary>Pedido de sincronização que terminou com falha (PSI_STATUS).</summary>
-        private const int STATUS_PEDIDO_FALHA = 3;
-
         public static readonly string[,] Servicos =
         {
             { "srvControle", "Controle.exe" },
@@ -61,8 +59,11 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             using (MonitorServicoNegocio negocio = new MonitorServicoNegocio(codCentral))
             {
-                DataTable dados = negocio.ConsultaSemErro("SELECT PSI_STATUS FROM TBPEDIDOSINCRONIZACAO WHERE LOJ_CODIGO = @LOJ_CODIGO ORDER BY PSI_CODIGO DESC", new SqlParameter("@LOJ_CODIGO", codLoja));
-                return dados != null && dados.Rows.Count > 0 && Convert.ToInt32(dados.Rows[0][0]) == STATUS_PEDIDO_FALHA;
+                DataTable dados = negocio.ConsultaSemErro("SELECT P.PSI_STATUS FROM TBPEDIDOSINCRONIZACAO P JOIN TBPEDIDOSINCRONIZACAODETALHE D ON D.CODIGO_PEDIDO = P.PSI_CODIGO WHERE D.LOJA = @LOJA ORDER BY P.PSI_CODIGO DESC", new SqlParameter("@LOJA", codLoja));
+                if (dados == null || dados.Rows.Count == 0)
+                    return false;
+                StatusPedidoSincronizacaoEnum status = (StatusPedidoSincronizacaoEnum)Convert.ToInt32(dados.Rows[0][0]);
+                return status == StatusPedidoSincronizacaoEnum.Finalizado || status == StatusPedidoSincronizacaoEnum.FinalizadoComInconsistencias;
             }
         }
 

@@ -4,7 +4,8 @@ using System.Data;
 namespace Alnolor.MGV6.Formularios.Comuns.Configuracao
 {
     /// <summary>
-    /// Importação de arquivos em andamento na loja (TBESTADOIMPORTACAO); avisa quando uma importação começa.
+    /// Importação de arquivos em andamento na loja: a última de TBESTADOIMPORTACAO, enquanto tem menos arquivos
+    /// processados que o total (EstadoImportacaoNegocio); avisa quando uma importação começa.
     /// </summary>
     public class ucImportacao : ucListaPeriodica
     {
@@ -34,7 +35,7 @@ namespace Alnolor.MGV6.Formularios.Comuns.Configuracao
 
         protected override string[] Linhas()
         {
-            DataTable dados = ConsultaLoja.Consulta(Convert.ToInt32(LojaSelecionada), "SELECT EIM_ARQUIVOS_PROCESSADOS, EIM_TOTAL_ARQUIVOS FROM TBESTADOIMPORTACAO WHERE EIM_EM_ANDAMENTO = 1");
+            DataTable dados = ConsultaLoja.Consulta(Convert.ToInt32(LojaSelecionada), "SELECT EIM_ARQUIVOSPROCESSADOS, EIM_TOTALARQUIVOS FROM TBESTADOIMPORTACAO WHERE EIM_CODIGO = (SELECT MAX(EIM_CODIGO) FROM TBESTADOIMPORTACAO) AND EIM_ARQUIVOSPROCESSADOS < EIM_TOTALARQUIVOS");
             if (dados == null)
                 return null;
             bool emAndamento = dados.Rows.Count > 0;
@@ -43,7 +44,7 @@ namespace Alnolor.MGV6.Formularios.Comuns.Configuracao
             importando = emAndamento;
             if (!emAndamento)
                 return new[] { "Nenhuma importação em andamento" };
-            return new[] { string.Format("Importando arquivos: {0} de {1}", dados.Rows[0]["EIM_ARQUIVOS_PROCESSADOS"], dados.Rows[0]["EIM_TOTAL_ARQUIVOS"]) };
+            return new[] { string.Format("Importando arquivos: {0} de {1}", dados.Rows[0]["EIM_ARQUIVOSPROCESSADOS"], dados.Rows[0]["EIM_TOTALARQUIVOS"]) };
         }
     }
 }
