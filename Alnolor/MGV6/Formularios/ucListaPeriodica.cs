@@ -9,7 +9,7 @@ namespace Alnolor.MGV6.Formularios
     /// </summary>
     public abstract class ucListaPeriodica : UserControl
     {
-        protected readonly Label lblTitulo = new Label { Dock = DockStyle.Top, Height = 18, ForeColor = Color.White, Font = new Font(FontFamily.GenericSansSerif, 10, FontStyle.Bold) };
+        protected readonly Label lblTitulo = new Label { Dock = DockStyle.Top, Height = 18, BackColor = Color.Black, ForeColor = Color.White, Font = new Font(FontFamily.GenericSansSerif, 10, FontStyle.Bold) };
         protected readonly ListBox lista = new ListBox { Dock = DockStyle.Fill, BackColor = Color.Black, ForeColor = Color.White, BorderStyle = BorderStyle.None, IntegralHeight = false, Font = new Font(FontFamily.GenericSansSerif, 9) };
         private readonly Timer timer = new Timer { Interval = 2000 };
 

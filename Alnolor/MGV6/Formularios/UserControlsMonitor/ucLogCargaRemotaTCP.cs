@@ -27,7 +27,7 @@ namespace Alnolor.MGV6.Formularios.UserControlsMonitor
         protected override string[] Linhas()
         {
             DataTable dados = ConsultaLoja.Consulta(Loja, "SELECT LCR_DATA, LCR_ORIGEM, LCR_MENSAGEM FROM TBLOGCARGAREMOTATCP ORDER BY LCR_CODIGO DESC");
-            return dados == null ? null : dados.Rows.Cast<DataRow>().Take(20).Select(l => l["LCR_DATA"] + "  " + l["LCR_ORIGEM"] + ": " + l["LCR_MENSAGEM"]).ToArray();
+            return dados == null ? null : dados.Rows.Cast<DataRow>().Take(20).Select(l => string.Format("{0:dd/MM/yyyy HH:mm:ss}  {1}: {2}", l["LCR_DATA"], l["LCR_ORIGEM"], l["LCR_MENSAGEM"])).ToArray();
         }
     }
 }
