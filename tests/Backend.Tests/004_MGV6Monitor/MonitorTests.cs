@@ -52,6 +52,7 @@ namespace Backend.Tests.Part004
             linhas.AddRange(lojas.Select(l => l + Banco.StringConexao(l == LOJA1 ? "mon_loja1" : "mon_loja2")));
             string pasta = Banco.PastaDados("monitor", linhas.ToArray());
             InformacoesMGV.ModoCentral = central;
+            InformacoesMGV.LojaLogada = null;
             return pasta;
         }
 
