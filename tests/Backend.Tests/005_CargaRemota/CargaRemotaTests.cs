@@ -7,6 +7,7 @@ using CargaRemota;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Persistencia;
 using CargaRemota.Controller;
 using Microsoft.Win32;
 using Xunit;
@@ -73,8 +74,9 @@ namespace Backend.Tests.Part005
             string pasta = Banco.PastaDados("cargaremota-loja", "1|Loja 1|" + Banco.StringConexao("cr_loja1"));
             foreach (string sub in new[] { "imp", "val", "chaves", "am", "log" })
                 Directory.CreateDirectory(Path.Combine(pasta, sub));
-            foreach (FuncionalidadesSistemaEnum f in new[] { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.PrecoFuturo, FuncionalidadesSistemaEnum.RastreabilidadeProdutoVencido, FuncionalidadesSistemaEnum.LoggerAutoManager, FuncionalidadesSistemaEnum.LoggerAlnolor })
-                Banco.Executa("cr_loja1", "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (" + (int)f + ", 1)");
+            FuncionalidadesSistemaEnum[] funcionalidades = { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.PrecoFuturo, FuncionalidadesSistemaEnum.RastreabilidadeProdutoVencido, FuncionalidadesSistemaEnum.LoggerAutoManager, FuncionalidadesSistemaEnum.LoggerAlnolor };
+            foreach (FuncionalidadesSistemaEnum f in funcionalidades)
+                FuncionalidadesSistemaNegocio.Permite(f);
             Banco.Executa("cr_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_PASTAIMPORTACAOARQUIVOS, CAP_CARGAREMOTAARQSINALIZACAO, CAP_HORARIOSCARGAREMOTA, CAP_PASTAINTEGRACAOVALIDADE, CAP_EXPORTARVALIDADES, " +
                 "CAP_TEMPOENTREEXPORTACOESVALIDADES, CAP_ARQUIVOAUTOMANAGER, CAP_PASTALOGALNOLOR) VALUES (1, '" + pasta + "/imp', 1, '00:00-23:59', '" + pasta + "/val', 1, 0, '" + pasta + "/am\\AUTOMANAGER.TXT', '" + pasta + "/log/LGMGV6.LOG'); " +
                 "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, " + (int)TipoCriptografiaEnum.Encrypt5 + ", '" + pasta + "/chaves'); " +
@@ -109,6 +111,8 @@ namespace Backend.Tests.Part005
             finally
             {
                 LojasController.Instancia.Encerra();
+                foreach (FuncionalidadesSistemaEnum f in funcionalidades)
+                    FuncionalidadesSistemaNegocio.Permite(f, false);
             }
             Assert.Equal("0", Consulta("cr_loja1", "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_EXPORTADA = 0 AND AMM_INFORMATIVA <> " + (int)InformativaEnum.FimCargaRemota));
         }

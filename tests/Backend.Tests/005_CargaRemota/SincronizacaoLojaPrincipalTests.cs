@@ -6,6 +6,7 @@ using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Persistencia;
 using Alnolor.MGV6.WCF;
 using Backend.Tests.Part008;
 using CargaRemota.Controller;
@@ -50,7 +51,6 @@ namespace Backend.Tests.Part005
             AgendamentoDoPedidoController.Instancia.Encerra();
             string tipos = string.Join(";", Enum.GetValues(typeof(TipoDadoEnum)).Cast<int>().Distinct());
             Banco.Executa("s9_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCARGAREMOTA, CSI_PALAVRACHAVEWS) VALUES (1, 1, '127.0.0.1', 'chave'); " +
-                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (" + (int)FuncionalidadesSistemaEnum.EspelhoLojaPrincipal + ", 1); " +
                 "INSERT INTO TBCONTAEMAIL (CEM_CODIGO, CEM_SERVIDOR, CEM_PORTA, CEM_REMETENTE, CEM_DESTINATARIO) VALUES (7, '127.0.0.1', 23001, 'mgv@central', 'gerente@central'); " +
                 "INSERT INTO TBCONFIGURACAOLOJAPRINCIPAL (CLP_CODIGO, CLP_HABILITAREPLICACAO, CLP_TIPOSDEDADOS, CLP_ATUALIZAPORINTERVALO, CLP_INTERVALOFIXO, CLP_MINUTOS, CLP_ENVIAREMAILFALHA, CLP_CODIGOEMAIL) " +
                 "VALUES (1, 1, '" + tipos + "', 1, 1, 0, 1, 7)");
@@ -70,6 +70,7 @@ namespace Backend.Tests.Part005
 
             using (ServidorSmtp smtp = new ServidorSmtp(23001))
             {
+                FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.EspelhoLojaPrincipal);
                 AgendamentoDoPedidoController.Instancia.Inicializa();
                 PedidoSincronizacaoController.Instancia.Inicializa();
                 try
@@ -92,6 +93,7 @@ namespace Backend.Tests.Part005
                 {
                     PedidoSincronizacaoController.Instancia.Encerra();
                     AgendamentoDoPedidoController.Instancia.Encerra();
+                    FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.EspelhoLojaPrincipal, false);
                 }
             }
         }

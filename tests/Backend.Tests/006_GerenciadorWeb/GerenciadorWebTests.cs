@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Negocio.Persistencia;
 using Xunit;
 
 namespace Backend.Tests.Part006
@@ -90,6 +92,21 @@ namespace Backend.Tests.Part006
             string json = "{\"peso\":1250,\"item\":42,\"texto\":\"" + new string('a', 300) + "\"}";
             Assert.EndsWith("0005", gw.Pede("iot", json, "5"));
             Assert.Equal(json, Valor("SELECT MIO_MENSAGEM FROM TBMENSAGEMIOT WHERE MIO_SEQUENCIA = 5 AND MIO_DEVICEID = 'bal-7'"));
+        }
+
+        [Fact]
+        public void MensagemIoTSemPermissaoNaoEGuardada()
+        {
+            FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.IoT, false);
+            try
+            {
+                Assert.Equal("sem resposta", gw.Pede("iot", "{\"peso\":1}", "6"));
+            }
+            finally
+            {
+                FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.IoT);
+            }
+            Assert.Equal(0, Convert.ToInt32(Valor("SELECT COUNT(*) FROM TBMENSAGEMIOT WHERE MIO_SEQUENCIA = 6")));
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Negocio.Persistencia;
 using GerenciadorWeb.Controller;
 
 namespace Backend.Tests.Part006
@@ -21,9 +23,9 @@ namespace Backend.Tests.Part006
             Banco.Executa(Loja, "INSERT INTO TBCFGPAINELCONTROLE VALUES (1, '127.0.0.1', " + Porta + ");" +
                 "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_NUMEROCARGAPROGRAMA, BAL_DEVICEID) VALUES (7, '127.0.0.1', 123, 'bal-7');" +
                 "INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA, OPE_LOGOFF, OPE_TEMPOLOGOFF) VALUES ('OPE1', 'segredo', 1, 15);" +
-                "INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('OPE2', 'x');" +
-                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (60, 1)");
+                "INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('OPE2', 'x');");
             Pasta = Banco.PastaDados("gerenciadorweb", "1|Loja 1|" + Banco.StringConexao(Loja));
+            FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.IoT);
             LojasController.Instancia.Inicializa();
             if (!EsperaOuvir(true))
                 throw new Exception("O Gerenciador Web não abriu a porta " + Porta);
@@ -59,6 +61,7 @@ namespace Backend.Tests.Part006
         public void Dispose()
         {
             LojasController.Instancia.Encerra();
+            FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.IoT, false);
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace Alnolor.MGV6.Comuns.Enums
 {
     /// <summary>
-    /// Funcionalidade adquirida; o valor é FUN_CODIGO em TBFUNCIONALIDADESISTEMA.
+    /// Funcionalidade adquirida (permissão da licença do produto, que FuncionalidadesSistemaNegocio responde).
     /// </summary>
     public enum FuncionalidadesSistemaEnum
     {
