@@ -272,13 +272,12 @@ namespace Controle.Controller
             if (!swRegistraInfoProcess.IsRunning || swRegistraInfoProcess.Elapsed.TotalMinutes >= 60)
             {
                 swRegistraInfoProcess.Restart();
-                // GetFileNameWithoutExtension drops ".EXE", because GetProcessesByName matches on
-                // the bare process name. Only the first match of each name is logged.
-                Process[] ps = Process.GetProcessesByName(Path.GetFileNameWithoutExtension("CARGAREMOTA.EXE"));
-                Process[] psControle = Process.GetProcessesByName(Path.GetFileNameWithoutExtension("CONTROLE.EXE"));
-                Process[] psGerenciadorWeb = Process.GetProcessesByName(Path.GetFileNameWithoutExtension("GERENCIADORWEB.EXE"));
-                Process[] psGerenciadorContingencia = Process.GetProcessesByName(Path.GetFileNameWithoutExtension("CONTINGENCIA.EXE"));
-                Process[] psMonitor = Process.GetProcessesByName(Path.GetFileNameWithoutExtension("MGV6MONITOR.EXE"));
+                // Only the first match of each name is logged.
+                Process[] ps = Funcoes.RetornaProcessos("CARGAREMOTA.EXE");
+                Process[] psControle = Funcoes.RetornaProcessos("CONTROLE.EXE");
+                Process[] psGerenciadorWeb = Funcoes.RetornaProcessos("GERENCIADORWEB.EXE");
+                Process[] psGerenciadorContingencia = Funcoes.RetornaProcessos("CONTINGENCIA.EXE");
+                Process[] psMonitor = Funcoes.RetornaProcessos("MGV6MONITOR.EXE");
 
 
                 if (ps.Length > 0)

@@ -20,12 +20,12 @@ namespace Alnolor.MGV6.Comuns
 
         public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, bool exibeMensagem, bool gravaNoBD)
         {
-            GeraLog(categoria, erro, classe, metodo);
+            GeraLog(classe + "." + metodo + ": " + erro, categoria, gravaNoBD, true);
         }
 
         public static void GeraLog(CategoriaLogAplicacao categoria, Exception erro, string classe, string metodo, int? codigoUsuario = null, string informacoesAdicionaisErro = null, bool showMessageBox = false, bool gravaNoBD = false)
         {
-            Logger.GeraLog(classe + "." + metodo + ": " + (informacoesAdicionaisErro == null ? "" : informacoesAdicionaisErro + " ") + erro, categoria);
+            GeraLog(classe + "." + metodo + ": " + (informacoesAdicionaisErro == null ? "" : informacoesAdicionaisErro + " ") + erro, categoria, gravaNoBD, true);
         }
 
         public static void GeraLog(string mensagem, CategoriaLogAplicacao categoria)
@@ -69,7 +69,7 @@ namespace Alnolor.MGV6.Comuns
                 texto = codLoja + " " + texto;
             if (erro != null)
                 texto += " " + erro;
-            Logger.GeraLog(texto, categoria);
+            GeraLog(texto, categoria, gravaNoBD, true);
         }
 
         public static void GeraLog(int tag, CategoriaLogAplicacao categoria, Exception erro, string informacoesAdicionais, string codLoja, bool exibeMensagem, bool gravaNoBD)

@@ -1,8 +1,11 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Alnolor.MGV6.Comuns.Enums;
 using Xunit;
+using static Backend.Tests.Programa;
 using static Backend.Tests.Part008.ServicoControle;
 
 namespace Backend.Tests.Part008
@@ -32,23 +35,11 @@ namespace Backend.Tests.Part008
                 "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('501', CURRENT_TIMESTAMP, 0)");
         }
 
+        /// <summary>Roda a fila como o worker da loja 1 depois da verificação de ativação.</summary>
         private static void Executa(string oQue)
         {
-            Chama("Inicializa");
-            try
-            {
-                DateTime limite = DateTime.Now.AddSeconds(60);
-                while (Conta("SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO IN (0, 8)") > 0)
-                {
-                    Assert.True(DateTime.Now < limite, oQue);
-                    Thread.Sleep(500);
-                }
-            }
-            finally
-            {
-                Chama("Encerra");
-                Thread.Sleep(3000);
-            }
+            ExecutaFila(Loja(1));
+            Assert.True(Conta("SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO IN (0, 8)") == 0, oQue);
         }
 
         /// <summary>Loja 1 com a balança TCP 1 na porta dada e quatro itens associados a ela.</summary>
@@ -138,26 +129,19 @@ namespace Backend.Tests.Part008
         public void ConsultaDeEstadoGuardaEstadoERelatorios()
         {
             string pasta = CriaLoja(47103);
-            Banco.Executa("i6_loja1", "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS, CMO_INTERVALOREFRESH) VALUES (1, 1, 60, 0)");
+            Banco.Executa("i6_loja1", "UPDATE TBCONFIGURACAOMONITOR SET CMO_ATIVO = 1, CMO_TEMPOALERTASERVICOS = 60");
             File.WriteAllLines(Path.Combine(pasta, "balanca_47103.relatorios"), new[] { "SOBRECARGA|31.5", "ETIQUETAS|12" });
             using (Process balanca = IniciaBalanca(47103, pasta))
             {
-                Chama("Inicializa");
                 try
                 {
-                    DateTime limite = DateTime.Now.AddSeconds(60);
-                    while (Conta("SELECT COUNT(*) FROM TBETQSIMPRESSAS") == 0)
-                    {
-                        Assert.True(DateTime.Now < limite, "estado da balança no banco");
-                        Thread.Sleep(500);
-                    }
-                    Thread.Sleep(2000);
+                    object loja = Loja(1);
+                    ChamaEm(loja, "VerificaEstadoBalancas");
+                    ExecutaFila(loja);
                 }
                 finally
                 {
-                    Chama("Encerra");
                     balanca.Kill();
-                    Thread.Sleep(3000);
                 }
             }
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_VERSAO = 'PRIX STAND-IN 1.0' AND BAL_NUMERO_ETIQUETA_IMPRESSA = 12"));
@@ -221,7 +205,7 @@ namespace Backend.Tests.Part008
         {
             string pasta = CriaLoja(47105);
             Banco.Executa("i6_loja1", "INSERT INTO TBDEPARTAMENTO VALUES (1, 'PADARIA'), (2, 'FRIOS'); UPDATE TBSUPERVISAOITENS SET ITN_PRECOPROMOCIONAL = 9.90, ITN_DESCRITIVO = 'PRESUNTO$#$COZIDO' WHERE ITN_CODIGO = 12; " +
-                "UPDATE TBBALANCA SET BAL_CODDEPARTAMENTO = 2, BAL_OBSERVACAO = 'FRIOS 1'; INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_TEMPOVERIFICACARGAAUTOMATICA, CAP_PASTACOMUNICACAOMITMANAGER, CAP_PRECOPROMOCIONAL) VALUES (1, 5, '', 2)");
+                "UPDATE TBBALANCA SET BAL_CODDEPARTAMENTO = 2, BAL_OBSERVACAO = 'FRIOS 1'; UPDATE TBCONFIGURACAOAPLICACAO SET CAP_TEMPOVERIFICACARGAAUTOMATICA = 5, CAP_PRECOPROMOCIONAL = 2");
             string pastaMit = Path.Combine(pasta, "MIT");
             Directory.CreateDirectory(pastaMit);
             File.WriteAllText(Path.Combine(pastaMit, "ITENS.GERA"), "");
@@ -241,6 +225,55 @@ namespace Backend.Tests.Part008
             Assert.Contains("10|1|PADARIA|PAO FRANCES|1290.00|0.00|0", File.ReadAllLines(Path.Combine(pastaMit, "ITENS.MIT")));
             Assert.Equal(new[] { "1|2|127.0.0.1|FRIOS 1" }, File.ReadAllLines(Path.Combine(pastaMit, "BALANCAS.MIT")));
             Assert.True(File.Exists(Path.Combine(pastaMit, "ITENS.OK")));
+        }
+
+        /// <summary>Um agendamento diário na sua hora: o pedido que ele põe na fila leva seus tipos de dado às suas balanças.</summary>
+        [Fact]
+        public void AgendamentoDiarioLevaSeusDadosAsBalancas()
+        {
+            string pasta = CriaLoja(47107);
+            while (DateTime.Now.Second > 50)
+                Thread.Sleep(1000);
+            Banco.Executa("i6_loja1", "INSERT INTO TBAGENDAMENTO (AGE_CODIGO, AGE_ATIVADO, AGE_HORAEXECUCAO, CFC_TIPO) VALUES (7, 1, @HORA, 1); " +
+                "INSERT INTO TBAGENDAMENTOOPCOES VALUES (7, 1, 1); INSERT INTO TBAGENDAMENTOBALANCA VALUES (7, 1)", new SqlParameter("@HORA", DateTime.Now));
+            using (Process balanca = IniciaBalanca(47107, pasta))
+            {
+                try
+                {
+                    object loja = Loja(1);
+                    ChamaEm(loja, "VerificaAgendamentos");
+                    ExecutaFila(loja);
+                }
+                finally
+                {
+                    balanca.Kill();
+                }
+            }
+            Assert.Contains("Descricao=MORTADELA", Recebido(pasta, 47107));
+        }
+
+        /// <summary>
+        /// Com o serviço rodando, a carga pendente é cancelada pela verificação de ativação: a fila fica ComunicacaoCancelada, a
+        /// balança ativa Finalizada e a inativa BalancaInativa.
+        /// </summary>
+        [Fact]
+        public void ServicoCancelaCargaPelaAtivacao()
+        {
+            CriaLoja(47106);
+            PoeNaFila(1, "('501', 1, 1)");
+            Banco.Executa("i6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ATIVA) VALUES (2, 0); INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('501', 2)");
+            Chama("Inicializa");
+            try
+            {
+                Espera(() => Conta("SELECT FCO_ESTADO FROM TBFILACOMUNICACAO") == (int)EstadoComunicacaoEnum.ComunicacaoCancelada, "carga cancelada pela ativação");
+            }
+            finally
+            {
+                Chama("Encerra");
+                Thread.Sleep(3000);
+            }
+            Assert.Equal((int)EstadoComunicacaoBalancaEnum.Finalizada, Conta("SELECT CCB_ESTADO FROM TBCONFCOMUNICACAOBALANCA WHERE BAL_CODIGO = 1"));
+            Assert.Equal((int)EstadoComunicacaoBalancaEnum.BalancaInativa, Conta("SELECT CCB_ESTADO FROM TBCONFCOMUNICACAOBALANCA WHERE BAL_CODIGO = 2"));
         }
     }
 }

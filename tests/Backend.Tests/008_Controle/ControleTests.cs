@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -40,14 +41,14 @@ namespace Backend.Tests.Part008
             TipoLojas.GetField(nome, Privado).SetValue(Lojas, valor);
         }
 
-        private static int Conta(string banco, string sql)
+        private static int Conta(string banco, string sql, params SqlParameter[] parametros)
         {
-            return Convert.ToInt32(Banco.Executa(banco, sql));
+            return Convert.ToInt32(Banco.Executa(banco, sql, parametros));
         }
 
         private static int Avisos(string banco, int informativa)
         {
-            return Conta(banco, "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_TIPOMSG = 0 AND AMM_INFORMATIVA = " + informativa);
+            return Conta(banco, "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_TIPOMSG = 0 AND AMM_INFORMATIVA = @INFORMATIVA", new SqlParameter("@INFORMATIVA", informativa));
         }
 
         private static void Espera(Func<bool> condicao, int segundos, string oQue)
@@ -122,7 +123,7 @@ namespace Backend.Tests.Part008
             Banco.Executa("ctl_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1')");
             while (DateTime.Now.Second > 45)
                 Thread.Sleep(1000);
-            Banco.Executa("ctl_loja1", "INSERT INTO TBAGENDAMENTO VALUES (7, 1, 0, '2000-01-01', '2000-01-01 " + DateTime.Now.ToString("HH:mm") + ":00', 1, 'AGENDA')");
+            Banco.Executa("ctl_loja1", "INSERT INTO TBAGENDAMENTO VALUES (7, 1, 0, '2000-01-01', @HORA, 1, 'AGENDA')", new SqlParameter("@HORA", DateTime.Now));
             Chama(Lojas, "Inicializa");
             try
             {
@@ -147,9 +148,9 @@ namespace Backend.Tests.Part008
             string pasta = Banco.PastaDados("controle", "-1|Central|" + Banco.StringConexao("ctl_central"), Loja(1, "ctl_loja1"));
             File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "GeraLogThreadsEHandles=1\nQtdeMaximaLogsParaManter=2\n");
             string pastaBackup = Path.Combine(pasta, "BACKUP");
-            Banco.Executa("ctl_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1'); INSERT INTO TBCFGBACKUP VALUES (1, '127.0.0.1', 1, NULL, '2000-01-01 00:00', '" + pastaBackup + "')");
+            Banco.Executa("ctl_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1'); INSERT INTO TBCFGBACKUP VALUES (1, '127.0.0.1', 1, NULL, '2000-01-01 00:00', @PASTA)", new SqlParameter("@PASTA", pastaBackup));
             Banco.Executa("ctl_loja1", "INSERT INTO TBFILAMSGIOT (FMI_DATA) VALUES ('2020-01-01'), (CURRENT_TIMESTAMP); INSERT INTO TBCANCELACARGA (CCA_DATA) VALUES ('2020-01-01'); " +
-                "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS, CMO_INTERVALOREFRESH) VALUES (1, 0, 5, 5), (2, 0, 5, 5); INSERT INTO TBLOGAPLICACAO (LAP_DATA, CLG_SEQUENCIAL, LAP_INFO) VALUES (CURRENT_TIMESTAMP, 1, 'a'), (CURRENT_TIMESTAMP, 1, 'b'), (CURRENT_TIMESTAMP, 1, 'c')");
+                "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS, CMO_INTERVALOREFRESH) VALUES (2, 0, 5, 5); INSERT INTO TBLOGAPLICACAO (LAP_DATA, CLG_SEQUENCIAL, LAP_INFO) VALUES (CURRENT_TIMESTAMP, 1, 'a'), (CURRENT_TIMESTAMP, 1, 'b'), (CURRENT_TIMESTAMP, 1, 'c')");
             InformacoesMGV.VerificaSeEModoCentral();
             Alnolor.MGV6.Comuns.MgvIni.VerificaSePrecisaRecarregar();
             Chama(Lojas, "CarregaCfgContingencia");

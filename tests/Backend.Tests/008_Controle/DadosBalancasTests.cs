@@ -40,21 +40,14 @@ namespace Backend.Tests.Part008
         private static void Executa(Process balanca, string oQue)
         {
             Banco.Executa("d6_loja1", "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('501', CURRENT_TIMESTAMP, 0)");
-            Chama("Inicializa");
             try
             {
-                DateTime limite = DateTime.Now.AddSeconds(60);
-                while (Conta("SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO IN (0, 8)") > 0)
-                {
-                    Assert.True(DateTime.Now < limite, oQue);
-                    Thread.Sleep(500);
-                }
+                ExecutaFila(Loja(1));
+                Assert.True(Conta("SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO IN (0, 8)") == 0, oQue);
             }
             finally
             {
-                Chama("Encerra");
                 balanca.Kill();
-                Thread.Sleep(3000);
             }
         }
 

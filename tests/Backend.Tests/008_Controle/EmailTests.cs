@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,8 +10,10 @@ using Alnolor.MGV6.Comunicacao.Balancas;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Persistencia;
 using Microsoft.Win32;
 using Xunit;
+using static Backend.Tests.Part008.ServicoControle;
 
 namespace Backend.Tests.Part008
 {
@@ -36,19 +39,20 @@ namespace Backend.Tests.Part008
             return Convert.ToInt32(Banco.Executa(banco, sql));
         }
 
-        private static string Conta(int codigo, int porta, string destinatario)
+        private static void ContaEmail(int codigo, int porta, string destinatario)
         {
-            return string.Format("INSERT INTO TBCONTAEMAIL (CEM_CODIGO, CEM_SERVIDOR, CEM_PORTA, CEM_REMETENTE, CEM_DESTINATARIO) VALUES ({0}, '127.0.0.1', {1}, 'mgv6@loja.test', '{2}');", codigo, porta, destinatario);
+            Banco.Executa("i7_loja1", "INSERT INTO TBCONTAEMAIL (CEM_CODIGO, CEM_SERVIDOR, CEM_PORTA, CEM_REMETENTE, CEM_DESTINATARIO) VALUES (@CODIGO, '127.0.0.1', @PORTA, 'mgv6@loja.test', @DESTINATARIO)",
+                new SqlParameter("@CODIGO", codigo), new SqlParameter("@PORTA", porta), new SqlParameter("@DESTINATARIO", destinatario));
         }
 
         /// <summary>Central com o controle em 127.0.0.1 e a loja 1; devolve a pasta de dados.</summary>
-        private static string PreparaLoja(string sqlLoja, string sqlCentral = "")
+        private static string PreparaLoja(string sqlCentral = "")
         {
             Banco.Cria("i7_central");
             Banco.Cria("i7_loja1");
             string pasta = Banco.PastaDados("controle-email", "-1|Central|" + Banco.StringConexao("i7_central"), "1|Loja Um|" + Banco.StringConexao("i7_loja1"));
             Banco.Executa("i7_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1');" + sqlCentral);
-            Banco.Executa("i7_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_TEMPOVERIFICACARGAAUTOMATICA, CAP_PASTACOMUNICACAOMITMANAGER) VALUES (1, 30, '');" + sqlLoja);
+            Banco.Executa("i7_loja1", "UPDATE TBCONFIGURACAOAPLICACAO SET CAP_TEMPOVERIFICACARGAAUTOMATICA = 30");
             return pasta;
         }
 
@@ -73,15 +77,24 @@ namespace Backend.Tests.Part008
         public void ValidadeAvisaSupervisorEClientes()
         {
             string transacao = "INSERT INTO TBTRANSACAOBALANCA (TRA_BALANCA, TRA_ITEM, TRA_DESCRITIVO, TRA_SEQUENCIAL, TRA_DATA, TRA_VALIDADE) VALUES ";
-            PreparaLoja(Conta(1, PortaSmtp, "supervisor@loja.test") + Conta(2, PortaSmtp, "cliente1@loja.test; cliente2@loja.test") +
-                "UPDATE TBCONFIGURACAOAPLICACAO SET CAP_INTERVALO_VALIDADE = 30, CAP_ENVIA_EMAIL_VENCIDO_SUPERVISOR = 1, CAP_EMAIL_VENCIDO_SUPERVISOR = 1, CAP_AVISA_VENCIMENTO_EMAIL = 1, CAP_EMAIL_AVISO_VENCIDO = 2;" +
-                transacao + "(3, 101, 'PICANHA VENCIDA', 11, CURRENT_TIMESTAMP, '" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm") + "');" +
-                transacao + "(4, 102, 'QUEIJO AMANHA', 12, CURRENT_TIMESTAMP, '" + DateTime.Now.AddHours(12).ToString("yyyy-MM-dd HH:mm") + "');" +
-                transacao + "(4, 103, 'PRESUNTO SEMANA', 13, CURRENT_TIMESTAMP, '" + DateTime.Now.AddDays(5).ToString("yyyy-MM-dd HH:mm") + "');",
-                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (" + (int)FuncionalidadesSistemaEnum.VerificaValidade + ", 1)");
+            PreparaLoja();
+            ContaEmail(1, PortaSmtp, "supervisor@loja.test");
+            ContaEmail(2, PortaSmtp, "cliente1@loja.test; cliente2@loja.test");
+            Banco.Executa("i7_loja1", "UPDATE TBCONFIGURACAOAPLICACAO SET CAP_INTERVALO_VALIDADE = 30, CAP_ENVIA_EMAIL_VENCIDO_SUPERVISOR = 1, CAP_EMAIL_VENCIDO_SUPERVISOR = 1, CAP_AVISA_VENCIMENTO_EMAIL = 1, CAP_EMAIL_AVISO_VENCIDO = 2;" +
+                transacao + "(3, 101, 'PICANHA VENCIDA', 11, CURRENT_TIMESTAMP, @VENCIDA);" + transacao + "(4, 102, 'QUEIJO AMANHA', 12, CURRENT_TIMESTAMP, @AMANHA);" +
+                transacao + "(4, 103, 'PRESUNTO SEMANA', 13, CURRENT_TIMESTAMP, @SEMANA)",
+                new SqlParameter("@VENCIDA", DateTime.Now.AddDays(-1)), new SqlParameter("@AMANHA", DateTime.Now.AddHours(12)), new SqlParameter("@SEMANA", DateTime.Now.AddDays(5)));
+            FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.VerificaValidade);
             using (ServidorSmtp smtp = new ServidorSmtp(PortaSmtp))
             {
-                RodaServico(() => smtp.Espera(2, 0).Count >= 2, 60);
+                try
+                {
+                    RodaServico(() => smtp.Espera(2, 0).Count >= 2, 60);
+                }
+                finally
+                {
+                    FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.VerificaValidade, false);
+                }
                 List<ServidorSmtp.Email> emails = smtp.Espera(2, 0);
                 Assert.Equal(2, emails.Count);
                 ServidorSmtp.Email supervisor = emails.Single(e => e.Para.Contains("supervisor@loja.test"));
@@ -101,9 +114,12 @@ namespace Backend.Tests.Part008
         [Fact]
         public void FilaEnviadaERecusaFicaNaFila()
         {
-            string fila = "INSERT INTO TBFILAEMAIL (FEM_DATA, FEM_ENVIADO, FEM_SERVIDOR, FEM_PORTA, FEM_USUARIO, FEM_SENHA, FEM_DOMINIO, FEM_AUTENTICACAO, FEM_SSL, FEM_CREDENCIAIS, FEM_REMETENTE, FEM_DESTINATARIO, FEM_NOTIFICAENTREGA, FEM_ASSUNTO, FEM_CORPO) VALUES " +
-                "(CURRENT_TIMESTAMP, 0, '127.0.0.1', {0}, 'u', 's', '', 1, 0, 0, 'mgv6@loja.test', '{1}', 0, '{2}', '<b>corpo {2}</b>');";
-            string pasta = PreparaLoja(string.Format(fila, PortaRecusa, "recusado@loja.test", "RECUSADO") + string.Format(fila, PortaSmtp, "gerente@loja.test", "ACEITO"));
+            string pasta = PreparaLoja();
+            Action<int, string, string> poeNaFila = (porta, destinatario, assunto) => Banco.Executa("i7_loja1", "INSERT INTO TBFILAEMAIL (FEM_DATA, FEM_ENVIADO, FEM_SERVIDOR, FEM_PORTA, FEM_USUARIO, FEM_SENHA, FEM_DOMINIO, FEM_AUTENTICACAO, FEM_SSL, FEM_CREDENCIAIS, FEM_REMETENTE, FEM_DESTINATARIO, FEM_NOTIFICAENTREGA, FEM_ASSUNTO, FEM_CORPO) VALUES " +
+                "(CURRENT_TIMESTAMP, 0, '127.0.0.1', @PORTA, 'u', 's', '', 1, 0, 0, 'mgv6@loja.test', @DESTINATARIO, 0, @ASSUNTO, @CORPO)",
+                new SqlParameter("@PORTA", porta), new SqlParameter("@DESTINATARIO", destinatario), new SqlParameter("@ASSUNTO", assunto), new SqlParameter("@CORPO", "<b>corpo " + assunto + "</b>"));
+            poeNaFila(PortaRecusa, "recusado@loja.test", "RECUSADO");
+            poeNaFila(PortaSmtp, "gerente@loja.test", "ACEITO");
             using (ServidorSmtp smtp = new ServidorSmtp(PortaSmtp))
             using (ServidorSmtp recusa = new ServidorSmtp(PortaRecusa, true))
             {
@@ -123,9 +139,11 @@ namespace Backend.Tests.Part008
         public void AlertasDeComunicacaoCapturaZeroESobrecarga()
         {
             string alerta = "INSERT INTO TBCONFIGURACAOEMAILALERTA (CEA_CODIGO, CEA_TIPOCOMUNICACAO, CEA_TIPOEMAILALERTA, CEM_CODIGO, CEA_ASSUNTO, CEA_MENSAGEM, CEA_CARGAMANUAL, CEA_ZONACRITICACAPTURAZERO) VALUES ";
-            PreparaLoja(Conta(1, PortaSmtp, "tecnico@loja.test") +
-                alerta + "(1, " + (int)EnumTipoEmailComunicao.Comunicacao + ", " + (int)TipoEmailEnum.ConfComunicacaoSomenteComAlertaCritico + ", 1, 'Falha de carga', 'Carga com falha', 1, NULL);" +
-                alerta + "(2, " + (int)EnumTipoEmailComunicao.ToleranciaEInstalacao + ", " + (int)TipoEmailEnum.ComunicacaoEInstalacaoComAlertaErroOuCritico + ", 1, 'Alerta de balanca', 'Balanca {0}: {1}', 0, 0.5);");
+            PreparaLoja();
+            ContaEmail(1, PortaSmtp, "tecnico@loja.test");
+            Banco.Executa("i7_loja1", alerta + "(1, @COMUNICACAO, @CRITICO, 1, 'Falha de carga', 'Carga com falha', 1, NULL);" + alerta + "(2, @TOLERANCIA, @ERROOUCRITICO, 1, 'Alerta de balanca', 'Balanca {0}: {1}', 0, 0.5)",
+                new SqlParameter("@COMUNICACAO", (object)(int)EnumTipoEmailComunicao.Comunicacao), new SqlParameter("@CRITICO", (int)TipoEmailEnum.ConfComunicacaoSomenteComAlertaCritico),
+                new SqlParameter("@TOLERANCIA", (int)EnumTipoEmailComunicao.ToleranciaEInstalacao), new SqlParameter("@ERROOUCRITICO", (int)TipoEmailEnum.ComunicacaoEInstalacaoComAlertaErroOuCritico));
             Type tipo = typeof(Controle.srvControle).Assembly.GetType("Controle.Controller.LojaController");
             object loja = Activator.CreateInstance(tipo, true);
             tipo.GetField("_CodigoLoja", Privado).SetValue(loja, "1");
@@ -163,10 +181,27 @@ namespace Backend.Tests.Part008
             }
         }
 
+        /// <summary>Uma carga para uma balança que recusa a conexão: o e-mail de alerta da comunicação nomeia a balança (falha de socket).</summary>
+        [Fact]
+        public void AlertaNomeiaBalancaQueRecusaConexao()
+        {
+            PreparaLoja();
+            ContaEmail(1, PortaSmtp, "tecnico@loja.test");
+            Banco.Executa("i7_loja1", "INSERT INTO TBCONFIGURACAOEMAILALERTA (CEA_CODIGO, CEA_TIPOCOMUNICACAO, CEA_TIPOEMAILALERTA, CEM_CODIGO, CEA_ASSUNTO, CEA_MENSAGEM, CEA_CARGAMANUAL) VALUES (1, @COMUNICACAO, @TIPO, 1, 'Falha de carga', 'Carga', 1); " +
+                "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (3, '127.0.0.1', @PORTA)",
+                new SqlParameter("@COMUNICACAO", (object)(int)EnumTipoEmailComunicao.Comunicacao), new SqlParameter("@TIPO", (int)TipoEmailEnum.ConfComunicacaoComAlertaErroOuCritico), new SqlParameter("@PORTA", PortaRecusa));
+            ConfiguracaoComunicacaoTO carga = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaManual, Programa = "MGV6", Balancas = new List<int> { 3 } };
+            carga.ListaOpcoesComunicacao[TipoDadoEnum.Itens] = OpcoesComunicacaoEnum.Full;
+            using (ConfiguracaoComunicacaoNegocio pedidos = new ConfiguracaoComunicacaoNegocio(1))
+                pedidos.ProcessaPedidoComunicacao(carga, false, 0, 0);
+            ExecutaFila(Loja(1));
+            Assert.Contains("Balança 3: falha de comunicação (socket)<br>", Convert.ToString(Banco.Executa("i7_loja1", "SELECT FEM_CORPO FROM TBFILAEMAIL")));
+        }
+
         [Fact]
         public void ServicoParadoGeraAlerta()
         {
-            string pasta = PreparaLoja("", "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS) VALUES (1, 1, 0)");
+            string pasta = PreparaLoja("UPDATE TBCONFIGURACAOMONITOR SET CMO_ATIVO = 1");
             string servico = new[] { "srvControle", "srvCargaRemota", "srvGerenciadorWeb" }.First(s => !Funcoes.VerificaSeProcessoEstaRodando(s.Substring(3) + ".EXE", false));
             string chave = @"SYSTEM\CurrentControlSet\Services\" + servico, log = Path.Combine(pasta, "LOG.TXT");
             Func<bool> alertou = () => File.Exists(log) && File.ReadAllLines(log).Any(l => l.Contains("[AlertaGerenciador]") && l.Contains("Serviço " + servico + " parado"));

@@ -1,7 +1,11 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Alnolor.MGV6.Comuns.Enums;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Negocio.Persistencia;
 using Xunit;
 using static Backend.Tests.Programa;
 using static Backend.Tests.Part008.ServicoControle;
@@ -21,9 +25,9 @@ namespace Backend.Tests.Part008
             Alnolor.Componentes.Logger.Logger.ArquivoLog = "LOG.TXT";
         }
 
-        private static int Conta(string banco, string sql)
+        private static int Conta(string banco, string sql, params SqlParameter[] parametros)
         {
-            return Convert.ToInt32(Banco.Executa(banco, sql));
+            return Convert.ToInt32(Banco.Executa(banco, sql, parametros));
         }
 
         private static Process Inicia(string programa, string argumentos)
@@ -36,30 +40,49 @@ namespace Backend.Tests.Part008
         {
             Banco.Cria("r6_loja1");
             string pasta = Banco.PastaDados("r6_gerenciador", "1|Loja 1|" + Banco.StringConexao("r6_loja1"));
-            Banco.Executa("r6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA, BAL_NUMEROCARGAPROGRAMA) VALUES (1, '127.0.0.1', " + porta + ", 7); " +
+            Banco.Executa("r6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA, BAL_NUMEROCARGAPROGRAMA) VALUES (1, '127.0.0.1', @PORTA, 7); " +
                 "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, DEP_CODIGO) VALUES (10, 'PAO FRANCES', 12.90, 1); INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10); " +
                 "INSERT INTO TBCFGPAINELCONTROLE (CPC_CODIGO, CPC_ENDIPCONTROLE, CPC_UTILIZAGERENCREDE, CPC_PORTASERIALGERENCREDE) VALUES (1, '127.0.0.1', 1, 1); " +
-                "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_TEMPOVERIFICACARGAAUTOMATICA, CAP_PASTACOMUNICACAOMITMANAGER) VALUES (1, 1, '')");
+                "UPDATE TBCONFIGURACAOAPLICACAO SET CAP_TEMPOVERIFICACARGAAUTOMATICA = 1", new SqlParameter("@PORTA", porta));
             return pasta;
         }
 
         private static void PoeNaFila(string banco, string codigo, int tipo, bool comBalanca)
         {
-            Banco.Executa(banco, "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PORTASERIALGERENCREDE) VALUES ('" + codigo + "', CURRENT_TIMESTAMP, " + tipo + ", 1); " +
-                (comBalanca ? "INSERT INTO TBOPCOESCOMUNICACAO VALUES ('" + codigo + "', 1, 1); INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('" + codigo + "', 1); " : "") +
-                "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('" + codigo + "', CURRENT_TIMESTAMP, 0)");
+            Banco.Executa(banco, "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PORTASERIALGERENCREDE) VALUES (@CODIGO, CURRENT_TIMESTAMP, @TIPO, 1); " +
+                (comBalanca ? "INSERT INTO TBOPCOESCOMUNICACAO VALUES (@CODIGO, 1, 1); INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES (@CODIGO, 1); " : "") +
+                "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES (@CODIGO, CURRENT_TIMESTAMP, 0)", new SqlParameter("@CODIGO", codigo), new SqlParameter("@TIPO", tipo));
         }
 
         private static int Estado(string banco, string codigo)
         {
-            return Conta(banco, "SELECT FCO_ESTADO FROM TBFILACOMUNICACAO WHERE CFC_CODIGO = '" + codigo + "'");
+            return Conta(banco, "SELECT FCO_ESTADO FROM TBFILACOMUNICACAO WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@CODIGO", codigo));
+        }
+
+        /// <summary>
+        /// O worker da loja 1 abre o gerenciador de rede da sua configuração, como a thread da loja faz, e roda a ação.
+        /// </summary>
+        private static void ComWorker(Action<object> acao)
+        {
+            object loja = Loja(1);
+            object configuracao = ChamaEm(loja, "ObtemConfiguracaoPainelControle");
+            ChamaEm(loja, "CriaGerenciadorRede", configuracao);
+            ChamaEm(loja, "SalvaCfgPainelControle", configuracao);
+            try
+            {
+                acao(loja);
+            }
+            finally
+            {
+                ChamaEm(loja, "Encerra");
+            }
         }
 
         /// <summary>
         /// Com o gerenciador do stand-in num pseudo-terminal do socat ligado à COM1 da pasta e a balança TCP na porta dada,
-        /// o serviço atende a loja até a condição valer.
+        /// o worker da loja roda a ação.
         /// </summary>
-        private static void ComGerenciador(string pasta, int porta, Func<bool> condicao, string oQue)
+        private static void ComGerenciador(string pasta, int porta, Action<object> acao)
         {
             string pty = Path.Combine(pasta, "gerenciador.pty");
             using (Process socat = Inicia("socat", "pty,raw,echo=0,link=" + Path.Combine(pasta, "COM1") + " pty,raw,echo=0,link=" + pty))
@@ -72,16 +95,7 @@ namespace Backend.Tests.Part008
                     gerenciador.StandardOutput.ReadLine();
                     balanca = Inicia("mono", "Balanca.exe servidor " + porta + " " + pasta);
                     balanca.StandardOutput.ReadLine();
-                    Chama("Inicializa");
-                    try
-                    {
-                        Espera(condicao, oQue);
-                    }
-                    finally
-                    {
-                        Chama("Encerra");
-                        Thread.Sleep(3000);
-                    }
+                    ComWorker(acao);
                 }
                 finally
                 {
@@ -98,7 +112,12 @@ namespace Backend.Tests.Part008
         {
             string pasta = CriaLoja(22001);
             File.WriteAllText(Path.Combine(pasta, "gerenciador.alteradas"), "1\n");
-            ComGerenciador(pasta, 22001, () => Conta("r6_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO C JOIN TBFILACOMUNICACAO F ON F.CFC_CODIGO = C.CFC_CODIGO WHERE C.CFC_PROGRAMA = 'CARGA AUTOMATICA' AND F.FCO_ESTADO = 10") == 1, "carga automática executada");
+            ComGerenciador(pasta, 22001, loja =>
+            {
+                ChamaEm(loja, "VerificaCargaAutomaticaGerenciadorRede");
+                ExecutaFila(loja);
+            });
+            Assert.Equal(1, Conta("r6_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO C JOIN TBFILACOMUNICACAO F ON F.CFC_CODIGO = C.CFC_CODIGO WHERE C.CFC_PROGRAMA = 'CARGA AUTOMATICA' AND F.FCO_ESTADO = 10"));
             Assert.Equal(1, Conta("r6_loja1", "SELECT COUNT(*) FROM TBCFGPAINELCONTROLE WHERE CPC_VERSAOGERENCIADORREDE = 'GERENCIADOR STAND-IN 1.0'"));
             Assert.Contains("ItemTO|Preco=12.90", File.ReadAllText(Path.Combine(pasta, "balanca_22001.txt")));
         }
@@ -109,19 +128,25 @@ namespace Backend.Tests.Part008
         {
             string pasta = CriaLoja(22002);
             PoeNaFila("r6_loja1", "501", 10, true);
-            ComGerenciador(pasta, 22002, () => File.Exists(Path.Combine(pasta, "gerenciador.txt")), "números de carga no gerenciador");
+            ComGerenciador(pasta, 22002, loja =>
+            {
+                ExecutaFila(loja);
+                ChamaEm(loja, "VerificaCargaAutomaticaGerenciadorRede");
+            });
             Assert.Equal("CARGA|1=7", File.ReadAllLines(Path.Combine(pasta, "gerenciador.txt"))[0]);
             Assert.Equal(0, Conta("r6_loja1", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO WHERE CFC_PROGRAMA = 'CARGA AUTOMATICA'"));
         }
 
-        /// <summary>O teste do gerenciador pela fila (tipo Gerenciamento) dá certo quando ele responde.</summary>
+        /// <summary>O teste do gerenciador pela fila (tipo Gerenciamento, com o código que o programa dá ao pedido) dá certo quando ele responde.</summary>
         [Fact]
         public void TesteDoGerenciadorPelaFila()
         {
             string pasta = CriaLoja(22003);
-            PoeNaFila("r6_loja1", "502", 8, false);
-            ComGerenciador(pasta, 22003, () => Estado("r6_loja1", "502") > 8, "teste do gerenciador");
-            Assert.Equal(10, Estado("r6_loja1", "502"));
+            ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.Gerenciamento, PortaSerialGerencRede = 1 };
+            using (ConfiguracaoComunicacaoNegocio pedidos = new ConfiguracaoComunicacaoNegocio(1))
+                pedidos.ProcessaPedidoComunicacao(pedido, false, 0, 0);
+            ComGerenciador(pasta, 22003, ExecutaFila);
+            Assert.Equal(10, Estado("r6_loja1", pedido.Codigo));
         }
 
         /// <summary>Sem o gerenciador na porta, o teste pela fila termina em erro.</summary>
@@ -130,16 +155,7 @@ namespace Backend.Tests.Part008
         {
             CriaLoja(22004);
             PoeNaFila("r6_loja1", "502", 8, false);
-            Chama("Inicializa");
-            try
-            {
-                Espera(() => Estado("r6_loja1", "502") > 8, "teste do gerenciador");
-            }
-            finally
-            {
-                Chama("Encerra");
-                Thread.Sleep(3000);
-            }
+            ComWorker(ExecutaFila);
             Assert.Equal(9, Estado("r6_loja1", "502"));
         }
 
@@ -151,21 +167,18 @@ namespace Backend.Tests.Part008
             Banco.Cria("r6_central");
             Banco.Cria("r6_loja1");
             string pasta = Banco.PastaDados("r6_sincronizacao", "-1|Central|" + Banco.StringConexao("r6_central"), "1|Loja 1|" + Banco.StringConexao("r6_loja1"));
-            Banco.Executa("r6_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1'); " +
-                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (4, 1)");
+            Banco.Executa("r6_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1')");
+            FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.SolicitacaoAutomaticaDireta_Inativo);
             Banco.Executa("r6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_MEIOCOMUNICACAO) VALUES (1, 2)");
             Directory.CreateDirectory(Path.Combine(pasta, "FTP", "001"));
             PoeNaFila("r6_loja1", "501", 10, true);
-            Chama("Inicializa");
             try
             {
-                Espera(() => Estado("r6_loja1", "501") > 8, "comunicação pela rede executada");
-                Espera(() => Conta("r6_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE") > 0, "pedido registrado");
+                ExecutaFila(Loja(1));
             }
             finally
             {
-                Chama("Encerra");
-                Thread.Sleep(3000);
+                FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.SolicitacaoAutomaticaDireta_Inativo, false);
             }
             Assert.Equal(1, Conta("r6_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAO WHERE PSI_STATUS = 0 AND PSI_TIPODEPEDIDO = 'Automatico' AND PSI_TIPODESINCRONIZACAO = 'Itens'"));
             Assert.Equal(1, Conta("r6_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE WHERE LOJA = 1 AND STATUS = 'Pendente'"));

@@ -105,7 +105,8 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
             catch (Exception erro)
             {
                 LoggerApp.GeraLog(CategoriaLogAplicacao.ERROR_COMUNICACAO, erro, GetType().ToString(), "Executa");
-                atualizacao.Estado = EstadoComunicacaoBalancaEnum.Erro;
+                // Uma conexão que falha ou cai é a falha de socket; as demais, erro.
+                atualizacao.Estado = erro is System.Net.Sockets.SocketException || erro.InnerException is System.Net.Sockets.SocketException ? EstadoComunicacaoBalancaEnum.ProblemaComunicacaoPrix : EstadoComunicacaoBalancaEnum.Erro;
                 atualizacao.QuantidadeMilissegundos = (int)cronometro.ElapsedMilliseconds;
                 OnFalhaComunicacao?.Invoke(this, atualizacao);
             }

@@ -21,5 +21,8 @@ namespace Alnolor.MGV6.Comuns.TOs
         public TipoConfiguracaoComunicacaoEnum Tipo { get; set; }
 
         public Dictionary<TipoDadoEnum, OpcoesComunicacaoEnum> ListaOpcoesComunicacao { get; set; } = new Dictionary<TipoDadoEnum, OpcoesComunicacaoEnum>();
+
+        /// <summary>Códigos das balanças do pedido.</summary>
+        public List<int> Balancas { get; set; } = new List<int>();
     }
 }

@@ -43,7 +43,14 @@ namespace Alnolor.MGV6.Comuns.Utils
         /// </summary>
         public static bool VerificaSeProcessoEstaRodando(string executavel, bool ignoraProprio)
         {
+            return RetornaProcessos(executavel, ignoraProprio).Length > 0;
+        }
+
+        /// <summary>Os processos do executável dado ("MGV6.EXE"), pelo nome ou, sob o Mono, pelo .exe da linha de comando.</summary>
+        public static Process[] RetornaProcessos(string executavel, bool ignoraProprio = false)
+        {
             int proprio = Process.GetCurrentProcess().Id;
+            List<Process> processos = new List<Process>();
             foreach (Process processo in Process.GetProcesses())
             {
                 try
@@ -56,13 +63,13 @@ namespace Alnolor.MGV6.Comuns.Utils
                     if (nome.StartsWith("MONO") && File.Exists(linhaComando))
                         nome = Path.GetFileName(File.ReadAllText(linhaComando).Split('\0').LastOrDefault(a => a.EndsWith(".EXE", StringComparison.OrdinalIgnoreCase)) ?? nome).ToUpper();
                     if (nome == executavel.ToUpper() || nome + ".EXE" == executavel.ToUpper())
-                        return true;
+                        processos.Add(processo);
                 }
                 catch (Exception)
                 {
                 }
             }
-            return false;
+            return processos.ToArray();
         }
 
         /// <summary>

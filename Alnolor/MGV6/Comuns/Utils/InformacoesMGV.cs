@@ -76,15 +76,13 @@ namespace Alnolor.MGV6.Comuns.Utils
             return ModoCentral ? -1 : CodigoLojaOuMatriz();
         }
 
-        /// <summary>Verdadeiro enquanto o programa está ativado no banco da string de conexão.</summary>
+        /// <summary>
+        /// Stand-in da ativação do produto (a licença do MGV 6 que o Controle consulta antes de cada comunicação da fila):
+        /// a ativação não se obtém nestas máquinas, então responde sempre "não ativado".
+        /// </summary>
         public static bool ProgramaAtivo(string stringConexao)
         {
-            using (System.Data.SqlClient.SqlConnection conexao = new System.Data.SqlClient.SqlConnection(stringConexao))
-            using (System.Data.SqlClient.SqlCommand comando = new System.Data.SqlClient.SqlCommand("SELECT COUNT(*) FROM VERSAO_BANCO", conexao))
-            {
-                conexao.Open();
-                return Convert.ToInt32(comando.ExecuteScalar()) > 0;
-            }
+            return false;
         }
 
         /// <summary>

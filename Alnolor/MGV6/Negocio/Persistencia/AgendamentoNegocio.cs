@@ -21,12 +21,12 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             List<AbstractTO> lista = new List<AbstractTO>();
             foreach (DataRow linha in Consulta("SELECT * FROM TBAGENDAMENTO ORDER BY AGE_CODIGO").Tables[0].Rows)
             {
-                lista.Add(new AgendamentoTO
+                AgendamentoTO agendamento = new AgendamentoTO
                 {
                     Codigo = Convert.ToString(linha["AGE_CODIGO"]),
                     Ativado = Convert.ToInt32(linha["AGE_ATIVADO"]) == 1,
                     PeriodoExecucao = Convert.ToInt32(linha["AGE_PERIODOEXECUCAO"]) == 1,
-                    DataExecucao = Convert.ToDateTime(linha["AGE_DATAEXECUCAO"]),
+                    DataExecucao = (linha["AGE_DATAEXECUCAO"] as DateTime?).GetValueOrDefault(),
                     HoraExecucao = Convert.ToDateTime(linha["AGE_HORAEXECUCAO"]),
                     ConfiguracaoComunicao = new ConfiguracaoComunicacaoTO
                     {
@@ -34,7 +34,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                         Programa = Convert.ToString(linha["CFC_PROGRAMA"]).Trim(),
                         Solicitante = "AGENDAMENTO"
                     }
-                });
+                };
+                // Os tipos de dado e as balanças que o pedido do agendamento leva.
+                foreach (DataRow opcao in Consulta("SELECT OPC_TIPODADO, OPC_OPCAO FROM TBAGENDAMENTOOPCOES WHERE AGE_CODIGO = @CODIGO", new SqlParameter("@CODIGO", linha["AGE_CODIGO"])).Tables[0].Rows)
+                    agendamento.ConfiguracaoComunicao.ListaOpcoesComunicacao[(TipoDadoEnum)Convert.ToInt32(opcao[0])] = (OpcoesComunicacaoEnum)Convert.ToInt32(opcao[1]);
+                foreach (DataRow balanca in Consulta("SELECT BAL_CODIGO FROM TBAGENDAMENTOBALANCA WHERE AGE_CODIGO = @CODIGO", new SqlParameter("@CODIGO", linha["AGE_CODIGO"])).Tables[0].Rows)
+                    agendamento.ConfiguracaoComunicao.Balancas.Add(Convert.ToInt32(balanca[0]));
+                lista.Add(agendamento);
             }
             return lista;
         }

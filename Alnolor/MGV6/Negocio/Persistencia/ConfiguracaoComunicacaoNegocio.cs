@@ -18,18 +18,24 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         }
 
         /// <summary>
-        /// Grava o pedido (com código novo quando vem sem um) e o põe pendente na fila.
+        /// Grava o pedido (com código novo, o inteiro seguinte, quando vem sem um), seus tipos de dado e balanças, e o põe
+        /// pendente na fila.
         /// </summary>
         public void ProcessaPedidoComunicacao(ConfiguracaoComunicacaoTO configuracao, bool agendado, int codigoAgendamento, int codigoBalanca)
         {
             if (string.IsNullOrEmpty(configuracao.Codigo))
-                configuracao.Codigo = DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + codigoAgendamento;
+                configuracao.Codigo = Convert.ToString(Consulta("SELECT COALESCE(MAX(CAST(CFC_CODIGO AS INT)), 0) + 1 FROM TBCONFCOMUNICACAO").Tables[0].Rows[0][0]);
             configuracao.Data = DateTime.Now;
             Executa("INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES (@CODIGO, @DATA, @TIPO, @PROGRAMA, @SOLICITANTE, @SIMULTANEIDADE, @AGENDAMENTO, @BALANCA)",
                 new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@DATA", configuracao.Data),
                 new SqlParameter("@TIPO", (int)configuracao.Tipo), new SqlParameter("@PROGRAMA", configuracao.Programa ?? string.Empty),
                 new SqlParameter("@SOLICITANTE", configuracao.Solicitante ?? string.Empty), new SqlParameter("@SIMULTANEIDADE", configuracao.Simultaneidade ? 1 : 0),
                 new SqlParameter("@AGENDAMENTO", agendado ? codigoAgendamento : 0), new SqlParameter("@BALANCA", codigoBalanca));
+            foreach (KeyValuePair<TipoDadoEnum, OpcoesComunicacaoEnum> opcao in configuracao.ListaOpcoesComunicacao)
+                Executa("INSERT INTO TBOPCOESCOMUNICACAO (CFC_CODIGO, OPC_TIPODADO, OPC_OPCAO) VALUES (@CODIGO, @TIPODADO, @OPCAO)",
+                    new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@TIPODADO", (int)opcao.Key), new SqlParameter("@OPCAO", (int)opcao.Value));
+            foreach (int balanca in configuracao.Balancas)
+                Executa("INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES (@CODIGO, @BALANCA)", new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@BALANCA", balanca));
             Executa("INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES (@CODIGO, @DATA, @ESTADO)",
                 new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@DATA", configuracao.Data), new SqlParameter("@ESTADO", (object)(int)EstadoComunicacaoEnum.Pendente));
         }
@@ -61,12 +67,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// </summary>
         public void SalvaPedidoCargaAutomatica(List<int> balancas, int codigoAgendamento, bool agendado)
         {
-            ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = "CARGA AUTOMATICA", Solicitante = "GERENCIADOR DE REDE" };
+            ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = "CARGA AUTOMATICA", Solicitante = "GERENCIADOR DE REDE", Balancas = balancas };
+            pedido.ListaOpcoesComunicacao[TipoDadoEnum.Itens] = OpcoesComunicacaoEnum.Full;
             ProcessaPedidoComunicacao(pedido, agendado, codigoAgendamento, 0);
-            Executa("INSERT INTO TBOPCOESCOMUNICACAO (CFC_CODIGO, OPC_TIPODADO, OPC_OPCAO) VALUES (@CODIGO, @TIPODADO, @OPCAO)",
-                new SqlParameter("@CODIGO", pedido.Codigo), new SqlParameter("@TIPODADO", (int)TipoDadoEnum.Itens), new SqlParameter("@OPCAO", (int)OpcoesComunicacaoEnum.Full));
-            foreach (int balanca in balancas)
-                Executa("INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES (@CODIGO, @BALANCA)", new SqlParameter("@CODIGO", pedido.Codigo), new SqlParameter("@BALANCA", balanca));
         }
 
         /// <summary>

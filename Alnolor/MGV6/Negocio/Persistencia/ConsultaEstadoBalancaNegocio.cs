@@ -23,11 +23,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         {
             if (balancas.Count == 0)
                 return;
-            ConfiguracaoComunicacaoTO configuracao = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = origem, Solicitante = origem, Simultaneidade = true };
+            ConfiguracaoComunicacaoTO configuracao = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = origem, Solicitante = origem, Simultaneidade = true, Balancas = balancas };
             using (ConfiguracaoComunicacaoNegocio neg = new ConfiguracaoComunicacaoNegocio(NumeroUnidadeNegocio))
                 neg.ProcessaPedidoComunicacao(configuracao, false, 0, 0);
-            foreach (int balanca in balancas)
-                Executa("INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES (@CODIGO, @BALANCA)", new SqlParameter("@CODIGO", configuracao.Codigo), new SqlParameter("@BALANCA", balanca));
         }
 
         public override void LimpaCampos()
