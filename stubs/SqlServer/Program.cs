@@ -433,7 +433,7 @@ sealed class Session
             {
                 if (Translator.IsClientSet(stmt)) { t.Done(doneTok, 0, 0, 0); any = true; continue; }
                 if (Translator.MatchCreateUser(stmt, out var dbUser, out var login)) { CreateUser(dbUser, login); t.Done(doneTok, 0, 0, 0); any = true; continue; }
-                if (Translator.MatchBackup(stmt, out var db, out var path)) { BackupDatabase(db, path); t.Done(doneTok, 0, 0, 0); any = true; continue; }
+                if (Translator.MatchBackup(stmt, n => args?.FirstOrDefault(a => a.name.Equals(n, StringComparison.OrdinalIgnoreCase)).value, out var db, out var path)) { BackupDatabase(db, path); t.Done(doneTok, 0, 0, 0); any = true; continue; }
                 foreach (var piece in Translator.Split(Translator.Translate(stmt)))
                 {
                     RunStatement(t, doneTok, piece, args);

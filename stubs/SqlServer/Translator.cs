@@ -10,7 +10,7 @@ static class Translator
     static readonly Regex CreateLogin = new(@"^\s*CREATE\s+LOGIN\s+\[?(\w+)\]?\s+WITH\s+PASSWORD\s*=\s*N?'((?:[^']|'')*)'.*$", RO);
     static readonly Regex CreateUser = new(@"^\s*CREATE\s+USER\s+\[?(\w+)\]?\s+(?:FOR|FROM)\s+LOGIN\s+\[?(\w+)\]?\s*$", RO);
     static readonly Regex AddRoleMember = new(@"^\s*EXEC(?:UTE)?\s+(?:\[?(?:dbo|sys)\]?\.)?\[?sp_addrolemember\]?\s+(?:@rolename\s*=\s*)?N?'(\w+)'\s*,\s*(?:@membername\s*=\s*)?N?'(\w+)'\s*$", RO);
-    static readonly Regex Backup = new(@"^\s*BACKUP\s+DATABASE\s+\[?(\w+)\]?\s+TO\s+DISK\s*=\s*N?'((?:[^']|'')*)'.*$", RO);
+    static readonly Regex Backup = new(@"^\s*BACKUP\s+DATABASE\s+\[?(\w+)\]?\s+TO\s+DISK\s*=\s*(?:N?'((?:[^']|'')*)'|(@\w+)).*$", RO);
     static readonly Regex ClientSet = new(@"^\s*SET\s+(NOCOUNT|FMTONLY|NO_BROWSETABLE)\s+(ON|OFF)\s*$", RO);
     static readonly Regex Ddl = new(@"^\s*(CREATE|ALTER)\s+TABLE\b", RO);
     static readonly Regex DateTimeType = new(@"\bDATETIME\b", RO);
@@ -88,13 +88,15 @@ static class Translator
         return m.Success;
     }
 
-    public static bool MatchBackup(string stmt, out string db, out string path)
+    /// <summary>The path is a string literal or a parameter, whose value parametro gives.</summary>
+    public static bool MatchBackup(string stmt, Func<string, object> parametro, out string db, out string path)
     {
         var m = Backup.Match(stmt);
         db = m.Success ? m.Groups[1].Value : null;
         path = null;
         if (!m.Success) return false;
-        path = m.Groups[2].Value.Replace("''", "'").Replace('\\', '/');
+        path = m.Groups[3].Success ? Convert.ToString(parametro(m.Groups[3].Value)) : m.Groups[2].Value.Replace("''", "'");
+        path = path.Replace('\\', '/');
         path = Regex.Replace(path, @"^[A-Za-z]:", "");
         return true;
     }

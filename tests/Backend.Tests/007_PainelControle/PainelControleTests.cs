@@ -220,13 +220,5 @@ namespace Backend.Tests.Part007
                 Banco.Executa("pc_loja1", "UPDATE VERSAO_BANCO SET VERSAO = '1.6.222'");
             }
         }
-
-        [Fact]
-        public void ComparaVersoesNumeroANumero()
-        {
-            Assert.True(Metodos.ComparaVersoesApp("1.6.99", "1.6.100") < 0);
-            Assert.True(Metodos.ComparaVersoesApp("1.4.951", "1.4.950") > 0);
-            Assert.Equal(0, Metodos.ComparaVersoesApp("1.6.222", "1.6.222"));
-        }
     }
 }

@@ -202,7 +202,7 @@ namespace Backend.Tests.Part008
             try
             {
                 DateTime limite = DateTime.Now.AddSeconds(40);
-                while (!File.ReadAllText(Path.Combine(pasta, "LOG.TXT")).Contains("Tag 2002051: 127.0.0.1"))
+                while (!File.ReadAllText(Path.Combine(pasta, "LOG.TXT")).Contains("Endereço 127.0.0.1 usado nas lojas 1,2"))
                 {
                     Assert.True(DateTime.Now < limite, "IP repetido no log");
                     Thread.Sleep(500);

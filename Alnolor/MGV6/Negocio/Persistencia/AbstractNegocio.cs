@@ -115,7 +115,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// </summary>
         public bool Localiza(string campo, object valor)
         {
-            DataSet dados = Consulta("SELECT * FROM " + Tabela + " WHERE " + campo + " = @valor" + (string.IsNullOrEmpty(Filtro) ? "" : " AND " + Filtro), new SqlParameter("@valor", valor));
+            List<SqlParameter> parametros = ValoresFiltro.Select(v => new SqlParameter(v.Key, v.Value)).ToList();
+            parametros.Add(new SqlParameter("@valor", valor));
+            DataSet dados = Consulta("SELECT * FROM " + Tabela + " WHERE " + campo + " = @valor" + (string.IsNullOrEmpty(Filtro) ? "" : " AND " + Filtro), parametros.ToArray());
             if (dados.Tables[0].Rows.Count == 0)
                 return false;
             AtualizaDados(dados);
@@ -156,6 +158,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// <summary>Condição SQL a mais dos registros que Localiza procura.</summary>
         public string Filtro { get; set; }
 
+        /// <summary>Valores dos parâmetros que Filtro nomeia (nome com @).</summary>
+        protected Dictionary<string, object> ValoresFiltro { get; } = new Dictionary<string, object>();
+
         public bool Localiza(int codigo)
         {
             return Localiza(ChavePrimaria, codigo);
@@ -170,9 +175,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// <summary>
         /// Apaga de Tabela os registros cuja coluna de data é anterior a tantos dias atrás (e que atendem a condição dada).
         /// </summary>
-        protected int ApagaAnteriores(string colunaData, int dias, string condicao = null)
+        protected int ApagaAnteriores(string colunaData, int dias, string condicao = null, params SqlParameter[] parametros)
         {
-            return Executa("DELETE FROM " + Tabela + " WHERE " + colunaData + " < @LIMITE" + (condicao == null ? "" : " AND " + condicao), new SqlParameter("@LIMITE", DateTime.Now.AddDays(-dias)));
+            return Executa("DELETE FROM " + Tabela + " WHERE " + colunaData + " < @LIMITE" + (condicao == null ? "" : " AND " + condicao), parametros.Concat(new[] { new SqlParameter("@LIMITE", DateTime.Now.AddDays(-dias)) }).ToArray());
         }
 
         /// <summary>Primeira linha da consulta, ou null.</summary>

@@ -29,7 +29,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// </summary>
         public void ApagaMensagensVelhas(TipoMsgLogEnum tipo)
         {
-            ApagaAnteriores("AMM_DATA", 30, "AMM_TIPOMSG = " + (int)tipo);
+            ApagaAnteriores("AMM_DATA", 30, "AMM_TIPOMSG = @TIPOMSG", new SqlParameter("@TIPOMSG", (int)tipo));
         }
 
         /// <summary>

@@ -57,8 +57,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                     string banco = new SqlConnectionStringBuilder(loja.StringConexaoSenhaDesmascarada).InitialCatalog;
                     string arquivo = Metodos.CompositeFullPath(configuracao.Pasta, banco + DateTime.Now.ToString("_yyyyMMdd_HHmm") + ".bak");
                     using (SqlConnection conexao = new SqlConnection(loja.StringConexaoSenhaDesmascarada))
-                    using (SqlCommand comando = new SqlCommand("BACKUP DATABASE " + banco + " TO DISK = '" + arquivo.Replace("'", "''") + "'", conexao))
+                    using (SqlCommand comando = new SqlCommand("BACKUP DATABASE " + banco + " TO DISK = @ARQUIVO", conexao))
                     {
+                        comando.Parameters.AddWithValue("@ARQUIVO", arquivo);
                         conexao.Open();
                         comando.ExecuteNonQuery();
                     }

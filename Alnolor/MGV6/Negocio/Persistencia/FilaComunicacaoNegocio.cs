@@ -31,7 +31,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// <summary>Até maximo pedidos nos estados da lista dada ("1,2").</summary>
         public List<AbstractTO> SelecionaPorStatus(string estados, int maximo)
         {
-            List<AbstractTO> lista = Seleciona("FCO_ESTADO IN (" + string.Join(",", estados.Split(',').Select(e => Convert.ToInt32(e).ToString())) + ")");
+            SqlParameter[] parametros = estados.Split(',').Select((e, i) => new SqlParameter("@ESTADO" + i, Convert.ToInt32(e))).ToArray();
+            List<AbstractTO> lista = Seleciona("FCO_ESTADO IN (" + string.Join(",", parametros.Select(p => p.ParameterName)) + ")", parametros);
             return lista.Take(maximo).ToList();
         }
 

@@ -31,7 +31,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// <summary>Localiza limita-se aos registros do dia da data dada.</summary>
         public void DefineFiltroDataBalanca(DateTime data)
         {
-            Filtro = string.Format("SOB_DATA >= '{0:yyyy-MM-dd}' AND SOB_DATA < '{1:yyyy-MM-dd}'", data.Date, data.Date.AddDays(1));
+            Filtro = "SOB_DATA >= @INICIO_FILTRO AND SOB_DATA < @FIM_FILTRO";
+            ValoresFiltro["@INICIO_FILTRO"] = data.Date;
+            ValoresFiltro["@FIM_FILTRO"] = data.Date.AddDays(1);
         }
 
         /// <summary>Localiza pela balança (coluna INT) com o código em texto.</summary>

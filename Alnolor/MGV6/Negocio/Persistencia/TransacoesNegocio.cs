@@ -34,7 +34,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// <summary>Localiza limita-se aos registros do dia da data dada e da hora dada.</summary>
         public void DefineFiltroDataHora(DateTime data, int hora)
         {
-            Filtro = string.Format("TRS_DATA >= '{0:yyyy-MM-dd}' AND TRS_DATA < '{1:yyyy-MM-dd}' AND TRS_HORA = {2}", data.Date, data.Date.AddDays(1), hora);
+            Filtro = "TRS_DATA >= @INICIO_FILTRO AND TRS_DATA < @FIM_FILTRO AND TRS_HORA = @HORA_FILTRO";
+            ValoresFiltro["@INICIO_FILTRO"] = data.Date;
+            ValoresFiltro["@FIM_FILTRO"] = data.Date.AddDays(1);
+            ValoresFiltro["@HORA_FILTRO"] = hora;
         }
 
         /// <summary>Localiza pela coluna INT dada, com o valor em texto.</summary>
