@@ -52,9 +52,9 @@ namespace CargaRemota
         /// </summary>
         static void Logger_onFiltro(object sender, Alnolor.Componentes.Eventos.EventoPadrao e)
         {
-            if (!string.IsNullOrEmpty(e.Arg1 as string))
+            if (!string.IsNullOrEmpty(e.Arg1))
             {
-                if (((string)e.Arg1).ToUpper().Contains("Thread was being aborted".ToUpper()))
+                if (e.Arg1.ToUpper().Contains("Thread was being aborted".ToUpper()))
                     e.Arg5 = false;
             }
         }

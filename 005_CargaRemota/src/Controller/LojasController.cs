@@ -487,6 +487,7 @@ namespace CargaRemota.Controller
                 {
                     SinalizaLojasParaEncerrar();
                     EncerraLojasQueNaoForamSinalizadas();
+                    ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
                 }
                 else
                 {

@@ -83,11 +83,14 @@ namespace PainelControle
                     UsuarioNegocio usuarioNegocio = new UsuarioNegocio(InformacoesMGV.CodigoLojaOuMatriz());
                     UsuarioTO usuario = usuarioNegocio.ConsultaUsuarioPorLogin(InformacoesMGV.UsuarioLogin);
 
-                    // When the password check fails, AutenticacaoAutomatica stays true. No form is
-                    // shown, and the method returns DialogResult.None.
+                    // When the password check fails, the login form below is shown.
                     if (acessoSistemaNegocio.VerificaSenha(InformacoesMGV.UsuarioLogin, InformacoesMGV.SenhaLogin, usuario))
                         acessoSistemaNegocio.DefiniAcessoUsuario(InformacoesMGV.UsuarioLogin);
+                    else
+                        InformacoesMGV.AutenticacaoAutomatica = false;
                 }
+                if (InformacoesMGV.AutenticacaoAutomatica)
+                    resultado = DialogResult.OK;
             }
 
             if (!InformacoesMGV.AutenticacaoAutomatica)
@@ -197,9 +200,9 @@ namespace PainelControle
                     if (conexaoTrocada)
                     {
                         DialogResult acessoLogin = ExecutaLogin();
-                        // Cancelling login ends the application only on the first pass. After a
-                        // store switch, a cancel still reopens the main panel.
-                        if (acessoLogin == DialogResult.Cancel && !primeiraExecucao)
+                        // The main panel opens only after a login that succeeded; a cancelled
+                        // login ends the application, also after a store switch.
+                        if (acessoLogin != DialogResult.OK)
                             executaAplicativo = false;
                     }
 

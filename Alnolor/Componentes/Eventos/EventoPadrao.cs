@@ -4,7 +4,7 @@ namespace Alnolor.Componentes.Eventos
 {
     public class EventoPadrao : EventArgs
     {
-        public object Arg1 { get; set; }
+        public string Arg1 { get; set; }
 
         public object Arg2 { get; set; }
 

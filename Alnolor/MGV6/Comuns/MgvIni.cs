@@ -77,6 +77,8 @@ namespace Alnolor.MGV6.Comuns
 
         /// <summary>"HH:mm|MB": depois do horário, reinicia com a memória acima do limite.</summary>
         public static string GW_HorarioVerificarGW => Texto("GW_HorarioVerificarGW", string.Empty);
+        /// <summary>Endereço da nuvem IoT para onde o ConectorIoT envia as mensagens das balanças (vazio: não envia).</summary>
+        public static string IoT_UrlNuvem => Texto("IoT_UrlNuvem", string.Empty);
 
         public static bool Controle_GeraLogDebug => Logico("Controle_GeraLogDebug", false);
         public static bool Controle_LimitarComunicacao => Logico("Controle_LimitarComunicacao", false);

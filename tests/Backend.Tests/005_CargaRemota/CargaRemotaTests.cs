@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -7,6 +8,7 @@ using CargaRemota;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.Utils;
+using Alnolor.MGV6.Negocio.Persistencia;
 using CargaRemota.Controller;
 using Microsoft.Win32;
 using Xunit;
@@ -39,9 +41,9 @@ namespace Backend.Tests.Part005
             return File.ReadAllText(Path.Combine(pasta, "LOG.TXT"));
         }
 
-        private static string Consulta(string banco, string sql)
+        private static string Consulta(string banco, string sql, params SqlParameter[] parametros)
         {
-            return Convert.ToString(Banco.Executa(banco, sql));
+            return Convert.ToString(Banco.Executa(banco, sql, parametros));
         }
 
         private static string Informativa(InformativaEnum informativa)
@@ -76,12 +78,14 @@ namespace Backend.Tests.Part005
             foreach (FuncionalidadesSistemaEnum f in new[] { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.PrecoFuturo, FuncionalidadesSistemaEnum.RastreabilidadeProdutoVencido, FuncionalidadesSistemaEnum.LoggerAutoManager, FuncionalidadesSistemaEnum.LoggerAlnolor })
                 Banco.Executa("cr_loja1", "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (" + (int)f + ", 1)");
             Banco.Executa("cr_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_PASTAIMPORTACAOARQUIVOS, CAP_CARGAREMOTAARQSINALIZACAO, CAP_HORARIOSCARGAREMOTA, CAP_PASTAINTEGRACAOVALIDADE, CAP_EXPORTARVALIDADES, " +
-                "CAP_TEMPOENTREEXPORTACOESVALIDADES, CAP_ARQUIVOAUTOMANAGER, CAP_PASTALOGALNOLOR) VALUES (1, '" + pasta + "/imp', 1, '00:00-23:59', '" + pasta + "/val', 1, 0, '" + pasta + "/am\\AUTOMANAGER.TXT', '" + pasta + "/log/LGMGV6.LOG'); " +
-                "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, " + (int)TipoCriptografiaEnum.Encrypt5 + ", '" + pasta + "/chaves'); " +
+                "CAP_TEMPOENTREEXPORTACOESVALIDADES, CAP_ARQUIVOAUTOMANAGER, CAP_PASTALOGALNOLOR) VALUES (1, @imp, 1, '00:00-23:59', @val, 1, 0, @am, @log); " +
+                "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, @encrypt5, @chaves); " +
                 "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA) VALUES (1, '127.0.0.1', 48010); " +
                 "INSERT INTO ITEM VALUES (10, 'Banana', 5.00); INSERT INTO TBPRECOFUTURO (CODIGO_ITEM, PRECO, DATA) VALUES (10, 4.50, CURRENT_DATE); " +
                 "INSERT INTO TBTRANSACAOBALANCA (TRA_SEQUENCIAL, TRA_ITEM, TRA_VALIDADE) VALUES (1001, 10, '2030-01-31'); " +
-                "INSERT INTO TBAUTOMANAGERMESSAGE (AMM_DATA, AMM_TIPOMSG, LOJ_CODIGO, AMM_TEXTO, AMM_EXPORTADA) VALUES (CURRENT_TIMESTAMP, " + (int)TipoMsgLogEnum.LogAlnolor + ", 1, 'linha do log', 0)");
+                "INSERT INTO TBAUTOMANAGERMESSAGE (AMM_DATA, AMM_TIPOMSG, LOJ_CODIGO, AMM_TEXTO, AMM_EXPORTADA) VALUES (CURRENT_TIMESTAMP, @logalnolor, 1, 'linha do log', 0)",
+                new SqlParameter("@imp", pasta + "/imp"), new SqlParameter("@val", pasta + "/val"), new SqlParameter("@am", pasta + "/am\\AUTOMANAGER.TXT"), new SqlParameter("@log", pasta + "/log/LGMGV6.LOG"),
+                new SqlParameter("@encrypt5", (int)TipoCriptografiaEnum.Encrypt5), new SqlParameter("@chaves", pasta + "/chaves"), new SqlParameter("@logalnolor", (int)TipoMsgLogEnum.LogAlnolor));
             File.WriteAllText(Path.Combine(pasta, "imp", "ITENS.TXT"), "12;Maca;7.90\n");
             File.WriteAllText(Path.Combine(pasta, "imp", "SINALIZACAO.TXT"), "");
             File.WriteAllText(Path.Combine(pasta, "chaves", "CHAVE_PRIVADA.TXT"), "chave");
@@ -110,7 +114,7 @@ namespace Backend.Tests.Part005
             {
                 LojasController.Instancia.Encerra();
             }
-            Assert.Equal("0", Consulta("cr_loja1", "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_EXPORTADA = 0 AND AMM_INFORMATIVA <> " + (int)InformativaEnum.FimCargaRemota));
+            Assert.Equal("0", Consulta("cr_loja1", "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_EXPORTADA = 0 AND AMM_INFORMATIVA <> @fim", new SqlParameter("@fim", (int)InformativaEnum.FimCargaRemota)));
         }
 
         [Fact]
@@ -147,10 +151,10 @@ namespace Backend.Tests.Part005
             Directory.CreateDirectory(Path.Combine(pasta, "imp"));
             File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "CR_PortaCargaRemotaTCP=48012\n");
             Alnolor.MGV6.Comuns.MgvIni.VerificaSePrecisaRecarregar();
-            Banco.Executa("cr_central", "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_ATIVA_CARGA_REMOTA_TCP) VALUES (1, " + (int)TipoCriptografiaEnum.Arquivo + ", 1); UPDATE VERSAO_BANCO SET VERSAO = '1.6.100'");
-            string relatorios = "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_HORAEXPORTACAOACUMULADOS, CAP_RELATORIOSACUMULADOS, CAP_PASTAIMPORTACAOARQUIVOS, CAP_PASTAEXPORTACAOACUMULADOS, CAP_ENDIPCARGAREMOTA) VALUES (1, '00:00', '1', '" + pasta + "/imp', '" + pasta + "/rel";
-            Banco.Executa("cr_loja2", relatorios + "2', 'OUTRO-COMPUTADOR')");
-            Banco.Executa("cr_loja3", relatorios + "3', NULL); INSERT INTO TBTRANSACAOBALANCA (TRA_SEQUENCIAL, TRA_ITEM, TRA_VENDIDA) VALUES (1, 10, 1)");
+            Banco.Executa("cr_central", "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_ATIVA_CARGA_REMOTA_TCP) VALUES (1, @arquivo, 1); UPDATE VERSAO_BANCO SET VERSAO = '1.6.100'", new SqlParameter("@arquivo", (int)TipoCriptografiaEnum.Arquivo));
+            string relatorios = "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_HORAEXPORTACAOACUMULADOS, CAP_RELATORIOSACUMULADOS, CAP_PASTAIMPORTACAOARQUIVOS, CAP_PASTAEXPORTACAOACUMULADOS, CAP_ENDIPCARGAREMOTA) VALUES (1, '00:00', '1', @imp, @rel, ";
+            Banco.Executa("cr_loja2", relatorios + "'OUTRO-COMPUTADOR')", new SqlParameter("@imp", pasta + "/imp"), new SqlParameter("@rel", pasta + "/rel2"));
+            Banco.Executa("cr_loja3", relatorios + "NULL); INSERT INTO TBTRANSACAOBALANCA (TRA_SEQUENCIAL, TRA_ITEM, TRA_VENDIDA) VALUES (1, 10, 1)", new SqlParameter("@imp", pasta + "/imp"), new SqlParameter("@rel", pasta + "/rel3"));
             File.WriteAllText(Path.Combine(pasta, "imp", "ITENS_DIA.TXT"), "50;Arroz;10.00\n");
 
             srvCargaRemota servico = new srvCargaRemota();
@@ -181,6 +185,53 @@ namespace Backend.Tests.Part005
             finally
             {
                 Evento(servico, "OnStop");
+            }
+        }
+
+        [Fact]
+        public void LojasVoltamDepoisDaContingencia()
+        {
+            Banco.Cria("cr_loja6");
+            string pasta = Banco.PastaDados("cargaremota-contingencia", "6|Loja 6|" + Banco.StringConexao("cr_loja6"));
+            Func<InformativaEnum, int> mensagens = i => Convert.ToInt32(Consulta("cr_loja6", "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_INFORMATIVA = @i", new SqlParameter("@i", (int)i)));
+            LojasController.Instancia.Inicializa();
+            try
+            {
+                Espera(() => mensagens(InformativaEnum.InicioCargaRemota) == 1, "loja iniciada");
+                File.WriteAllText(Path.Combine(pasta, "Contingencia.txt"), "EmContingencia=1\n");
+                Espera(() => mensagens(InformativaEnum.FimCargaRemota) == 1, "loja parada na contingência");
+                File.Delete(Path.Combine(pasta, "Contingencia.txt"));
+                Espera(() => mensagens(InformativaEnum.InicioCargaRemota) == 2, "loja reiniciada depois da contingência");
+            }
+            finally
+            {
+                LojasController.Instancia.Encerra();
+            }
+        }
+
+        [Fact]
+        public void UmSinalImportaAsTresChaves()
+        {
+            Banco.Cria("cr_loja7");
+            string chaves = Path.Combine(Banco.PastaDados("cargaremota-chaves", "7|Loja 7|" + Banco.StringConexao("cr_loja7")), "chaves");
+            Directory.CreateDirectory(chaves);
+            Banco.Executa("cr_loja7", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_CARGAREMOTAARQSINALIZACAO) VALUES (1, 1); " +
+                "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, @encrypt5, @chaves)",
+                new SqlParameter("@encrypt5", (int)TipoCriptografiaEnum.Encrypt5), new SqlParameter("@chaves", chaves));
+            foreach (string chave in new[] { "CHAVE_PRIVADA", "CHAVE_PUBLICA", "CHAVE_SSL" })
+                File.WriteAllText(Path.Combine(chaves, chave + ".TXT"), chave);
+            File.WriteAllText(Path.Combine(chaves, "SINALIZACAO.TXT"), "");
+            FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.CargaRemota);
+            LojasController.Instancia.Inicializa();
+            try
+            {
+                Espera(() => File.Exists(Path.Combine(chaves, "SINALIZACAO.IMP")), "sinal da pasta de chaves usado");
+                Assert.Equal("3", Consulta("cr_loja7", "SELECT COUNT(*) FROM TBARQUIVOSEGURANCA"));
+            }
+            finally
+            {
+                LojasController.Instancia.Encerra();
+                FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.CargaRemota, false);
             }
         }
     }

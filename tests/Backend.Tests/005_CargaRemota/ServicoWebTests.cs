@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.WebService.Negocio;
 using Alnolor.MGV6.WebService.Negocio.MGVService;
@@ -15,9 +16,9 @@ namespace Backend.Tests.Part005
         {
         }
 
-        private static int Conta(string banco, string sql)
+        private static int Conta(string banco, string sql, params SqlParameter[] parametros)
         {
-            return Convert.ToInt32(Banco.Executa(banco, sql));
+            return Convert.ToInt32(Banco.Executa(banco, sql, parametros));
         }
 
         [Fact]
@@ -32,7 +33,7 @@ namespace Backend.Tests.Part005
         public void LojaReabreOServicoEmNetTcpQuandoPortaEProtocoloMudam()
         {
             // A contingência de rede lê porta e protocolo do banco da loja: segue funcionando depois da troca.
-            Banco.Executa("w9_loja1", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTAWS = 24005, CSI_TIPOPROTOCOLOWS = " + (int)EnumProtocolo.Tcp);
+            Banco.Executa("w9_loja1", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTAWS = 24005, CSI_TIPOPROTOCOLOWS = @tcp", new SqlParameter("@tcp", (int)EnumProtocolo.Tcp));
             string local = null;
             Espera(() =>
             {
@@ -56,9 +57,9 @@ namespace Backend.Tests.Part005
         public void GerenciadorWebPedeAoGlobalONumeroDeCarga()
         {
             // Com o Global fora do ar (net.tcp) a balança fica sem resposta; a thread da loja segue usando o banco depois.
-            Banco.Executa("w9_loja3", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTACONTINGENCIA = 24006, CSI_TIPOPROTOCOLOCONTINGENCIA = " + (int)EnumProtocolo.Tcp);
+            Banco.Executa("w9_loja3", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTACONTINGENCIA = 24006, CSI_TIPOPROTOCOLOCONTINGENCIA = @tcp", new SqlParameter("@tcp", (int)EnumProtocolo.Tcp));
             Assert.Equal("sem resposta", Balanca.ClienteGerenciadorWeb.Envia("127.0.0.1", 24004, new[] { "carga", "07", "0041" }, 3000));
-            Banco.Executa("w9_loja3", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTACONTINGENCIA = 24001, CSI_TIPOPROTOCOLOCONTINGENCIA = " + (int)EnumProtocolo.Http);
+            Banco.Executa("w9_loja3", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTACONTINGENCIA = 24001, CSI_TIPOPROTOCOLOCONTINGENCIA = @http", new SqlParameter("@http", (int)EnumProtocolo.Http));
             Assert.Equal("50:0456", Balanca.ClienteGerenciadorWeb.Envia("127.0.0.1", 24004, new[] { "carga", "07", "0042" }));
             Assert.Equal(42, Conta("w9_global3", "SELECT BAL_NUMEROCARGABALANCA FROM TBBALANCA WHERE BAL_CODIGO = 7"));
         }
@@ -70,7 +71,7 @@ namespace Backend.Tests.Part005
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE D JOIN TBPEDIDOSINCRONIZACAO P ON P.PSI_CODIGO = D.CODIGO_PEDIDO " +
                 "WHERE P.PSI_TIPODESINCRONIZACAO = 'ViaContingenciaDeRede' AND D.LOJA = 1 AND D.PERCENTUAL = 100 AND D.STATUS <> 'FinalizadoComInconsistencias'") > 0, "loja 1 do pedido de contingência completa");
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAO P JOIN TBPEDIDOSINCRONIZACAODETALHE D ON P.PSI_CODIGO = D.CODIGO_PEDIDO WHERE D.LOJA = 3 " +
-                "AND D.STATUS = 'FinalizadoComInconsistencias' AND D.MENSAGEM = 'O endereço informado da loja 3 é inválido.' AND P.PSI_STATUS = " + (int)StatusPedidoSincronizacaoEnum.Finalizado) > 0, "loja 3, sem serviço web, com falha e o pedido finalizado sem sucesso");
+                "AND D.STATUS = 'FinalizadoComInconsistencias' AND D.MENSAGEM = 'O endereço informado da loja 3 é inválido.' AND P.PSI_STATUS = @finalizado", new SqlParameter("@finalizado", (int)StatusPedidoSincronizacaoEnum.Finalizado)) > 0, "loja 3, sem serviço web, com falha e o pedido finalizado sem sucesso");
         }
     }
 }

@@ -1,5 +1,9 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
+using System.Net;
+using Alnolor.MGV6.Comuns.TOs;
+using Alnolor.MGV6.Negocio.IoT;
 using Xunit;
 
 namespace Backend.Tests.Part006
@@ -15,9 +19,9 @@ namespace Backend.Tests.Part006
             gw = servico;
         }
 
-        private static object Valor(string sql)
+        private static object Valor(string sql, params SqlParameter[] parametros)
         {
-            return Banco.Executa(ServicoGerenciadorWeb.Loja, sql);
+            return Banco.Executa(ServicoGerenciadorWeb.Loja, sql, parametros);
         }
 
         [Fact]
@@ -81,7 +85,7 @@ namespace Backend.Tests.Part006
             Assert.Equal("56:N", gw.Pede("fecha", "07", numero));
             numero = gw.Pede("comanda", "07").Substring(5);
             Assert.Equal("57:S", gw.Pede("cancela", "07", numero));
-            Assert.Equal(2, Convert.ToInt32(Valor("SELECT CMD_SITUACAO FROM TBCOMANDA WHERE CMD_NUMERO = " + Convert.ToInt32(numero))));
+            Assert.Equal(2, Convert.ToInt32(Valor("SELECT CMD_SITUACAO FROM TBCOMANDA WHERE CMD_NUMERO = @numero", new SqlParameter("@numero", Convert.ToInt32(numero)))));
         }
 
         [Fact]
@@ -90,6 +94,38 @@ namespace Backend.Tests.Part006
             string json = "{\"peso\":1250,\"item\":42,\"texto\":\"" + new string('a', 300) + "\"}";
             Assert.EndsWith("0005", gw.Pede("iot", json, "5"));
             Assert.Equal(json, Valor("SELECT MIO_MENSAGEM FROM TBMENSAGEMIOT WHERE MIO_SEQUENCIA = 5 AND MIO_DEVICEID = 'bal-7'"));
+        }
+
+        [Fact]
+        public void EnviaAFilaIoTANuvem()
+        {
+            HttpListener nuvem = new HttpListener();
+            nuvem.Prefixes.Add("http://127.0.0.1:46111/");
+            nuvem.Start();
+            File.WriteAllText(Path.Combine(gw.Pasta, "MGV6.INI"), "IoT_UrlNuvem=http://127.0.0.1:46111\n");
+            ConectorIoT.Objeto.AdicionaNaFila(new IoTTO { DeviceId = "bal-7", MensagemJson = "{\"peso\":900}" }, 1, 9, 7);
+            Valor("DELETE FROM TBCONFIGURACAOMONITOR; INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_COMPUTADORRESPONSAVELIOT) VALUES (1, '127.0.0.1')");
+            try
+            {
+                string recebida;
+                do
+                {
+                    var pedido = nuvem.GetContextAsync();
+                    Assert.True(pedido.Wait(60000), "nada chegou à nuvem");
+                    Assert.Equal("/devices/bal-7/messages/events", pedido.Result.Request.Url.AbsolutePath);
+                    recebida = new StreamReader(pedido.Result.Request.InputStream).ReadToEnd();
+                    pedido.Result.Response.StatusCode = 204;
+                    pedido.Result.Response.Close();
+                }
+                while (recebida != "{\"peso\":900}");
+                Programa.Espera(() => Convert.ToInt32(Valor("SELECT MIO_ENVIADA FROM TBMENSAGEMIOT WHERE MIO_SEQUENCIA = 9")) == 1, "mensagem marcada enviada");
+            }
+            finally
+            {
+                Valor("UPDATE TBCONFIGURACAOMONITOR SET CMO_COMPUTADORRESPONSAVELIOT = ''");
+                File.Delete(Path.Combine(gw.Pasta, "MGV6.INI"));
+                nuvem.Stop();
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
@@ -18,11 +19,11 @@ namespace Backend.Tests.Part006
         public ServicoGerenciadorWeb()
         {
             Banco.Cria(Loja);
-            Banco.Executa(Loja, "INSERT INTO TBCFGPAINELCONTROLE VALUES (1, '127.0.0.1', " + Porta + ");" +
+            Banco.Executa(Loja, "INSERT INTO TBCFGPAINELCONTROLE VALUES (1, '127.0.0.1', @porta);" +
                 "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_NUMEROCARGAPROGRAMA, BAL_DEVICEID) VALUES (7, '127.0.0.1', 123, 'bal-7');" +
                 "INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA, OPE_LOGOFF, OPE_TEMPOLOGOFF) VALUES ('OPE1', 'segredo', 1, 15);" +
                 "INSERT INTO TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('OPE2', 'x');" +
-                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (60, 1)");
+                "INSERT INTO TBFUNCIONALIDADESISTEMA VALUES (60, 1)", new SqlParameter("@porta", Porta));
             Pasta = Banco.PastaDados("gerenciadorweb", "1|Loja 1|" + Banco.StringConexao(Loja));
             LojasController.Instancia.Inicializa();
             if (!EsperaOuvir(true))

@@ -155,6 +155,19 @@ namespace Backend.Tests.Part007
         }
 
         [Fact]
+        public void LoginAutomaticoRecusadoPedeOLoginECancelarNaoAbreAJanela()
+        {
+            Func<Form, bool> cancela = f =>
+            {
+                if (!(f is frLogin) || !f.Text.EndsWith("Loja 2"))
+                    return false;
+                Clica(f, "btnCancelar");
+                return true;
+            };
+            Assert.Empty(Roda("USUARIO=admin SENHA=errada", Login("Loja 1", "1234"), Principal("Loja 1", "Loja 2"), cancela));
+        }
+
+        [Fact]
         public void UninstallAcrescentaSuaLinhaAoLog()
         {
             string diretorio = Environment.CurrentDirectory;

@@ -148,9 +148,12 @@ namespace Backend.Tests.Part008
             File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "GeraLogThreadsEHandles=1\nQtdeMaximaLogsParaManter=2\n");
             string pastaBackup = Path.Combine(pasta, "BACKUP");
             Banco.Executa("ctl_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCONTROLE) VALUES (1, 1, '127.0.0.1'); INSERT INTO TBCFGBACKUP VALUES (1, '127.0.0.1', 1, NULL, '2000-01-01 00:00', '" + pastaBackup + "')");
-            Banco.Executa("ctl_loja1", "INSERT INTO TBFILAMSGIOT (FMI_DATA) VALUES ('2020-01-01'), (CURRENT_TIMESTAMP); INSERT INTO TBCANCELACARGA (CCA_DATA) VALUES ('2020-01-01'); " +
+            Banco.Executa("ctl_loja1", "INSERT INTO TBCANCELACARGA (CCA_DATA) VALUES ('2020-01-01'); " +
                 "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS, CMO_INTERVALOREFRESH) VALUES (1, 0, 5, 5), (2, 0, 5, 5); INSERT INTO TBLOGAPLICACAO (LAP_DATA, CLG_SEQUENCIAL, LAP_INFO) VALUES (CURRENT_TIMESTAMP, 1, 'a'), (CURRENT_TIMESTAMP, 1, 'b'), (CURRENT_TIMESTAMP, 1, 'c')");
             InformacoesMGV.VerificaSeEModoCentral();
+            for (int sequencia = 1; sequencia <= 2; sequencia++)
+                Alnolor.MGV6.Negocio.IoT.ConectorIoT.Objeto.AdicionaNaFila(new Alnolor.MGV6.Comuns.TOs.IoTTO { DeviceId = "bal-1", MensagemJson = "{}" }, 1, sequencia, 1);
+            Banco.Executa("ctl_loja1", "UPDATE TBMENSAGEMIOT SET MIO_DATA = '2020-01-01' WHERE MIO_SEQUENCIA = 1");
             Alnolor.MGV6.Comuns.MgvIni.VerificaSePrecisaRecarregar();
             Chama(Lojas, "CarregaCfgContingencia");
             Campo("threadsAtivas", true);
@@ -172,7 +175,7 @@ namespace Backend.Tests.Part008
                     processo.Kill();
                 }
             }
-            Assert.Equal(1, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBFILAMSGIOT"));
+            Assert.Equal(1, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBMENSAGEMIOT"));
             Assert.Equal(0, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBCANCELACARGA"));
             Assert.Equal(1, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBCONFIGURACAOMONITOR"));
             Assert.Equal(2, Conta("ctl_loja1", "SELECT COUNT(*) FROM TBLOGAPLICACAO"));

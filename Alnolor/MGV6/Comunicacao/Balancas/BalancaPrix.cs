@@ -167,7 +167,7 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
         /// </summary>
         protected bool AutorizadaParaComunicar()
         {
-            Alnolor.Componentes.Eventos.EventoPadrao pedido = new Alnolor.Componentes.Eventos.EventoPadrao { Arg1 = Codigo, Arg5 = true };
+            Alnolor.Componentes.Eventos.EventoPadrao pedido = new Alnolor.Componentes.Eventos.EventoPadrao { Arg1 = Codigo.ToString(), Arg5 = true };
             onAutorizaComunicacao?.Invoke(this, pedido);
             return Convert.ToBoolean(pedido.Arg5);
         }
@@ -176,7 +176,7 @@ namespace Alnolor.MGV6.Comunicacao.Balancas
         protected void InformaDadosDMPLimpos()
         {
             if (InformacoesBalanca != null && InformacoesBalanca.ConteudoDMP)
-                onLimpaDadosDMP?.Invoke(this, new Alnolor.Componentes.Eventos.EventoPadrao { Arg1 = Codigo });
+                onLimpaDadosDMP?.Invoke(this, new Alnolor.Componentes.Eventos.EventoPadrao { Arg1 = Codigo.ToString() });
         }
 
         /// <summary>Informa o andamento da comunicação em porcentagem.</summary>

@@ -57,7 +57,7 @@ namespace Alnolor.MGV6.Negocio.GerenciadorWeb
             ouvinte.Start();
             ativo = true;
             new Thread(Aceita) { IsBackground = true, Name = "TCPServerAlnolor_" + porta }.Start();
-            onServidorEmAtividade?.Invoke(this, new EventoPadrao { Arg1 = DateTime.Now, Arg2 = 0 });
+            onServidorEmAtividade?.Invoke(this, new EventoPadrao { Arg1 = DateTime.Now.ToString(), Arg2 = 0 });
         }
 
         private void Aceita()

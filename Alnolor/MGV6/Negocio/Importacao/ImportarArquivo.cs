@@ -32,16 +32,17 @@ namespace Alnolor.MGV6.Negocio.Importacao
 
         public int NumeroUnidadeNegocio { get; set; }
 
-        /// <summary>padraoExito: a pasta é de chaves (as da carga remota e das chaves usam o mesmo sinal).</summary>
+        /// <summary>padraoExito: a pasta é de chaves; um sinal vale para todas as chaves que nela houver.</summary>
         public bool VerificaArquivoSinalizacao(string pasta, bool padraoExito)
         {
             return !string.IsNullOrEmpty(pasta) && File.Exists(pasta.CompositeFullPath(ArquivoSinalizacao));
         }
 
+        /// <summary>Na pasta de chaves (padraoExito) o sinal só vira .IMP quando nenhuma chave resta a importar.</summary>
         public void RenomeiaArquivoSinalizacao(string pasta, bool padraoExito)
         {
             string sinal = pasta.CompositeFullPath(ArquivoSinalizacao);
-            if (!File.Exists(sinal))
+            if (!File.Exists(sinal) || (padraoExito && new[] { TipoDadoEnum.PadraoArquivoCRPrivate, TipoDadoEnum.PadraoArquivoCRPublic, TipoDadoEnum.PadraoArquivoCRSSL }.Any(t => File.Exists(pasta.CompositeFullPath(ArquivosPorTipo[t])))))
                 return;
             string importado = Path.ChangeExtension(sinal, ".IMP");
             if (File.Exists(importado))

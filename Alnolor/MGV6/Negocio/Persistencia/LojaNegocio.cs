@@ -11,7 +11,7 @@ using Alnolor.MGV6.Comuns.Utils;
 namespace Alnolor.MGV6.Negocio.Persistencia
 {
     /// <summary>
-    /// Lojas do arquivo Lojas.txt: uma linha por loja, "codigo|nome|string de conexão"; a central tem o código -1.
+    /// Lojas do arquivo Lojas.txt: uma linha por loja, "codigo|nome|string de conexão[|P[|endereço IP da loja]]"; a central tem o código -1.
     /// </summary>
     public class LojaNegocio : IDisposable
     {
@@ -32,10 +32,10 @@ namespace Alnolor.MGV6.Negocio.Persistencia
             {
                 foreach (string linha in File.ReadAllLines(arquivo))
                 {
-                    string[] campos = linha.Split(new char[] { '|' }, 4);
+                    string[] campos = linha.Split(new char[] { '|' }, 5);
                     if (campos.Length < 3)
                         continue;
-                    lidas.Add(new LojaTO { Codigo = campos[0].Trim(), Nome = campos[1].Trim(), StringConexaoSenhaDesmascarada = campos[2].Trim(), EstaMarcadaComoPrincipal = campos.Length > 3 && campos[3].Trim() == "P" });
+                    lidas.Add(new LojaTO { Codigo = campos[0].Trim(), Nome = campos[1].Trim(), StringConexaoSenhaDesmascarada = campos[2].Trim(), EstaMarcadaComoPrincipal = campos.Length > 3 && campos[3].Trim() == "P", EnderecoIP = campos.Length > 4 ? campos[4].Trim() : string.Empty });
                 }
             }
             lojas = lidas;
