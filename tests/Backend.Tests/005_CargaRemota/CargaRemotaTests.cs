@@ -78,7 +78,7 @@ namespace Backend.Tests.Part005
             FuncionalidadesSistemaEnum[] funcionalidades = { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.PrecoFuturo, FuncionalidadesSistemaEnum.RastreabilidadeProdutoVencido, FuncionalidadesSistemaEnum.LoggerAutoManager, FuncionalidadesSistemaEnum.LoggerAlnolor };
             foreach (FuncionalidadesSistemaEnum f in funcionalidades)
                 FuncionalidadesSistemaNegocio.Permite(f);
-            Banco.Executa("cr_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_PASTAIMPORTACAOARQUIVOS, CAP_CARGAREMOTAARQSINALIZACAO, CAP_HORARIOSCARGAREMOTA, CAP_PASTAINTEGRACAOVALIDADE, CAP_EXPORTARVALIDADES, " +
+            Banco.Executa("cr_loja1", "DELETE FROM TBCONFIGURACAOAPLICACAO; INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_PASTAIMPORTACAOARQUIVOS, CAP_CARGAREMOTAARQSINALIZACAO, CAP_HORARIOSCARGAREMOTA, CAP_PASTAINTEGRACAOVALIDADE, CAP_EXPORTARVALIDADES, " +
                 "CAP_TEMPOENTREEXPORTACOESVALIDADES, CAP_ARQUIVOAUTOMANAGER, CAP_PASTALOGALNOLOR) VALUES (1, @imp, 1, '00:00-23:59', @val, 1, 0, @am, @log); " +
                 "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, @encrypt5, @chaves); " +
                 "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA) VALUES (1, '127.0.0.1', 48010); " +
@@ -126,7 +126,7 @@ namespace Backend.Tests.Part005
             Banco.Cria("cr_loja5");
             string pasta = Banco.PastaDados("cargaremota-global", "5|Loja 5|" + Banco.StringConexao("cr_loja5"));
             Banco.Executa("cr_loja5", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_SINCRONIZACAOGLOBALATIVA, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA) VALUES (1, 1, '127.0.0.1', 48011); " +
-                "INSERT INTO TBCONFIGURACAOMONITOR (CMO_CODIGO, CMO_ATIVO, CMO_TEMPOALERTASERVICOS) VALUES (1, 1, 0); INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO) VALUES (1)");
+                "UPDATE TBCONFIGURACAOMONITOR SET CMO_ATIVO = 1");
             Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\srvGerenciadorWeb").Close();
             TcpListener global = new TcpListener(IPAddress.Loopback, 48011);
             global.Start();
@@ -155,7 +155,7 @@ namespace Backend.Tests.Part005
             File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "CR_PortaCargaRemotaTCP=48012\n");
             Alnolor.MGV6.Comuns.MgvIni.VerificaSePrecisaRecarregar();
             Banco.Executa("cr_central", "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_ATIVA_CARGA_REMOTA_TCP) VALUES (1, @arquivo, 1); UPDATE VERSAO_BANCO SET VERSAO = '1.6.100'", new SqlParameter("@arquivo", (int)TipoCriptografiaEnum.Arquivo));
-            string relatorios = "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_HORAEXPORTACAOACUMULADOS, CAP_RELATORIOSACUMULADOS, CAP_PASTAIMPORTACAOARQUIVOS, CAP_PASTAEXPORTACAOACUMULADOS, CAP_ENDIPCARGAREMOTA) VALUES (1, '00:00', '1', @imp, @rel, ";
+            string relatorios = "DELETE FROM TBCONFIGURACAOAPLICACAO; INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_HORAEXPORTACAOACUMULADOS, CAP_RELATORIOSACUMULADOS, CAP_PASTAIMPORTACAOARQUIVOS, CAP_PASTAEXPORTACAOACUMULADOS, CAP_ENDIPCARGAREMOTA) VALUES (1, '00:00', '1', @imp, @rel, ";
             Banco.Executa("cr_loja2", relatorios + "'OUTRO-COMPUTADOR')", new SqlParameter("@imp", pasta + "/imp"), new SqlParameter("@rel", pasta + "/rel2"));
             Banco.Executa("cr_loja3", relatorios + "NULL); INSERT INTO TBTRANSACAOBALANCA (TRA_SEQUENCIAL, TRA_ITEM, TRA_VENDIDA) VALUES (1, 10, 1)", new SqlParameter("@imp", pasta + "/imp"), new SqlParameter("@rel", pasta + "/rel3"));
             File.WriteAllText(Path.Combine(pasta, "imp", "ITENS_DIA.TXT"), "50;Arroz;10.00\n");
@@ -218,7 +218,7 @@ namespace Backend.Tests.Part005
             Banco.Cria("cr_loja7");
             string chaves = Path.Combine(Banco.PastaDados("cargaremota-chaves", "7|Loja 7|" + Banco.StringConexao("cr_loja7")), "chaves");
             Directory.CreateDirectory(chaves);
-            Banco.Executa("cr_loja7", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_CARGAREMOTAARQSINALIZACAO) VALUES (1, 1); " +
+            Banco.Executa("cr_loja7", "DELETE FROM TBCONFIGURACAOAPLICACAO; INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_CARGAREMOTAARQSINALIZACAO) VALUES (1, 1); " +
                 "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, @encrypt5, @chaves)",
                 new SqlParameter("@encrypt5", (int)TipoCriptografiaEnum.Encrypt5), new SqlParameter("@chaves", chaves));
             foreach (string chave in new[] { "CHAVE_PRIVADA", "CHAVE_PUBLICA", "CHAVE_SSL" })
