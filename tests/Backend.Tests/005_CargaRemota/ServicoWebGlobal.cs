@@ -99,6 +99,7 @@ namespace Backend.Tests.Part005
         public void Dispose()
         {
             GerenciadorWeb.Controller.LojasController.Instancia.Encerra();
+            typeof(GerenciadorWeb.Controller.LojasController).Assembly.GetType("GerenciadorWeb.Controller.LojaController").GetProperty("ModoSincronizacaoGlobalHabilitado").SetValue(null, false);
             foreach (AppDomain dominio in cargasRemotas)
             {
                 dominio.DoCallBack(Encerra);

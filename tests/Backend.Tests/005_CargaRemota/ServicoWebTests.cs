@@ -59,7 +59,7 @@ namespace Backend.Tests.Part005
             // Com o Global fora do ar (net.tcp) a balança fica sem resposta; a thread da loja segue usando o banco depois.
             Banco.Executa("w9_loja3", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTACONTINGENCIA = 24006, CSI_TIPOPROTOCOLOCONTINGENCIA = @tcp", new SqlParameter("@tcp", (int)EnumProtocolo.Tcp));
             Assert.Equal("sem resposta", Balanca.ClienteGerenciadorWeb.Envia("127.0.0.1", 24004, new[] { "carga", "07", "0041" }, 3000));
-            Banco.Executa("w9_loja3", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTACONTINGENCIA = 24001, CSI_TIPOPROTOCOLOCONTINGENCIA = @http", new SqlParameter("@http", (int)EnumProtocolo.Http));
+            Banco.Executa("w9_loja3", "UPDATE TBCONFIGURACAOSISTEMA SET CSI_PORTACONTINGENCIA = 24001, CSI_TIPOPROTOCOLOCONTINGENCIA = @http", new SqlParameter("@http", (object)(int)EnumProtocolo.Http));
             Assert.Equal("50:0456", Balanca.ClienteGerenciadorWeb.Envia("127.0.0.1", 24004, new[] { "carga", "07", "0042" }));
             Assert.Equal(42, Conta("w9_global3", "SELECT BAL_NUMEROCARGABALANCA FROM TBBALANCA WHERE BAL_CODIGO = 7"));
         }
