@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -31,10 +32,10 @@ namespace Backend.Tests.Part004
                 Banco.Cria(banco);
         }
 
-        public static void Dados(string banco, string sql)
+        public static void Dados(string banco, string sql, params SqlParameter[] parametros)
         {
             string tabelas = "TBBALANCA, TBTIPOBALANCA, TBETIQUETALOJA, TBSUPERVISAOBALANCA, TBCONFIGURACAOMONITOR, TBCONFIGURACAOAPLICACAO, TBTRANSACAOBALANCA, TBLOGAPLICACAO, TBPOLITICASEGURANCA, TBESTADOIMPORTACAO, TBFILACOMUNICACAO, TBCONFCOMUNICACAO, TBCONFCOMUNICACAOBALANCA, TBOPCOESCOMUNICACAO, TBLOGCARGAREMOTATCP, TBPEDIDOSINCRONIZACAO, TBPEDIDOSINCRONIZACAODETALHE";
-            Banco.Executa(banco, string.Join("; ", tabelas.Split(',').Select(t => "DELETE FROM " + t.Trim())) + (sql.Length > 0 ? "; " + sql : ""));
+            Banco.Executa(banco, string.Join("; ", tabelas.Split(',').Select(t => "DELETE FROM " + t.Trim())) + (sql.Length > 0 ? "; " + sql : ""), parametros);
         }
     }
 
@@ -259,7 +260,7 @@ namespace Backend.Tests.Part004
         {
             string som = Path.Combine(Pasta(false, LOJA1), "vencimento.mp3");
             File.WriteAllText(som, "");
-            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_INTERVALO_VALIDADE, CAP_AVISO_SONORO_VENCIMENTO, CAP_ARQUIVO_SOM_VENCIMENTO, CAP_AVISO_VENCIMENTO_MONITOR) VALUES (1, 0, 1, '" + som + "', 1)");
+            BancosMonitor.Dados("mon_loja1", "INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_INTERVALO_VALIDADE, CAP_AVISO_SONORO_VENCIMENTO, CAP_ARQUIVO_SOM_VENCIMENTO, CAP_AVISO_VENCIMENTO_MONITOR) VALUES (1, 0, 1, @som, 1)", new SqlParameter("@som", som));
             ComPermissao(FuncionalidadesSistemaEnum.ConsultarValidade, () => ComMonitor(form =>
             {
                 Action verifica = () =>

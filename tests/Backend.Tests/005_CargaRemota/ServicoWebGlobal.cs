@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Net.Sockets;
 using System.Threading;
 using Alnolor.MGV6.Comuns.Enums;
@@ -23,8 +24,8 @@ namespace Backend.Tests.Part005
             foreach (string banco in new[] { "w9_central", "w9_loja1", "w9_global3", "w9_loja3" })
                 Banco.Cria(banco);
             Banco.Executa("w9_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_PORTAWS, CSI_TIPOPROTOCOLOWS, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCARGAREMOTA) VALUES (1, 24001, 0, 1, '127.0.0.1');" +
-                "INSERT INTO TBCONFIGURACAOCONTINGENCIAREDE (CCR_CODIGO, CCR_HABILITA, CCR_ATUALIZAPORINTERVALO, CCR_MINUTOS, CCR_TIPOSDEDADOS) VALUES (1, 1, 1, 0, '" + (int)TipoDadoEnum.Departamento + "');" +
-                "INSERT INTO TBDEPARTAMENTO VALUES (5, 'Frios');");
+                "INSERT INTO TBCONFIGURACAOCONTINGENCIAREDE (CCR_CODIGO, CCR_HABILITA, CCR_ATUALIZAPORINTERVALO, CCR_MINUTOS, CCR_TIPOSDEDADOS) VALUES (1, 1, 1, 0, @tipos);" +
+                "INSERT INTO TBDEPARTAMENTO VALUES (5, 'Frios');", new SqlParameter("@tipos", ((int)TipoDadoEnum.Departamento).ToString()));
             Banco.Executa("w9_loja1", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_SINCRONIZACAOGLOBALATIVA, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA, CSI_PORTAWS, CSI_TIPOPROTOCOLOWS, CSI_IPCARGAREMOTA) " +
                 "VALUES (1, 1, '127.0.0.1', 24001, 24003, 0, '127.0.0.1'); UPDATE TBCONFIGURACAOAPLICACAO SET CAP_ENDIPCARGAREMOTA = '127.0.0.1';" +
                 "INSERT INTO TBTRANSACAOBALANCARAW (TBR_OPCODE, TBR_DADOS, TBR_DATA) VALUES (51, 'T1', CURRENT_TIMESTAMP), (51, 'T2', CURRENT_TIMESTAMP)");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
@@ -53,7 +54,7 @@ namespace Backend.Tests.Part005
             Banco.Executa("s9_central", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_UTILIZACFGSERVIDORESCENTRALIZADA, CSI_IPCARGAREMOTA, CSI_PALAVRACHAVEWS) VALUES (1, 1, '127.0.0.1', 'chave'); " +
                 "INSERT INTO TBCONTAEMAIL (CEM_CODIGO, CEM_SERVIDOR, CEM_PORTA, CEM_REMETENTE, CEM_DESTINATARIO) VALUES (7, '127.0.0.1', 23001, 'mgv@central', 'gerente@central'); " +
                 "INSERT INTO TBCONFIGURACAOLOJAPRINCIPAL (CLP_CODIGO, CLP_HABILITAREPLICACAO, CLP_TIPOSDEDADOS, CLP_ATUALIZAPORINTERVALO, CLP_INTERVALOFIXO, CLP_MINUTOS, CLP_ENVIAREMAILFALHA, CLP_CODIGOEMAIL) " +
-                "VALUES (1, 1, '" + tipos + "', 1, 1, 0, 1, 7)");
+                "VALUES (1, 1, @tipos, 1, 1, 0, 1, 7)", new SqlParameter("@tipos", tipos));
             // Um registro de cada grupo de dados na loja principal, pela tabela (com as colunas que não têm valor padrão).
             string[] grupos = { "TBTIPOBALANCA VALUES (5, 'Prix 5')", "TBLIMITEDADOS VALUES (1, 5, 3000)", "TBDEPARTAMENTO VALUES (1, 'Hortifruti')",
                 "TBPARAMETROBALANCA VALUES (1, 'Padrão')", "TBMENSAGEMPUBLICITARIA VALUES (4, '2026-12-01')", "TBMENSAGEMLINHA VALUES (4, 1, 'Oferta')",

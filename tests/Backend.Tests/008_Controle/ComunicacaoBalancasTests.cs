@@ -30,9 +30,9 @@ namespace Backend.Tests.Part008
         /// <summary>Põe na fila o pedido 501 para a balança 1 com as opções dadas (tipo de dado, opção).</summary>
         private static void PoeNaFila(int tipoConfiguracao, string opcoes)
         {
-            Banco.Executa("i6_loja1", "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES ('501', CURRENT_TIMESTAMP, " + tipoConfiguracao + ", 'TESTE', 'TESTE', 0, 0, 0); " +
+            Banco.Executa("i6_loja1", "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES ('501', CURRENT_TIMESTAMP, @tipo, 'TESTE', 'TESTE', 0, 0, 0); " +
                 "INSERT INTO TBOPCOESCOMUNICACAO VALUES " + opcoes + "; INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('501', 1); " +
-                "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('501', CURRENT_TIMESTAMP, 0)");
+                "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('501', CURRENT_TIMESTAMP, 0)", new SqlParameter("@tipo", tipoConfiguracao));
         }
 
         /// <summary>Roda a fila como o worker da loja 1 depois da verificação de ativação.</summary>
@@ -47,9 +47,9 @@ namespace Backend.Tests.Part008
         {
             Banco.Cria("i6_loja1");
             string pasta = Banco.PastaDados("i6_cargas", "1|Loja 1|" + Banco.StringConexao("i6_loja1"));
-            Banco.Executa("i6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', " + porta + "); " +
+            Banco.Executa("i6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', @porta); " +
                 "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, DEP_CODIGO) VALUES (10, 'PAO FRANCES', 12.90, 1), (11, 'QUEIJO', 45.50, 2), (12, 'PRESUNTO', 39.90, 2), (13, 'MORTADELA', 19.90, 2); " +
-                "INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10), (1, 11), (1, 12), (1, 13)");
+                "INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10), (1, 11), (1, 12), (1, 13)", new SqlParameter("@porta", porta));
             return pasta;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -31,9 +32,10 @@ namespace Backend.Tests.Part008
         {
             Banco.Cria("d6_loja1");
             string pasta = Banco.PastaDados("d6_cargas", "1|Loja 1|" + Banco.StringConexao("d6_loja1"));
-            Banco.Executa("d6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', " + porta + "); INSERT INTO TBBALANCA (BAL_CODIGO, BAL_MEIOCOMUNICACAO) VALUES (2, 2); " +
-                "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES ('501', CURRENT_TIMESTAMP, " + tipo + ", 'TESTE', 'TESTE', 0, 0, 0); " +
-                "INSERT INTO TBOPCOESCOMUNICACAO VALUES " + opcoes + "; INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('501', 1), ('501', 2)");
+            Banco.Executa("d6_loja1", "INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', @porta); INSERT INTO TBBALANCA (BAL_CODIGO, BAL_MEIOCOMUNICACAO) VALUES (2, 2); " +
+                "INSERT INTO TBCONFCOMUNICACAO (CFC_CODIGO, CFC_DATA, CFC_TIPO, CFC_PROGRAMA, CFC_SOLICITANTE, CFC_SIMULTANEIDADE, AGE_CODIGO, BAL_CODIGO) VALUES ('501', CURRENT_TIMESTAMP, @tipo, 'TESTE', 'TESTE', 0, 0, 0); " +
+                "INSERT INTO TBOPCOESCOMUNICACAO VALUES " + opcoes + "; INSERT INTO TBCONFCOMUNICACAOBALANCA (CFC_CODIGO, BAL_CODIGO) VALUES ('501', 1), ('501', 2)",
+                new SqlParameter("@porta", porta), new SqlParameter("@tipo", tipo));
             return pasta;
         }
 
@@ -63,7 +65,7 @@ namespace Backend.Tests.Part008
             foreach (string t in tabelas)
             {
                 string[] n = t.Split('|');
-                Banco.Executa("d6_loja1", "INSERT INTO TB" + n[0] + " VALUES (5, 'TEXTO " + n[2] + "'); INSERT INTO TBSUPERVISAO" + n[1] + " VALUES (1, 5, 2), (2, 5, 2); INSERT INTO TBEXCLUSAO" + n[1] + " VALUES (1, 9)");
+                Banco.Executa("d6_loja1", "INSERT INTO TB" + n[0] + " VALUES (5, @texto); INSERT INTO TBSUPERVISAO" + n[1] + " VALUES (1, 5, 2), (2, 5, 2); INSERT INTO TBEXCLUSAO" + n[1] + " VALUES (1, 9)", new SqlParameter("@texto", "TEXTO " + n[2]));
             }
             Banco.Executa("d6_loja1", "UPDATE TBBALANCA SET BAL_CODTECLADO = 1, BAL_CODMSGPUBLICITARIA = 1, BAL_CODTEXTO = 1; INSERT INTO TBTECLA VALUES (1, 1, 1, 10), (1, 2, 5, 11); " +
                 "INSERT INTO TBTARA VALUES (1, 'BANDEJA', 0.015); INSERT INTO TBSUPERVISAOBALTARA VALUES (1, 1), (2, 1); INSERT INTO TBMIDIA VALUES (7, 'OFERTA', 'oferta.jpg'); INSERT INTO TBSUPERVISAOBALMIDIA VALUES (1, 7, 0), (2, 7, 0); " +

@@ -106,7 +106,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         /// </summary>
         public void SalvaPedidoCarga(string solicitante, bool acumulados)
         {
-            ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = "CargaRemota", Solicitante = solicitante };
+            ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = "CARGA REMOTA", Solicitante = solicitante };
             ProcessaPedidoComunicacao(pedido, false, 0, 0);
             Executa("UPDATE TBCONFCOMUNICACAO SET CFC_ACUMULADOS = @ACUMULADOS WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@ACUMULADOS", acumulados ? 1 : 0), new SqlParameter("@CODIGO", pedido.Codigo));
         }
