@@ -35,6 +35,24 @@ namespace Backend.Tests.Part008
                 "INSERT INTO TBFILACOMUNICACAO (CFC_CODIGO, FCO_DATA, FCO_ESTADO) VALUES ('501', CURRENT_TIMESTAMP, 0)", new SqlParameter("@tipo", tipoConfiguracao));
         }
 
+        /// <summary>Com a balança TCP na porta dada, chama o método do worker da loja 1 e roda a fila que ele deixou.</summary>
+        private static void ChamaComBalanca(int porta, string pasta, string metodo)
+        {
+            using (Process balanca = IniciaBalanca(porta, pasta))
+            {
+                try
+                {
+                    object loja = Loja(1);
+                    ChamaEm(loja, metodo);
+                    ExecutaFila(loja);
+                }
+                finally
+                {
+                    balanca.Kill();
+                }
+            }
+        }
+
         /// <summary>Roda a fila como o worker da loja 1 depois da verificação de ativação.</summary>
         private static void Executa(string oQue)
         {
@@ -131,19 +149,7 @@ namespace Backend.Tests.Part008
             string pasta = CriaLoja(47103);
             Banco.Executa("i6_loja1", "UPDATE TBCONFIGURACAOMONITOR SET CMO_ATIVO = 1, CMO_TEMPOALERTASERVICOS = 60");
             File.WriteAllLines(Path.Combine(pasta, "balanca_47103.relatorios"), new[] { "SOBRECARGA|31.5", "ETIQUETAS|12" });
-            using (Process balanca = IniciaBalanca(47103, pasta))
-            {
-                try
-                {
-                    object loja = Loja(1);
-                    ChamaEm(loja, "VerificaEstadoBalancas");
-                    ExecutaFila(loja);
-                }
-                finally
-                {
-                    balanca.Kill();
-                }
-            }
+            ChamaComBalanca(47103, pasta, "VerificaEstadoBalancas");
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBBALANCA WHERE BAL_VERSAO = 'PRIX STAND-IN 1.0' AND BAL_NUMERO_ETIQUETA_IMPRESSA = 12"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBSOBRECARGA WHERE BAL_CODIGO = 1 AND SOB_PESO = 31.5"));
             Assert.Equal(1, Conta("SELECT COUNT(*) FROM TBETQSIMPRESSAS WHERE BAL_CODIGO = 1 AND ETI_VALOR = 12"));
@@ -236,19 +242,7 @@ namespace Backend.Tests.Part008
                 Thread.Sleep(1000);
             Banco.Executa("i6_loja1", "INSERT INTO TBAGENDAMENTO (AGE_CODIGO, AGE_ATIVADO, AGE_HORAEXECUCAO, CFC_TIPO) VALUES (7, 1, @HORA, 1); " +
                 "INSERT INTO TBAGENDAMENTOOPCOES VALUES (7, 1, 1); INSERT INTO TBAGENDAMENTOBALANCA VALUES (7, 1)", new SqlParameter("@HORA", DateTime.Now));
-            using (Process balanca = IniciaBalanca(47107, pasta))
-            {
-                try
-                {
-                    object loja = Loja(1);
-                    ChamaEm(loja, "VerificaAgendamentos");
-                    ExecutaFila(loja);
-                }
-                finally
-                {
-                    balanca.Kill();
-                }
-            }
+            ChamaComBalanca(47107, pasta, "VerificaAgendamentos");
             Assert.Contains("Descricao=MORTADELA", Recebido(pasta, 47107));
         }
 
