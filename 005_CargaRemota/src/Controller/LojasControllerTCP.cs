@@ -15,9 +15,9 @@ namespace CargaRemota.Controller
 {
     /// <summary>
     /// Carga remota por TCP: enquanto a política de segurança tem AtivaCargaRemotaTCP, escuta na porta
-    /// MgvIni.CR_PortaCargaRemotaTCP. Cada pedido é uma linha com o código da loja: os arquivos da pasta de
-    /// importação da loja são importados (sem arquivo de sinalização nem horário), a carga das balanças é
-    /// pedida e o pedido fica no log TBLOGCARGAREMOTATCP da loja. A resposta é "OK" ou "ERRO mensagem".
+    /// MgvIni.CR_PortaCargaRemotaTCP. Cada pedido é uma linha com o código da loja: com a funcionalidade CargaRemota,
+    /// os arquivos da pasta de importação da loja são importados (sem arquivo de sinalização nem horário), a carga
+    /// das balanças é pedida e o pedido fica no log TBLOGCARGAREMOTATCP da loja. A resposta é "OK" ou "ERRO mensagem".
     /// </summary>
     public class LojasControllerTCP
     {
@@ -107,6 +107,8 @@ namespace CargaRemota.Controller
                     LojaTO loja = LojaNegocio.RetornaLoja(int.Parse(leitor.ReadLine().Trim()));
                     if (loja == null || loja.CodigoInt <= 0)
                         throw new ArgumentException("loja desconhecida");
+                    if (!FuncionalidadesSistemaNegocio.FuncionalidadeAtiva(FuncionalidadesSistemaEnum.CargaRemota))
+                        throw new InvalidOperationException("carga remota não permitida");
                     EfetuaCargaRemota(loja, origem);
                     escritor.WriteLine("OK");
                 }

@@ -234,7 +234,8 @@ namespace Alnolor.MGV6.WCF
 
         public void ExportaItem(string palavraChave, int lojaOrigem, out IEnumerable<ItemTO> dados)
         {
-            dados = Exporta(lojaOrigem, "ITEM", l => new ItemTO { Codigo = Texto(l, "CODIGO"), Descricao = Texto(l, "DESCRICAO"), Preco = Convert.ToDecimal(l["PRECO"]) });
+            dados = Exporta(lojaOrigem, "TBSUPERVISAOITENS", l => new ItemTO { Codigo = Texto(l, "ITN_CODIGO"), Descricao = Texto(l, "ITN_DESCRITIVO"), Preco = Convert.ToDecimal(l["ITN_PRECO"]),
+                PrecoPromocional = Convert.ToDecimal(l["ITN_PRECOPROMOCIONAL"]), CodDepartamento = Convert.ToInt32(l["DEP_CODIGO"]) });
         }
 
         public void ExportaMensagensPromocionais(string palavraChave, int lojaOrigem, out IEnumerable<MensagemPublicitariaTO> dados)
@@ -393,7 +394,8 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaItem(int numeroImportacao, IEnumerable<ItemTO> dados)
         {
-            return Importa(numeroImportacao, dados, (n, d) => n.Grava("ITEM", 1, P("CODIGO", int.Parse(d.Codigo)), P("DESCRICAO", d.Descricao), P("PRECO", d.Preco)));
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBSUPERVISAOITENS", 1, P("ITN_CODIGO", int.Parse(d.Codigo)), P("ITN_DESCRITIVO", d.Descricao), P("ITN_PRECO", d.Preco),
+                P("ITN_PRECOPROMOCIONAL", d.PrecoPromocional), P("DEP_CODIGO", d.CodDepartamento)));
         }
 
         /// <summary>Cada mensagem com suas linhas (as linhas antigas da mensagem saem).</summary>

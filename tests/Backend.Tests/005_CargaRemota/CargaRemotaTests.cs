@@ -75,14 +75,13 @@ namespace Backend.Tests.Part005
             string pasta = Banco.PastaDados("cargaremota-loja", "1|Loja 1|" + Banco.StringConexao("cr_loja1"));
             foreach (string sub in new[] { "imp", "val", "chaves", "am", "log" })
                 Directory.CreateDirectory(Path.Combine(pasta, sub));
-            FuncionalidadesSistemaEnum[] funcionalidades = { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.PrecoFuturo, FuncionalidadesSistemaEnum.RastreabilidadeProdutoVencido, FuncionalidadesSistemaEnum.LoggerAutoManager, FuncionalidadesSistemaEnum.LoggerAlnolor };
+            FuncionalidadesSistemaEnum[] funcionalidades = { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.RastreabilidadeProdutoVencido, FuncionalidadesSistemaEnum.LoggerAutoManager, FuncionalidadesSistemaEnum.LoggerAlnolor };
             foreach (FuncionalidadesSistemaEnum f in funcionalidades)
                 FuncionalidadesSistemaNegocio.Permite(f);
             Banco.Executa("cr_loja1", "DELETE FROM TBCONFIGURACAOAPLICACAO; INSERT INTO TBCONFIGURACAOAPLICACAO (CAP_CODIGO, CAP_PASTAIMPORTACAOARQUIVOS, CAP_CARGAREMOTAARQSINALIZACAO, CAP_HORARIOSCARGAREMOTA, CAP_PASTAINTEGRACAOVALIDADE, CAP_EXPORTARVALIDADES, " +
                 "CAP_TEMPOENTREEXPORTACOESVALIDADES, CAP_ARQUIVOAUTOMANAGER, CAP_PASTALOGALNOLOR) VALUES (1, @imp, 1, '00:00-23:59', @val, 1, 0, @am, @log); " +
                 "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ALGORITIMOCRIPTOGRAFIA, PSE_LOCALCHAVECRIPTOGRAFIA) VALUES (1, @encrypt5, @chaves); " +
                 "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA) VALUES (1, '127.0.0.1', 48010); " +
-                "INSERT INTO ITEM VALUES (10, 'Banana', 5.00); INSERT INTO TBPRECOFUTURO (CODIGO_ITEM, PRECO, DATA) VALUES (10, 4.50, CURRENT_DATE); " +
                 "INSERT INTO TBTRANSACAOBALANCA (TRA_SEQUENCIAL, TRA_ITEM, TRA_VALIDADE) VALUES (1001, 10, '2030-01-31'); " +
                 "INSERT INTO TBAUTOMANAGERMESSAGE (AMM_DATA, AMM_TIPOMSG, LOJ_CODIGO, AMM_TEXTO, AMM_EXPORTADA) VALUES (CURRENT_TIMESTAMP, @logalnolor, 1, 'linha do log', 0)",
                 new SqlParameter("@imp", pasta + "/imp"), new SqlParameter("@val", pasta + "/val"), new SqlParameter("@am", pasta + "/am\\AUTOMANAGER.TXT"), new SqlParameter("@log", pasta + "/log/LGMGV6.LOG"),
@@ -98,11 +97,10 @@ namespace Backend.Tests.Part005
             LojasController.Instancia.Inicializa();
             try
             {
-                Espera(() => Consulta("cr_loja1", "SELECT DESCRICAO FROM ITEM WHERE CODIGO = 12") == "Maca", "itens da carga remota no banco");
+                Espera(() => Consulta("cr_loja1", "SELECT ITN_DESCRITIVO FROM TBSUPERVISAOITENS WHERE ITN_CODIGO = 12") == "Maca", "itens da carga remota no banco");
                 Assert.True(File.Exists(Path.Combine(pasta, "imp", "SINALIZACAO.IMP")));
                 Espera(() => Consulta("cr_loja1", "SELECT CONTEUDO FROM TBARQUIVOSEGURANCA WHERE TIPO = 'PadraoArquivoCRPrivate'") == "chave", "chave importada");
-                Espera(() => Consulta("cr_loja1", "SELECT PRECO FROM ITEM WHERE CODIGO = 10") == "4.50", "preço futuro aplicado");
-                Espera(() => Convert.ToInt32(Banco.Executa("cr_loja1", "SELECT COUNT(*) FROM TBFILACOMUNICACAO")) >= 2, "pedidos de carga para o Controle");
+                Espera(() => Convert.ToInt32(Banco.Executa("cr_loja1", "SELECT COUNT(*) FROM TBFILACOMUNICACAO")) >= 1, "pedido de carga para o Controle");
                 Espera(() => File.Exists(Path.Combine(pasta, "val", "ARQUIVOS_COM_ERROS", "PDV_VALIDADE_2.TXT")), "arquivo com erro separado");
                 Assert.Equal("1", Consulta("cr_loja1", "SELECT TRA_VENDIDA FROM TBTRANSACAOBALANCA WHERE TRA_SEQUENCIAL = 1001"));
                 Espera(() => Directory.GetFiles(Path.Combine(pasta, "val"), "VALIDADE_PRODUTOS_VENDIDOS_*.TXT").Length == 1, "validades exportadas");
@@ -165,15 +163,16 @@ namespace Backend.Tests.Part005
             try
             {
                 Espera(() => Log(pasta).Contains("Versão do banco (1.6.100) diferente da versão da aplicação (1.6.222)"), "versão da central verificada");
-                Espera(() => Consulta("cr_loja2", "SELECT DESCRICAO FROM ITEM WHERE CODIGO = 50") == "Arroz", "itens da integração na loja principal");
+                Espera(() => Consulta("cr_loja2", "SELECT ITN_DESCRITIVO FROM TBSUPERVISAOITENS WHERE ITN_CODIGO = 50") == "Arroz", "itens da integração na loja principal");
                 Espera(() => Consulta("cr_central", "SELECT LOJA FROM TBPEDIDOSINCRONIZACAODETALHE") == "3", "pedido de espelhamento da principal para a loja 3");
                 Espera(() => File.Exists(Path.Combine(pasta, "rel3", "RELATORIO_1_" + DateTime.Now.ToString("yyyyMMdd") + ".CSV")), "relatório da loja 3, depois da loja 2 de outro computador");
                 Assert.Equal("10;1;1", File.ReadAllText(Path.Combine(pasta, "rel3", "RELATORIO_1_" + DateTime.Now.ToString("yyyyMMdd") + ".CSV")).Trim());
                 Assert.False(Directory.Exists(Path.Combine(pasta, "rel2")));
                 Espera(() => Convert.ToInt32(Banco.Executa("cr_central", "SELECT COUNT(*) FROM TBLOGCARGAREMOTA WHERE CLASSE IS NULL")) > 0, "aviso da pasta de importação repetida");
-                Espera(() => PedidoTcp(48012, "3") == "OK", "carga remota por TCP");
-                Assert.Equal("CARGA REMOTA TCP", Consulta("cr_loja3", "SELECT CFC_SOLICITANTE FROM TBCONFCOMUNICACAO"));
-                Assert.Equal("127.0.0.1", Consulta("cr_loja3", "SELECT LCR_ORIGEM FROM TBLOGCARGAREMOTATCP"));
+                File.WriteAllText(Path.Combine(pasta, "imp", "ITENS.TXT"), "51;Feijao;8.00\n");
+                Espera(() => PedidoTcp(48012, "3") == "ERRO carga remota não permitida", "carga remota por TCP recusada sem a funcionalidade");
+                Assert.True(File.Exists(Path.Combine(pasta, "imp", "ITENS.TXT")));
+                Assert.Equal("0", Consulta("cr_loja3", "SELECT COUNT(*) FROM TBCONFCOMUNICACAO"));
 
                 Evento(servico, "OnPause");
                 Assert.Equal(Informativa(InformativaEnum.FimCargaRemota), Consulta("cr_loja3", "SELECT AMM_INFORMATIVA FROM TBAUTOMANAGERMESSAGE WHERE AMM_CODIGO = 2"));
@@ -236,6 +235,58 @@ namespace Backend.Tests.Part005
                 LojasController.Instancia.Encerra();
                 FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.CargaRemota, false);
             }
+        }
+
+        /// <summary>
+        /// A carga remota por TCP e o preço futuro de dois itens das balanças da loja pedem a carga, e o worker do Controle
+        /// (depois da verificação de ativação) leva os dois à balança do stand-in.
+        /// </summary>
+        [Fact]
+        public void CargaRemotaTcpEPrecoFuturoChegamNaBalanca()
+        {
+            Banco.Cria("cr_loja8");
+            string pasta = Banco.PastaDados("cargaremota-balanca", "8|Loja 8|" + Banco.StringConexao("cr_loja8"));
+            Directory.CreateDirectory(Path.Combine(pasta, "imp"));
+            File.WriteAllText(Path.Combine(pasta, "MGV6.INI"), "CR_PortaCargaRemotaTCP=48013\n");
+            Alnolor.MGV6.Comuns.MgvIni.VerificaSePrecisaRecarregar();
+            Banco.Executa("cr_loja8", "UPDATE TBCONFIGURACAOAPLICACAO SET CAP_PASTAIMPORTACAOARQUIVOS = @imp, CAP_CARGAREMOTAARQSINALIZACAO = 1; " +
+                "INSERT INTO TBPOLITICASEGURANCA (PSE_CODIGO, PSE_ATIVA_CARGA_REMOTA_TCP) VALUES (1, 1); INSERT INTO TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP, BAL_PORTA) VALUES (1, '127.0.0.1', 47131); " +
+                "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, DEP_CODIGO) VALUES (10, 'PAO FRANCES', 12.90, 1), (11, 'QUEIJO', 45.50, 2); " +
+                "INSERT INTO TBSUPERVISAOITEMBALANCA (BAL_CODIGO, ITN_CODIGO) VALUES (1, 10), (1, 11); INSERT INTO TBPRECOFUTURO (CODIGO_ITEM, PRECO, DATA) VALUES (11, 39.90, CURRENT_DATE)",
+                new SqlParameter("@imp", pasta + "/imp"));
+            File.WriteAllText(Path.Combine(pasta, "imp", "ITENS.TXT"), "10;PAO ITALIANO;14.50\n");
+            FuncionalidadesSistemaEnum[] funcionalidades = { FuncionalidadesSistemaEnum.CargaRemota, FuncionalidadesSistemaEnum.PrecoFuturo };
+            foreach (FuncionalidadesSistemaEnum f in funcionalidades)
+                FuncionalidadesSistemaNegocio.Permite(f);
+            srvCargaRemota servico = new srvCargaRemota();
+            Evento(servico, "OnStart");
+            try
+            {
+                Espera(() => PedidoTcp(48013, "8") == "OK", "carga remota por TCP");
+                Assert.Equal("127.0.0.1", Consulta("cr_loja8", "SELECT LCR_ORIGEM FROM TBLOGCARGAREMOTATCP"));
+                Espera(() => Consulta("cr_loja8", "SELECT COUNT(*) FROM TBFILACOMUNICACAO") == "2", "pedidos da carga remota e do preço futuro");
+            }
+            finally
+            {
+                Evento(servico, "OnStop");
+                foreach (FuncionalidadesSistemaEnum f in funcionalidades)
+                    FuncionalidadesSistemaNegocio.Permite(f, false);
+            }
+            using (System.Diagnostics.Process balanca = Part008.ServicoControle.IniciaBalanca(47131, pasta))
+            {
+                try
+                {
+                    Part008.ServicoControle.ExecutaFila(Part008.ServicoControle.Loja(8));
+                }
+                finally
+                {
+                    balanca.Kill();
+                }
+            }
+            string recebido = File.ReadAllText(Path.Combine(pasta, "balanca_47131.txt"));
+            Assert.Contains("ItemTO|Preco=14.50;CodDepartamento=1;Descricao=PAO ITALIANO", recebido);
+            Assert.Contains("ItemTO|Preco=39.90;CodDepartamento=2;Descricao=QUEIJO", recebido);
+            Assert.Equal("2", Consulta("cr_loja8", "SELECT COUNT(*) FROM TBFILACOMUNICACAO WHERE FCO_ESTADO = 10"));
         }
     }
 }

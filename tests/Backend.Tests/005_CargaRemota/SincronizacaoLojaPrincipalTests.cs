@@ -64,9 +64,9 @@ namespace Backend.Tests.Part005
                 "TBIMAGEM VALUES (1, 'Logo', 0, 'logo.bmp')", "TBTECLADO VALUES (1, 'Frutas')", "TBTECLA VALUES (1, 1, 1, 10)",
                 "TBTEXTOGENERICO VALUES (1, CURRENT_TIMESTAMP, 'Bom dia')", "TBBALANCA (BAL_CODIGO, BAL_ENDERECOIP) VALUES (1, '127.0.0.1')",
                 "CONFIGURACAO_WIZARD VALUES (1, 'IDIOMA=1')", "TBOPERADOR (OPE_OPERADOR, OPE_SENHA) VALUES ('ana', '1')" };
-            Banco.Executa("s9_loja1", "INSERT INTO ITEM VALUES (10, 'Banana', 5.00); INSERT INTO TBCAMPOEXTRA1 VALUES (1, 'Extra um'); INSERT INTO " + string.Join("; INSERT INTO ", grupos));
+            Banco.Executa("s9_loja1", "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO, DEP_CODIGO) VALUES (10, 'Banana', 5.00, 1); INSERT INTO TBCAMPOEXTRA1 VALUES (1, 'Extra um'); INSERT INTO " + string.Join("; INSERT INTO ", grupos));
             string contagens = "SELECT " + string.Join(" || ", grupos.Select(g => "CAST((SELECT COUNT(*) FROM " + g.Split(' ')[0] + ") AS VARCHAR(5))"));
-            Banco.Executa("s9_loja2", "INSERT INTO ITEM VALUES (10, 'Velha', 1.00)");
+            Banco.Executa("s9_loja2", "INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, ITN_PRECO) VALUES (10, 'Velha', 1.00)");
             Banco.Executa("s9_loja3", "DROP TABLE TBCAMPOEXTRA1");
 
             using (ServidorSmtp smtp = new ServidorSmtp(23001))
@@ -79,7 +79,7 @@ namespace Backend.Tests.Part005
                     Espera(() => Consulta("s9_central", "SELECT PSI_STATUS FROM TBPEDIDOSINCRONIZACAO WHERE PSI_CODIGO = 1") == ((int)StatusPedidoSincronizacaoEnum.Finalizado).ToString(), "pedido agendado e processado");
                     foreach (string filial in new[] { "s9_loja2", "s9_loja3" })
                     {
-                        Assert.Equal("Banana|5.00", Consulta(filial, "SELECT DESCRICAO || '|' || CAST(PRECO AS VARCHAR(20)) FROM ITEM WHERE CODIGO = 10"));
+                        Assert.Equal("Banana|5.00|1", Consulta(filial, "SELECT ITN_DESCRITIVO || '|' || CAST(ITN_PRECO AS VARCHAR(20)) || '|' || CAST(DEP_CODIGO AS VARCHAR(5)) FROM TBSUPERVISAOITENS WHERE ITN_CODIGO = 10"));
                         Assert.Equal(new string('1', grupos.Length), Consulta(filial, contagens));
                     }
                     Assert.Equal("Extra um", Consulta("s9_loja2", "SELECT CE1_TEXTO FROM TBCAMPOEXTRA1"));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 
@@ -101,12 +102,15 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         }
 
         /// <summary>
-        /// Enfileira um pedido de carga automática para o Controle; acumulados = a carga leva também os requisitos
-        /// acumulados (CFC_ACUMULADOS).
+        /// Enfileira um pedido de carga automática completa de itens das balanças ativas da loja para o Controle;
+        /// acumulados = a carga leva também os requisitos acumulados (CFC_ACUMULADOS).
         /// </summary>
         public void SalvaPedidoCarga(string solicitante, bool acumulados)
         {
             ConfiguracaoComunicacaoTO pedido = new ConfiguracaoComunicacaoTO { Tipo = TipoConfiguracaoComunicacaoEnum.CargaAutomatica, Programa = "CARGA REMOTA", Solicitante = solicitante };
+            using (BalancaNegocio balancas = new BalancaNegocio(NumeroUnidadeNegocio))
+                pedido.Balancas = balancas.SelecionaTOs(true).Select(b => int.Parse(b.Codigo)).ToList();
+            pedido.ListaOpcoesComunicacao[TipoDadoEnum.Itens] = OpcoesComunicacaoEnum.Full;
             ProcessaPedidoComunicacao(pedido, false, 0, 0);
             Executa("UPDATE TBCONFCOMUNICACAO SET CFC_ACUMULADOS = @ACUMULADOS WHERE CFC_CODIGO = @CODIGO", new SqlParameter("@ACUMULADOS", acumulados ? 1 : 0), new SqlParameter("@CODIGO", pedido.Codigo));
         }

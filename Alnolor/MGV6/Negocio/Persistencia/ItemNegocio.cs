@@ -18,8 +18,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public ItemNegocio(int codigoLoja)
             : base(codigoLoja)
         {
-            Tabela = "ITEM";
-            ChavePrimaria = "CODIGO";
+            Tabela = "TBSUPERVISAOITENS";
+            ChavePrimaria = "ITN_CODIGO";
         }
 
         private ItemTO item;
@@ -110,14 +110,13 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         protected override SqlParameter[] ObtemParametros()
         {
-            return new[] { new SqlParameter("@CODIGO", int.Parse(item.Codigo)), Parametro("@DESCRICAO", item.Descricao), new SqlParameter("@PRECO", item.Preco) };
+            return new[] { new SqlParameter("@ITN_CODIGO", int.Parse(item.Codigo)), Parametro("@ITN_DESCRITIVO", item.Descricao), new SqlParameter("@ITN_PRECO", item.Preco) };
         }
 
         /// <summary>Itens pelo código (texto).</summary>
         public IDictionary<string, AbstractTO> SelecionaDicionarioTOs(bool todos)
         {
-            return Consulta("SELECT CODIGO, DESCRICAO, PRECO FROM ITEM").Tables[0].Rows.Cast<DataRow>()
-                .ToDictionary(l => Texto(l, "CODIGO"), l => (AbstractTO)new ItemTO { Codigo = Texto(l, "CODIGO"), Descricao = Texto(l, "DESCRICAO"), Preco = Convert.ToDecimal(l["PRECO"]) });
+            return SelecionaTOs().ToDictionary(i => ((ItemTO)i).Codigo);
         }
 
         public void AtualizaDados(ItemTO item)
