@@ -192,7 +192,7 @@ namespace Alnolor.MGV6.WCF
 
         public void ExportaDepartamento(string palavraChave, int lojaOrigem, out IEnumerable<DepartamentoTO> dados)
         {
-            dados = Exporta(lojaOrigem, "TBDEPARTAMENTO", l => new DepartamentoTO { Codigo = Texto(l, "DEP_CODIGO"), Descricao = Texto(l, "DEP_DESCRICAO") });
+            dados = Exporta(lojaOrigem, "TBDEPARTAMENTO", l => new DepartamentoTO { Codigo = Texto(l, "DEP_CODIGO"), Descricao = Texto(l, "DEP_DESCRICAO"), AtivaModoAuditoria = Convert.ToInt32(l["DEP_ATIVAMODOAUDITORIA"]) != 0 });
         }
 
         public void ExportaFornecedor(string palavraChave, int lojaOrigem, out IEnumerable<FornecedorTO> dados)
@@ -361,7 +361,8 @@ namespace Alnolor.MGV6.WCF
 
         public ERetornoImp[] ImportaDepartamento(int numeroImportacao, IEnumerable<DepartamentoTO> dados)
         {
-            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBDEPARTAMENTO", 1, P("DEP_CODIGO", int.Parse(d.Codigo)), P("DEP_DESCRICAO", d.Descricao)));
+            return Importa(numeroImportacao, dados, (n, d) => n.Grava("TBDEPARTAMENTO", 1, P("DEP_CODIGO", int.Parse(d.Codigo)), P("DEP_DESCRICAO", d.Descricao),
+                P("DEP_ATIVAMODOAUDITORIA", d.AtivaModoAuditoria ? 1 : 0)));
         }
 
         public ERetornoImp[] ImportaFornecedor(int numeroImportacao, IEnumerable<FornecedorTO> dados)

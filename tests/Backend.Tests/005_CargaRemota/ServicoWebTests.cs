@@ -67,7 +67,7 @@ namespace Backend.Tests.Part005
         [Fact]
         public void CentralAgendaEEnviaAContingenciaDeRedeAoServicoDaLoja()
         {
-            Espera(() => Conta("w9_loja1", "SELECT COUNT(*) FROM TBDEPARTAMENTO WHERE DEP_CODIGO = 5 AND DEP_DESCRICAO = 'Frios'") == 1, "departamento da central importado pelo serviço da loja");
+            Espera(() => Conta("w9_loja1", "SELECT COUNT(*) FROM TBDEPARTAMENTO WHERE DEP_CODIGO = 5 AND DEP_DESCRICAO = 'Frios' AND DEP_ATIVAMODOAUDITORIA = 1") == 1, "departamento da central, com o modo auditoria, importado pelo serviço da loja");
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAODETALHE D JOIN TBPEDIDOSINCRONIZACAO P ON P.PSI_CODIGO = D.CODIGO_PEDIDO " +
                 "WHERE P.PSI_TIPODESINCRONIZACAO = 'ViaContingenciaDeRede' AND D.LOJA = 1 AND D.PERCENTUAL = 100 AND D.STATUS <> 'FinalizadoComInconsistencias'") > 0, "loja 1 do pedido de contingência completa");
             Espera(() => Conta("w9_central", "SELECT COUNT(*) FROM TBPEDIDOSINCRONIZACAO P JOIN TBPEDIDOSINCRONIZACAODETALHE D ON P.PSI_CODIGO = D.CODIGO_PEDIDO WHERE D.LOJA = 3 " +
