@@ -81,6 +81,7 @@ namespace Backend.Tests.Part008
             ContaEmail(1, PortaSmtp, "supervisor@loja.test");
             ContaEmail(2, PortaSmtp, "cliente1@loja.test; cliente2@loja.test");
             Banco.Executa("i7_loja1", "UPDATE TBCONFIGURACAOAPLICACAO SET CAP_INTERVALO_VALIDADE = 30, CAP_ENVIA_EMAIL_VENCIDO_SUPERVISOR = 1, CAP_EMAIL_VENCIDO_SUPERVISOR = 1, CAP_AVISA_VENCIMENTO_EMAIL = 1, CAP_EMAIL_AVISO_VENCIDO = 2;" +
+                "INSERT INTO TBDEPARTAMENTO VALUES (3, 'Acougue'); INSERT INTO TBSUPERVISAOITENS (ITN_CODIGO, ITN_DESCRITIVO, DEP_CODIGO) VALUES (101, 'PICANHA', 3);" +
                 transacao + "(3, 101, 'PICANHA VENCIDA', 11, CURRENT_TIMESTAMP, @VENCIDA);" + transacao + "(4, 102, 'QUEIJO AMANHA', 12, CURRENT_TIMESTAMP, @AMANHA);" +
                 transacao + "(4, 103, 'PRESUNTO SEMANA', 13, CURRENT_TIMESTAMP, @SEMANA)",
                 new SqlParameter("@VENCIDA", DateTime.Now.AddDays(-1)), new SqlParameter("@AMANHA", DateTime.Now.AddHours(12)), new SqlParameter("@SEMANA", DateTime.Now.AddDays(5)));
@@ -99,7 +100,7 @@ namespace Backend.Tests.Part008
                 Assert.Equal(2, emails.Count);
                 ServidorSmtp.Email supervisor = emails.Single(e => e.Para.Contains("supervisor@loja.test"));
                 Assert.Contains(" 01 - Loja Um", supervisor.Decodificado);
-                Assert.Contains("00101 - PICANHA VENCIDA</td><td>0000011</td><td>03</td>", supervisor.Decodificado);
+                Assert.Contains("00101 - PICANHA VENCIDA</td><td>0000011</td><td>03</td><td>3 - Acougue</td>", supervisor.Decodificado);
                 Assert.DoesNotContain("QUEIJO", supervisor.Decodificado);
                 ServidorSmtp.Email clientes = emails.Single(e => e.Para.Contains("cliente1@loja.test"));
                 Assert.Contains("cliente2@loja.test", clientes.Para);

@@ -141,7 +141,9 @@ namespace Alnolor.MGV6.Negocio.Persistencia
 
         private List<TransacaoBalancaTO> SelecionaValidade(string condicao, string situacao, params SqlParameter[] parametros)
         {
-            return Consulta("SELECT * FROM TBTRANSACAOBALANCA WHERE TRA_VALIDADE IS NOT NULL AND " + condicao + " ORDER BY TRA_VALIDADE", parametros).Tables[0].Rows.Cast<DataRow>().Select(r => new TransacaoBalancaTO
+            return Consulta("SELECT T.*, COALESCE(I.DEP_CODIGO, 0) AS DEP_CODIGO, COALESCE(D.DEP_DESCRICAO, '') AS DEP_DESCRICAO FROM TBTRANSACAOBALANCA T " +
+                "LEFT JOIN TBSUPERVISAOITENS I ON I.ITN_CODIGO = T.TRA_ITEM LEFT JOIN TBDEPARTAMENTO D ON D.DEP_CODIGO = I.DEP_CODIGO " +
+                "WHERE TRA_VALIDADE IS NOT NULL AND " + condicao + " ORDER BY TRA_VALIDADE", parametros).Tables[0].Rows.Cast<DataRow>().Select(r => new TransacaoBalancaTO
             {
                 Codigo = Convert.ToInt32(r["TRA_CODIGO"]),
                 Balanca = Convert.ToInt32(r["TRA_BALANCA"]),
@@ -149,7 +151,8 @@ namespace Alnolor.MGV6.Negocio.Persistencia
                 Descritivo = Convert.ToString(r["TRA_DESCRITIVO"]),
                 SequenciaBalanca = Convert.ToInt32(r["TRA_SEQUENCIAL"]),
                 DataValidade = Convert.ToDateTime(r["TRA_VALIDADE"]),
-                DescricaoDeptoItem = string.Empty,
+                CodigoDeptoItem = Convert.ToInt32(r["DEP_CODIGO"]),
+                DescricaoDeptoItem = Convert.ToString(r["DEP_DESCRICAO"]),
                 SituacaoTransacaoTraduzida = situacao
             }).ToList();
         }
