@@ -1301,6 +1301,7 @@ namespace GerenciadorWeb.Controller
                 EncerraThread(threadControle);
                 EncerraThread(threadRecebeMsg);
                 EncerraThread(threadlogCheckoutExpert);
+                ConectorIoT.Objeto.Encerra();
 
                 FecharTodasConexoesTCP();
 

@@ -136,6 +136,19 @@ namespace Backend.Tests.Part006
                 }
                 while (recebida != "{\"peso\":900}");
                 Programa.Espera(() => Convert.ToInt32(Valor("SELECT MIO_ENVIADA FROM TBMENSAGEMIOT WHERE MIO_SEQUENCIA = 9")) == 1, "mensagem marcada enviada");
+                // Uma mensagem posta na fila logo antes da pausa do serviço (OnPause: Encerra) não vai mais para a nuvem.
+                ConectorIoT.Objeto.AdicionaNaFila(new IoTTO { DeviceId = "bal-7", MensagemJson = "{\"peso\":901}" }, 1, 10, 7);
+                GerenciadorWeb.Controller.LojasController.Instancia.Encerra();
+                try
+                {
+                    Assert.False(nuvem.GetContextAsync().Wait(8000), "mensagem enviada à nuvem depois da pausa");
+                    Assert.Equal(0, Convert.ToInt32(Valor("SELECT MIO_ENVIADA FROM TBMENSAGEMIOT WHERE MIO_SEQUENCIA = 10")));
+                }
+                finally
+                {
+                    GerenciadorWeb.Controller.LojasController.Instancia.Inicializa();
+                    gw.EsperaOuvir(true);
+                }
             }
             finally
             {

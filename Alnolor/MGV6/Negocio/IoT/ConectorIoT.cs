@@ -80,7 +80,7 @@ namespace Alnolor.MGV6.Negocio.IoT
                     }
                     catch (Exception erro)
                     {
-                        Logger.GeraLog("ConectorIoT: loja " + loja.Codigo + ": " + erro.Message, CategoriaLogAplicacao.Erro);
+                        LoggerApp.GeraLog("ConectorIoT: loja " + loja.Codigo + ": " + erro.Message, CategoriaLogAplicacao.Erro);
                     }
                 }
                 for (int i = 0; i < 10 && ativo; i++)
