@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -13,6 +14,7 @@ using CargaRemota.Controller;
 using Microsoft.Win32;
 using Xunit;
 using static Backend.Tests.Programa;
+using static Backend.Tests.Part008.ServicoControle;
 
 namespace Backend.Tests.Part005
 {
@@ -272,11 +274,11 @@ namespace Backend.Tests.Part005
                 foreach (FuncionalidadesSistemaEnum f in funcionalidades)
                     FuncionalidadesSistemaNegocio.Permite(f, false);
             }
-            using (System.Diagnostics.Process balanca = Part008.ServicoControle.IniciaBalanca(47131, pasta))
+            using (Process balanca = IniciaBalanca(47131, pasta))
             {
                 try
                 {
-                    Part008.ServicoControle.ExecutaFila(Part008.ServicoControle.Loja(8));
+                    ExecutaFila(Loja(8));
                 }
                 finally
                 {
