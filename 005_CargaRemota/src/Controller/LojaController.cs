@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using Alnolor.Componentes;
@@ -571,22 +572,33 @@ namespace CargaRemota.Controller
                             // with the global service address.
                             if (WSClientHelper.InicialServico(protocolo, enderecoGlobal, portaGlobal, "Global", out ws, out local))
                             {
-                                ERetornoImp ret = ws.IniciaImportacao(Loja.CodigoInt, chaveGlobal, (int)TipoImportacaoImp.W, (int)EntidadeImportacaoEnum.TransacoesBalancaRaw);
-                                if (ret.Importado == true)
+                                try
                                 {
-                                    // The session code returned by IniciaImportacao identifies the
-                                    // batch in both the send and the finalize calls.
-                                    ws.ImportaTransacoesLoja(Convert.ToInt32(ret.Codigo), listaAEnviar.ToArray());
-                                    ws.FinalizaImportacao(Convert.ToInt32(ret.Codigo));
-                                    // Transactions are marked as sent only after the send and
-                                    // finalize calls return. A rejected session is logged, and its
-                                    // transactions stay pending for the next attempt.
-                                    priralixNegocio.MarcaTransacoesComoEnviadas(listaTransacoes);
+                                    ERetornoImp ret = ws.IniciaImportacao(Loja.CodigoInt, chaveGlobal, (int)TipoImportacaoImp.W, (int)EntidadeImportacaoEnum.TransacoesBalancaRaw);
+                                    if (ret.Importado == true)
+                                    {
+                                        // The session code returned by IniciaImportacao identifies the
+                                        // batch in both the send and the finalize calls.
+                                        ws.ImportaTransacoesLoja(Convert.ToInt32(ret.Codigo), listaAEnviar.ToArray());
+                                        ws.FinalizaImportacao(Convert.ToInt32(ret.Codigo));
+                                        // Transactions are marked as sent only after the send and
+                                        // finalize calls return. A rejected session is logged, and its
+                                        // transactions stay pending for the next attempt.
+                                        priralixNegocio.MarcaTransacoesComoEnviadas(listaTransacoes);
+                                    }
+                                    else
+                                    {
+                                        string msg = string.Format("Mensagem:{0} Método: {1}", ret.Msg, MethodBase.GetCurrentMethod().Name);
+                                        LoggerApp.GeraLog(msg, CategoriaLogAplicacao.LogArquivoDebug, false, true);
+                                    }
                                 }
-                                else
+                                finally
                                 {
-                                    string msg = string.Format("Mensagem:{0} Método: {1}", ret.Msg, MethodBase.GetCurrentMethod().Name);
-                                    LoggerApp.GeraLog(msg, CategoriaLogAplicacao.LogArquivoDebug, false, true);
+                                    // Each attempt closes its client, so no channel is left open.
+                                    if (ws.State == CommunicationState.Opened)
+                                        ws.Close();
+                                    else
+                                        ws.Abort();
                                 }
                             }
                         }
@@ -816,52 +828,54 @@ namespace CargaRemota.Controller
 
         private void VerificaDadosAutoManager(ConfiguracaoAplicacaoTO cf)
         {
-            AutoManagerMessageNegocio LogNegocio = new AutoManagerMessageNegocio(Loja.CodigoInt);
-            List<DadosParaExportarTO> listaMsgsLog = LogNegocio.Consulta_Nao_Exportadas(TipoMsgLogEnum.AutoManager);
-            // Nothing is done when there are no pending messages or when no output file is
-            // configured.
-            if (listaMsgsLog.Count > 0 && !String.IsNullOrEmpty(cf.ArquivoAutoManager))
+            using (AutoManagerMessageNegocio LogNegocio = new AutoManagerMessageNegocio(Loja.CodigoInt))
             {
-                Boolean podeGerar = true;
-                // The lock file lives in the same folder as the output file.
-                String arqLock = Path.GetDirectoryName(cf.ArquivoAutoManager).CompositeFullPath(cf.NomeArqLockAutomanager);
-                podeGerar = this.TrataArquivoLockAutomanager(arqLock, cf);
-
-                if (podeGerar)
+                List<DadosParaExportarTO> listaMsgsLog = LogNegocio.Consulta_Nao_Exportadas(TipoMsgLogEnum.AutoManager);
+                // Nothing is done when there are no pending messages or when no output file is
+                // configured.
+                if (listaMsgsLog.Count > 0 && !String.IsNullOrEmpty(cf.ArquivoAutoManager))
                 {
-                    try
-                    {
-                        StringBuilder sb = new StringBuilder();
-                        // The batch is framed by blank lines before and after the messages.
-                        sb.AppendLine(string.Empty);
-                        foreach (DadosParaExportarTO resulTO in listaMsgsLog)
-                        {
-                            sb.AppendLine(resulTO.Mensagem);
-                        }
-                        sb.AppendLine(string.Empty);
+                    Boolean podeGerar = true;
+                    // The lock file lives in the same folder as the output file.
+                    String arqLock = Path.GetDirectoryName(cf.ArquivoAutoManager).CompositeFullPath(cf.NomeArqLockAutomanager);
+                    podeGerar = this.TrataArquivoLockAutomanager(arqLock, cf);
 
-                        int posBarra; string nomeDir;
-                        posBarra = cf.ArquivoAutoManager.LastIndexOf("\\");
-                        nomeDir = cf.ArquivoAutoManager.Substring(0, posBarra);
-                        // The folder is taken from the text before the last backslash and is
-                        // created when missing.
-                        if (!Directory.Exists(nomeDir)) Directory.CreateDirectory(nomeDir);
-                        if (!File.Exists(cf.ArquivoAutoManager)) File.Create(cf.ArquivoAutoManager).Dispose();
-                        File.AppendAllText(cf.ArquivoAutoManager, sb.ToString(), cf.EncodingAlnolor);
-                        // Messages are marked as exported only after the append. Errors are
-                        // swallowed, so they stay pending.
-                        LogNegocio.MarcarComoExportada(listaMsgsLog);
-                    }
-                    catch { }
-                    finally
+                    if (podeGerar)
                     {
                         try
                         {
-                            // The lock is removed whether or not the write succeeded, so the next
-                            // call is not blocked for 10 minutes.
-                            File.Delete(arqLock);
+                            StringBuilder sb = new StringBuilder();
+                            // The batch is framed by blank lines before and after the messages.
+                            sb.AppendLine(string.Empty);
+                            foreach (DadosParaExportarTO resulTO in listaMsgsLog)
+                            {
+                                sb.AppendLine(resulTO.Mensagem);
+                            }
+                            sb.AppendLine(string.Empty);
+
+                            int posBarra; string nomeDir;
+                            posBarra = cf.ArquivoAutoManager.LastIndexOf("\\");
+                            nomeDir = cf.ArquivoAutoManager.Substring(0, posBarra);
+                            // The folder is taken from the text before the last backslash and is
+                            // created when missing.
+                            if (!Directory.Exists(nomeDir)) Directory.CreateDirectory(nomeDir);
+                            if (!File.Exists(cf.ArquivoAutoManager)) File.Create(cf.ArquivoAutoManager).Dispose();
+                            File.AppendAllText(cf.ArquivoAutoManager, sb.ToString(), cf.EncodingAlnolor);
+                            // Messages are marked as exported only after the append. Errors are
+                            // swallowed, so they stay pending.
+                            LogNegocio.MarcarComoExportada(listaMsgsLog);
                         }
                         catch { }
+                        finally
+                        {
+                            try
+                            {
+                                // The lock is removed whether or not the write succeeded, so the next
+                                // call is not blocked for 10 minutes.
+                                File.Delete(arqLock);
+                            }
+                            catch { }
+                        }
                     }
                 }
             }

@@ -103,6 +103,7 @@ namespace CargaRemota.Controller
                     // minutes) has passed; the stopwatch restarts only after a run, so a null or
                     // inactive cfgMonitor leaves it counting.
                     if (!InformacoesMGV.VersaoMGVGlobalClient &&
+                        _Configuracao != null &&
                         !_Configuracao.ServidorEmContingencia() &&
                         cfgMonitor != null &&
                         cfgMonitor.Ativo &&
@@ -411,6 +412,10 @@ namespace CargaRemota.Controller
         private void VerificaSevico()
         {
             int codigoLoja = ObtemCodigoDaLoja();
+            // Without the contingency configuration (its load failed) the web service is left as
+            // it is until the next load.
+            if (_Configuracao == null)
+                return;
             if (!_Configuracao.ServidorEmContingencia() && ServicoEstaLigado(codigoLoja))
             {
                 if (codigoLoja != 0)
@@ -460,8 +465,9 @@ namespace CargaRemota.Controller
         }
 
         /// <summary>
-        /// If this throws, _Configuracao becomes null and later ServidorEmContingencia calls raise
-        /// exceptions, which the callers' catches log.
+        /// If this throws, _Configuracao stays null until the next load: VerificaLojas logs the
+        /// exception and leaves the stores as they are, and the web service and the service monitor
+        /// are skipped.
         /// </summary>
         private void CarregaCfgContingencia()
         {

@@ -24,7 +24,9 @@ namespace CargaRemota.Controller
         public ConfiguracaoSistemaNegocio ConfiguracaoSistemaNegocio { get; private set; }
 
         private MGVService _MGVService;
-        public MGVService MGVService { get { return _MGVService = _MGVService ?? new MGVService(); } }
+        private readonly object _travaMGVService = new object();
+        // Pool threads read it at once, so it is created under a lock: one instance, the one disposed.
+        public MGVService MGVService { get { lock (_travaMGVService) return _MGVService = _MGVService ?? new MGVService(); } }
         #endregion
 
         #region construtores

@@ -142,6 +142,7 @@ namespace CargaRemota.Controller
                         finally
                         {
                             currentHandle.Set();
+                            currentHandle.Dispose();
 
                             // Whichever worker finishes last releases the waiting caller, whether
                             // it succeeded or failed.

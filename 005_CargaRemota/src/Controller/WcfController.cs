@@ -99,7 +99,11 @@ namespace CargaRemota.Controller
             {
                 if (_host != null)
                 {
-                    _host.Close(); //Forçar o encerramento do serviço
+                    // Close throws on a faulted host; Abort ends it.
+                    if (_host.State == CommunicationState.Faulted)
+                        _host.Abort();
+                    else
+                        _host.Close(); //Forçar o encerramento do serviço
                     _host = null;
                 }
             }
