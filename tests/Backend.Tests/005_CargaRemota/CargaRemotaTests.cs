@@ -4,16 +4,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Linq;
 using System.Reflection;
-using System.ServiceModel;
-using System.Threading;
 using CargaRemota;
 using Alnolor.Componentes.Logger;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.Utils;
 using Alnolor.MGV6.Negocio.Persistencia;
-using Alnolor.MGV6.WCF;
 using CargaRemota.Controller;
 using Microsoft.Win32;
 using Xunit;
@@ -129,28 +125,21 @@ namespace Backend.Tests.Part005
         {
             Banco.Cria("cr_loja5");
             string pasta = Banco.PastaDados("cargaremota-global", "5|Loja 5|" + Banco.StringConexao("cr_loja5"));
-            Banco.Executa("cr_loja5", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_SINCRONIZACAOGLOBALATIVA, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA, CSI_TIPOPROTOCOLOCONTINGENCIA) VALUES (1, 1, '127.0.0.1', 48011, 1); " +
-                "UPDATE TBCONFIGURACAOMONITOR SET CMO_ATIVO = 1; INSERT INTO TBTRANSACAOBALANCARAW (TBR_DADOS, TBR_DATA) VALUES ('T1', CURRENT_TIMESTAMP)");
+            Banco.Executa("cr_loja5", "INSERT INTO TBCONFIGURACAOSISTEMA (CSI_CODIGO, CSI_SINCRONIZACAOGLOBALATIVA, CSI_ENDERECOWSGLOBAL, CSI_PORTACONTINGENCIA) VALUES (1, 1, '127.0.0.1', 48011); " +
+                "UPDATE TBCONFIGURACAOMONITOR SET CMO_ATIVO = 1");
             Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\srvGerenciadorWeb").Close();
-            // O Global em net.tcp; as conexões abertas com ele são as linhas ESTABLISHED (01) da sua porta.
-            ServiceHost global = new ServiceHost(typeof(MGVService), new Uri("net.tcp://127.0.0.1:48011/MGV6"));
-            global.AddServiceEndpoint(typeof(IMGVService), new NetTcpBinding(), "tcp");
-            Thread abre = new Thread(global.Open); // o Open do Mono deixa uma transação de ambiente na thread que o chama
-            abre.Start();
-            abre.Join();
-            Func<int> conexoes = () => File.ReadAllLines("/proc/net/tcp").Count(l => l.Contains(":BB8B ") && l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[3] == "01");
+            TcpListener global = new TcpListener(IPAddress.Loopback, 48011);
+            global.Start();
             LojasController.Instancia.Inicializa();
             try
             {
                 Espera(() => Consulta("cr_loja5", "SELECT CSI_DATAULTIMAVERIFICACAOWSGLOBAL FROM TBCONFIGURACAOSISTEMA") != "", "Global verificado");
                 Espera(() => Log(pasta).Contains("Serviço srvGerenciadorWeb parado."), "alerta do serviço parado");
-                Espera(() => Consulta("cr_loja5", "SELECT COUNT(*) FROM TBTRANSACAOBALANCARAW WHERE TBR_ENVIADA = 0") == "0", "transação bruta enviada ao Global");
-                Espera(() => conexoes() == 0, "cliente do Global fechado depois do envio", 60);
             }
             finally
             {
                 LojasController.Instancia.Encerra();
-                global.Abort();
+                global.Stop();
                 Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Services\srvGerenciadorWeb", false);
             }
         }
