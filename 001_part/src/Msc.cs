@@ -152,22 +152,22 @@ public class Msc {
 
     private unsafe ulong CompressArray(byte[] source, ulong length, byte[] destination) {
         int index;
-        byte* input = stackalloc byte[(int)length];
-        byte* output = stackalloc byte[(int)length + 64];
-        index = 0;
-        while (index < (int)length) {
-            input[index] = source[index];
-            index++;
+        fixed (byte* input = new byte[(int)length], output = new byte[(int)length + 64]) {
+            index = 0;
+            while (index < (int)length) {
+                input[index] = source[index];
+                index++;
+            }
+            ulong written = CompressBlock(input, length, output);
+            int position;
+            position = 0;
+            while (position < (int)written) {
+                destination[position] = output[position];
+                position++;
+            }
+            ulong result = written;
+            return result;
         }
-        ulong written = CompressBlock(input, length, output);
-        int position;
-        position = 0;
-        while (position < (int)written) {
-            destination[position] = output[position];
-            position++;
-        }
-        ulong result = written;
-        return result;
     }
 
     public ulong Compress(byte[] entrada, ulong tamanho, byte[] saida) {
@@ -178,22 +178,22 @@ public class Msc {
 
     private unsafe ulong DecompressArray(byte[] source, ulong length, byte[] destination) {
         int index;
-        byte* input = stackalloc byte[(int)length];
-        byte* output = stackalloc byte[10 * (int)length];
-        index = 0;
-        while (index < (int)length) {
-            input[index] = source[index];
-            index++;
+        fixed (byte* input = new byte[(int)length], output = new byte[10 * (int)length]) {
+            index = 0;
+            while (index < (int)length) {
+                input[index] = source[index];
+                index++;
+            }
+            ulong written = DecompressBlock(input, length, output);
+            int position;
+            position = 0;
+            while (position < (int)written) {
+                destination[position] = output[position];
+                position++;
+            }
+            ulong result = written;
+            return result;
         }
-        ulong written = DecompressBlock(input, length, output);
-        int position;
-        position = 0;
-        while (position < (int)written) {
-            destination[position] = output[position];
-            position++;
-        }
-        ulong result = written;
-        return result;
     }
 
     public ulong UCMP2408(byte[] entrada, ulong tamanho, byte[] saida) {

@@ -54,6 +54,7 @@ namespace PainelControle
                     wizard = new Alnolor.MGV6.Formularios.Comuns.WizardConfigMgv.frWizardConfiguracao(TipoAppEnum.PDVWindows);
 
                 wizard.ShowDialog();
+                wizard.Dispose();
                 InformacoesMGV.RodouWizard = true;
             }
         }

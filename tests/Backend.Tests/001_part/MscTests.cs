@@ -33,6 +33,10 @@ namespace Backend.Tests.Part001
 
             byte[] curto = Encoding.ASCII.GetBytes("abc");
             Assert.Equal(curto, IdaEVolta(curto));
+
+            byte[] grande = new byte[4 << 20];
+            new Random(7).NextBytes(grande);
+            Assert.Equal(grande, IdaEVolta(grande));
         }
 
         [Fact]
