@@ -385,37 +385,39 @@ namespace Controle.Controller
 					if (oItemNegocio.Localiza("ITN_CODIGO", (Convert.ToInt32(e.Acumulado.Item.Codigo).ToString()), null))
 					{
 
-						AcumuladosNegocio oNegocio = new AcumuladosNegocio(this.CodigoLojaInt);
-						// The filter compares today's server date with the row date, both
-						// formatted as dd/mm/yyyy, so the time of day is ignored. It uses the
-						// database clock, not the date sent by the scale, so a report that arrives
-						// after midnight goes into the new day's row.
-						oNegocio.Filtro = string.Format("convert (varchar(20),GETDATE(),103) = convert (varchar(20),ACM_DATA,103) AND BAL_CODIGO = {0}", e.Balanca);
-						if (!oNegocio.Localiza("ITN_CODIGO", (Convert.ToInt32(e.Acumulado.Item.Codigo).ToString()), null))
-							oNegocio.Novo();
-
-						oNegocio.CodBalanca = e.Balanca;
-						oNegocio.CodItem = Convert.ToInt32(e.Acumulado.Item.Codigo);
-						// Price and transactions are added to the stored totals, so every report
-						// must carry only the sales since the previous report. A report received
-						// twice counts twice.
-						oNegocio.Preco += e.Acumulado.Preco;
-						// Unit, combo-unit and packed-unit items add to quantity, and every other
-						// sale type adds to weight. A new sale type added to the enum is counted
-						// as weight unless it is listed here.
-						if ((oItemNegocio.TipoVenda == TipoVendaEnum.UNIDADE) || (oItemNegocio.TipoVenda == TipoVendaEnum.COMBOUNIDADE) || (oItemNegocio.TipoVenda == TipoVendaEnum.UNIDADEEMBALADA))
+						using (AcumuladosNegocio oNegocio = new AcumuladosNegocio(this.CodigoLojaInt))
 						{
-							oNegocio.Quantidade += e.Acumulado.Quantidade;
+							// The filter compares today's server date with the row date, both
+							// formatted as dd/mm/yyyy, so the time of day is ignored. It uses the
+							// database clock, not the date sent by the scale, so a report that arrives
+							// after midnight goes into the new day's row.
+							oNegocio.Filtro = string.Format("convert (varchar(20),GETDATE(),103) = convert (varchar(20),ACM_DATA,103) AND BAL_CODIGO = {0}", e.Balanca);
+							if (!oNegocio.Localiza("ITN_CODIGO", (Convert.ToInt32(e.Acumulado.Item.Codigo).ToString()), null))
+								oNegocio.Novo();
+
+							oNegocio.CodBalanca = e.Balanca;
+							oNegocio.CodItem = Convert.ToInt32(e.Acumulado.Item.Codigo);
+							// Price and transactions are added to the stored totals, so every report
+							// must carry only the sales since the previous report. A report received
+							// twice counts twice.
+							oNegocio.Preco += e.Acumulado.Preco;
+							// Unit, combo-unit and packed-unit items add to quantity, and every other
+							// sale type adds to weight. A new sale type added to the enum is counted
+							// as weight unless it is listed here.
+							if ((oItemNegocio.TipoVenda == TipoVendaEnum.UNIDADE) || (oItemNegocio.TipoVenda == TipoVendaEnum.COMBOUNIDADE) || (oItemNegocio.TipoVenda == TipoVendaEnum.UNIDADEEMBALADA))
+							{
+								oNegocio.Quantidade += e.Acumulado.Quantidade;
+							}
+							else
+							{
+								oNegocio.Peso += e.Acumulado.Peso;
+							}
+
+
+
+							oNegocio.Transacoes += e.Acumulado.Transacoes;
+							oNegocio.Salva();
 						}
-						else
-						{
-							oNegocio.Peso += e.Acumulado.Peso;
-						}
-
-
-
-						oNegocio.Transacoes += e.Acumulado.Transacoes;
-						oNegocio.Salva();
 					}
 				}
 			}

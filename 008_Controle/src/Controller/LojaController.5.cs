@@ -94,12 +94,13 @@ namespace Controle.Controller
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 ((DadosRedeFast)sender).CamposExtra3Balanca = null;
                 ((DadosRedeFast)sender).CamposExtra3ExcluidosBalanca = null;
-                // Any failure leaves both lists null for the sender and is swallowed without a log
-                // entry, unlike the other handlers.
+                // Any failure leaves both lists null for the sender and is logged, like the other
+                // handlers.
+                LoggerApp.GeraLog(CategoriaLogAplicacao.Erro, ex, GetType().ToString(), MethodBase.GetCurrentMethod().Name, false, true);
                 return;
             }
         }

@@ -229,14 +229,12 @@ namespace Controle.Controller
                                     if (!InformacoesMGV.ModoCentral)
                                     {
                                         // The manager is rebuilt only when the use flag or the
-                                        // serial port changes, or when it was closed on losing the
-                                        // control-server role, as on the first pass.
+                                        // serial port changes, when it was closed on losing the
+                                        // control-server role, as on the first pass, or when the last
+                                        // one failed to start.
                                         if (gerenciadorRede == null || comunicacaoRedeAtiva != cfgPainelControleNegocioTO.UtilizaGerencRede ||
                                             portaComRedeAtiva != cfgPainelControleNegocioTO.PortaSerialGerencRede)
                                         {
-                                            comunicacaoRedeAtiva = cfgPainelControleNegocioTO.UtilizaGerencRede;
-                                            portaComRedeAtiva = cfgPainelControleNegocioTO.PortaSerialGerencRede;
-
                                             //Se estiver relacionado, mata o relacionamento para criar outro na sequencia.
                                             if (gerenciadorRede != null)
                                                 gerenciadorRede.Encerra();
@@ -246,6 +244,14 @@ namespace Controle.Controller
                                             // The save stores VersaoGerenciadorRede, which
                                             // CriaGerenciadorRede has just filled in.
                                             SalvaCfgPainelControle(cfgPainelControleNegocioTO);
+                                            // The settings are kept only once the manager is made and
+                                            // has answered (or is not used), so a manager whose port
+                                            // failed to open is made again on the next pass.
+                                            if (!cfgPainelControleNegocioTO.UtilizaGerencRede || cfgPainelControleNegocioTO.VersaoGerenciadorRede != string.Empty)
+                                            {
+                                                comunicacaoRedeAtiva = cfgPainelControleNegocioTO.UtilizaGerencRede;
+                                                portaComRedeAtiva = cfgPainelControleNegocioTO.PortaSerialGerencRede;
+                                            }
                                         }
                                     }
                                     // This is set even in central mode, where no manager is

@@ -39,7 +39,7 @@ namespace Controle.Controller
         private bool sqlLocalIniciado = false;
         private bool sqlLocalFoiIniciadoPeloMgv = false;
         private int totalVefificacoesLojas = 0;
-        private Hashtable tabelaLojas = new Hashtable();
+        private Hashtable tabelaLojas = Hashtable.Synchronized(new Hashtable());
         private DateTime ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
         private List<LojaTO> lstLojas = new List<LojaTO>();
 
@@ -294,6 +294,9 @@ namespace Controle.Controller
 
                 if (psGerenciadorContingencia.Length > 0)
                     GeraLogProcess(psGerenciadorContingencia[0]);
+
+                foreach (Process p in ps.Concat(psControle).Concat(psGerenciadorWeb).Concat(psMonitor).Concat(psGerenciadorContingencia))
+                    p.Dispose();
             }
         }
         private void GeraLogProcess(Process p)
@@ -946,7 +949,9 @@ namespace Controle.Controller
                     {
                         // The copy is shallow: the same LojaController objects are used, only the
                         // table that holds them is new.
-                        Hashtable tb = new Hashtable(tabelaLojas);
+                        Hashtable tb;
+                        lock (tabelaLojas.SyncRoot)
+                            tb = new Hashtable(tabelaLojas);
                         
                         foreach (LojaController objLojaController in tb.Values)
                         {
@@ -980,7 +985,9 @@ namespace Controle.Controller
                     {
                         // Copies the store table for the same reason as the expiry loop, since the
                         // control thread adds and removes entries while e-mails are sent.
-                        Hashtable tb = new Hashtable(tabelaLojas);
+                        Hashtable tb;
+                        lock (tabelaLojas.SyncRoot)
+                            tb = new Hashtable(tabelaLojas);
                         // A new MailController is built on every pass, so the error handler is
                         // attached to a fresh object each time and handlers do not pile up on one
                         // instance.
@@ -1026,7 +1033,9 @@ namespace Controle.Controller
                     if (tabelaLojas.Count > 0 && !_Configuracao.ServidorEmContingencia())
                     {
                         // Same snapshot of the store table as the other worker loops.
-                        Hashtable tb = new Hashtable(tabelaLojas);
+                        Hashtable tb;
+                        lock (tabelaLojas.SyncRoot)
+                            tb = new Hashtable(tabelaLojas);
                         foreach (LojaController objLojaController in tb.Values)
                         {
                             if (threadsAtivas && (objLojaController.LojaRodando

@@ -80,9 +80,9 @@ namespace Backend.Tests.Part008
 
         /// <summary>
         /// Com o gerenciador do stand-in num pseudo-terminal do socat ligado à COM1 da pasta e a balança TCP na porta dada,
-        /// o worker da loja roda a ação.
+        /// o worker da loja (ou a loja dada, já iniciada) roda a ação.
         /// </summary>
-        private static void ComGerenciador(string pasta, int porta, Action<object> acao)
+        private static void ComGerenciador(string pasta, int porta, Action<object> acao, object loja = null)
         {
             string pty = Path.Combine(pasta, "gerenciador.pty");
             using (Process socat = Inicia("socat", "pty,raw,echo=0,link=" + Path.Combine(pasta, "COM1") + " pty,raw,echo=0,link=" + pty))
@@ -95,7 +95,10 @@ namespace Backend.Tests.Part008
                     gerenciador.StandardOutput.ReadLine();
                     balanca = Inicia("mono", "Balanca.exe servidor " + porta + " " + pasta);
                     balanca.StandardOutput.ReadLine();
-                    ComWorker(acao);
+                    if (loja == null)
+                        ComWorker(acao);
+                    else
+                        acao(loja);
                 }
                 finally
                 {
@@ -147,6 +150,24 @@ namespace Backend.Tests.Part008
                 pedidos.ProcessaPedidoComunicacao(pedido, false, 0, 0);
             ComGerenciador(pasta, 22003, ExecutaFila);
             Assert.Equal(10, Estado("r6_loja1", pedido.Codigo));
+        }
+
+        /// <summary>O gerenciador que não abriu na primeira passada da thread da loja (sem a porta) abre numa passada seguinte.</summary>
+        [Fact]
+        public void GerenciadorQueNaoAbriuAbreDepois()
+        {
+            string pasta = CriaLoja(22005);
+            object loja = Loja(1);
+            ChamaEm(loja, "Inicializa", "1", Banco.StringConexao("r6_loja1"), 1, Banco.StringConexao("r6_loja1"));
+            try
+            {
+                Espera(() => File.ReadAllText(Path.Combine(pasta, "LOG.TXT")).Contains("COM1"), "porta ausente na primeira passada");
+                ComGerenciador(pasta, 22005, l => Espera(() => Conta("r6_loja1", "SELECT COUNT(*) FROM TBCFGPAINELCONTROLE WHERE CPC_VERSAOGERENCIADORREDE <> ''") == 1, "gerenciador aberto pela thread", 40), loja);
+            }
+            finally
+            {
+                ChamaEm(loja, "Encerra");
+            }
         }
 
         /// <summary>Sem o gerenciador na porta, o teste pela fila termina em erro.</summary>

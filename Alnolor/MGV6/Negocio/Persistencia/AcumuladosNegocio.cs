@@ -37,7 +37,7 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public int Transacoes { get; set; }
 
 
-        /// <summary>Grava e fecha a conexão: quem usa esta classe (a venda acumulada da balança) não a descarta.</summary>
+        /// <summary>Grava e fecha a conexão.</summary>
         public new bool Salva()
         {
             try
