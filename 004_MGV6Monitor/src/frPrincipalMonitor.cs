@@ -189,10 +189,11 @@ namespace MGV6Monitor
                 // Emptying both hashes makes the next refresh redraw the store and scale lists.
                 this.hashCodeListaBalancas = string.Empty;
                 this.hashCodeListaLojas = string.Empty;
-                dataUltimaAlteracaoArqLojas = dataUltimaAlteracaoArq;
                 // recarrega as Lojas para a aplicação a fim de ler os parametros de conexão.
                 LojaNegocio.ObtemLojasConfiguradas(string.Empty);
                 this.CarregaLojas(true);
+                // Saved only after a reload that did not throw, so a failed one is retried.
+                dataUltimaAlteracaoArqLojas = dataUltimaAlteracaoArq;
                 
             }
         }
@@ -379,6 +380,7 @@ namespace MGV6Monitor
             }
             finally
             {
+                this.carregandoLojas = false;
                 if (vigiaAtivo)
                     tmRefreshInformacoes.Start();
             }
@@ -1269,7 +1271,7 @@ namespace MGV6Monitor
         #region Atualizar visão Monitor
         /// <summary>
         /// The timer is stopped for the whole tick and restarted in finally, even after an
-        /// exception. A slow tick therefore never overlaps the next one.
+        /// exception, unless the monitor is closing. A slow tick therefore never overlaps the next one.
         /// </summary>
         private void tmRefreshInformacoes_Tick(object sender, EventArgs e)
         {
@@ -1316,7 +1318,8 @@ namespace MGV6Monitor
             finally
             {
                 //re-incia o timer.
-                tmRefreshInformacoes.Start();
+                if (!this.pedidoFecharApp)
+                    tmRefreshInformacoes.Start();
             }
         }
 

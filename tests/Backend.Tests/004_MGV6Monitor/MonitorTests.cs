@@ -344,15 +344,31 @@ namespace Backend.Tests.Part004
         public void SemLojasIniciaEAtualizaMesmoComAEntradaDeSincronizacao()
         {
             Func<frPrincipalMonitor, bool> atualizou = form => Campo<int>(form, "contadorCarregarCfg") is int c && c > 0 && c < 5;
-            Pasta(false);
-            ComMonitor(form => Assert.True(Espera(() => atualizou(form), 8)));
+            string lojas = Path.Combine(Pasta(false), "Lojas.txt");
+            ComMonitor(form =>
+            {
+                Assert.True(Espera(() => atualizou(form), 8));
+                // A store added while another program holds the file: the failed reload is retried.
+                using (StreamWriter escrita = new StreamWriter(new FileStream(lojas, FileMode.Append, FileAccess.Write, FileShare.None)))
+                {
+                    escrita.WriteLine(LOJA1 + Banco.StringConexao("mon_loja1"));
+                    escrita.Flush();
+                    Espera(() => false, 3);
+                }
+                Assert.True(Espera(() => Campo<ComboBox>(form, "cbLojas").Items.Count == 1, 5));
+            });
 
-            Pasta(true);
+            lojas = Path.Combine(Pasta(true), "Lojas.txt");
             BancosMonitor.Dados("mon_central", string.Format(CONFIG_MONITOR, ""));
             ComMonitor(form =>
             {
                 Assert.Equal(2, Campo<ComboBox>(form, "cbLojas").Items.Count);
                 Assert.True(Espera(() => atualizou(form), 8));
+                // After a reload that fails (the central gone from the file), choosing an entry still works.
+                File.WriteAllText(lojas, "");
+                Espera(() => false, 3);
+                Campo<ComboBox>(form, "cbLojas").SelectedIndex = 1;
+                Assert.True(Campo<Control>(form, "ucPedidoSincronizacao").Enabled);
             });
         }
     }
