@@ -28,8 +28,9 @@ namespace GerenciadorWeb
             Logger.RealizaLimpezaLogsAoLogar = false;
             Funcoes.AssociaTraducaoLogger();
 
-            // Evento para capturar erros do tipo THREAD
+            // Evento para capturar erros do tipo THREAD (o da aplicação só com laço de mensagens; o do domínio nas threads do serviço)
             Application.ThreadException += new ThreadExceptionEventHandler(ApplicationThreadException);
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => ApplicationThreadException(s, new ThreadExceptionEventArgs((Exception)e.ExceptionObject));
 
             // Runs as a console program when a debugger is attached or C:\GW.CMD exists. Otherwise
             // it is hosted by the Service Control Manager.

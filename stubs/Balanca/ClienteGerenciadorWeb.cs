@@ -28,9 +28,16 @@ namespace Balanca
         /// </summary>
         public static string Envia(string servidor, int porta, string[] pedido, int esperaMs = 10000)
         {
+            using (TcpClient cliente = new TcpClient(servidor, porta))
+                return Envia(cliente, pedido, esperaMs);
+        }
+
+        /// <summary>Envia o pedido pela conexão já aberta da balança (que segue aberta).</summary>
+        public static string Envia(TcpClient cliente, string[] pedido, int esperaMs = 10000)
+        {
             int opcode;
             string dados = MontaPedido(pedido, out opcode);
-            using (TcpClient cliente = new TcpClient(servidor, porta))
+            string servidor = ((System.Net.IPEndPoint)cliente.Client.RemoteEndPoint).Address.ToString();
             using (PTOL protocolo = new PTOL { OpCode = opcode.ToString("00") })
             {
                 List<DadosProntosPTOLEventArgs> respostas = new List<DadosProntosPTOLEventArgs>();

@@ -1,8 +1,8 @@
 // Stands in for POSDVR64.client64dll, the wrapper of the native 64-bit POS/DVR library (Windows only) that sends
 // weighing events to a Checkout Expert video/POS system. Only the two members the Gerenciador Web calls are here.
-// PA_INIT opens a TCP connection to the Checkout Expert system at 127.0.0.1:portaBase from the scale's local port;
-// PB_EVENT sends the event as one line of ';'-separated fields on it and closes once the system has closed (so the
-// scale's port is not left in TIME_WAIT here).
+// PA_INIT opens a TCP connection to the Checkout Expert system at 127.0.0.1:portaBase from the scale's local port and
+// keeps it, so the scale's port stays bound after the initialisation; PB_EVENT sends each event on it as one line of
+// ';'-separated fields.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,8 +20,16 @@ namespace POSDVR64
         public static void PA_INIT(string balanca, uint portaBalanca, uint portaBase)
         {
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            socket.Bind(new IPEndPoint(IPAddress.Loopback, (int)portaBalanca));
-            socket.Connect(new IPEndPoint(IPAddress.Loopback, (int)portaBase));
+            try
+            {
+                socket.Bind(new IPEndPoint(IPAddress.Loopback, (int)portaBalanca));
+                socket.Connect(new IPEndPoint(IPAddress.Loopback, (int)portaBase));
+            }
+            catch
+            {
+                socket.Dispose();
+                throw;
+            }
             lock (conexoes)
                 conexoes[balanca] = socket;
         }
@@ -32,19 +40,10 @@ namespace POSDVR64
         {
             Socket socket;
             lock (conexoes)
-            {
                 socket = conexoes[balanca];
-                conexoes.Remove(balanca);
-            }
-            using (socket)
-            {
-                string linha = string.Join(";", new object[] { balanca, lojaId, dataHora, evento, item, descricao, status, tara, quantidade, peso, preco, total,
-                    endereco, codigoOperador, operador, sequencial, pesoMaximo, pesoLiquido, cliente }.Select(c => Convert.ToString(c, CultureInfo.InvariantCulture))) + "\n";
-                socket.Send(Encoding.UTF8.GetBytes(linha));
-                while (socket.Receive(new byte[64]) > 0)
-                {
-                }
-            }
+            string linha = string.Join(";", new object[] { balanca, lojaId, dataHora, evento, item, descricao, status, tara, quantidade, peso, preco, total,
+                endereco, codigoOperador, operador, sequencial, pesoMaximo, pesoLiquido, cliente }.Select(c => Convert.ToString(c, CultureInfo.InvariantCulture))) + "\n";
+            socket.Send(Encoding.UTF8.GetBytes(linha));
         }
     }
 }

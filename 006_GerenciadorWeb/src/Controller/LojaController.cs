@@ -86,7 +86,8 @@ namespace GerenciadorWeb.Controller
         public void Encerra()
         {
             threadAtiva = false;
-            FilaMsgRecebidas.Clear();
+            lock (FilaMsgRecebidas)
+                FilaMsgRecebidas.Clear();
             
         }
 
@@ -127,7 +128,8 @@ namespace GerenciadorWeb.Controller
             DadosFilaLojaController dadosFila = null;
             Boolean existeMsgPendente = false;
 
-            while (threadAtiva)
+            // Ends also when a new thread has taken its place (a message restarted it right after Encerra).
+            while (threadAtiva && threadLoja == Thread.CurrentThread)
             {
                 try
                 {

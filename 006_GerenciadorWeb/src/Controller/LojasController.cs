@@ -161,29 +161,26 @@ namespace GerenciadorWeb.Controller
                 //Libera à API somente quando a aplicação estiver rodando no Windows
                 if (Metodos.ObtemVersaoSO() == Metodos.VersaoSO.WINDOWS)
                 {
-                    // The checkout API is started and the event sent only when the scale's port is
-                    // not reported busy. This keeps a second initialisation off a port that is
-                    // already bound.
-                    if(!Funcoes.VerificaPortaTcp(RetornaPortaApiCheckoutExpert(Int32.Parse(Balanca))))
+                    try
                     {
-                        try
-                        {
-                            // Both the scale's own port and the base port are passed. The base
-                            // port also serves as the offset used to derive the scale port.
+                        // The checkout API is started only when the scale's port is not reported
+                        // busy. This keeps a second initialisation off a port that is already
+                        // bound; the event is sent either way. Both the scale's own port and the
+                        // base port are passed. The base port also serves as the offset used to
+                        // derive the scale port.
+                        if(!Funcoes.VerificaPortaTcp(RetornaPortaApiCheckoutExpert(Int32.Parse(Balanca))))
                             client64dll.PA_INIT(Balanca, RetornaPortaApiCheckoutExpert(Int32.Parse(Balanca)), PORTA_PADRAO_CHECKOUT_EXPERT);
-                            client64dll.PB_EVENT(Balanca, LojaID, DataDaTransacao, TrigerEvent, Item,
-                                                 Descricao, Status, PesoTara, Quantidade, Peso, Preco, PrecoTotal, Endereco,
-                                                 CodigoOperador, NomeOperador, NumeroSequencial, PesoMaximoON, PesoLiquido, CodigoCliente);
+                        client64dll.PB_EVENT(Balanca, LojaID, DataDaTransacao, TrigerEvent, Item,
+                                             Descricao, Status, PesoTara, Quantidade, Peso, Preco, PrecoTotal, Endereco,
+                                             CodigoOperador, NomeOperador, NumeroSequencial, PesoMaximoON, PesoLiquido, CodigoCliente);
 
-                        }
-                        catch
-                        {
-                            // A failure inside the native calls drops this single transaction
-                            // without logging it. The transaction was already marked as sent
-                            // before it was queued.
-                            return;
-                        }
-
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failure inside the native calls drops this single transaction, and is
+                        // logged. The transaction was already marked as sent before it was queued.
+                        LoggerApp.GeraLogBD(MethodBase.GetCurrentMethod().Name, transacao.GetType().Name, ex.Message, CategoriaLogAplicacao.ERRO, Convert.ToInt16(transacao.LojaID));
+                        return;
                     }
                 }
             }

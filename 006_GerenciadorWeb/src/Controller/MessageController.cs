@@ -42,9 +42,9 @@ namespace GerenciadorWeb.Controller
         private void ControleEnvioMsg()
         {
             DadosfilaMsg DadosEnvio = null;
-            // Runs until either the main service thread or this store's own flag is turned off; an
-            // empty queue is polled every 250 ms.
-            while (LojasController.Instancia.ThreadPrincipalAtiva && threadAtiva)
+            // Runs until either the main service thread or this store's own flag is turned off, or
+            // another thread has taken its place; an empty queue is polled every 250 ms.
+            while (LojasController.Instancia.ThreadPrincipalAtiva && threadAtiva && threadLoja == Thread.CurrentThread)
             {
                 if (FilaMsg.Count > 0) //Existe mensagens à serem enviadas...
                 {
@@ -96,7 +96,7 @@ namespace GerenciadorWeb.Controller
             {
                 // Join waits at most 50 ms; Abort is used only if the join times out and
                 // efetuaAbort is set. With efetuaJoin false the thread is left to exit on its own
-                // when it sees threadAtiva false.
+                // when it sees threadAtiva false or that threadLoja is no longer itself.
                 if (threadLoja != null)
                     if (efetuaJoin)
                         if (!threadLoja.Join(50))//Attempt to complete the thread
@@ -122,9 +122,9 @@ namespace GerenciadorWeb.Controller
         {
 
             // The sender thread is created lazily on the first message and again after Encerra
-            // sets threadLoja to null, so a removed store restarts sending when a new message
-            // arrives.
-            if (threadLoja == null)
+            // sets threadLoja to null or NotificaEncerramento stops it, so a removed store restarts
+            // sending when a new message arrives.
+            if (threadLoja == null || !threadAtiva)
             {
                 threadAtiva = true;
                 threadLoja = new Thread(new ThreadStart(this.ControleEnvioMsg));

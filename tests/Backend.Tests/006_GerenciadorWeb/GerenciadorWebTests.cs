@@ -1,7 +1,12 @@
 using System;
+using System.Collections;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using Alnolor.MGV6.Comuns.Enums;
 using Alnolor.MGV6.Comuns.TOs;
 using Alnolor.MGV6.Negocio.IoT;
@@ -62,6 +67,59 @@ namespace Backend.Tests.Part006
         {
             Assert.Equal("53:1", gw.Pede("logoff", "07"));
             Assert.Equal(49, Convert.ToInt32(Valor("SELECT BAL_SITUACAOLOGIN FROM TBBALANCA WHERE BAL_CODIGO = 7")));
+        }
+
+        [Fact]
+        public void ConexaoVoltaAEnviarDepoisDeEncerrada()
+        {
+            using (TcpClient balanca = new TcpClient("127.0.0.1", ServicoGerenciadorWeb.Porta))
+            {
+                Assert.Equal("54:SM0170007", Balanca.ClienteGerenciadorWeb.Envia(balanca, new[] { "teste", "SM017", "0007" }));
+                BindingFlags campo = BindingFlags.NonPublic | BindingFlags.Instance;
+                IDictionary tabela = (IDictionary)typeof(GerenciadorWeb.Controller.LojasController).GetField("tabelaProtocolo", campo).GetValue(GerenciadorWeb.Controller.LojasController.Instancia);
+                int handle = tabela.Keys.Cast<int>().Max();
+                object envio = tabela[handle].GetType().GetProperty("MsgController").GetValue(tabela[handle]);
+                envio.GetType().GetMethod("NotificaEncerramento").Invoke(envio, null);
+                Assert.Equal("54:SM0170007", Balanca.ClienteGerenciadorWeb.Envia(balanca, new[] { "teste", "SM017", "0007" }));
+                // Encerrado sem join, uma mensagem logo depois: só a nova thread de envio segue.
+                Thread anterior = (Thread)envio.GetType().GetField("threadLoja", campo).GetValue(envio);
+                envio.GetType().GetMethod("Encerra").Invoke(envio, new object[] { false, false });
+                MethodInfo enviaMsg = envio.GetType().GetMethod("EnviaMsg");
+                enviaMsg.Invoke(envio, new[] { "SM0170007", "127.0.0.1", handle, Enum.ToObject(enviaMsg.GetParameters()[3].ParameterType, 54), null, tabela[handle], "" });
+                Assert.True(anterior.Join(2000), "a thread de envio anterior segue ao lado da nova");
+            }
+        }
+
+        [Fact]
+        public void ExportaAoCheckoutExpert()
+        {
+            Valor("UPDATE TBTRANSACAOBALANCA SET TRA_ENVIADACHECKOUT = 1");
+            FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.IntegracaoCheckoutExpert);
+            TcpListener checkout = new TcpListener(IPAddress.Loopback, 5000);
+            try
+            {
+                // Sem o sistema Checkout Expert no ar a falha da exportação vai para o log.
+                Assert.Equal("51:1", gw.Pede("transacao", "07", "OPE1", "45", "Presunto", "500", "2990", "103"));
+                Programa.Espera(() => Convert.ToInt32(Valor("SELECT COUNT(*) FROM TBLOGAPLICACAO WHERE LAP_INFO LIKE '%RealizaExportacaoChechoutExpert%'")) > 0, "falha da exportação no log");
+                checkout.Start();
+                Assert.Equal("51:1", gw.Pede("transacao", "07", "OPE1", "46", "Salame", "200", "4990", "104"));
+                Assert.Equal("51:1", gw.Pede("transacao", "07", "OPE1", "47", "Copa", "100", "6990", "105"));
+                var conexao = checkout.AcceptTcpClientAsync();
+                Assert.True(conexao.Wait(60000), "nada chegou ao Checkout Expert");
+                using (TcpClient sistema = conexao.Result)
+                using (StreamReader leitor = new StreamReader(sistema.GetStream()))
+                    foreach (string esperada in new[] { ";PESAGEM;46;Salame;", ";PESAGEM;47;Copa;" })
+                    {
+                        var linha = leitor.ReadLineAsync();
+                        Assert.True(linha.Wait(60000), "não chegou ao Checkout Expert: " + esperada);
+                        Assert.Contains(esperada, linha.Result);
+                    }
+            }
+            finally
+            {
+                FuncionalidadesSistemaNegocio.Permite(FuncionalidadesSistemaEnum.IntegracaoCheckoutExpert, false);
+                checkout.Stop();
+            }
         }
 
         [Fact]
