@@ -106,10 +106,11 @@ namespace CargaRemota.Controller
         /// <returns></returns>
         private bool CarregaConfiguracao()
         {
-            // CfgAtual is cleared first, so any failure below leaves it null. The control loop
+            // The new configuration is read into cfg and set in CfgAtual at the end, so the import
+            // threads never read it null mid-load. Any failure below leaves it null. The control loop
             // reads a null CfgAtual as "retry the load on the next pass" and skips all store work
             // until then.
-            CfgAtual = null;
+            ConfiguracaoAplicacaoTO cfg = null;
             List<AbstractTO> tmp = null;
             try
             {
@@ -133,19 +134,19 @@ namespace CargaRemota.Controller
                         _ExportaTransacoes = false;
                         if (tmp.Count > 0)
                         {
-                            CfgAtual = tmp[0] as ConfiguracaoAplicacaoTO;
+                            cfg = tmp[0] as ConfiguracaoAplicacaoTO;
                             // Expiry export is taken from the configuration only when the
                             // traceability permission is active. Otherwise it stays false,
                             // whatever the configuration says.
-                            if(_RastreabilidadeProdVencidoAtiva) _ExportaTransacoes = CfgAtual.ExportarValidades; // Indica se a exportação de produtos é manual ou automática, se o produto não estiver permissionado essa opção é desativada
+                            if(_RastreabilidadeProdVencidoAtiva) _ExportaTransacoes = cfg.ExportarValidades; // Indica se a exportação de produtos é manual ou automática, se o produto não estiver permissionado essa opção é desativada
                             List<string> ips = Funcoes.RetornaEnderecosComputador(true);
                             // Verifica se o endereço ip nas config. de carga remota estah vazio, caso esteja deve atualizar o campo com o ip da máquina local.
-                            if (CfgAtual != null && string.IsNullOrEmpty(CfgAtual.EndIpCargaRemota) && ips.Count > 0)
+                            if (cfg != null && string.IsNullOrEmpty(cfg.EndIpCargaRemota) && ips.Count > 0)
                             {
                                 //Carrega a configuração para edição
                                 ConfigController.CarregaConfiguracaoAtual();
                                 // Atualiza o CfgAtual e a propriedade da entidade do cadastro
-                                CfgAtual.EndIpCargaRemota = ips[0];
+                                cfg.EndIpCargaRemota = ips[0];
                                 // Both the in-memory configuration and the editable entity get the
                                 // same address, so the value used by the loop matches the value
                                 // that is saved.
@@ -158,8 +159,9 @@ namespace CargaRemota.Controller
             }
             catch
             {
-                CfgAtual = null;
+                cfg = null;
             }
+            CfgAtual = cfg;
             return CfgAtual != null;
         }
         /// <summary>
