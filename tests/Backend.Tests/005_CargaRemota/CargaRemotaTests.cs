@@ -198,9 +198,14 @@ namespace Backend.Tests.Part005
             Banco.Cria("cr_loja6");
             string pasta = Banco.PastaDados("cargaremota-contingencia", "6|Loja 6|" + Banco.StringConexao("cr_loja6"));
             Func<InformativaEnum, int> mensagens = i => Convert.ToInt32(Consulta("cr_loja6", "SELECT COUNT(*) FROM TBAUTOMANAGERMESSAGE WHERE AMM_INFORMATIVA = @i", new SqlParameter("@i", (int)i)));
+            File.WriteAllText(Path.Combine(pasta, "Contingencia.txt"), "");
+            FileStream emUso = File.Open(Path.Combine(pasta, "Contingencia.txt"), FileMode.Open, FileAccess.Read, FileShare.None);
             LojasController.Instancia.Inicializa();
             try
             {
+                // A primeira leitura, com o arquivo em uso, falha; a loja inicia na leitura seguinte.
+                Espera(() => Log(pasta).Contains("CarregaCfgContingencia"), "leitura da contingência com o arquivo em uso");
+                emUso.Dispose();
                 Espera(() => mensagens(InformativaEnum.InicioCargaRemota) == 1, "loja iniciada");
                 File.WriteAllText(Path.Combine(pasta, "Contingencia.txt"), "EmContingencia=1\n");
                 Espera(() => mensagens(InformativaEnum.FimCargaRemota) == 1, "loja parada na contingência");
@@ -209,6 +214,7 @@ namespace Backend.Tests.Part005
             }
             finally
             {
+                emUso.Dispose();
                 LojasController.Instancia.Encerra();
             }
         }
