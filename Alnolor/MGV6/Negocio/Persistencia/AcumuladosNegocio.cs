@@ -37,19 +37,6 @@ namespace Alnolor.MGV6.Negocio.Persistencia
         public int Transacoes { get; set; }
 
 
-        /// <summary>Grava e fecha a conexão.</summary>
-        public new bool Salva()
-        {
-            try
-            {
-                return base.Salva();
-            }
-            finally
-            {
-                FinalizaConexao();
-            }
-        }
-
         /// <summary>Localiza pela coluna INT dada, com o valor em texto.</summary>
         public new bool Localiza(string campo, string valor, SqlTransaction transacao)
         {
