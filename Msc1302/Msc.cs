@@ -165,15 +165,12 @@ public class Msc {
                 destination[position] = output[position];
                 position++;
             }
-            ulong result = written;
-            return result;
+            return written;
         }
     }
 
     public ulong Compress(byte[] entrada, ulong tamanho, byte[] saida) {
-        ulong result = CompressArray(entrada, tamanho, saida);
-
-        return result;
+        return CompressArray(entrada, tamanho, saida);
     }
 
     private unsafe ulong DecompressArray(byte[] source, ulong length, byte[] destination) {
@@ -191,15 +188,12 @@ public class Msc {
                 destination[position] = output[position];
                 position++;
             }
-            ulong result = written;
-            return result;
+            return written;
         }
     }
 
     public ulong UCMP2408(byte[] entrada, ulong tamanho, byte[] saida) {
-        ulong result = DecompressArray(entrada, tamanho, saida);
-
-        return result;
+        return DecompressArray(entrada, tamanho, saida);
     }
 }
 }
