@@ -61,12 +61,12 @@ namespace TestaVersao
                     Origem = Origem.Remove(Origem.Length - 1, 1);
 
                 // Running from an UPDATE subfolder points the checks at the install folder:
-                // "C:\MGV6\UPDATE" becomes "C:\MGV6\" (p + 1 keeps the backslash and the 6
+                // "C:\MGV6\UPDATE" becomes "C:\MGV6\" (posicaoUpdate + 1 keeps the backslash and the 6
                 // characters "UPDATE" go), and any text after it stays. Only the first match is
                 // cut.
-                int p = Origem.IndexOf(@"\UPDATE");
-                if (p >= 0)
-                    Origem = Origem.Remove(p + 1, 6);
+                int posicaoUpdate = Origem.IndexOf(@"\UPDATE");
+                if (posicaoUpdate >= 0)
+                    Origem = Origem.Remove(posicaoUpdate + 1, 6);
 
                 System.Environment.CurrentDirectory = Origem;
                 string maindir = Origem;
