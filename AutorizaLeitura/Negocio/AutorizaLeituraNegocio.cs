@@ -10,10 +10,10 @@ namespace AutorizaLeitura.Negocio
         public AutorizaLeituraNegocio() : base() { }
         public AutorizaLeituraNegocio(int unidadeNegocio) : base(unidadeNegocio) { }
 
-        public void CriaUsuario(int negocio)
+        public void CriaUsuario(int unidadeNegocio)
         {
             // Set before the commands so each failure log line carries this store's number.
-            this.NumeroUnidadeNegocio = negocio;
+            this.NumeroUnidadeNegocio = unidadeNegocio;
             // Phases run independently: a failure, such as an existing login on a rerun, is logged
             // with its phase number and the next phase still runs.
             this.ExecutaComando("CREATE LOGIN mgv6 WITH PASSWORD=N'<SENHA_LEITURA>'", 1);
