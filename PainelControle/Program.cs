@@ -190,7 +190,7 @@ namespace PainelControle
 
                 //Inicialização de controle do fluxo
                 bool executaAplicativo = true;
-                bool primeiraExecucao = false;
+                bool trocarLoja = false;
 
                 do
                 {
@@ -212,8 +212,8 @@ namespace PainelControle
                         // This holds frPrincipal.TrocarLoja. True means the user asked to switch
                         // stores and the loop repeats. False means the panel closed normally and
                         // the application ends.
-                        primeiraExecucao = AbreTelaPrincipal();
-                        if (!primeiraExecucao)
+                        trocarLoja = AbreTelaPrincipal();
+                        if (!trocarLoja)
                             executaAplicativo = false;
                     }
                 }
