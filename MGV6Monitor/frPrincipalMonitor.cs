@@ -240,7 +240,7 @@ namespace MGV6Monitor
             if (!this.tmAvisoServicosParados.Enabled)
             {
                 this.tmAvisoServicosParados.Start();
-                this.IniciaIconePiscando((int)CONSTANTES.TAG_SERVICOS_PARADOS);
+                this.IniciaIconePiscando(CONSTANTES.TAG_SERVICOS_PARADOS);
                 LoggerApp.GeraLog(TraducaoAlnolor.TraduzTagCache(CONSTANTES.TAG_SERVICOS_PARADOS_LOG, "Detectado serviço do windows parado - MGV6Monitor"), CategoriaLogAplicacao.AVISO, false, true);
                 //Se deve tocar som
                 if (TocarAlertaSonoro())
@@ -278,7 +278,7 @@ namespace MGV6Monitor
             if (this.tmAvisoServicosParados.Enabled)
             {
                 this.tmAvisoServicosParados.Stop();
-                this.RemoveHintIcone((int)CONSTANTES.TAG_SERVICOS_PARADOS);
+                this.RemoveHintIcone(CONSTANTES.TAG_SERVICOS_PARADOS);
                 this.ucServicosWindows.SetLabelColor(Color.White);
                 this.PararSom();
             }
@@ -608,7 +608,7 @@ namespace MGV6Monitor
                 else
                 {
                     // With validity control off, any pending expired-product hint is removed.
-                    this.RemoveHintIcone((int)CONSTANTES.TAG_PROD_VENC);
+                    this.RemoveHintIcone(CONSTANTES.TAG_PROD_VENC);
                 }
 
 
@@ -960,7 +960,7 @@ namespace MGV6Monitor
             if (!this.tmAvisoLojaComFalha.Enabled)
             {
                 this.tmAvisoLojaComFalha.Start();
-                this.IniciaIconePiscando((int)CONSTANTES.TAG_LOJA_COM_PROBLEMA);
+                this.IniciaIconePiscando(CONSTANTES.TAG_LOJA_COM_PROBLEMA);
                 LoggerApp.GeraLog(TraducaoAlnolor.TraduzTagCache(CONSTANTES.TAG_LOJA_COM_PROBLEMA_LOG, "Detectado loja com problema - MGV6Monitor"), CategoriaLogAplicacao.AVISO, false, true);
                 //Se deve tocar som
                 if (TocarAlertaSonoro())
@@ -988,7 +988,7 @@ namespace MGV6Monitor
             if (this.tmAvisoLojaComFalha.Enabled)
             {
                 this.tmAvisoLojaComFalha.Stop();
-                this.RemoveHintIcone((int)CONSTANTES.TAG_LOJA_COM_PROBLEMA);
+                this.RemoveHintIcone(CONSTANTES.TAG_LOJA_COM_PROBLEMA);
                 // The label is left white so it does not stay red after the blinking stops.
                 this.lblEstadoLojas_E_Balancas.ForeColor = Color.White;
                 this.PararSom();
@@ -1149,7 +1149,7 @@ namespace MGV6Monitor
                             int posItem = 1;
                             // Skips the synchronization pseudo-entry (code -2). CarregaLojas
                             // inserts it at index 1, so the first real store then sits at index 2.
-                            if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == ((int)CONSTANTES.COD_INFO_SINCRONIZACAO))
+                            if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                                 posItem++;
 
                             if (posItem < cbLojas.Items.Count)
@@ -1162,7 +1162,7 @@ namespace MGV6Monitor
                         int posItem = this.cbLojas.SelectedIndex;
                         // If the synchronization entry itself is selected, the next item is
                         // returned, if there is one.
-                        if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == ((int)CONSTANTES.COD_INFO_SINCRONIZACAO))
+                        if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                             posItem++;
 
                         if (posItem < cbLojas.Items.Count)
@@ -1370,7 +1370,7 @@ namespace MGV6Monitor
                     Application.DoEvents();
 
                 // Skips the pseudo-entries: -1 (all stores) and -2 (synchronization info).
-                if (loja.CodigoInt == (int)CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)
+                if (loja.CodigoInt == CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                 {
                     //Considera a loja com o codigo (-1) como sendo todas, entao nao pega o valor da validade dela
                     continue;
@@ -1416,7 +1416,7 @@ namespace MGV6Monitor
             //Acessar todas as lojas e verificar os estados delas
             foreach (LojaTO loja in cbLojas.Items)
             {
-                if (loja.CodigoInt == (int)CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)
+                if (loja.CodigoInt == CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                 {
                     //Considera a loja com o codigo (-1) como sendo todas, entao nao pega o valor da validade dela
                     continue;
@@ -1462,7 +1462,7 @@ namespace MGV6Monitor
                 var counterAux = 0;
                 foreach (LojaTO loja in cbLojas.Items)
                 {
-                    if (loja.CodigoInt == (int)CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)
+                    if (loja.CodigoInt == CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                     {
                         //Considera a loja com o codigo (-1) como sendo todas, entao nao pega o valor da validade dela
                         continue;
@@ -1524,13 +1524,13 @@ namespace MGV6Monitor
             // check while products remain expired.
             if (deveEmitirLembrete && produtosVencidos)
             {
-                this.IniciaIconePiscando((int)CONSTANTES.TAG_PROD_VENC);
+                this.IniciaIconePiscando(CONSTANTES.TAG_PROD_VENC);
 
                 LoggerApp.GeraLog(TraducaoAlnolor.TraduzTagCache(CONSTANTES.TAG_PROD_VENC_LOG, "Detectado produtos com problema de validade - MGV6Monitor"), CategoriaLogAplicacao.AVISO, false, true);
             }
             else
             {
-                this.RemoveHintIcone((int)CONSTANTES.TAG_PROD_VENC);
+                this.RemoveHintIcone(CONSTANTES.TAG_PROD_VENC);
             }
         }
 
@@ -1680,8 +1680,8 @@ namespace MGV6Monitor
             // -2 entries counts.
             return (!InformacoesMGV.ModoCentral ||
                 (InformacoesMGV.ModoCentral &&
-                Convert.ToInt32(this.cbLojas.SelectedValue) != (int)CONSTANTES.COD_TODAS_AS_LOJAS &&
-                !(Convert.ToInt32(this.cbLojas.SelectedValue) == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)));
+                Convert.ToInt32(this.cbLojas.SelectedValue) != CONSTANTES.COD_TODAS_AS_LOJAS &&
+                !(Convert.ToInt32(this.cbLojas.SelectedValue) == CONSTANTES.COD_INFO_SINCRONIZACAO)));
         }
 
         private void tmPiscaIcone_Tick(object sender, EventArgs e)
