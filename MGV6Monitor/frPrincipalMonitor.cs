@@ -617,7 +617,7 @@ namespace MGV6Monitor
                 // synchronization controls instead.
                 if (!HaLojaSelecionada())
                 {
-                    if (this.cbLojas.SelectedIndex == 0)
+                    if (this.cbLojas.SelectedIndex == CONSTANTES.COD_INDEX_TODAS_AS_LOJAS)
                     {
                         this.RefreshLojas();
                         HabilitaControlesSincronizacao(false);
@@ -1136,7 +1136,7 @@ namespace MGV6Monitor
                 if (cbLojas.Items.Count > 1)
                 {
                     //Todas as Lojas
-                    if (this.cbLojas.SelectedIndex == 0)
+                    if (this.cbLojas.SelectedIndex == CONSTANTES.COD_INDEX_TODAS_AS_LOJAS)
                     {
                         //Caso tenho clicando em uma loja na listview de balanças.
                         if (listViewBalancas.SelectedItems.Count == 1 && listViewBalancas.SelectedItems[0].Tag is DadosLoja)
@@ -1796,9 +1796,8 @@ namespace MGV6Monitor
                 this.ucServicosWindows.onInterrompeNotificacaoProblema += new EventHandler(this.ucServicosWindows_onInterrompeNotificacaoProblema);
                 this.ucServicosWindows.onIniciaNotificacaoProblema -= new EventHandler(this.ucServicosWindows_onIniciaNotificacaoProblema);
                 this.ucServicosWindows.onIniciaNotificacaoProblema += new EventHandler(this.ucServicosWindows_onIniciaNotificacaoProblema);
-                // Same value as CONSTANTES.HEIGHT_PEDIDO_SINCRONIZACAO. The control starts hidden
-                // and disabled until a synchronization entry is chosen.
-                this.ucPedidoSincronizacao.Height = 349;
+                // The control starts hidden and disabled until a synchronization entry is chosen.
+                this.ucPedidoSincronizacao.Height = CONSTANTES.HEIGHT_PEDIDO_SINCRONIZACAO;
                 this.ucPedidoSincronizacao.Enabled = ucPedidoSincronizacao.Visible = false;
 
                 this.swVerificaSituacaoMonitoraSinc.Start();
