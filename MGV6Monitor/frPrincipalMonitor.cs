@@ -395,13 +395,13 @@ namespace MGV6Monitor
         /// <summary>
         /// Dispose object
         /// </summary>
-        /// <param name="obj">Object to dispose</param>
-        private void DisposeObject(IDisposable obj)
+        /// <param name="objeto">Object to dispose</param>
+        private void DisposeObject(IDisposable objeto)
         {
-            if (obj != null)
+            if (objeto != null)
             {
-                obj.Dispose();
-                obj = null;
+                objeto.Dispose();
+                objeto = null;
             }
         }
 
@@ -598,8 +598,8 @@ namespace MGV6Monitor
                 {
                     // dtaUltimaVerificacaoValidade starts at DateTime.MinValue, so the first
                     // refresh with validity control active checks at once.
-                    TimeSpan totalDeDiasDesdeAUltimaVerificacao = DateTime.Now.Subtract(this.dtaUltimaVerificacaoValidade);
-                    if (totalDeDiasDesdeAUltimaVerificacao.TotalMinutes >= this.intervaloEmMinutosValidade)
+                    TimeSpan tempoDesdeAUltimaVerificacao = DateTime.Now.Subtract(this.dtaUltimaVerificacaoValidade);
+                    if (tempoDesdeAUltimaVerificacao.TotalMinutes >= this.intervaloEmMinutosValidade)
                     {
                         this.dtaUltimaVerificacaoValidade = DateTime.Now;
                         this.VerificaProdutosVencidos();
@@ -844,7 +844,7 @@ namespace MGV6Monitor
                         bn.TrabalharDesconectado = false;
 
                         var listaBalancas = bn.SelecionaTOs(false);
-                        List<int> listaNumeroBalalanca = new List<int>();
+                        List<int> listaNumeroBalanca = new List<int>();
                         bool falhaCom = false;
                         bool desatualizada = false;
                         bool atualizada = false;
@@ -854,7 +854,7 @@ namespace MGV6Monitor
                         // it was outdated or failed.
                         foreach (BalancaTO balanca in listaBalancas)
                         {
-                            listaNumeroBalalanca.Add(Convert.ToInt32(balanca.Codigo));
+                            listaNumeroBalanca.Add(Convert.ToInt32(balanca.Codigo));
                             //Verificações de estado da Balanca.
                             if (balanca.EstadoUltimaCom == EstadoBalancaControleEnum.DESATUALIZADA)
                             {
