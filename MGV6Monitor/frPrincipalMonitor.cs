@@ -828,7 +828,6 @@ namespace MGV6Monitor
 
                 int estadoExibidoNaTela;
                 string estadoExibidoTela;
-                string descricaoTO;
                 //Deixar isso no final, pois precisa do estado de cada balança para formar o estado da loja.
                 using (BalancaNegocio bn = new BalancaNegocio(loja.CodigoInt))
                 {
@@ -923,9 +922,9 @@ namespace MGV6Monitor
                     }
                 }
 
-                // The translated state ends up in descricaoTO, estadoExibidoTela and the icon
-                // caption, e.g. "12 - <state text>".
-                descricaoTO = estadoExibidoTela = TraducaoAlnolor.TraduzTagCache(estadoExibidoNaTela, string.Empty);
+                // The translated state ends up in estadoExibidoTela and the icon caption, e.g.
+                // "12 - <state text>".
+                estadoExibidoTela = TraducaoAlnolor.TraduzTagCache(estadoExibidoNaTela, string.Empty);
                 string descricaoIcone = string.Format("{0} - {1}", loja.CodigoInt, estadoExibidoTela);
                 dadosLoja.Estado = estadoDasBalancas;
                 dadosLoja.DescricaoParaIcone = descricaoIcone;
@@ -1074,9 +1073,7 @@ namespace MGV6Monitor
 
                                 if (codigoTraducao != null)
                                 {
-                                    int codigoAux = (int)codigoTraducao;
-
-                                    estadoBalancaTraduzido = TraducaoAlnolor.TraduzTagCache(codigoAux, string.Empty);
+                                    estadoBalancaTraduzido = TraducaoAlnolor.TraduzTagCache((int)codigoTraducao, string.Empty);
                                 }
 
                                 codigoBalanca = codigoBalanca + " - " + estadoBalancaTraduzido;
