@@ -1624,8 +1624,7 @@ namespace MGV6Monitor
                 {
                     using (NVSLogAplicacao nvsLogAplicacao = new NVSLogAplicacao(globalOuLoja.CodigoInt))
                     {
-                        // Only warning-category entries are listed. The 6 passed here is handed to
-                        // ListaLogAplicacao as is.
+                        // Only warning-category entries of the last 6 days are listed.
                         DataTable listaDados = nvsLogAplicacao.ListaLogAplicacao("CLG_SEQUENCIAL =" + ((Int32)CategoriaLogAplicacao.AVISO).ToString(), 6);
 
                         this.dgvLog.AutoGenerateColumns = false;
