@@ -1197,7 +1197,7 @@ namespace MGV6Monitor
                             {
                                 this.lblObs.Text = balancaNegocio.Observacao.Trim();
                                 this.lbEndIP.Text = balancaNegocio.EnderecoIP;
-                                this.lbEndRede.Text = string.Format(CONSTANTES.FORMATO_BALANCA, Convert.ToInt32(balancaNegocio.Codigo));
+                                this.lbEndRede.Text = string.Format(CONSTANTES.FORMATO_BALANCA, balancaNegocio.Codigo);
 
                                 if (balancaNegocio.CodEtiqueta.HasValue)
                                 {
