@@ -240,7 +240,7 @@ namespace MGV6Monitor
             if (!this.tmAvisoServicosParados.Enabled)
             {
                 this.tmAvisoServicosParados.Start();
-                this.IniciaIconePiscando((int)CONSTANTES.TAG_SERVICOS_PARADOS);
+                this.IniciaIconePiscando(CONSTANTES.TAG_SERVICOS_PARADOS);
                 LoggerApp.GeraLog(TraducaoAlnolor.TraduzTagCache(CONSTANTES.TAG_SERVICOS_PARADOS_LOG, "Detectado serviço do windows parado - MGV6Monitor"), CategoriaLogAplicacao.AVISO, false, true);
                 //Se deve tocar som
                 if (TocarAlertaSonoro())
@@ -278,7 +278,7 @@ namespace MGV6Monitor
             if (this.tmAvisoServicosParados.Enabled)
             {
                 this.tmAvisoServicosParados.Stop();
-                this.RemoveHintIcone((int)CONSTANTES.TAG_SERVICOS_PARADOS);
+                this.RemoveHintIcone(CONSTANTES.TAG_SERVICOS_PARADOS);
                 this.ucServicosWindows.SetLabelColor(Color.White);
                 this.PararSom();
             }
@@ -395,13 +395,13 @@ namespace MGV6Monitor
         /// <summary>
         /// Dispose object
         /// </summary>
-        /// <param name="obj">Object to dispose</param>
-        private void DisposeObject(IDisposable obj)
+        /// <param name="objeto">Object to dispose</param>
+        private void DisposeObject(IDisposable objeto)
         {
-            if (obj != null)
+            if (objeto != null)
             {
-                obj.Dispose();
-                obj = null;
+                objeto.Dispose();
+                objeto = null;
             }
         }
 
@@ -598,8 +598,8 @@ namespace MGV6Monitor
                 {
                     // dtaUltimaVerificacaoValidade starts at DateTime.MinValue, so the first
                     // refresh with validity control active checks at once.
-                    TimeSpan totalDeDiasDesdeAUltimaVerificacao = DateTime.Now.Subtract(this.dtaUltimaVerificacaoValidade);
-                    if (totalDeDiasDesdeAUltimaVerificacao.TotalMinutes >= this.intervaloEmMinutosValidade)
+                    TimeSpan tempoDesdeAUltimaVerificacao = DateTime.Now.Subtract(this.dtaUltimaVerificacaoValidade);
+                    if (tempoDesdeAUltimaVerificacao.TotalMinutes >= this.intervaloEmMinutosValidade)
                     {
                         this.dtaUltimaVerificacaoValidade = DateTime.Now;
                         this.VerificaProdutosVencidos();
@@ -608,7 +608,7 @@ namespace MGV6Monitor
                 else
                 {
                     // With validity control off, any pending expired-product hint is removed.
-                    this.RemoveHintIcone((int)CONSTANTES.TAG_PROD_VENC);
+                    this.RemoveHintIcone(CONSTANTES.TAG_PROD_VENC);
                 }
 
 
@@ -617,7 +617,7 @@ namespace MGV6Monitor
                 // synchronization controls instead.
                 if (!HaLojaSelecionada())
                 {
-                    if (this.cbLojas.SelectedIndex == 0)
+                    if (this.cbLojas.SelectedIndex == CONSTANTES.COD_INDEX_TODAS_AS_LOJAS)
                     {
                         this.RefreshLojas();
                         HabilitaControlesSincronizacao(false);
@@ -828,7 +828,6 @@ namespace MGV6Monitor
 
                 int estadoExibidoNaTela;
                 string estadoExibidoTela;
-                string descricaoTO;
                 //Deixar isso no final, pois precisa do estado de cada balança para formar o estado da loja.
                 using (BalancaNegocio bn = new BalancaNegocio(loja.CodigoInt))
                 {
@@ -844,7 +843,7 @@ namespace MGV6Monitor
                         bn.TrabalharDesconectado = false;
 
                         var listaBalancas = bn.SelecionaTOs(false);
-                        List<int> listaNumeroBalalanca = new List<int>();
+                        List<int> listaNumeroBalanca = new List<int>();
                         bool falhaCom = false;
                         bool desatualizada = false;
                         bool atualizada = false;
@@ -854,7 +853,7 @@ namespace MGV6Monitor
                         // it was outdated or failed.
                         foreach (BalancaTO balanca in listaBalancas)
                         {
-                            listaNumeroBalalanca.Add(Convert.ToInt32(balanca.Codigo));
+                            listaNumeroBalanca.Add(Convert.ToInt32(balanca.Codigo));
                             //Verificações de estado da Balanca.
                             if (balanca.EstadoUltimaCom == EstadoBalancaControleEnum.DESATUALIZADA)
                             {
@@ -923,9 +922,9 @@ namespace MGV6Monitor
                     }
                 }
 
-                // The translated state ends up in descricaoTO, estadoExibidoTela and the icon
-                // caption, e.g. "12 - <state text>".
-                descricaoTO = estadoExibidoTela = TraducaoAlnolor.TraduzTagCache(estadoExibidoNaTela, string.Empty);
+                // The translated state ends up in estadoExibidoTela and the icon caption, e.g.
+                // "12 - <state text>".
+                estadoExibidoTela = TraducaoAlnolor.TraduzTagCache(estadoExibidoNaTela, string.Empty);
                 string descricaoIcone = string.Format("{0} - {1}", loja.CodigoInt, estadoExibidoTela);
                 dadosLoja.Estado = estadoDasBalancas;
                 dadosLoja.DescricaoParaIcone = descricaoIcone;
@@ -960,7 +959,7 @@ namespace MGV6Monitor
             if (!this.tmAvisoLojaComFalha.Enabled)
             {
                 this.tmAvisoLojaComFalha.Start();
-                this.IniciaIconePiscando((int)CONSTANTES.TAG_LOJA_COM_PROBLEMA);
+                this.IniciaIconePiscando(CONSTANTES.TAG_LOJA_COM_PROBLEMA);
                 LoggerApp.GeraLog(TraducaoAlnolor.TraduzTagCache(CONSTANTES.TAG_LOJA_COM_PROBLEMA_LOG, "Detectado loja com problema - MGV6Monitor"), CategoriaLogAplicacao.AVISO, false, true);
                 //Se deve tocar som
                 if (TocarAlertaSonoro())
@@ -988,7 +987,7 @@ namespace MGV6Monitor
             if (this.tmAvisoLojaComFalha.Enabled)
             {
                 this.tmAvisoLojaComFalha.Stop();
-                this.RemoveHintIcone((int)CONSTANTES.TAG_LOJA_COM_PROBLEMA);
+                this.RemoveHintIcone(CONSTANTES.TAG_LOJA_COM_PROBLEMA);
                 // The label is left white so it does not stay red after the blinking stops.
                 this.lblEstadoLojas_E_Balancas.ForeColor = Color.White;
                 this.PararSom();
@@ -1074,9 +1073,7 @@ namespace MGV6Monitor
 
                                 if (codigoTraducao != null)
                                 {
-                                    int codigoAux = (int)codigoTraducao;
-
-                                    estadoBalancaTraduzido = TraducaoAlnolor.TraduzTagCache(codigoAux, string.Empty);
+                                    estadoBalancaTraduzido = TraducaoAlnolor.TraduzTagCache((int)codigoTraducao, string.Empty);
                                 }
 
                                 codigoBalanca = codigoBalanca + " - " + estadoBalancaTraduzido;
@@ -1136,7 +1133,7 @@ namespace MGV6Monitor
                 if (cbLojas.Items.Count > 1)
                 {
                     //Todas as Lojas
-                    if (this.cbLojas.SelectedIndex == 0)
+                    if (this.cbLojas.SelectedIndex == CONSTANTES.COD_INDEX_TODAS_AS_LOJAS)
                     {
                         //Caso tenho clicando em uma loja na listview de balanças.
                         if (listViewBalancas.SelectedItems.Count == 1 && listViewBalancas.SelectedItems[0].Tag is DadosLoja)
@@ -1149,7 +1146,7 @@ namespace MGV6Monitor
                             int posItem = 1;
                             // Skips the synchronization pseudo-entry (code -2). CarregaLojas
                             // inserts it at index 1, so the first real store then sits at index 2.
-                            if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == ((int)CONSTANTES.COD_INFO_SINCRONIZACAO))
+                            if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                                 posItem++;
 
                             if (posItem < cbLojas.Items.Count)
@@ -1162,7 +1159,7 @@ namespace MGV6Monitor
                         int posItem = this.cbLojas.SelectedIndex;
                         // If the synchronization entry itself is selected, the next item is
                         // returned, if there is one.
-                        if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == ((int)CONSTANTES.COD_INFO_SINCRONIZACAO))
+                        if ((cbLojas.Items[posItem] as LojaTO).CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                             posItem++;
 
                         if (posItem < cbLojas.Items.Count)
@@ -1200,7 +1197,7 @@ namespace MGV6Monitor
                             {
                                 this.lblObs.Text = balancaNegocio.Observacao.Trim();
                                 this.lbEndIP.Text = balancaNegocio.EnderecoIP;
-                                this.lbEndRede.Text = string.Format(CONSTANTES.FORMATO_BALANCA, Convert.ToInt32(balancaNegocio.Codigo));
+                                this.lbEndRede.Text = string.Format(CONSTANTES.FORMATO_BALANCA, balancaNegocio.Codigo);
 
                                 if (balancaNegocio.CodEtiqueta.HasValue)
                                 {
@@ -1370,7 +1367,7 @@ namespace MGV6Monitor
                     Application.DoEvents();
 
                 // Skips the pseudo-entries: -1 (all stores) and -2 (synchronization info).
-                if (loja.CodigoInt == (int)CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)
+                if (loja.CodigoInt == CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                 {
                     //Considera a loja com o codigo (-1) como sendo todas, entao nao pega o valor da validade dela
                     continue;
@@ -1416,7 +1413,7 @@ namespace MGV6Monitor
             //Acessar todas as lojas e verificar os estados delas
             foreach (LojaTO loja in cbLojas.Items)
             {
-                if (loja.CodigoInt == (int)CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)
+                if (loja.CodigoInt == CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                 {
                     //Considera a loja com o codigo (-1) como sendo todas, entao nao pega o valor da validade dela
                     continue;
@@ -1462,7 +1459,7 @@ namespace MGV6Monitor
                 var counterAux = 0;
                 foreach (LojaTO loja in cbLojas.Items)
                 {
-                    if (loja.CodigoInt == (int)CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)
+                    if (loja.CodigoInt == CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
                     {
                         //Considera a loja com o codigo (-1) como sendo todas, entao nao pega o valor da validade dela
                         continue;
@@ -1524,13 +1521,13 @@ namespace MGV6Monitor
             // check while products remain expired.
             if (deveEmitirLembrete && produtosVencidos)
             {
-                this.IniciaIconePiscando((int)CONSTANTES.TAG_PROD_VENC);
+                this.IniciaIconePiscando(CONSTANTES.TAG_PROD_VENC);
 
                 LoggerApp.GeraLog(TraducaoAlnolor.TraduzTagCache(CONSTANTES.TAG_PROD_VENC_LOG, "Detectado produtos com problema de validade - MGV6Monitor"), CategoriaLogAplicacao.AVISO, false, true);
             }
             else
             {
-                this.RemoveHintIcone((int)CONSTANTES.TAG_PROD_VENC);
+                this.RemoveHintIcone(CONSTANTES.TAG_PROD_VENC);
             }
         }
 
@@ -1627,8 +1624,7 @@ namespace MGV6Monitor
                 {
                     using (NVSLogAplicacao nvsLogAplicacao = new NVSLogAplicacao(globalOuLoja.CodigoInt))
                     {
-                        // Only warning-category entries are listed. The 6 passed here is handed to
-                        // ListaLogAplicacao as is.
+                        // Only warning-category entries of the last 6 days are listed.
                         DataTable listaDados = nvsLogAplicacao.ListaLogAplicacao("CLG_SEQUENCIAL =" + ((Int32)CategoriaLogAplicacao.AVISO).ToString(), 6);
 
                         this.dgvLog.AutoGenerateColumns = false;
@@ -1680,8 +1676,8 @@ namespace MGV6Monitor
             // -2 entries counts.
             return (!InformacoesMGV.ModoCentral ||
                 (InformacoesMGV.ModoCentral &&
-                Convert.ToInt32(this.cbLojas.SelectedValue) != (int)CONSTANTES.COD_TODAS_AS_LOJAS &&
-                !(Convert.ToInt32(this.cbLojas.SelectedValue) == (int)CONSTANTES.COD_INFO_SINCRONIZACAO)));
+                Convert.ToInt32(this.cbLojas.SelectedValue) != CONSTANTES.COD_TODAS_AS_LOJAS &&
+                !(Convert.ToInt32(this.cbLojas.SelectedValue) == CONSTANTES.COD_INFO_SINCRONIZACAO)));
         }
 
         private void tmPiscaIcone_Tick(object sender, EventArgs e)
@@ -1796,9 +1792,8 @@ namespace MGV6Monitor
                 this.ucServicosWindows.onInterrompeNotificacaoProblema += new EventHandler(this.ucServicosWindows_onInterrompeNotificacaoProblema);
                 this.ucServicosWindows.onIniciaNotificacaoProblema -= new EventHandler(this.ucServicosWindows_onIniciaNotificacaoProblema);
                 this.ucServicosWindows.onIniciaNotificacaoProblema += new EventHandler(this.ucServicosWindows_onIniciaNotificacaoProblema);
-                // Same value as CONSTANTES.HEIGHT_PEDIDO_SINCRONIZACAO. The control starts hidden
-                // and disabled until a synchronization entry is chosen.
-                this.ucPedidoSincronizacao.Height = 349;
+                // The control starts hidden and disabled until a synchronization entry is chosen.
+                this.ucPedidoSincronizacao.Height = CONSTANTES.HEIGHT_PEDIDO_SINCRONIZACAO;
                 this.ucPedidoSincronizacao.Enabled = ucPedidoSincronizacao.Visible = false;
 
                 this.swVerificaSituacaoMonitoraSinc.Start();
