@@ -61,7 +61,7 @@ namespace GerenciadorWeb.Controller
                             }
                         }
 
-                        Envia(DadosEnvio.Msg, DadosEnvio.IP, DadosEnvio.HandleDestino, DadosEnvio.opCode, DadosEnvio.dadosLojaBalanca, DadosEnvio.cx, DadosEnvio.DadosParaLog);
+                        Envia(DadosEnvio.Msg, DadosEnvio.IP, DadosEnvio.HandleDestino, DadosEnvio.opCode, DadosEnvio.dadosLojaBalanca, DadosEnvio.conexao, DadosEnvio.DadosParaLog);
                     }
 
                     // A short pause between messages even when more are queued, yielding the CPU
@@ -118,7 +118,7 @@ namespace GerenciadorWeb.Controller
         /// Insere a mensagem na fila para ser enviada
         /// Caso a thread que controla esta fila não esteja ativa, a inicia
         /// </summary>
-        public void EnviaMsg(string msg, string IP, int handleDestino, OpcodeRespostaGerenciadorWebEnum opCode, DadosLojaEBalanca dadosLojaBalanca, ConexoesTCP cx, string dadosParaLog)
+        public void EnviaMsg(string msg, string IP, int handleDestino, OpcodeRespostaGerenciadorWebEnum opCode, DadosLojaEBalanca dadosLojaBalanca, ConexoesTCP conexao, string dadosParaLog)
         {
 
             // The sender thread is created lazily on the first message and again after Encerra
@@ -133,7 +133,7 @@ namespace GerenciadorWeb.Controller
                 threadLoja.Start();
             }
             DadosfilaMsg filaMsg = new DadosfilaMsg();
-            filaMsg.cx = cx;
+            filaMsg.conexao = conexao;
             filaMsg.dadosLojaBalanca = dadosLojaBalanca;
             filaMsg.IP = IP;
             filaMsg.Msg = msg;
@@ -149,7 +149,7 @@ namespace GerenciadorWeb.Controller
         /// <summary>
         /// Gera o pacote e envia uma mensagem ao tópico especificado
         /// </summary>
-        private void Envia(string msg, string IP, int handleDestino, OpcodeRespostaGerenciadorWebEnum opCode, DadosLojaEBalanca dadosLojaBalanca, ConexoesTCP cx, string dadosParaLog)
+        private void Envia(string msg, string IP, int handleDestino, OpcodeRespostaGerenciadorWebEnum opCode, DadosLojaEBalanca dadosLojaBalanca, ConexoesTCP conexao, string dadosParaLog)
         {
             // Checked again per message because NotificaEncerramento can clear threadAtiva while
             // an item is already dequeued, so that item is discarded instead of sent.
@@ -159,7 +159,7 @@ namespace GerenciadorWeb.Controller
 
 
             // Opcode is formatted to two characters to match TAM_OPCODE, e.g. opcode 7 gives "07".
-            string strOpCode = GerenciadorWeb.Controller.LojaController.Formata((int)opCode, 2);
+            string strOpCode = LojaController.Formata((int)opCode, CONSTANTES.TAM_OPCODE);
 
             // One byte per char: (byte)c keeps only the low 8 bits, so characters above 255 are
             // truncated, not encoded. An empty msg gives an empty array.
@@ -175,7 +175,7 @@ namespace GerenciadorWeb.Controller
             byte[] pacoteParaSocket = new byte[1024];
             try
             {
-                if (cx == null)
+                if (conexao == null)
                 {
                     // Logged with the store code, so dadosLojaBalanca must not be null even when
                     // the connection is missing.
@@ -183,7 +183,7 @@ namespace GerenciadorWeb.Controller
                     return;
                 }
 
-                PTOL protocolo = cx.ProtocoloEnvio;
+                PTOL protocolo = conexao.ProtocoloEnvio;
 
                 if (protocolo == null)
                 {
@@ -192,13 +192,13 @@ namespace GerenciadorWeb.Controller
                 }
 
                 protocolo.OpCode = strOpCode;
-                // GerenciadorWeb returns pacoteParaSocket through the out parameter, replacing the
+                // GeraMensagem returns pacoteParaSocket through the out parameter, replacing the
                 // 1024-byte buffer allocated above, and the returned length is what gets sent.
                 int comprimentoMensagem = protocolo.GeraMensagem(pacoteMsg, out pacoteParaSocket); //Armazena o tamanho do pacote onde na posição 9 do header informa o tamanho total do pacote
 
                 bool EnvioOk = false;
 
-                EnvioOk = cx.TcpServer.EnviaCliente(pacoteParaSocket, comprimentoMensagem, handleDestino) == RetornoTCPServer.Ok;
+                EnvioOk = conexao.TcpServer.EnviaCliente(pacoteParaSocket, comprimentoMensagem, handleDestino) == RetornoTCPServer.Ok;
 
                 if (EnvioOk)
                 {
@@ -209,9 +209,9 @@ namespace GerenciadorWeb.Controller
                             // The record of the sent message is written only when GW_GeraLogMsgTCP
                             // is on. A database failure is logged as a warning and does not mark
                             // the send as failed.
-                            using (MetodosBD bd = new MetodosBD(dadosLojaBalanca.loja.CodigoInt))
+                            using (MetodosBD metodosBD = new MetodosBD(dadosLojaBalanca.loja.CodigoInt))
                             {
-                                bd.SalvaMensagemTCPEnviada(msg, pacoteParaSocket, strOpCode, IP, Logger.NomeAplicacao, dadosParaLog, dadosLojaBalanca.codigoBalanca);
+                                metodosBD.SalvaMensagemTCPEnviada(msg, pacoteParaSocket, strOpCode, IP, Logger.NomeAplicacao, dadosParaLog, dadosLojaBalanca.codigoBalanca);
                             }
                         }
                         catch (Exception ex)
@@ -246,7 +246,7 @@ namespace GerenciadorWeb.Controller
         public string IP;
         public OpcodeRespostaGerenciadorWebEnum opCode;
         public DadosLojaEBalanca dadosLojaBalanca;
-        public ConexoesTCP cx;
+        public ConexoesTCP conexao;
         public string DadosParaLog;
         public int HandleDestino;
     }
