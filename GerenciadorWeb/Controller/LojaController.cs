@@ -36,9 +36,9 @@ namespace GerenciadorWeb.Controller
         private List<DadosOperadorBalanca> lstLojaOperadores = new List<DadosOperadorBalanca>();
 
         //Quando uma nova instancia da classe eh criada eh iniciada uma thread para processar as mensagens da loja
-        private LojaController(int loja)
+        private LojaController(int codigoLoja)
         {
-            CodigoLoja = loja;
+            CodigoLoja = codigoLoja;
             CriaThread();
             swRegistraAtividade.Restart();
         }
@@ -58,25 +58,25 @@ namespace GerenciadorWeb.Controller
 
         public static void AdicionaMsgFila(DadosProtocoloTO dadosMsg, DadosLojaEBalanca dadosLojaBalanca)
         {
-            ConcurrentDictionary<Int32, LojaController> lst = LojasController.Instancia.ListaDeLojas;
-            var loja = dadosLojaBalanca.loja.CodigoInt;
-            if (!lst.ContainsKey(loja))
+            ConcurrentDictionary<Int32, LojaController> lojas = LojasController.Instancia.ListaDeLojas;
+            var codigoLoja = dadosLojaBalanca.loja.CodigoInt;
+            if (!lojas.ContainsKey(codigoLoja))
             {
-                LojaController recLoja = new LojaController(loja);
-                lst.TryAdd(loja, recLoja);
+                LojaController recLoja = new LojaController(codigoLoja);
+                lojas.TryAdd(codigoLoja, recLoja);
             }
-            lst[loja].AdicionaMsgNaFilaLoja(dadosMsg, dadosLojaBalanca);
+            lojas[codigoLoja].AdicionaMsgNaFilaLoja(dadosMsg, dadosLojaBalanca);
             
         }
 
         //Encerra todas as instancias de Loja Controller
         public static void EncerraTodas()
         {
-            ConcurrentDictionary<Int32, LojaController> lst = LojasController.Instancia.ListaDeLojas;
-            if (lst != null)
+            ConcurrentDictionary<Int32, LojaController> lojas = LojasController.Instancia.ListaDeLojas;
+            if (lojas != null)
             {
-                foreach (KeyValuePair<Int32, LojaController> a in lst)
-                    a.Value.Encerra();
+                foreach (KeyValuePair<Int32, LojaController> item in lojas)
+                    item.Value.Encerra();
 
                 LojasController.Instancia.ListaDeLojas.Clear();
                 LojasController.Instancia.ListaDeLojas = null;
@@ -158,10 +158,10 @@ namespace GerenciadorWeb.Controller
 
                             if (existeMsgPendente)
                             {
-                                OpcodeGerenciadorWebEnum op = (OpcodeGerenciadorWebEnum)Convert.ToInt32(dadosFila.dadosTcp.Opcode);
+                                OpcodeGerenciadorWebEnum opCode = (OpcodeGerenciadorWebEnum)Convert.ToInt32(dadosFila.dadosTcp.Opcode);
                                 String dado = dadosFila.dadosTcp.DadoProntoAsString;
 
-                                switch (op)
+                                switch (opCode)
                                 {
                                     //Numero de Carga reqeustado pela balanca Alnolor/Brivaren
                                     case OpcodeGerenciadorWebEnum.NumeroCarga:
@@ -549,12 +549,12 @@ namespace GerenciadorWeb.Controller
             {
                 dado = CriptografiaMGV6.RetiraCriptografiaOperador(dado);
 
-                int cont = 0;
-                int codigoBalanca = Convert.ToInt32(dado.Substring(cont, 2));
-                using (ComandaNegocio cn = new ComandaNegocio(dadosLojaBalanca.loja.CodigoInt))
+                int pos = 0;
+                int codigoBalanca = Convert.ToInt32(dado.Substring(pos, 2));
+                using (ComandaNegocio comandaNeg = new ComandaNegocio(dadosLojaBalanca.loja.CodigoInt))
                 {
                     int? numeroComanda;
-                    EnumRetornoComanda ret = cn.RegistraComandaBalanca(codigoBalanca, out numeroComanda);
+                    EnumRetornoComanda ret = comandaNeg.RegistraComandaBalanca(codigoBalanca, out numeroComanda);
                     if (ret == EnumRetornoComanda.Sucesso)
                     {
                         //Completa o zero se nao atingir o tamanho maximo
@@ -590,9 +590,9 @@ namespace GerenciadorWeb.Controller
 
                 int numeroComanda = Convert.ToInt32(dado.Substring(pos, MgvIni.GW_TamanhoCodigoComandaExito));
 
-                using (ComandaNegocio cn = new ComandaNegocio(dadosLojaBalanca.loja.CodigoInt))
+                using (ComandaNegocio comandaNeg = new ComandaNegocio(dadosLojaBalanca.loja.CodigoInt))
                 {
-                    EnumRetornoComanda ret = cn.FechaComanda(codigoBalanca, numeroComanda);
+                    EnumRetornoComanda ret = comandaNeg.FechaComanda(codigoBalanca, numeroComanda);
                     resultado = ((char)ret).ToString();
                 }
             }
@@ -620,9 +620,9 @@ namespace GerenciadorWeb.Controller
 
                 int numeroComanda = Convert.ToInt32(dado.Substring(pos, MgvIni.GW_TamanhoCodigoComandaExito));
 
-                using (ComandaNegocio cn = new ComandaNegocio(dadosLojaBalanca.loja.CodigoInt))
+                using (ComandaNegocio comandaNeg = new ComandaNegocio(dadosLojaBalanca.loja.CodigoInt))
                 {
-                    EnumRetornoComanda ret = cn.CancelaComanda(codigoBalanca, numeroComanda);
+                    EnumRetornoComanda ret = comandaNeg.CancelaComanda(codigoBalanca, numeroComanda);
                     resultado = ((char)ret).ToString();
                 }
             }
@@ -693,7 +693,7 @@ namespace GerenciadorWeb.Controller
         //MSC-308 - Avalia e faz o tratamento da estrutura de login que vem da balanca
         private String FazTratamentoPedidoLogin(EstruturasGW.InfoLogin estruturaLogin, DadosLojaEBalanca dadosLojaBalanca)
         {
-            int situacaoBalanca = 0;
+            int numeroBalanca = 0;
             int tempoLogoff = 0;
             String resultado = ((int)MensagemRetornoWeb.Gw_NoMatchComputerName).ToString();
 
@@ -729,14 +729,14 @@ namespace GerenciadorWeb.Controller
                                     DadosOperadorBalanca dadosOperador = new DadosOperadorBalanca() { CodBalaca = dadosLojaBalanca.codigoBalanca, CodLoja = dadosLojaBalanca.loja.CodigoInt, Operador = operador };
                                     AddOperadorCache(dadosOperador);
 
-                                    situacaoBalanca = dadosLojaBalanca.codigoBalanca;
+                                    numeroBalanca = dadosLojaBalanca.codigoBalanca;
 
                                     if (opNeg.Entidade.Logoff)
                                         tempoLogoff = opNeg.Entidade.TempoLogoff;
 
                                     using (BalancaNegocio balNeg = new BalancaNegocio(dadosLojaBalanca.loja.CodigoInt))
                                     {
-                                        balNeg.MarcaSituacaoLoginBalanca(situacaoBalanca, (byte)Alnolor.MGV6.Comuns.Enums.EstadoBalanca.LoginBalanca);
+                                        balNeg.MarcaSituacaoLoginBalanca(numeroBalanca, (byte)Alnolor.MGV6.Comuns.Enums.EstadoBalanca.LoginBalanca);
                                     }
 
                                     resultado = ((int)MensagemRetornoWeb.Mgv_True).ToString();
@@ -753,7 +753,7 @@ namespace GerenciadorWeb.Controller
                 resultado = ((int)MensagemRetornoWeb.Gw_ParametrosInvalidos).ToString();
             }
 
-            resultado = resultado + string.Format("{0:00}", situacaoBalanca) + string.Format("{0:000}", tempoLogoff);
+            resultado = resultado + string.Format("{0:00}", numeroBalanca) + string.Format("{0:000}", tempoLogoff);
 
             return resultado;
         }
@@ -763,10 +763,10 @@ namespace GerenciadorWeb.Controller
             var result = false;
 
             //Verifica se o operador ja esta logado em alguma balança daquela loja
-            var lstLojaOperador = lstLojaOperadores.Exists(o => o.Operador == operador && o.CodBalaca == codigoBalanca);
+            var logadoNaPropriaBalanca = lstLojaOperadores.Exists(o => o.Operador == operador && o.CodBalaca == codigoBalanca);
             
             //Nao esta logado na propria balanca
-            if (!lstLojaOperador)
+            if (!logadoNaPropriaBalanca)
             {
                 foreach (var opBalanca in lstLojaOperadores)
                 { 
