@@ -257,8 +257,8 @@ namespace GerenciadorWeb.Controller
         {
             try
             {
-                int NumeroBalanca = Convert.ToInt32(dado.Substring(0, 2));
-                int NumCarga = Convert.ToInt32(dado.Substring(2, 4));
+                int NumeroBalanca = Convert.ToInt32(dado.Substring(0, CONSTANTES.TAM_NBAL));
+                int NumCarga = Convert.ToInt32(dado.Substring(CONSTANTES.TAM_NBAL, CONSTANTES.TAM_NCARGA));
                 
                 int CargaBalanca = Convert.ToInt32(dado.Substring(2, 2)); //Apenas para referencia!
 
@@ -310,7 +310,7 @@ namespace GerenciadorWeb.Controller
                     
                 }
 
-                resultado = Formata(retorno, 4);
+                resultado = Formata(retorno, CONSTANTES.TAM_NCARGA);
 
                 LojasController.Instancia.EnviaMensagemTCP(resultado, e.EnderecoRemetente, e.HandleRemetente, OpcodeRespostaGerenciadorWebEnum.NumeroCarga, dadosLojaBalanca);
             }
@@ -414,7 +414,7 @@ namespace GerenciadorWeb.Controller
             }
             catch
             {
-                resultado = ((int)MensagemRetornoWeb.Gw_ParametrosInvalidos).ToString() + string.Format("{0:00}", 0) + string.Format("{0:000}", 0);
+                resultado = ((int)MensagemRetornoWeb.Gw_ParametrosInvalidos).ToString() + string.Format(CONSTANTES.FORMATO_BALANCA, 0) + string.Format(CONSTANTES.FORMATO_TEMPO, 0);
             }
 
             LojasController.Instancia.EnviaMensagemTCP(CriptografiaMGV6.ColocaCriptografiaOperador(resultado), 
@@ -428,7 +428,7 @@ namespace GerenciadorWeb.Controller
 
             try
             {
-                string dadosSemCriptografia = CriptografiaMGV6.RetiraCriptografiaOperador(dado).Replace("\0", string.Empty).Trim();
+                string dadosSemCriptografia = CriptografiaMGV6.RetiraCriptografiaOperador(dado).Replace(CONSTANTES.NULO, string.Empty).Trim();
 
                 int balanca = Convert.ToInt32(dadosSemCriptografia);
 
@@ -502,7 +502,7 @@ namespace GerenciadorWeb.Controller
                     }
                     else
                     {
-                        string codigoOperador = Metodos.ConvertByteListToString(estruturaEstadoBalanca.Operador).Replace("\0", string.Empty).Trim();
+                        string codigoOperador = Metodos.ConvertByteListToString(estruturaEstadoBalanca.Operador).Replace(CONSTANTES.NULO, string.Empty).Trim();
                         if (opNeg.Localiza("OPE_OPERADOR", codigoOperador))
                         {
                             opNeg.Entidade.Estado = EstadoOperador.Logado;
@@ -550,7 +550,7 @@ namespace GerenciadorWeb.Controller
                 dado = CriptografiaMGV6.RetiraCriptografiaOperador(dado);
 
                 int pos = 0;
-                int codigoBalanca = Convert.ToInt32(dado.Substring(pos, 2));
+                int codigoBalanca = Convert.ToInt32(dado.Substring(pos, CONSTANTES.TAM_NBAL));
                 using (ComandaNegocio comandaNeg = new ComandaNegocio(dadosLojaBalanca.loja.CodigoInt))
                 {
                     int? numeroComanda;
@@ -585,8 +585,8 @@ namespace GerenciadorWeb.Controller
 
                 int pos = 0;
 
-                int codigoBalanca = Convert.ToInt32(dado.Substring(pos, 2));
-                pos += 2;
+                int codigoBalanca = Convert.ToInt32(dado.Substring(pos, CONSTANTES.TAM_NBAL));
+                pos += CONSTANTES.TAM_NBAL;
 
                 int numeroComanda = Convert.ToInt32(dado.Substring(pos, MgvIni.GW_TamanhoCodigoComandaExito));
 
@@ -615,8 +615,8 @@ namespace GerenciadorWeb.Controller
 
                 int pos = 0;
 
-                int codigoBalanca = Convert.ToInt32(dado.Substring(pos, 2));
-                pos += 2;
+                int codigoBalanca = Convert.ToInt32(dado.Substring(pos, CONSTANTES.TAM_NBAL));
+                pos += CONSTANTES.TAM_NBAL;
 
                 int numeroComanda = Convert.ToInt32(dado.Substring(pos, MgvIni.GW_TamanhoCodigoComandaExito));
 
@@ -699,7 +699,7 @@ namespace GerenciadorWeb.Controller
 
             try
             {
-                string operador = Metodos.ConvertByteListToString(estruturaLogin.Operador).Replace("\0", string.Empty).Trim();
+                string operador = Metodos.ConvertByteListToString(estruturaLogin.Operador).Replace(CONSTANTES.NULO, string.Empty).Trim();
 
                 // Tratamento para espaço na senha ("Senhas com espaços estão sendo retornadas com algum caractere (À, Á) que as impede de efetuar o login.")
                 for (int i = 0; i < estruturaLogin.Senha.Length; i++)
@@ -708,7 +708,7 @@ namespace GerenciadorWeb.Controller
                         estruturaLogin.Senha[i] = 32;
                 }
 
-                string senha = Metodos.ConvertByteListToString(estruturaLogin.Senha).Replace("\0", string.Empty).Trim();
+                string senha = Metodos.ConvertByteListToString(estruturaLogin.Senha).Replace(CONSTANTES.NULO, string.Empty).Trim();
 
                 using (OperadorNegocio opNeg = new OperadorNegocio(dadosLojaBalanca.loja.CodigoInt))
                 {
@@ -753,7 +753,7 @@ namespace GerenciadorWeb.Controller
                 resultado = ((int)MensagemRetornoWeb.Gw_ParametrosInvalidos).ToString();
             }
 
-            resultado = resultado + string.Format("{0:00}", numeroBalanca) + string.Format("{0:000}", tempoLogoff);
+            resultado = resultado + string.Format(CONSTANTES.FORMATO_BALANCA, numeroBalanca) + string.Format(CONSTANTES.FORMATO_TEMPO, tempoLogoff);
 
             return resultado;
         }

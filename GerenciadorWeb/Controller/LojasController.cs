@@ -252,8 +252,8 @@ namespace GerenciadorWeb.Controller
                 {
                     ConexoesTCP prot = new ConexoesTCP();
                     prot.TcpServer = sender as TCPServerAlnolor;
-                    prot.ProtocoloEnvio = InstanciaPTOL("");
-                    prot.ProtocoloRecebimento = InstanciaPTOL("");
+                    prot.ProtocoloEnvio = InstanciaPTOL(CONSTANTES.CHAVE_CRIPTO);
+                    prot.ProtocoloRecebimento = InstanciaPTOL(CONSTANTES.CHAVE_CRIPTO);
 
                     prot.IpRemetente = e.EnderecoRemetente;
                     prot.TempoInatividade = new Stopwatch();
@@ -543,7 +543,7 @@ namespace GerenciadorWeb.Controller
             protocolo.ComCriptografia = false;
             // Opcodes are two bytes, and the parser is created without encryption or binary
             // payloads. The text decoding in the Trata_ methods depends on this.
-            protocolo.NumBytesOpCode = 2;
+            protocolo.NumBytesOpCode = CONSTANTES.TAM_OPCODE;
             protocolo.PossuiDadosBinarios = false;
             protocolo.FinalizaThreadQuandoFilaZerar = MgvIni.GW_FinalizaThreadProtocoloQuandoFilaZerar;
             // Removing a handler before adding it keeps each handler attached only once, even if
@@ -579,11 +579,11 @@ namespace GerenciadorWeb.Controller
                 tcpServer.TcpServer.VerificaConexoesFechadasEmIntervalos = true;
                 tcpServer.TcpServer.UtilizaDelayParaVerificarConexoesFechadas = false;
                 tcpServer.TcpServer.MetodoDeEncerramentoClientTCP = 2;
-                tcpServer.TcpServer.TimeOutEmMsParaVerificarConexoesFechadas = 60000;
+                tcpServer.TcpServer.TimeOutEmMsParaVerificarConexoesFechadas = CONSTANTES.TIMEOUT_VERIFICAR_CX_FECHADAS;
                 // The client timeout and the disconnect timeout are both 240 seconds, which is
                 // shorter than the 5-minute sweep in VerificaHandlesInativos.
-                tcpServer.TcpServer.TimeOutParaDesconectarCliente = 240000;
-                tcpServer.TcpServer.TimeoutCliente = 240000;
+                tcpServer.TcpServer.TimeOutParaDesconectarCliente = CONSTANTES.TIMEOUT_DESCONECTAR_BALANCAS;
+                tcpServer.TcpServer.TimeoutCliente = CONSTANTES.TIMEOUT_DESCONECTAR_BALANCAS;
                 tcpServer.TcpServer.AguardaClientesEncerrarem = false;
                 tcpServer.TcpServer.EstabelecimentoDeClientsSincrono = MgvIni.GW_EstabelecimentoDeClientsSincrono;
                 tcpServer.TcpServer.VerificarConexoesFechadasEmBackGround = MgvIni.GW_VerificarConexoesFechadasEmBackGround;
@@ -1662,7 +1662,7 @@ namespace GerenciadorWeb.Controller
             {
                 // The logoff body decrypts to the scale code padded with NUL characters, which are
                 // removed before parsing.
-                string Dados = CriptografiaMGV6.RetiraCriptografiaOperador(dado).Replace("\0", string.Empty).Trim();
+                string Dados = CriptografiaMGV6.RetiraCriptografiaOperador(dado).Replace(CONSTANTES.NULO, string.Empty).Trim();
                 int codigobalanca = Convert.ToInt32(Dados);
                 dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
             }
@@ -1730,7 +1730,7 @@ namespace GerenciadorWeb.Controller
             {
                 // The first two characters of a load-number message are the scale code, for
                 // example "07" for scale 7.
-                int codigobalanca = Convert.ToInt32(dado.Substring(0, 2));
+                int codigobalanca = Convert.ToInt32(dado.Substring(0, CONSTANTES.TAM_NBAL));
                 dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
             }
 
