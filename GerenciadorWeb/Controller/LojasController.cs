@@ -116,18 +116,17 @@ namespace GerenciadorWeb.Controller
             }
         }
         
-        private void LimitaTanhoLogControlado()
+        private void LimitaTamanhoLogControlado()
         {
             if (LogsControlados.Count >= 10000)
                 LogsControlados.Remove(LogsControlados.Keys.First());
         }
         
-        private static uint RetornaPortaApiCheckoutExpert(int _Balanca)
+        private static uint RetornaPortaApiCheckoutExpert(int balanca)
         {
             // Each scale gets its own local API port, offset from the base port by its number. For
             // example, scale 3 uses port 5003.
-            uint porta = PORTA_PADRAO_CHECKOUT_EXPERT + Convert.ToUInt32(_Balanca);
-            return porta;
+            return PORTA_PADRAO_CHECKOUT_EXPERT + Convert.ToUInt32(balanca);
         }
 
         private static void RealizaExportacaoChechoutExpert(TransacaoBalancaTO transacao)
@@ -202,12 +201,12 @@ namespace GerenciadorWeb.Controller
                     LoggerApp.GeraLogDebug(MethodBase.GetCurrentMethod().Name, this.GetType().Name, $"Desconexão de cliente: {e.EnderecoRemetente}.", CategoriaLogAplicacao.DEBUG);
                 }
 
-                ConexoesTCP aux;
+                ConexoesTCP conexao;
                 // TryRemove is used because the inactivity sweep on the control thread may remove
                 // the same handle at the same time.
-                if (tabelaProtocolo.TryRemove(e.HandleRemetente, out aux))
+                if (tabelaProtocolo.TryRemove(e.HandleRemetente, out conexao))
                 {
-                    EncerraProtocolos(aux);
+                    EncerraProtocolos(conexao);
                 }
                 else
                 {
@@ -217,24 +216,24 @@ namespace GerenciadorWeb.Controller
             }
         }
 
-        private void EncerraProtocolos(ConexoesTCP aux)
+        private void EncerraProtocolos(ConexoesTCP conexao)
         {
             // Handlers are detached before disposal so a disposed protocol object cannot keep
             // raising events into this controller.
-            aux.Encerra();
-            aux.ProtocoloEnvio.OnMensagemPTOLValida -= protocoloAlnolor_OnMensagemPTOLValida;
-            aux.ProtocoloEnvio.OnErroCheckSum -= protocoloAlnolor_OnErroCheckSum;
-            aux.ProtocoloEnvio.OnErroTratamentoProtocolo -= protocoloAlnolor_OnErroTratamentoProtocolo;
-            aux.ProtocoloRecebimento.OnMensagemPTOLValida -= protocoloAlnolor_OnMensagemPTOLValida;
-            aux.ProtocoloRecebimento.OnErroCheckSum -= protocoloAlnolor_OnErroCheckSum;
-            aux.ProtocoloRecebimento.OnErroTratamentoProtocolo -= protocoloAlnolor_OnErroTratamentoProtocolo;
+            conexao.Encerra();
+            conexao.ProtocoloEnvio.OnMensagemPTOLValida -= protocoloAlnolor_OnMensagemPTOLValida;
+            conexao.ProtocoloEnvio.OnErroCheckSum -= protocoloAlnolor_OnErroCheckSum;
+            conexao.ProtocoloEnvio.OnErroTratamentoProtocolo -= protocoloAlnolor_OnErroTratamentoProtocolo;
+            conexao.ProtocoloRecebimento.OnMensagemPTOLValida -= protocoloAlnolor_OnMensagemPTOLValida;
+            conexao.ProtocoloRecebimento.OnErroCheckSum -= protocoloAlnolor_OnErroCheckSum;
+            conexao.ProtocoloRecebimento.OnErroTratamentoProtocolo -= protocoloAlnolor_OnErroTratamentoProtocolo;
             // Disposal and nulling happen after the handlers are detached, because detaching needs
             // both protocol objects to still be present.
-            aux.ProtocoloEnvio?.Dispose();
-            aux.ProtocoloRecebimento?.Dispose();
-            aux.ProtocoloEnvio = null;
-            aux.ProtocoloRecebimento = null;
-            aux.TcpServer = null;
+            conexao.ProtocoloEnvio?.Dispose();
+            conexao.ProtocoloRecebimento?.Dispose();
+            conexao.ProtocoloEnvio = null;
+            conexao.ProtocoloRecebimento = null;
+            conexao.TcpServer = null;
         }
 
         private void tcpServer_OnChegadaDadosTCP(object sender, DadosProtocoloEventArgs e)
@@ -250,19 +249,19 @@ namespace GerenciadorWeb.Controller
                 // parsers and an inactivity timer. Later data only restarts the timer.
                 if (!tabelaProtocolo.ContainsKey(e.HandleRemetente))
                 {
-                    ConexoesTCP prot = new ConexoesTCP();
-                    prot.TcpServer = sender as TCPServerAlnolor;
-                    prot.ProtocoloEnvio = InstanciaPTOL(CONSTANTES.CHAVE_CRIPTO);
-                    prot.ProtocoloRecebimento = InstanciaPTOL(CONSTANTES.CHAVE_CRIPTO);
+                    ConexoesTCP conexao = new ConexoesTCP();
+                    conexao.TcpServer = sender as TCPServerAlnolor;
+                    conexao.ProtocoloEnvio = InstanciaPTOL(CONSTANTES.CHAVE_CRIPTO);
+                    conexao.ProtocoloRecebimento = InstanciaPTOL(CONSTANTES.CHAVE_CRIPTO);
 
-                    prot.IpRemetente = e.EnderecoRemetente;
-                    prot.TempoInatividade = new Stopwatch();
-                    prot.TempoInatividade.Start();
+                    conexao.IpRemetente = e.EnderecoRemetente;
+                    conexao.TempoInatividade = new Stopwatch();
+                    conexao.TempoInatividade.Start();
 
                     // TryAdd does not overwrite an entry, so if two first packets arrive for the
                     // same handle at once, the entry that is already in the table is the one used
                     // below.
-                    tabelaProtocolo.TryAdd(e.HandleRemetente, prot);
+                    tabelaProtocolo.TryAdd(e.HandleRemetente, conexao);
 
                 }
                 else
@@ -430,13 +429,13 @@ namespace GerenciadorWeb.Controller
             if (!_Configuracao.ServidorEmContingencia())
             {
                 
-                Process p = Process.GetCurrentProcess();
+                Process processo = Process.GetCurrentProcess();
 
-                p.Refresh();
+                processo.Refresh();
                 // The working set is converted from bytes to MB. For example, 1,610,612,736 bytes
                 // gives 1536.
-                memoriaEmUsoEmMB = p.WorkingSet64 / 1024 / 1024;
-                p.Dispose();
+                memoriaEmUsoEmMB = processo.WorkingSet64 / 1024 / 1024;
+                processo.Dispose();
 
                 // The setting is read as "HH:mm|maxMB", for example "03:30|1500". Hours come from
                 // characters 0–1, minutes from characters 3–4, and the memory limit from the text
@@ -502,10 +501,10 @@ namespace GerenciadorWeb.Controller
                 {
                     try
                     {
-                        ConexoesTCP aux;
-                        if (tabelaProtocolo.TryRemove(key, out aux))
+                        ConexoesTCP conexao;
+                        if (tabelaProtocolo.TryRemove(key, out conexao))
                         {
-                            EncerraProtocolos(aux);
+                            EncerraProtocolos(conexao);
                         }
                         else
                         {
@@ -568,53 +567,53 @@ namespace GerenciadorWeb.Controller
         {
             try
             {
-                ConexoesTCP tcpServer = new ConexoesTCP();
-                tcpServer.Ativo = true;
+                ConexoesTCP conexao = new ConexoesTCP();
+                conexao.Ativo = true;
                 // The firewall rule for the port is added before the listener starts.
                 Funcoes.AdicionaPortaAoFirewall("Comunicação TCP MGV6", porta);
 
-                tcpServer.TcpServer = new TCPServerAlnolor();
-                tcpServer.TcpServer.UtilizaTimeoutCliente = true;   //Versao anterior foi false
-                tcpServer.TcpServer.UtilizaVerificaoConexoesFechadas = false; // Removido por criar instabilidade no numero de Threads
-                tcpServer.TcpServer.VerificaConexoesFechadasEmIntervalos = true;
-                tcpServer.TcpServer.UtilizaDelayParaVerificarConexoesFechadas = false;
-                tcpServer.TcpServer.MetodoDeEncerramentoClientTCP = 2;
-                tcpServer.TcpServer.TimeOutEmMsParaVerificarConexoesFechadas = CONSTANTES.TIMEOUT_VERIFICAR_CX_FECHADAS;
+                conexao.TcpServer = new TCPServerAlnolor();
+                conexao.TcpServer.UtilizaTimeoutCliente = true;   //Versao anterior foi false
+                conexao.TcpServer.UtilizaVerificaoConexoesFechadas = false; // Removido por criar instabilidade no numero de Threads
+                conexao.TcpServer.VerificaConexoesFechadasEmIntervalos = true;
+                conexao.TcpServer.UtilizaDelayParaVerificarConexoesFechadas = false;
+                conexao.TcpServer.MetodoDeEncerramentoClientTCP = 2;
+                conexao.TcpServer.TimeOutEmMsParaVerificarConexoesFechadas = CONSTANTES.TIMEOUT_VERIFICAR_CX_FECHADAS;
                 // The client timeout and the disconnect timeout are both 240 seconds, which is
                 // shorter than the 5-minute sweep in VerificaHandlesInativos.
-                tcpServer.TcpServer.TimeOutParaDesconectarCliente = CONSTANTES.TIMEOUT_DESCONECTAR_BALANCAS;
-                tcpServer.TcpServer.TimeoutCliente = CONSTANTES.TIMEOUT_DESCONECTAR_BALANCAS;
-                tcpServer.TcpServer.AguardaClientesEncerrarem = false;
-                tcpServer.TcpServer.EstabelecimentoDeClientsSincrono = MgvIni.GW_EstabelecimentoDeClientsSincrono;
-                tcpServer.TcpServer.VerificarConexoesFechadasEmBackGround = MgvIni.GW_VerificarConexoesFechadasEmBackGround;
-                tcpServer.TcpServer.RespeitaFlagServerTransmitindo = MgvIni.GW_RespeitaFlagServerTransmitindo;
-                tcpServer.TcpServer.ForcaAbortNoEncerramentoDosClients = MgvIni.GW_UtilizaAbortParaFinalizarThreads;
-                tcpServer.TcpServer.ForcaJoinNoEncerramentoDosClients = MgvIni.GW_UtilizaJoinParaFinalizarThreads; //Adicionado devido o V-Link
+                conexao.TcpServer.TimeOutParaDesconectarCliente = CONSTANTES.TIMEOUT_DESCONECTAR_BALANCAS;
+                conexao.TcpServer.TimeoutCliente = CONSTANTES.TIMEOUT_DESCONECTAR_BALANCAS;
+                conexao.TcpServer.AguardaClientesEncerrarem = false;
+                conexao.TcpServer.EstabelecimentoDeClientsSincrono = MgvIni.GW_EstabelecimentoDeClientsSincrono;
+                conexao.TcpServer.VerificarConexoesFechadasEmBackGround = MgvIni.GW_VerificarConexoesFechadasEmBackGround;
+                conexao.TcpServer.RespeitaFlagServerTransmitindo = MgvIni.GW_RespeitaFlagServerTransmitindo;
+                conexao.TcpServer.ForcaAbortNoEncerramentoDosClients = MgvIni.GW_UtilizaAbortParaFinalizarThreads;
+                conexao.TcpServer.ForcaJoinNoEncerramentoDosClients = MgvIni.GW_UtilizaJoinParaFinalizarThreads; //Adicionado devido o V-Link
                 // In NAT mode many scales can arrive from one public address, so repeated IPs are
                 // always allowed there.
                 if (utilizaCFGServidorNAT)
-                    tcpServer.TcpServer.PermiteAdicionarIpRepetido = true;
+                    conexao.TcpServer.PermiteAdicionarIpRepetido = true;
                 else
-                    tcpServer.TcpServer.PermiteAdicionarIpRepetido = MgvIni.GW_PermiteIpsRepetidosNoServerTCP;
+                    conexao.TcpServer.PermiteAdicionarIpRepetido = MgvIni.GW_PermiteIpsRepetidosNoServerTCP;
                 // Removing each handler before adding it keeps handlers from doubling if this
                 // server object is set up again.
-                tcpServer.TcpServer.OnChegadaDadosTCP -= tcpServer_OnChegadaDadosTCP;
-                tcpServer.TcpServer.OnChegadaDadosTCP += tcpServer_OnChegadaDadosTCP;
-                tcpServer.TcpServer.OnErroServer -= tcpServer_OnErroServer;
-                tcpServer.TcpServer.OnErroServer += tcpServer_OnErroServer;
-                tcpServer.TcpServer.OnDesconexaoClient -= OnDesconexaoClient;
-                tcpServer.TcpServer.OnDesconexaoClient += OnDesconexaoClient;
-                tcpServer.TcpServer.onServidorEmAtividade -= tcpServer_onServidorEmAtividade;
-                tcpServer.TcpServer.onServidorEmAtividade += tcpServer_onServidorEmAtividade;
-                tcpServer.TcpServer.UsePing = false;
-                tcpServer.TcpServer.Inicializa(porta);
+                conexao.TcpServer.OnChegadaDadosTCP -= tcpServer_OnChegadaDadosTCP;
+                conexao.TcpServer.OnChegadaDadosTCP += tcpServer_OnChegadaDadosTCP;
+                conexao.TcpServer.OnErroServer -= tcpServer_OnErroServer;
+                conexao.TcpServer.OnErroServer += tcpServer_OnErroServer;
+                conexao.TcpServer.OnDesconexaoClient -= OnDesconexaoClient;
+                conexao.TcpServer.OnDesconexaoClient += OnDesconexaoClient;
+                conexao.TcpServer.onServidorEmAtividade -= tcpServer_onServidorEmAtividade;
+                conexao.TcpServer.onServidorEmAtividade += tcpServer_onServidorEmAtividade;
+                conexao.TcpServer.UsePing = false;
+                conexao.TcpServer.Inicializa(porta);
 
                 if (MgvIni.GW_GeraLogDebug)
                 {
                     LoggerApp.GeraLogDebug(MethodBase.GetCurrentMethod().Name, GetType().ToString(), "Servidor GerenciadorWeb iniciado com sucesso na porta " + porta.ToString(), CategoriaLogAplicacao.DEBUG);
                 }
 
-                return tcpServer;
+                return conexao;
             }
             catch (Exception e)
             {
@@ -638,16 +637,16 @@ namespace GerenciadorWeb.Controller
         /// </summary>
         private void FecharTodasConexoesTCP()
         {
-            foreach (ConexoesTCP aux in listaConexoesTCP)
+            foreach (ConexoesTCP conexao in listaConexoesTCP)
             {
                 try
                 {
-                    aux.TcpServer.Para();
-                    aux.TcpServer.OnChegadaDadosTCP -= tcpServer_OnChegadaDadosTCP;
-                    aux.TcpServer.OnErroServer -= tcpServer_OnErroServer;
-                    aux.TcpServer.OnDesconexaoClient -= OnDesconexaoClient;
-                    aux.TcpServer.onServidorEmAtividade -= tcpServer_onServidorEmAtividade;
-                    aux.TcpServer.Dispose();
+                    conexao.TcpServer.Para();
+                    conexao.TcpServer.OnChegadaDadosTCP -= tcpServer_OnChegadaDadosTCP;
+                    conexao.TcpServer.OnErroServer -= tcpServer_OnErroServer;
+                    conexao.TcpServer.OnDesconexaoClient -= OnDesconexaoClient;
+                    conexao.TcpServer.onServidorEmAtividade -= tcpServer_onServidorEmAtividade;
+                    conexao.TcpServer.Dispose();
                 }
                 catch { }
             }
@@ -786,10 +785,10 @@ namespace GerenciadorWeb.Controller
                     List<TcpConnectionInformation> connections = new List<TcpConnectionInformation>(iPGlobalProperties.GetActiveTcpConnections());
                     // The table is snapshotted for iteration. Each key is checked again against
                     // the live table, because handles may be removed in the meantime.
-                    ConcurrentDictionary<int, ConexoesTCP> aux = new ConcurrentDictionary<int, ConexoesTCP>(tabelaProtocolo);
+                    ConcurrentDictionary<int, ConexoesTCP> copiaTabela = new ConcurrentDictionary<int, ConexoesTCP>(tabelaProtocolo);
                     int contador = 1;
                     DadosLojaEBalanca dadosLojaBalanca = null;
-                    foreach (int key in aux.Keys)
+                    foreach (int key in copiaTabela.Keys)
                     {
                         if (tabelaProtocolo.ContainsKey(key))
                         {
@@ -911,7 +910,7 @@ namespace GerenciadorWeb.Controller
                         lojaCentral = LojaNegocio.RetornaDadosCentral();
                         LojaNegocio.ObtemLojasConfiguradas();
                     }
-                    bool foiGerado_IP_dos_Client = false;
+                    bool idiomaWindowsSalvo = false;
                     foreach (LojaTO loja in lstLojas)
                     {
                         if (Validador.ValidaConexao(false,loja.StringConexaoSenhaDesmascarada))
@@ -954,15 +953,15 @@ namespace GerenciadorWeb.Controller
 
                             // A store is served here only when its configured server address
                             // belongs to this machine.
-                            bool gerou_IP_do_server = EnderecosIPCached.Contains(enderecoIP_Tcpserver);
+                            bool ipServidorDestaMaquina = EnderecosIPCached.Contains(enderecoIP_Tcpserver);
 
                             bool jaEstaNaLista = listaLojas.Find(obj => obj.CodigoInt == loja.CodigoInt) != null;
-                            if (gerou_IP_do_server && !jaEstaNaLista)
+                            if (ipServidorDestaMaquina && !jaEstaNaLista)
                             {
                                 listaLojas.Add(loja);
                                 // The Windows UI culture is saved at most once per pass, when the
                                 // first new store is added.
-                                if (!foiGerado_IP_dos_Client)
+                                if (!idiomaWindowsSalvo)
                                 {
                                     using (ConfiguracaoSistemaNegocio negoCfgSist = new ConfiguracaoSistemaNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
                                     {
@@ -970,7 +969,7 @@ namespace GerenciadorWeb.Controller
                                         var currentCulture = CultureInfo.InstalledUICulture;
                                         negoCfgSist.IdiomaWindows = currentCulture.Name;
                                         negoCfgSist.Salva();
-                                        foiGerado_IP_dos_Client = true;
+                                        idiomaWindowsSalvo = true;
                                     }
                                 }
                             }
@@ -1069,18 +1068,18 @@ namespace GerenciadorWeb.Controller
                 // After that it is looked up again.
                 if ((htBalancasELojas.ContainsKey(ip)) && (DateTime.Now.Subtract((htBalancasELojas[ip] as DadosLojaEBalanca).vigencia).TotalMinutes < 5))
                 {
-                    DadosLojaEBalanca aux = htBalancasELojas[ip] as DadosLojaEBalanca;
+                    DadosLojaEBalanca dadosEmCache = htBalancasELojas[ip] as DadosLojaEBalanca;
                     // Without global sync, the program load number is re-read on every cached hit,
                     // because it can change while the store mapping still holds.
                     if (!ModoSincronizacaoGlobalHabilitado)
                     {
-                        using (BalancaNegocio neg = new BalancaNegocio(aux.loja.CodigoInt))
+                        using (BalancaNegocio neg = new BalancaNegocio(dadosEmCache.loja.CodigoInt))
                         {
-                            aux.numeroCargaPrograma = neg.SelecionaNumeroCargaProgramaPorBalanca(aux.codigoBalanca);
+                            dadosEmCache.numeroCargaPrograma = neg.SelecionaNumeroCargaProgramaPorBalanca(dadosEmCache.codigoBalanca);
                         }
 
                     }
-                    return aux;
+                    return dadosEmCache;
                 }
                 else //Se balança fora do Hash
                 {
@@ -1476,7 +1475,7 @@ namespace GerenciadorWeb.Controller
                 LogsControlados[msgLogNaoLocalizado] = DateTime.Now;
                 // The throttle map is capped at 10,000 entries by dropping one key each time it is
                 // full.
-                LimitaTanhoLogControlado();
+                LimitaTamanhoLogControlado();
             }
         }
 
@@ -1488,9 +1487,9 @@ namespace GerenciadorWeb.Controller
             {
                 try
                 {
-                    using (MetodosBD bd = new MetodosBD(dadosLojaBalanca.loja.CodigoInt))
+                    using (MetodosBD metodosBD = new MetodosBD(dadosLojaBalanca.loja.CodigoInt))
                     {
-                        bd.SalvaMensagemTCPRecebida(e, dadosLojaBalanca.codigoBalanca, Logger.NomeAplicacao);
+                        metodosBD.SalvaMensagemTCPRecebida(e, dadosLojaBalanca.codigoBalanca, Logger.NomeAplicacao);
                     }
                 }
                 catch (Exception ex)
@@ -1546,11 +1545,11 @@ namespace GerenciadorWeb.Controller
                 int codigoBalanca = dadosLojaBalanca.codigoBalanca;
                
                 byte[] payloadSemCriptografiaBytes = CriptografiaMGV6.RetiraCriptografiaOperadorByteArray(payloadString);
-                Msc payloadUnmarshalled = new Msc();
+                Msc descompactador = new Msc();
                 // The decompressor reads the compressed bytes and returns the unpacked length, which
                 // has to fit in the fixed 4096-byte output buffer.
-                ulong unmarshalResp = payloadUnmarshalled.UCMP2408(payloadSemCriptografiaBytes, (ulong)payloadSemCriptografiaBytes.Length, payload);
-                string json = Metodos.ConvertByteListToString(payload.Take((int)unmarshalResp).ToArray());
+                ulong tamanhoDescompactado = descompactador.UCMP2408(payloadSemCriptografiaBytes, (ulong)payloadSemCriptografiaBytes.Length, payload);
+                string json = Metodos.ConvertByteListToString(payload.Take((int)tamanhoDescompactado).ToArray());
 
                 if (MgvIni.GW_GeraLogIoT)
                 {
@@ -1560,9 +1559,9 @@ namespace GerenciadorWeb.Controller
 
                 using (BalancaNegocio balNeg = new BalancaNegocio(dadosLojaBalanca.loja.CodigoInt))
                 {
-                    if (balNeg.BalancaExisteNaBaseOficial(Convert.ToInt32(dadosLojaBalanca.codigoBalanca)))
+                    if (balNeg.BalancaExisteNaBaseOficial(dadosLojaBalanca.codigoBalanca))
                     {
-                        var bal = balNeg.SelecionaPorCodigo(Convert.ToInt32(dadosLojaBalanca.codigoBalanca));
+                        var bal = balNeg.SelecionaPorCodigo(dadosLojaBalanca.codigoBalanca);
 
                         if (string.IsNullOrEmpty(bal.DeviceId))
                         {
@@ -1904,14 +1903,13 @@ namespace GerenciadorWeb.Controller
                 // A handle that has already left the table gets no reply, and that is logged.
                 if (tabelaProtocolo.ContainsKey(handleRemetente))
                 {
-                    ConexoesTCP conexaoBalanca = (tabelaProtocolo[handleRemetente] as ConexoesTCP);
+                    ConexoesTCP conexaoBalanca = tabelaProtocolo[handleRemetente];
 
                     // A message controller is created on the first send for each connection and
                     // reused for it afterwards.
                     if (conexaoBalanca.MsgController == null)
                     {
-                        MessageController msgController = new MessageController(dadosLojaBalanca.loja.CodigoInt, dadosLojaBalanca.codigoBalanca);
-                        conexaoBalanca.MsgController = msgController;
+                        conexaoBalanca.MsgController = new MessageController(dadosLojaBalanca.loja.CodigoInt, dadosLojaBalanca.codigoBalanca);
                     }
 
                     conexaoBalanca.MsgController.EnviaMsg(msg, IP, handleRemetente, opCode, dadosLojaBalanca, conexaoBalanca, dadosParaLog);
