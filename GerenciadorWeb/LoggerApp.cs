@@ -65,12 +65,10 @@ namespace GerenciadorWeb
                     System.IO.Directory.CreateDirectory(path);
                 Logger.ArquivoLog = System.IO.Path.Combine(path, nomeArq);
 
-                string local = "Gerenciador Web - Método: " + metodo + " - Classe: " + classe + " - Msg: " + msg;
-
                 // Reset every call because GeraLogBD may have left database mode on.
                 Logger.GravaNoBD = false;
                 Logger.GravaApenasNoArqTxt = true;
-                Logger.GeraLog(local, categoria);
+                Logger.GeraLog("Gerenciador Web - Método: " + metodo + " - Classe: " + classe + " - Msg: " + msg, categoria);
             }
         }
 

@@ -1364,7 +1364,7 @@ namespace GerenciadorWeb.Controller
                     {
                         LogaFilaGrande();
 
-                        DadosProtocoloTO msgCompleta = new DadosProtocoloTO();
+                        DadosProtocoloTO msgCompleta;
                         DadosLojaEBalanca dados = null;
 
                         lock (FilaMsgRecebidas)
