@@ -1,5 +1,5 @@
 // Stand-in for the namespace of Microsoft SQL Server Compact (System.Data.SqlServerCe), which
-// LojaController.4.cs imports and uses nothing from.
+// LojaController.PedidosTecladoMidias.cs imports and uses nothing from.
 namespace System.Data.SqlServerCe
 {
     internal static class Marcador
