@@ -100,7 +100,7 @@ namespace Controle.Controller
                                 {
                                     //SQLServer aparentemente nao siporta muitas threads de uma vez só, 
                                     //sofre algum tipo de bloqueio nas tabelas e exclui o arquivo de destino
-                                    balanca.IniciaThread(CodigoLojaInt, limmitaThreadsComunicacao);
+                                    balanca.IniciaThread(CodigoLojaInt, limitaThreadsComunicacao);
                                     qtdeComeco++;
                                 }
                                 // A scale still in Inicio counts as pending even when it was not

@@ -67,9 +67,9 @@ namespace Controle.Controller
 
         Stopwatch swValidade = new Stopwatch();
 
-        int interValorEmMinutosValidade = 0;
+        int intervaloEmMinutosValidade = 0;
 
-        bool limmitaThreadsComunicacao = false;
+        bool limitaThreadsComunicacao = false;
 
         bool mantemCargaDeAlterados = false;
 

@@ -167,7 +167,7 @@ namespace Controle.Controller
             int SleepFinal = MgvIni.Controle_SleepFinal;
             int SleepInicial = MgvIni.Controle_SleepInicial;
 
-            limmitaThreadsComunicacao = MgvIni.Controle_LimitarComunicacao;
+            limitaThreadsComunicacao = MgvIni.Controle_LimitarComunicacao;
 
             mantemCargaDeAlterados = MgvIni.Controle_MantemCargaAlterados;
 
@@ -456,8 +456,8 @@ namespace Controle.Controller
         public void ControleValidade()
         {
             // The first call runs at once. After that, the check repeats every
-            // interValorEmMinutosValidade minutes.
-            if (!swValidade.IsRunning || (swValidade.IsRunning && swValidade.Elapsed.TotalMinutes >= interValorEmMinutosValidade))
+            // intervaloEmMinutosValidade minutes.
+            if (!swValidade.IsRunning || (swValidade.IsRunning && swValidade.Elapsed.TotalMinutes >= intervaloEmMinutosValidade))
             {
                 try
                 {
@@ -473,11 +473,11 @@ namespace Controle.Controller
                         using (ConfiguracaoAplicacaoNegocio cfgApp = new ConfiguracaoAplicacaoNegocio(CodigoLojaInt))
                         {
                             cfgAppTO = cfgApp.CarregaDadosValidade(null);
-                            interValorEmMinutosValidade = cfgAppTO.IntevaloEmMinutosParaAplicarValidade;
+                            intervaloEmMinutosValidade = cfgAppTO.IntevaloEmMinutosParaAplicarValidade;
 
                             // An interval of zero or less falls back to 30 minutes.
-                            if (interValorEmMinutosValidade <= 0)
-                                interValorEmMinutosValidade = 30;
+                            if (intervaloEmMinutosValidade <= 0)
+                                intervaloEmMinutosValidade = 30;
 
                             temPermissaoFuncValidadeThsafe = true;
                         }

@@ -33,12 +33,12 @@ namespace Controle.Controller
         private Thread threadBackup;
         private Thread threadControlaValidade;
         private Thread threadControleEmails;
-        private Thread threadVefifEstado;
+        private Thread threadVerificacaoEstado;
 
         private bool threadsAtivas = false;
         private bool sqlLocalIniciado = false;
         private bool sqlLocalFoiIniciadoPeloMgv = false;
-        private int totalVefificacoesLojas = 0;
+        private int totalVerificacoesLojas = 0;
         private Hashtable tabelaLojas = Hashtable.Synchronized(new Hashtable());
         private DateTime ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
         private List<LojaTO> lstLojas = new List<LojaTO>();
@@ -493,14 +493,14 @@ namespace Controle.Controller
                 {
                     // The store file is checked against its source on every 6th call: five
                     // increments and then one check, about every 12 s of the control loop.
-                    if (totalVefificacoesLojas >= 5)
+                    if (totalVerificacoesLojas >= 5)
                     {
-                        totalVefificacoesLojas = 0;
+                        totalVerificacoesLojas = 0;
                         LojaNegocio.VerificaSePrecisaAtualizarArquivoLojas();
                     }
                     else
                     {
-                        totalVefificacoesLojas++;
+                        totalVerificacoesLojas++;
                     }
 
                     if (InformacoesMGV.LojaCentral != null && InformacoesMGV.ModoCentral)
@@ -533,7 +533,7 @@ namespace Controle.Controller
 
                         LojaNegocio.ObtemLojasConfiguradas();
 
-                        LojaTO lojaCental = LojaNegocio.RetornaDadosCentral();
+                        LojaTO lojaCentral = LojaNegocio.RetornaDadosCentral();
 
                         // Mark-and-sweep: every worker is marked to stop. Each store still in the
                         // list is unmarked below, and the finally block stops whatever stays
@@ -547,8 +547,8 @@ namespace Controle.Controller
                                 string stringConexaoCentral = loja.StringConexaoSenhaDesmascarada;
                                 // When a central exists, every store worker gets the central
                                 // connection string. Otherwise each store uses its own string.
-                                if (lojaCental != null)
-                                    stringConexaoCentral = lojaCental.StringConexaoSenhaDesmascarada;
+                                if (lojaCentral != null)
+                                    stringConexaoCentral = lojaCentral.StringConexaoSenhaDesmascarada;
 
                                 if (tabelaLojas.Contains(loja.Codigo))
                                 {
@@ -740,11 +740,11 @@ namespace Controle.Controller
                 threadBackup.Priority = ThreadPriority.BelowNormal;
                 threadBackup.Start();
 
-                threadVefifEstado = new Thread(new ThreadStart(ControleVerificacaoEstado));
-                threadVefifEstado.Name = "threadVerificacaoEstado";
-                threadVefifEstado.IsBackground = true;
-                threadVefifEstado.Priority = System.Threading.ThreadPriority.BelowNormal;
-                threadVefifEstado.Start();
+                threadVerificacaoEstado = new Thread(new ThreadStart(ControleVerificacaoEstado));
+                threadVerificacaoEstado.Name = "threadVerificacaoEstado";
+                threadVerificacaoEstado.IsBackground = true;
+                threadVerificacaoEstado.Priority = System.Threading.ThreadPriority.BelowNormal;
+                threadVerificacaoEstado.Start();
             }
             catch (Exception err)
             {
@@ -922,9 +922,9 @@ namespace Controle.Controller
                         // yesterday, it runs on the first check after 02:00 today.
                         if (cfgBkpBD.FCfgBackupTO.Ativo && cfgBkpBD.FCfgBackupTO.DataUltimoBkp.ToString(formatVerificaData).Equals(DateTime.Now.ToString(formatVerificaData)).Equals(false))
                         {
-                            DateTime horarioDeExecucoDesejada = DateTime.Now.Date.Add(cfgBkpBD.FCfgBackupTO.HorarioBackup.TimeOfDay);
+                            DateTime horarioDeExecucaoDesejada = DateTime.Now.Date.Add(cfgBkpBD.FCfgBackupTO.HorarioBackup.TimeOfDay);
 
-                            if (DateTime.Now > horarioDeExecucoDesejada)
+                            if (DateTime.Now > horarioDeExecucaoDesejada)
                             {
                                 executaBackup = true;
                             }
