@@ -270,8 +270,8 @@ namespace Controle.Controller
                 }
                 #region *** logs das balancas que sincronizaram ***
                 //boolean usado para verificar se alguma balança apresentou erro no processo
-                Boolean estadoComunicacaoErro = false;
-                Boolean estadoComunicacaoErroCancelada = false;
+                Boolean balancaCancelada = false;
+                Boolean balancaComErro = false;
                 // A second pass over every scale decides the final state. A cancelled scale wins
                 // over any error. An error, a still pending scale, or a scale waiting to retry
                 // after the timeout makes the whole run an error.
@@ -287,13 +287,13 @@ namespace Controle.Controller
                         LoggerApp.GeraLog(msg, CategoriaLogAplicacao.Informacao, null, "Cfg: " + b.ConfiguracaoComunicacao.Codigo, null, true, true);
                     }
                     if (b.EstadoBalanca == EstadoComunicacaoBalancaEnum.CancelandoPorTeclado)
-                       estadoComunicacaoErro = true;
+                       balancaCancelada = true;
                     if (b.EstadoBalanca == EstadoComunicacaoBalancaEnum.Erro)
-                        estadoComunicacaoErroCancelada = true;
+                        balancaComErro = true;
                     if (b.EstadoBalanca == EstadoComunicacaoBalancaEnum.Pendente)
-                        estadoComunicacaoErroCancelada = true;
+                        balancaComErro = true;
                     if (b.EstadoBalanca == EstadoComunicacaoBalancaEnum.AguardandoProximaTentativa && comunicacaoEstourou) 
-                        estadoComunicacaoErroCancelada = true;
+                        balancaComErro = true;
 
                     // #39562 - Salva a última Conf Balança utilizada na comunicação independente do resultado
                     try
@@ -314,9 +314,9 @@ namespace Controle.Controller
                         LoggerApp.GeraLog(CategoriaLogAplicacao.Excecao, ex, GetType().ToString(), System.Reflection.MethodBase.GetCurrentMethod().Name, false, true);
                     }
                 }
-                if (estadoComunicacaoErro)
+                if (balancaCancelada)
                     estadoLoja = EstadoComunicacaoEnum.CancelandoPorTeclado;
-                else if (estadoComunicacaoErroCancelada)
+                else if (balancaComErro)
                     estadoLoja = EstadoComunicacaoEnum.LogErro;
                 #endregion
                 // Results are copied to resultadoBalancasPrix before the working lists are

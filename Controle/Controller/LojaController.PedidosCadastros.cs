@@ -342,11 +342,11 @@ namespace Controle.Controller
                         ((DadosRedeFast)sender).FornecedoresBalanca = fornecedoresNegocio.ConsultaFornecedoresAssociadosBalanca(e.Balanca, "selecionarFornecedoresAssociadosTX");
                     else
                     {
-                        // Despite its name, isExcel becomes true only when the incremental load is
+                        // mudaParaCargaCompleta becomes true only when the incremental load is
                         // being replaced by a full Protocolo load.
-                        var isExcel = false;
+                        var mudaParaCargaCompleta = false;
                         // A sender that communicates through a file keeps the incremental load.
-                        bool atualizarPorProtocoloNoExcel = ((DadosRedeFast)sender).ComunicacaoViaArquivo;
+                        bool comunicacaoViaArquivo = ((DadosRedeFast)sender).ComunicacaoViaArquivo;
                         if (!mantemCargaDeAlterados)
                         {
                             // Unlike the other handlers, only row counts are queried here, and the
@@ -359,16 +359,16 @@ namespace Controle.Controller
                             int qtdAlterados = qtdDadosAlterados + qtdDadosExcluidos;
                             // Same half-or-more rule as the other handlers. Example: 7 associated
                             // and 4 changed or deleted gives 3.5 <= 4, so a full load is sent.
-                            if ((qtdAlterados > 0) && ((qtdDados / 2.0) <= qtdAlterados) && (!atualizarPorProtocoloNoExcel))
+                            if ((qtdAlterados > 0) && ((qtdDados / 2.0) <= qtdAlterados) && (!comunicacaoViaArquivo))
                             {
-                                isExcel = true;
+                                mudaParaCargaCompleta = true;
                                 GeraLogMudancaAlterados(TipoDadoEnum.Fornecedor, qtdAlterados, e.Balanca);
                             }
                         }                        
 
                         // On a full load FornecedoresExcluidosBalanca is never assigned here,
                         // unlike the other handlers, which clear their deleted list.
-                        if (isExcel)
+                        if (mudaParaCargaCompleta)
                         {
                             e.OpcaoComunicacao = OpcoesComunicacaoEnum.Protocolo;
                             e.ObjBalanca.ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Fornecedor] = OpcoesComunicacaoEnum.Protocolo;

@@ -67,7 +67,7 @@ namespace Controle.Controller
                     }
                     else // pedido IT
                     {
-                        bool arquivoUnidirecional = false;
+                        bool mudaParaCargaCompleta = false;
                         bool configGlobalEhArquivo = (sender as DadosRedeFast).ComunicacaoViaArquivo;
                         bool pendenteItensIT = false;
 
@@ -76,7 +76,7 @@ namespace Controle.Controller
                         // changed-items branch below.
                         if (!this.mantemCargaDeAlterados)
                         {
-                            int cargAssociadosUni = itens.ConsultaQtdItensBalanca(e.Balanca, "SELECT COUNT(IB.ITN_CODIGO) FROM tbSupervisaoItemBalanca AS IB WHERE (IB.BAL_CODIGO = @BAL_CODIGO)  AND not exists(select bid.BID_CODIGO from tbBalItemDesativado BID where bid.BAL_CODIGO = ib.BAL_CODIGO and bid.ITN_CODIGO = ib.ITN_CODIGO)");
+                            int itnAssociados = itens.ConsultaQtdItensBalanca(e.Balanca, "SELECT COUNT(IB.ITN_CODIGO) FROM tbSupervisaoItemBalanca AS IB WHERE (IB.BAL_CODIGO = @BAL_CODIGO)  AND not exists(select bid.BID_CODIGO from tbBalItemDesativado BID where bid.BAL_CODIGO = ib.BAL_CODIGO and bid.ITN_CODIGO = ib.ITN_CODIGO)");
                             int itnAlterados = itens.ConsultaQtdItensBalanca(e.Balanca, "SELECT COUNT(IB.ITN_CODIGO) FROM tbSupervisaoItemBalanca AS IB WHERE (IB.BAL_CODIGO = @BAL_CODIGO) AND (ITB_ESTADO = 2 OR ITB_ESTADO = 3) AND not exists(select bid.BID_CODIGO from tbBalItemDesativado BID where bid.BAL_CODIGO = ib.BAL_CODIGO and bid.ITN_CODIGO = ib.ITN_CODIGO)");
                             int itnExcluidos = itens.ConsultaQtdItensBalanca(e.Balanca, "SELECT COUNT(ITN_CODIGO) FROM tbExclusaoItemBalanca WHERE (BAL_CODIGO = @BAL_CODIGO)");
 
@@ -91,9 +91,9 @@ namespace Controle.Controller
                             // load is sent; 40 associated and 19 pending sends only the changes.
                             // Dividing by 2.0 keeps odd totals exact, so 41 associated needs 21
                             // pending.
-                            if ((itnPendentesSupervisao > 0) && ((cargAssociadosUni / 2.0) <= itnPendentesSupervisao) && (!configGlobalEhArquivo))
+                            if ((itnPendentesSupervisao > 0) && ((itnAssociados / 2.0) <= itnPendentesSupervisao) && (!configGlobalEhArquivo))
                             {
-                                arquivoUnidirecional = true;
+                                mudaParaCargaCompleta = true;
 
                                 GeraLogMudancaAlterados(TipoDadoEnum.ITENS, itnPendentesSupervisao, e.Balanca);
                             }
@@ -102,7 +102,7 @@ namespace Controle.Controller
                         }
 
                         // verificação caso o pedido IT esteja pedindo via arquivo, mas só o IT comunicação pela rede
-                        if (arquivoUnidirecional || (configGlobalEhArquivo && pendenteItensIT))
+                        if (mudaParaCargaCompleta || (configGlobalEhArquivo && pendenteItensIT))
                         {
                             // Both the scale's stored option for ITENS and the request option are
                             // rewritten to P1, so the code after this handler sees the full load

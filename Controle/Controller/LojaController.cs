@@ -159,7 +159,7 @@ namespace Controle.Controller
 
             bool? comunicacaoRedeAtiva = null;
             int? portaComRedeAtiva = null;
-            bool thJaEstavaRodandoEcontraGerenciador = false;
+            bool ehServidorControle = false;
             CfgPainelControleNegocioTO cfgPainelControleNegocioTO = null;
 
             ConfiguracaoSistemaNegocio cfgSistema = null;
@@ -256,7 +256,7 @@ namespace Controle.Controller
                                     }
                                     // This is set even in central mode, where no manager is
                                     // created, so the queue below still gets processed.
-                                    thJaEstavaRodandoEcontraGerenciador = true;
+                                    ehServidorControle = true;
                                 }
                                 else
                                 {
@@ -267,7 +267,7 @@ namespace Controle.Controller
                                         gerenciadorRede.Fecha();
                                         gerenciadorRede = null;
                                     }
-                                    thJaEstavaRodandoEcontraGerenciador = false;
+                                    ehServidorControle = false;
                                 }
 
                             }
@@ -277,7 +277,7 @@ namespace Controle.Controller
                     // Default wait between passes, randomized by Funcoes.Sleep so that stores do
                     // not poll in lockstep.
                     int intervaloParaTentarVerificarNovosComandos_Aux = Funcoes.Sleep(1000, 3000, 1);
-                    if (thJaEstavaRodandoEcontraGerenciador)
+                    if (ehServidorControle)
                     {
                         // A result above 1 stretches the wait to the full check interval.
                         if (VerificaLoja() > 1)
@@ -292,7 +292,7 @@ namespace Controle.Controller
                     // An error drops the control-server role until the next configuration pass
                     // sets it again. The one-second sleep keeps a repeating error from spinning
                     // the loop.
-                    thJaEstavaRodandoEcontraGerenciador = false;
+                    ehServidorControle = false;
                     LoggerApp.GeraLog(CategoriaLogAplicacao.ERROS, e, GetType().ToString(), System.Reflection.MethodBase.GetCurrentMethod().Name, false, true);
                     Thread.Sleep(1000);
                 }
@@ -640,14 +640,14 @@ namespace Controle.Controller
                             {
 
                                 List<BalancaTO> listaBalancas = balNegTemp.SelecionaTOs(true).ConvertAll<BalancaTO>(delegate (AbstractTO abstractTO) { return (BalancaTO)abstractTO; });
-                                List<int> balancasA = new List<int>();
+                                List<int> balancasAtivas = new List<int>();
                                 foreach (BalancaTO balanca in listaBalancas)
                                 {
                                     if (balanca.Ativa)
-                                        balancasA.Add(Convert.ToInt32(balanca.Codigo));
+                                        balancasAtivas.Add(Convert.ToInt32(balanca.Codigo));
                                 }
 
-                                consultaEstadoBalancaNegocio.ConsultaDetalhesBalanca(balancasA, "CONTROLE");
+                                consultaEstadoBalancaNegocio.ConsultaDetalhesBalanca(balancasAtivas, "CONTROLE");
 
                                 // The timestamp moves only after the query finishes, so a failed
                                 // query is tried again on the next call.

@@ -671,8 +671,8 @@ namespace Controle.Controller
                     }
                 }
 
-                foreach (string codLost in lstRemove)
-                    tabelaLojas.Remove(codLost);
+                foreach (string codLoja in lstRemove)
+                    tabelaLojas.Remove(codLoja);
             }
             catch (Exception err)
             {
@@ -881,11 +881,11 @@ namespace Controle.Controller
                 List<string> enderecosIPs = EnderecosIPCached;
                 // Central mode reads the backup settings of code -1. A station uses the logged-in
                 // store.
-                int cb = -1;
+                int codigoLojaBackup = -1;
                 if (!InformacoesMGV.ModoCentral)
-                    cb = InformacoesMGV.LojaLogada.CodigoInt;
+                    codigoLojaBackup = InformacoesMGV.LojaLogada.CodigoInt;
 
-                using (CfgBackupNegocio cfgBkpBD = new CfgBackupNegocio(cb))
+                using (CfgBackupNegocio cfgBkpBD = new CfgBackupNegocio(codigoLojaBackup))
                 {
                     if (cfgBkpBD.ValidaConexao())
                     {
