@@ -158,15 +158,14 @@ namespace Controle.Controller
         /// <returns></returns>
         private string MontaCorpoEmailValidade(List<TransacaoBalancaTO> listaTransacoes)
         {
-            string tagItem = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002026);
-            // The description column header comes from tag 2002028, which CONSTANTES names
-            // TAG_SEQUENCIAL, while the description text itself sits in the first cell beside the
-            // item.
-            string tagDescricao = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002028);
-            string tagBalanca = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002029);
-            string tagDepto = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002030);
-            string tagVencimento = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002031);
-            string tagSituacao = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002032);
+            string tagItem = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_ITEM);
+            // The second column header is TAG_SEQUENCIAL, over SequenciaBalanca, while the
+            // description text itself sits in the first cell beside the item.
+            string tagSequencial = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_SEQUENCIAL);
+            string tagBalanca = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_BALANCA);
+            string tagDepto = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_DEPTO);
+            string tagVencimento = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_DT_VENCIMENTO);
+            string tagSituacao = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_SITUACAO);
 
             StringBuilder sb = new StringBuilder();
             int cont = 0;
@@ -176,7 +175,7 @@ namespace Controle.Controller
                 // The header row is written only before the first item. An empty list therefore
                 // gives an empty string, with no table at all.
                 if (cont == 0)
-                    sb.AppendLine("<table border='1' bordercolor='black'><tr align='center'><td>" + tagItem.Replace(":", "") + "</td><td>" + tagDescricao.Replace(":", "") + "</td><td>" + tagBalanca.Replace(":", "") + "</td><td>" + tagDepto.Replace(":", "") + "</td><td>" + tagVencimento.Replace(":", "") + "</td><td>" + tagSituacao.Replace(":", "") + "</td></tr>");
+                    sb.AppendLine("<table border='1' bordercolor='black'><tr align='center'><td>" + tagItem.Replace(":", "") + "</td><td>" + tagSequencial.Replace(":", "") + "</td><td>" + tagBalanca.Replace(":", "") + "</td><td>" + tagDepto.Replace(":", "") + "</td><td>" + tagVencimento.Replace(":", "") + "</td><td>" + tagSituacao.Replace(":", "") + "</td></tr>");
 
                 // Item is padded to five digits and SequenciaBalanca to seven, so 42 prints as
                 // "00042" and 1234 as "0001234". SequenciaBalanca and DataValidade are read

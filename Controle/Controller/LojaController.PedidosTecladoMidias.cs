@@ -242,11 +242,11 @@ namespace Controle.Controller
                                 {
                                     (sender as DadosRedeFast).TeclasBalanca = new List<AbstractTO>();
                                     //carga completa -> envia todas as teclas do teclado
-                                    for (int x = 1; x <= 20; x++)
+                                    for (int numeroLayer = 1; numeroLayer <= CONSTANTES.MAX_LAYERS_TECLADO; numeroLayer++)
                                     {
                                         // Keyboard layers 1 through 20 are read in order, so keys
                                         // are added layer by layer.
-                                        List<TeclaTO> teclasDoTecladoAssociadas = teclaNegocio.SelecionaTeclasAssociadas(balancaNegocio.CodTeclado.Value, x);
+                                        List<TeclaTO> teclasDoTecladoAssociadas = teclaNegocio.SelecionaTeclasAssociadas(balancaNegocio.CodTeclado.Value, numeroLayer);
                                         foreach (var teclaFeed in teclasDoTecladoAssociadas)
                                             (sender as DadosRedeFast).TeclasBalanca.Add(teclaFeed);
 

@@ -514,8 +514,8 @@ namespace Controle.Controller
                     List<TransacaoBalancaTO> listaTransacoesVencidas = transNeg.RetornaTransacoesVencidasSemEnvioEmail();
                     if (listaTransacoesVencidas.Count > 0)
                     {
-                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002023);
-                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024);
+                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_ASSUNTO_EMAIL_VALIDADE_SUPERVISOR);
+                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA);
                         LojaTO loja = LojaNegocio.RetornaLoja(CodigoLojaInt);
 
                         string lojaTemp = loja == null ? string.Empty : loja.Nome;
@@ -530,9 +530,9 @@ namespace Controle.Controller
                         // Transactions are flagged only after the e-mail call returns. If sending
                         // throws, they stay unflagged and are picked up again on the next run.
                         transNeg.MarcaFlagEmailEnviadoNasTransacoes();
-                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002045) + " " + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002044) + " " + Convert.ToString(listaTransacoesVencidas.Count) + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024) + " " + CodigoLojaInt.ToString(),
+                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_EMAIL_ITENS_VENCIDOS) + " " + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_TOTAL_ITENS) + " " + Convert.ToString(listaTransacoesVencidas.Count) + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA) + " " + CodigoLojaInt.ToString(),
                             CategoriaLogAplicacao.INFORMACOES, false, true);
                     }
                 }
@@ -547,8 +547,8 @@ namespace Controle.Controller
                     List<TransacaoBalancaTO> listaTransacoesParaVencer = transNeg.RetornaTransacoesQueEstaoParaVencer();
                     if (listaTransacoesParaVencer.Count > 0)
                     {
-                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002033);
-                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024);
+                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_ASSUNTO_EMAIL_PRODUTOS_PARA_VENCER);
+                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA);
                         LojaTO loja = LojaNegocio.RetornaLoja(CodigoLojaInt);
                         string lojaTemp = loja == null ? string.Empty : loja.Nome;
 
@@ -558,9 +558,9 @@ namespace Controle.Controller
                         FazEnvioEmail(cfgAppTO.CodigoEmailAvisoProdVencido.Value, assunto, mensagem);
 
 
-                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002043)+ " " + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002044) + " " + Convert.ToString(listaTransacoesParaVencer.Count) + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024) + " " + CodigoLojaInt.ToString(),
+                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_EMAIL_ITENS)+ " " + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_TOTAL_ITENS) + " " + Convert.ToString(listaTransacoesParaVencer.Count) + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA) + " " + CodigoLojaInt.ToString(),
                             CategoriaLogAplicacao.INFORMACOES, false, true);
                     }
 
