@@ -537,9 +537,7 @@ namespace Controle.Controller
         {
             try
             {
-                List<AbstractTO> listaEtiquetas = new List<Alnolor.MGV6.Comuns.TOs.AbstractTO>();
-
-                listaEtiquetas = SelecionaEtiquetasSecundarias(Convert.ToInt32(e.Arg1), true);
+                List<AbstractTO> listaEtiquetas = SelecionaEtiquetasSecundarias(Convert.ToInt32(e.Arg1), true);
                 // Arg4 returns the secondary labels for the scale code in Arg1. On error, Arg4
                 // stays unset.
                 e.Arg4 = listaEtiquetas;
@@ -603,7 +601,7 @@ namespace Controle.Controller
             //informa o estado da balança atual
             AtualizacaoComunicacao atualizacao = new AtualizacaoComunicacao();
             atualizacao.Balanca = balanca;
-            atualizacao.ConfiguracaoBalanca = configuracaoBalanca; ;
+            atualizacao.ConfiguracaoBalanca = configuracaoBalanca;
             atualizacao.Estado = estado;
             atualizacao.Porcentagem = 100;
             atualizacao.Tentativa = 1;
@@ -682,7 +680,7 @@ namespace Controle.Controller
                     ExportaArquivoTO exportaArq = new ExportaArquivoTO();
                     exportaArq.IgnorarCriprografia = true;
                     exportaArq.CaminhoArquivo = caminhoRedeComArqExportar;
-                    exportaArq.Balanca = (Alnolor.Componentes.Periferico)(sender as DadosRedeFast).ObjetoBalanca;
+                    exportaArq.Balanca = (sender as DadosRedeFast).ObjetoBalanca;
                     BarraProgresso.SetByPassBarraProgresso(true);
                     switch (e.EntidadeExportacao)
                     {
@@ -775,9 +773,8 @@ namespace Controle.Controller
                     List<AbstractTO> lista = SelecionaEtiquetas(balanca.CodEtiquetLoja, false);
                     if (lista.Count > 0)
                     {
-                        EtiquetaTO caso = new EtiquetaTO();
-                        caso = (EtiquetaTO)lista[0];
-                        codigoetiqueta = caso.Numero;
+                        EtiquetaTO etiqueta = (EtiquetaTO)lista[0];
+                        codigoetiqueta = etiqueta.Numero;
                     }
                 }
 

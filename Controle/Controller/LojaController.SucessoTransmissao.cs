@@ -31,7 +31,7 @@ namespace Controle.Controller
                 // A data type counts as sent only when its key is present in
                 // ListaOpcoesComunicacao and its option is not NaoTransmite. A missing key is
                 // treated the same as NaoTransmite. The same test gates every block below.
-                if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Item) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Item] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Item) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Item] != OpcoesComunicacaoEnum.NaoTransmite)
                 {
                     // Only Transmite selects the full log event. Any other enabled option selects
                     // the Parcial variant of the event.
@@ -84,7 +84,7 @@ namespace Controle.Controller
                 if (this.cfgComunicacao.Tipo == TipoConfiguracaoComunicacaoEnum.ENC || this.cfgComunicacao.Tipo == TipoConfiguracaoComunicacaoEnum.Pipe)
                 {
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.InformacaoExtra) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.InformacaoExtra] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.InformacaoExtra) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.InformacaoExtra] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.InformacaoExtra];
                         using (InformacaoExtraNegocio _negocio = new InformacaoExtraNegocio(CodigoLojaInt))
@@ -97,7 +97,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.InformacaoNutricional) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.InformacaoNutricional] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.InformacaoNutricional) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.InformacaoNutricional] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.InformacaoNutricional];
                         using (InformacaoNutricionalNegocio _negocio = new InformacaoNutricionalNegocio(CodigoLojaInt))
@@ -107,7 +107,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Fornecedor) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Fornecedor] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Fornecedor) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Fornecedor] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Fornecedor];
                         using (FornecedorNegocio _negocio = new FornecedorNegocio(CodigoLojaInt))
@@ -117,7 +117,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Conservacao) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Conservacao] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Conservacao) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Conservacao] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Conservacao];
                         using (ConservacaoNegocio _negocio = new ConservacaoNegocio(CodigoLojaInt))
@@ -127,7 +127,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Fracionador) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Fracionador] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Fracionador) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Fracionador] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Fracionador];
                         using (FracionadorNegocio _negocio = new FracionadorNegocio(CodigoLojaInt))
@@ -137,7 +137,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra1) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra1] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra1) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra1] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra1];
                         using (CampoExtra1Negocio _negocio = new CampoExtra1Negocio(CodigoLojaInt))
@@ -147,7 +147,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra2) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra2] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra2) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra2] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra2];
                         using (CampoExtra2Negocio _negocio = new CampoExtra2Negocio(CodigoLojaInt))
@@ -157,7 +157,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra3) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra3] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra3) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra3] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra3];
                         using (CampoExtra3Negocio _negocio = new CampoExtra3Negocio(CodigoLojaInt))
@@ -167,7 +167,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra4) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra4] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.CampoExtra4) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra4] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.CampoExtra4];
                         using (CampoExtra4Negocio _negocio = new CampoExtra4Negocio(CodigoLojaInt))
@@ -177,7 +177,7 @@ namespace Controle.Controller
                         }
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoConservacao) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoConservacao] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoConservacao) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoConservacao] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoConservacao];
                         // Text blocks have no records to mark, so only the log entry is written.
@@ -186,7 +186,7 @@ namespace Controle.Controller
                         LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoConservacao, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoLivre) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoLivre] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoLivre) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoLivre] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoLivre];
                         // Like the other text blocks, this writes only the log entry, always with
@@ -194,14 +194,14 @@ namespace Controle.Controller
                         LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoLivre, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoPerecibilidade) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoPerecibilidade] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TextoPerecibilidade) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoPerecibilidade] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TextoPerecibilidade];
                         // Writes only the log entry, always with the full event.
                         LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTextoPerecibilidade, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Teclado) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Teclado] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Teclado) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Teclado] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Teclado];
                         // The keyboard is only logged here; no records are marked, and the event
@@ -209,7 +209,7 @@ namespace Controle.Controller
                         LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(EventosLogEnumP11.AtualizaProcessoComTeclado, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Ofertas) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Ofertas] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.Ofertas) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Ofertas] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.Ofertas];
                         // Offers are marked through the media records for this scale.
@@ -222,7 +222,7 @@ namespace Controle.Controller
                         LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt).GeraLogProcesso11(opcao == OpcoesComunicacaoEnum.Transmite ? EventosLogEnumP11.AtualizaProcessoComPromocao : EventosLogEnumP11.AtualizaProcessoComPromocaoParcial, RetornoMsgLogEnum.Sucesso, LogAlnolorMessageNegocio.SituacaoEnum.Atual, (sender as BalancaPrix).Codigo);
                     }
 
-                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TabelaGrade) && (uint)(sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TabelaGrade] != (uint)OpcoesComunicacaoEnum.NaoTransmite)
+                    if ((sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao.ContainsKey(TipoDadoEnum.TabelaGrade) && (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TabelaGrade] != OpcoesComunicacaoEnum.NaoTransmite)
                     {
                         OpcoesComunicacaoEnum opcao = (sender as BalancaPrix).ConfiguracaoComunicacao.ListaOpcoesComunicacao[TipoDadoEnum.TabelaGrade];
                         // The grid table is only logged here, always with the full event.
