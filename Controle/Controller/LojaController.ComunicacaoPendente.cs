@@ -766,7 +766,7 @@ namespace Controle.Controller
             {
                 // Returns the number of the first label linked to the scale. It returns 0 when no
                 // label is linked or an error occurs.
-                int codigoetiqueta = 0;
+                int codigoEtiqueta = 0;
                 using (BalancaNegocio neg = new BalancaNegocio(CodigoLojaInt))
                 {
                     BalancaTO balanca = neg.SelecionaPorCodigo(codigoBalanca, true);
@@ -774,11 +774,11 @@ namespace Controle.Controller
                     if (lista.Count > 0)
                     {
                         EtiquetaTO etiqueta = (EtiquetaTO)lista[0];
-                        codigoetiqueta = etiqueta.Numero;
+                        codigoEtiqueta = etiqueta.Numero;
                     }
                 }
 
-                return codigoetiqueta;
+                return codigoEtiqueta;
             }
             catch (Exception erro)
             {

@@ -518,11 +518,11 @@ namespace Controle.Controller
                         string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA);
                         LojaTO loja = LojaNegocio.RetornaLoja(CodigoLojaInt);
 
-                        string lojaTemp = loja == null ? string.Empty : loja.Nome;
+                        string nomeLoja = loja == null ? string.Empty : loja.Nome;
                         string mensagem = MontaCorpoEmailValidade(listaTransacoesVencidas);
                         // {0:00} pads the store code to two digits, so 5 becomes "05". {1,-50}
                         // left-aligns the store name in 50 characters.
-                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, lojaTemp) + "<br><br>" + mensagem;
+                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, nomeLoja) + "<br><br>" + mensagem;
 
 
                         FazEnvioEmail(cfgAppTO.CodigoEmailAvisoProdVencidoSupervisor.Value, assunto, mensagem);
@@ -550,10 +550,10 @@ namespace Controle.Controller
                         string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_ASSUNTO_EMAIL_PRODUTOS_PARA_VENCER);
                         string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA);
                         LojaTO loja = LojaNegocio.RetornaLoja(CodigoLojaInt);
-                        string lojaTemp = loja == null ? string.Empty : loja.Nome;
+                        string nomeLoja = loja == null ? string.Empty : loja.Nome;
 
                         string mensagem = MontaCorpoEmailValidade(listaTransacoesParaVencer);
-                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, lojaTemp) + "<br><br>" + mensagem;
+                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, nomeLoja) + "<br><br>" + mensagem;
 
                         FazEnvioEmail(cfgAppTO.CodigoEmailAvisoProdVencido.Value, assunto, mensagem);
 
