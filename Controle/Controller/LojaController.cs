@@ -159,7 +159,7 @@ namespace Controle.Controller
 
             bool? comunicacaoRedeAtiva = null;
             int? portaComRedeAtiva = null;
-            bool thJaEstavaRodandoEcontraGerenciador = false;
+            bool ehServidorControle = false;
             CfgPainelControleNegocioTO cfgPainelControleNegocioTO = null;
 
             ConfiguracaoSistemaNegocio cfgSistema = null;
@@ -167,7 +167,7 @@ namespace Controle.Controller
             int SleepFinal = MgvIni.Controle_SleepFinal;
             int SleepInicial = MgvIni.Controle_SleepInicial;
 
-            limmitaThreadsComunicacao = MgvIni.Controle_LimitarComunicacao;
+            limitaThreadsComunicacao = MgvIni.Controle_LimitarComunicacao;
 
             mantemCargaDeAlterados = MgvIni.Controle_MantemCargaAlterados;
 
@@ -256,7 +256,7 @@ namespace Controle.Controller
                                     }
                                     // This is set even in central mode, where no manager is
                                     // created, so the queue below still gets processed.
-                                    thJaEstavaRodandoEcontraGerenciador = true;
+                                    ehServidorControle = true;
                                 }
                                 else
                                 {
@@ -267,7 +267,7 @@ namespace Controle.Controller
                                         gerenciadorRede.Fecha();
                                         gerenciadorRede = null;
                                     }
-                                    thJaEstavaRodandoEcontraGerenciador = false;
+                                    ehServidorControle = false;
                                 }
 
                             }
@@ -277,7 +277,7 @@ namespace Controle.Controller
                     // Default wait between passes, randomized by Funcoes.Sleep so that stores do
                     // not poll in lockstep.
                     int intervaloParaTentarVerificarNovosComandos_Aux = Funcoes.Sleep(1000, 3000, 1);
-                    if (thJaEstavaRodandoEcontraGerenciador)
+                    if (ehServidorControle)
                     {
                         // A result above 1 stretches the wait to the full check interval.
                         if (VerificaLoja() > 1)
@@ -292,7 +292,7 @@ namespace Controle.Controller
                     // An error drops the control-server role until the next configuration pass
                     // sets it again. The one-second sleep keeps a repeating error from spinning
                     // the loop.
-                    thJaEstavaRodandoEcontraGerenciador = false;
+                    ehServidorControle = false;
                     LoggerApp.GeraLog(CategoriaLogAplicacao.ERROS, e, GetType().ToString(), System.Reflection.MethodBase.GetCurrentMethod().Name, false, true);
                     Thread.Sleep(1000);
                 }
@@ -456,8 +456,8 @@ namespace Controle.Controller
         public void ControleValidade()
         {
             // The first call runs at once. After that, the check repeats every
-            // interValorEmMinutosValidade minutes.
-            if (!swValidade.IsRunning || (swValidade.IsRunning && swValidade.Elapsed.TotalMinutes >= interValorEmMinutosValidade))
+            // intervaloEmMinutosValidade minutes.
+            if (!swValidade.IsRunning || (swValidade.IsRunning && swValidade.Elapsed.TotalMinutes >= intervaloEmMinutosValidade))
             {
                 try
                 {
@@ -473,11 +473,11 @@ namespace Controle.Controller
                         using (ConfiguracaoAplicacaoNegocio cfgApp = new ConfiguracaoAplicacaoNegocio(CodigoLojaInt))
                         {
                             cfgAppTO = cfgApp.CarregaDadosValidade(null);
-                            interValorEmMinutosValidade = cfgAppTO.IntevaloEmMinutosParaAplicarValidade;
+                            intervaloEmMinutosValidade = cfgAppTO.IntevaloEmMinutosParaAplicarValidade;
 
                             // An interval of zero or less falls back to 30 minutes.
-                            if (interValorEmMinutosValidade <= 0)
-                                interValorEmMinutosValidade = 30;
+                            if (intervaloEmMinutosValidade <= 0)
+                                intervaloEmMinutosValidade = 30;
 
                             temPermissaoFuncValidadeThsafe = true;
                         }
@@ -514,15 +514,15 @@ namespace Controle.Controller
                     List<TransacaoBalancaTO> listaTransacoesVencidas = transNeg.RetornaTransacoesVencidasSemEnvioEmail();
                     if (listaTransacoesVencidas.Count > 0)
                     {
-                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002023);
-                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024);
+                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_ASSUNTO_EMAIL_VALIDADE_SUPERVISOR);
+                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA);
                         LojaTO loja = LojaNegocio.RetornaLoja(CodigoLojaInt);
 
-                        string lojaTemp = loja == null ? string.Empty : loja.Nome;
+                        string nomeLoja = loja == null ? string.Empty : loja.Nome;
                         string mensagem = MontaCorpoEmailValidade(listaTransacoesVencidas);
                         // {0:00} pads the store code to two digits, so 5 becomes "05". {1,-50}
                         // left-aligns the store name in 50 characters.
-                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, lojaTemp) + "<br><br>" + mensagem;
+                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, nomeLoja) + "<br><br>" + mensagem;
 
 
                         FazEnvioEmail(cfgAppTO.CodigoEmailAvisoProdVencidoSupervisor.Value, assunto, mensagem);
@@ -530,9 +530,9 @@ namespace Controle.Controller
                         // Transactions are flagged only after the e-mail call returns. If sending
                         // throws, they stay unflagged and are picked up again on the next run.
                         transNeg.MarcaFlagEmailEnviadoNasTransacoes();
-                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002045) + " " + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002044) + " " + Convert.ToString(listaTransacoesVencidas.Count) + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024) + " " + CodigoLojaInt.ToString(),
+                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_EMAIL_ITENS_VENCIDOS) + " " + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_TOTAL_ITENS) + " " + Convert.ToString(listaTransacoesVencidas.Count) + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA) + " " + CodigoLojaInt.ToString(),
                             CategoriaLogAplicacao.INFORMACOES, false, true);
                     }
                 }
@@ -547,20 +547,20 @@ namespace Controle.Controller
                     List<TransacaoBalancaTO> listaTransacoesParaVencer = transNeg.RetornaTransacoesQueEstaoParaVencer();
                     if (listaTransacoesParaVencer.Count > 0)
                     {
-                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002033);
-                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024);
+                        string assunto = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_ASSUNTO_EMAIL_PRODUTOS_PARA_VENCER);
+                        string msgLoja = TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA);
                         LojaTO loja = LojaNegocio.RetornaLoja(CodigoLojaInt);
-                        string lojaTemp = loja == null ? string.Empty : loja.Nome;
+                        string nomeLoja = loja == null ? string.Empty : loja.Nome;
 
                         string mensagem = MontaCorpoEmailValidade(listaTransacoesParaVencer);
-                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, lojaTemp) + "<br><br>" + mensagem;
+                        mensagem = assunto + "<br><br>" + msgLoja + string.Format(" {0:00} - {1, -50}", CodigoLojaInt, nomeLoja) + "<br><br>" + mensagem;
 
                         FazEnvioEmail(cfgAppTO.CodigoEmailAvisoProdVencido.Value, assunto, mensagem);
 
 
-                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(2002043)+ " " + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002044) + " " + Convert.ToString(listaTransacoesParaVencer.Count) + Environment.NewLine +
-                            TraducaoAlnolor.ObtemInstancia().TraduzTag(2002024) + " " + CodigoLojaInt.ToString(),
+                        LoggerApp.GeraLog(TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_EMAIL_ITENS)+ " " + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_TOTAL_ITENS) + " " + Convert.ToString(listaTransacoesParaVencer.Count) + Environment.NewLine +
+                            TraducaoAlnolor.ObtemInstancia().TraduzTag(CONSTANTES.TAG_LOJA) + " " + CodigoLojaInt.ToString(),
                             CategoriaLogAplicacao.INFORMACOES, false, true);
                     }
 
@@ -640,14 +640,14 @@ namespace Controle.Controller
                             {
 
                                 List<BalancaTO> listaBalancas = balNegTemp.SelecionaTOs(true).ConvertAll<BalancaTO>(delegate (AbstractTO abstractTO) { return (BalancaTO)abstractTO; });
-                                List<int> balancasA = new List<int>();
+                                List<int> balancasAtivas = new List<int>();
                                 foreach (BalancaTO balanca in listaBalancas)
                                 {
                                     if (balanca.Ativa)
-                                        balancasA.Add(Convert.ToInt32(balanca.Codigo));
+                                        balancasAtivas.Add(Convert.ToInt32(balanca.Codigo));
                                 }
 
-                                consultaEstadoBalancaNegocio.ConsultaDetalhesBalanca(balancasA, "CONTROLE");
+                                consultaEstadoBalancaNegocio.ConsultaDetalhesBalanca(balancasAtivas, "CONTROLE");
 
                                 // The timestamp moves only after the query finishes, so a failed
                                 // query is tried again on the next call.
