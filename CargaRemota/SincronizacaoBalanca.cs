@@ -14,7 +14,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoBalanca(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 220; }
+        public SincronizacaoBalanca(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaBalanca; }
 
         public override bool Sincroniza()
         {

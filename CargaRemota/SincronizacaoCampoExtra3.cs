@@ -15,7 +15,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoCampoExtra3(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 100; }
+        public SincronizacaoCampoExtra3(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaCampoExtra3; }
         
         public override bool Sincroniza()
         {

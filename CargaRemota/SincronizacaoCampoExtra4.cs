@@ -38,9 +38,7 @@ namespace CargaRemota
         public SincronizacaoCampoExtra4(ParametroDaSincronizacao parametro)
             : base(parametro)
         {
-            // The Ordem values across the kinds run from 60 (media) to 190 (items); extra field 4
-            // has 110.
-            Ordem = 110;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaCampoExtra4;
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoConfiguracaoMGV(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 10; }
+        public SincronizacaoConfiguracaoMGV(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaConfiguracaoMGV; }
 
         public override bool Sincroniza()
         {

@@ -39,7 +39,7 @@ namespace CargaRemota
             : base(parametro)
         {
             // Preservation has Ordem 130, between extra information (120) and suppliers (140).
-            Ordem = 130;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaConservacao;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace CargaRemota
             : base(parametro)
         {
             // Suppliers have Ordem 140, after preservation (130) and before the fractioner (150).
-            Ordem = 140;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaFornecedor;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace CargaRemota
             : base(parametro)
         {
             // The fractioner has Ordem 150, after suppliers (140) and before tares (160).
-            Ordem = 150;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaFracionador;
         }
 
         /// <summary>

@@ -37,8 +37,8 @@ namespace CargaRemota
         public SincronizacaoGlaciamento(ParametroDaSincronizacao parametro)
             : base(parametro)
         {
-            // Glazing percentage has Ordem 180, just before items (190), the highest shown.
-            Ordem = 180;
+            // Glazing percentage has Ordem 180, just before items (190).
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaPercentualGlaciamento;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace CargaRemota
             : base(parametro)
         {
             // Extra information has Ordem 120, right after extra field 4 (110).
-            Ordem = 120;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaInformacaoExtra;
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace CargaRemota
             : base(parametro)
         {
             // Nutrition facts have Ordem 170, between tares (160) and glazing percentage (180).
-            Ordem = 170;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaInformacaoNutricional;
         }
 
         /// <summary>

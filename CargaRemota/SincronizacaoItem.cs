@@ -38,8 +38,7 @@ namespace CargaRemota
         public SincronizacaoItem(ParametroDaSincronizacao parametro)
             : base(parametro)
         {
-            // Items have Ordem 190, the highest value among the kinds shown.
-            Ordem = 190;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaItem;
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoMensagensPromocionais(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 40; }
+        public SincronizacaoMensagensPromocionais(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaMensagensPromocionais; }
         
         public override bool Sincroniza()
         {

@@ -37,8 +37,7 @@ namespace CargaRemota
         public SincronizacaoMidias(ParametroDaSincronizacao parametro)
             : base(parametro)
         {
-            // Media have Ordem 60, the lowest of the kinds shown (the others run from 110 to 190).
-            Ordem = 60;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaMidia;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoOperadores(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 250; }
+        public SincronizacaoOperadores(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaOperador; }
 
         public override bool Sincroniza()
         {

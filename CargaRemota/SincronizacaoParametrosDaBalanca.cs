@@ -15,7 +15,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoParametrosDaBalanca(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 30; }
+        public SincronizacaoParametrosDaBalanca(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaParametrosBalanca; }
         
         public override bool Sincroniza()
         {

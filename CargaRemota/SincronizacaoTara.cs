@@ -39,7 +39,7 @@ namespace CargaRemota
             : base(parametro)
         {
             // Tares have Ordem 160, between the fractioner (150) and nutrition facts (170).
-            Ordem = 160;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaTaraPre;
         }
 
         /// <summary>

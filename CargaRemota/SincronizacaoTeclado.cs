@@ -16,7 +16,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoTeclado(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 210; }
+        public SincronizacaoTeclado(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaTeclado; }
 
         public override bool Sincroniza()
         {

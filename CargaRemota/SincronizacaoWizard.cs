@@ -20,7 +20,7 @@ namespace CargaRemota
         /// <summary>
         /// This body runs after the base constructor has already called CarregaDados.
         /// </summary>
-        public SincronizacaoWizard(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = 240; }
+        public SincronizacaoWizard(ParametroDaSincronizacao parametro) : base(parametro) { Ordem = (int)OrdemDeSincronizacaoEnum.ImportaWizardGlobal; }
 
         public override bool Sincroniza()
         {

@@ -19,7 +19,7 @@ namespace CargaRemota.Controller
         private SincronizacaoCampoExtra1() : base(null) { }
         public SincronizacaoCampoExtra1(ParametroDaSincronizacao parametro) : base(parametro)
         {
-            Ordem = 80;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaCampoExtra1;
         }
         #endregion
 

@@ -18,7 +18,7 @@ namespace CargaRemota.Controller
         private SincronizacaoCampoExtra2() : base(null) { }
         public SincronizacaoCampoExtra2(ParametroDaSincronizacao parametro) : base(parametro)
         {
-            Ordem = 90;
+            Ordem = (int)OrdemDeSincronizacaoEnum.ImportaCampoExtra2;
         }
         #endregion
 

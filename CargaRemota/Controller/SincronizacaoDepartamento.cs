@@ -16,7 +16,7 @@ namespace CargaRemota.Controller
 
 		public SincronizacaoDepartamento(ParametroDaSincronizacao parametro) : base(parametro)
 		{
-			this.Ordem = 20;
+			this.Ordem = (int)OrdemDeSincronizacaoEnum.ImportaDepartamento;
 		}
 
 		/// <summary>

@@ -15,7 +15,7 @@ namespace CargaRemota.Controller
 
 		public SincronizacaoTextoGenerico(ParametroDaSincronizacao parametro) : base(parametro)
 		{
-			this.Ordem = 215;
+			this.Ordem = (int)OrdemDeSincronizacaoEnum.ImportaTextoGenerico;
 		}
 
 		/// <summary>
