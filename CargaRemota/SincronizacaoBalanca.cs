@@ -7,7 +7,7 @@ namespace CargaRemota
 {
     public class SincronizacaoBalanca : SincronizacaoDados
     {
-        protected IEnumerable<BalancaTO> _dadosDaImortacao = null;
+        protected IEnumerable<BalancaTO> _dadosDaImportacao = null;
 
         private SincronizacaoBalanca() : base(null) { }
 
@@ -21,15 +21,15 @@ namespace CargaRemota
             var retorno = true;
             // Imports only when scales were exported and Balanca is selected; otherwise it reports
             // success.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Balanca))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Balanca))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
                 // A null store client means the import goes to the global service; otherwise it
                 // goes through the WCF client with an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaBalanca(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaBalanca(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retornoImportacao = Parametro.MGVServiceLoja.ImportaBalanca(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaBalanca(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry means failure, and its messages become Mensagem.
                 if (retornoImportacao.Any())
@@ -49,10 +49,10 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Balanca))
             {
-                Parametro.MGVServiceGlobal.ExportaBalanca(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaBalanca(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

@@ -8,7 +8,7 @@ namespace CargaRemota
 {
     public class SincronizacaoCampoExtra3 : SincronizacaoDados
     {
-        protected IEnumerable<CampoExtra3TO> _dadosDaImortacao = null;
+        protected IEnumerable<CampoExtra3TO> _dadosDaImportacao = null;
         
         private SincronizacaoCampoExtra3() : base(null) { }
 
@@ -22,15 +22,15 @@ namespace CargaRemota
             var retorno = true;
             // Imports only when fields were exported and CampoExtra3 is selected; otherwise it
             // reports success.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.CampoExtra3))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.CampoExtra3))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
                 // A null store client means the import goes to the global service; otherwise it
                 // goes through the WCF client with an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaCampoExtra3(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaCampoExtra3(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retornoImportacao = Parametro.MGVServiceLoja.ImportaCampoExtra3(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaCampoExtra3(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry means failure, and its messages become Mensagem.
                 if (retornoImportacao.Any())
@@ -50,10 +50,10 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.CampoExtra3))
             {
-                Parametro.MGVServiceGlobal.ExportaCampoExtra3(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaCampoExtra3(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

@@ -19,7 +19,7 @@ namespace CargaRemota
         /// Filled only by CarregaDados. Until then it stays null, so Sincroniza does nothing and
         /// returns true.
         /// </summary>
-        protected IEnumerable<CampoExtra4TO> _dadosDaImortacao = null;
+        protected IEnumerable<CampoExtra4TO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -51,16 +51,16 @@ namespace CargaRemota
 
             // If nothing was loaded, the export came back empty, or the kind is not selected, this
             // counts as success and no service is called.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.CampoExtra4))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.CampoExtra4))
             {
                 IEnumerable<ERetornoImp> retorno = null;
                 
                 // When set, the store service takes precedence and gets an array; otherwise the
                 // global service gets the sequence.
                 if (Parametro.MGVServiceLoja != null)
-                    retorno = Parametro.MGVServiceLoja.ImportaCampoExtra4(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaCampoExtra4(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
                 else
-                    retorno = Parametro.MGVServiceGlobal.ImportaCampoExtra4(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaCampoExtra4(Parametro.NumeroDaImportacao, _dadosDaImportacao);
 
                 // Any returned entry means failure; Mensagem then holds only this call's errors.
                 if (retorno.Any())
@@ -80,12 +80,12 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.CampoExtra4))
             {
-                Parametro.MGVServiceGlobal.ExportaCampoExtra4(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaCampoExtra4(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Reset first so that a count from an earlier load does not survive an export that
                 // returns nothing.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

@@ -19,7 +19,7 @@ namespace CargaRemota
         /// Filled only by CarregaDados; while it is null, Sincroniza returns true without importing
         /// anything.
         /// </summary>
-        protected IEnumerable<ConservacaoTO> _dadosDaImortacao = null;
+        protected IEnumerable<ConservacaoTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -52,16 +52,16 @@ namespace CargaRemota
 
             // Null data, an empty export or an unselected kind all return true and make no service
             // call.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Conservacao))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Conservacao))
             {
                 IEnumerable<ERetornoImp> retorno = null;
 
                 // The global service is used only when no store service is set; the store service
                 // gets an array copy of the sequence.
                 if (Parametro.MGVServiceLoja == null)
-                    retorno = Parametro.MGVServiceGlobal.ImportaConservacao(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaConservacao(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retorno = Parametro.MGVServiceLoja.ImportaConservacao(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaConservacao(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry marks failure and replaces Mensagem with this import's
                 // errors.
@@ -82,12 +82,12 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Conservacao))
             {
-                Parametro.MGVServiceGlobal.ExportaConservacao(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaConservacao(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Cleared before counting so a stale total is not kept when the export yields null
                 // or nothing.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

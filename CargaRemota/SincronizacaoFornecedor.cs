@@ -19,7 +19,7 @@ namespace CargaRemota
         /// Stays null until CarregaDados runs; Sincroniza treats null as nothing to send and
         /// reports success.
         /// </summary>
-        protected IEnumerable<FornecedorTO> _dadosDaImortacao = null;
+        protected IEnumerable<FornecedorTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -52,16 +52,16 @@ namespace CargaRemota
 
             // No data, an empty export or an unselected kind returns true without contacting any
             // service.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Fornecedor))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Fornecedor))
             {
                 IEnumerable<ERetornoImp> retorno = null;
 
                 // Without a store service the global one imports the sequence; otherwise the store
                 // service gets it as an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retorno = Parametro.MGVServiceGlobal.ImportaFornecedor(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaFornecedor(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retorno = Parametro.MGVServiceLoja.ImportaFornecedor(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaFornecedor(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // A non-empty return is failure; Mensagem is overwritten with the errors from this
                 // call.
@@ -82,12 +82,12 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Fornecedor))
             {
-                Parametro.MGVServiceGlobal.ExportaFornecedor(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaFornecedor(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Zeroed before counting so an earlier load's count does not carry over to a null
                 // or empty export.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

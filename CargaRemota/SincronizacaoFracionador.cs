@@ -19,7 +19,7 @@ namespace CargaRemota
         /// Only CarregaDados fills this; while it is null, Sincroniza reports success and sends
         /// nothing.
         /// </summary>
-        protected IEnumerable<FracionadorTO> _dadosDaImortacao = null;
+        protected IEnumerable<FracionadorTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -52,16 +52,16 @@ namespace CargaRemota
 
             // If the data is missing or empty, or the kind is not selected, the method returns
             // true and makes no service call.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Fracionador))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Fracionador))
             {
                 IEnumerable<ERetornoImp> retorno = null;
 
                 // The store service, when present, receives an array; otherwise the global service
                 // receives the sequence.
                 if (Parametro.MGVServiceLoja == null)
-                    retorno = Parametro.MGVServiceGlobal.ImportaFracionador(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaFracionador(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retorno = Parametro.MGVServiceLoja.ImportaFracionador(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaFracionador(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any entry returned counts as failure, and Mensagem is replaced by these errors.
                 if (retorno.Any())
@@ -81,12 +81,12 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Fracionador))
             {
-                Parametro.MGVServiceGlobal.ExportaFracionador(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaFracionador(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Reset first so that a null or empty export leaves Total at 0 instead of the
                 // previous count.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

@@ -18,7 +18,7 @@ namespace CargaRemota
         /// <summary>
         /// Null until CarregaDados loads it; while null, Sincroniza sends nothing and returns true.
         /// </summary>
-        protected IEnumerable<PercentualGlaciamentoTO> _dadosDaImortacao = null;
+        protected IEnumerable<PercentualGlaciamentoTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -51,16 +51,16 @@ namespace CargaRemota
 
             // Missing data, an empty export or an unselected PercentualGlaciamento kind all give
             // true without any import call.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.PercentualGlaciamento))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.PercentualGlaciamento))
             {
                 IEnumerable<ERetornoImp> retorno = null;
 
                 // The global service imports only when no store service is set; the store service
                 // is given an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retorno = Parametro.MGVServiceGlobal.ImportaPercentualGlaciamento(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaPercentualGlaciamento(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retorno = Parametro.MGVServiceLoja.ImportaPercentualGlaciamento(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaPercentualGlaciamento(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
             
                 // One or more returned entries mean failure; Mensagem keeps only the errors from
                 // this import.
@@ -81,12 +81,12 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.PercentualGlaciamento))
             {
-                Parametro.MGVServiceGlobal.ExportaPercentualGlaciamento(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaPercentualGlaciamento(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Cleared before counting so a null or empty export does not leave the count from
                 // an earlier load.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

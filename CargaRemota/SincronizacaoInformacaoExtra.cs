@@ -19,7 +19,7 @@ namespace CargaRemota
         /// Set only by CarregaDados; Sincroniza treats null as nothing to import and reports
         /// success.
         /// </summary>
-        protected IEnumerable<InformacaoExtraTO> _dadosDaImortacao = null;
+        protected IEnumerable<InformacaoExtraTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -52,16 +52,16 @@ namespace CargaRemota
 
             // If the data is null or empty, or the kind is not selected, the result is true and no
             // service is called.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.InformacaoExtra))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.InformacaoExtra))
             {
                 IEnumerable<ERetornoImp> retorno = null;
                 
                 // If a store service is set it gets an array copy; otherwise the global service
                 // imports the sequence directly.
                 if (Parametro.MGVServiceLoja == null)
-                    retorno = Parametro.MGVServiceGlobal.ImportaInformacaoExtra(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaInformacaoExtra(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retorno = Parametro.MGVServiceLoja.ImportaInformacaoExtra(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaInformacaoExtra(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry is a failure, and Mensagem is overwritten with the errors
                 // from this call.
@@ -82,12 +82,12 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.InformacaoExtra))
             {
-                Parametro.MGVServiceGlobal.ExportaInformacaoExtra(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaInformacaoExtra(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Zeroed before counting, so an export returning null or nothing leaves Total at 0
                 // rather than a stale value.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

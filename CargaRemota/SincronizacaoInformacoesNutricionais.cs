@@ -18,7 +18,7 @@ namespace CargaRemota
         /// <summary>
         /// Remains null until CarregaDados runs; Sincroniza then sends nothing and returns true.
         /// </summary>
-        protected IEnumerable<InformacaoNutricionalTO> _dadosDaImortacao = null;
+        protected IEnumerable<InformacaoNutricionalTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -51,16 +51,16 @@ namespace CargaRemota
 
             // Null or empty data, or an unselected InformacaoNutricional kind, gives success
             // without any service call.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.InformacaoNutricional))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.InformacaoNutricional))
             {
                 IEnumerable<ERetornoImp> retorno = null;
                 
                 // The global service handles the import only when no store service is set; the
                 // store service receives an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retorno = Parametro.MGVServiceGlobal.ImportaInformacaoNutricional(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaInformacaoNutricional(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retorno = Parametro.MGVServiceLoja.ImportaInformacaoNutricional(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaInformacaoNutricional(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry marks this kind as failed and replaces Mensagem with the
                 // errors returned.
@@ -81,12 +81,12 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.InformacaoNutricional))
             {
-                Parametro.MGVServiceGlobal.ExportaInformacaoNutricional(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaInformacaoNutricional(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Reset before counting so that a null or empty export cannot leave the count from
                 // a previous load in place.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

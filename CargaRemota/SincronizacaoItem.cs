@@ -19,7 +19,7 @@ namespace CargaRemota
         /// Set by CarregaDados and only read here; the import is given the Clone results, not these
         /// objects.
         /// </summary>
-        protected IEnumerable<ItemTO> _dadosDaImortacao = null;
+        protected IEnumerable<ItemTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -51,13 +51,13 @@ namespace CargaRemota
 
             // If nothing was loaded, the export was empty, or the kind is not selected, the method
             // returns true and imports nothing.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Item))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Item))
             {
-                // Each call builds a new list from Clone, so the objects held in _dadosDaImortacao
+                // Each call builds a new list from Clone, so the objects held in _dadosDaImportacao
                 // are not the ones passed to the import. If Clone returns something other than an
                 // ItemTO, the cast adds null.
                 List<ItemTO> dados = new List<ItemTO>();
-                foreach (ItemTO item in _dadosDaImortacao)
+                foreach (ItemTO item in _dadosDaImportacao)
                     dados.Add(item.Clone() as ItemTO);
 
                 IEnumerable<ERetornoImp> retorno = null;
@@ -88,11 +88,11 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Item))
             {
-                Parametro.MGVServiceGlobal.ExportaItem(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaItem(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Cleared before counting so that a null or empty export leaves Total at 0.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

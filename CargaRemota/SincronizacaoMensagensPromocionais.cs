@@ -8,7 +8,7 @@ namespace CargaRemota
 {
     public class SincronizacaoMensagensPromocionais : SincronizacaoDados
     {
-        protected IEnumerable<MensagemPublicitariaTO> _dadosDaImortacao = null;
+        protected IEnumerable<MensagemPublicitariaTO> _dadosDaImportacao = null;
 
         private SincronizacaoMensagensPromocionais() : base(null) { }
 
@@ -21,15 +21,15 @@ namespace CargaRemota
         {
             var retorno = true;
             // An empty export or an unselected type is treated as success, with nothing sent.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.MensagensPromocionais))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.MensagensPromocionais))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
                 // The global service takes the sequence as is, while the WCF client is given an
                 // array copy.
                 if (Parametro.MGVServiceLoja == null)
-                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaMensagensPromocionais(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaMensagensPromocionais(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retornoImportacao = Parametro.MGVServiceLoja.ImportaMensagensPromocionais(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaMensagensPromocionais(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry means failure, and the messages are joined with "; " into
                 // Mensagem.
@@ -51,10 +51,10 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.MensagensPromocionais))
             {
-                Parametro.MGVServiceGlobal.ExportaMensagensPromocionais(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaMensagensPromocionais(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

@@ -18,7 +18,7 @@ namespace CargaRemota
         /// <summary>
         /// CarregaDados fills this one media at a time; only codes above 500 end up here.
         /// </summary>
-        protected IEnumerable<MidiaTO> _dadosDaImortacao = null;
+        protected IEnumerable<MidiaTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -48,11 +48,11 @@ namespace CargaRemota
         {
             Boolean sincronizacaoComSucesso = true;
 
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Midia))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Midia))
             {
                 // Each media item is imported by a separate call, so one failure does not stop the
                 // rest.
-                foreach (MidiaTO midia in _dadosDaImortacao)
+                foreach (MidiaTO midia in _dadosDaImportacao)
                 {
                     IEnumerable<ERetornoImp> retorno = null;
                     
@@ -109,13 +109,13 @@ namespace CargaRemota
                 }
 
                 // Always a list here, possibly empty, and it replaces any earlier load.
-                _dadosDaImortacao = midias;
+                _dadosDaImportacao = midias;
 
                 // The count covers only the media that exported without error, not every listed
                 // code.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

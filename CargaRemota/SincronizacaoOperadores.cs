@@ -7,7 +7,7 @@ namespace CargaRemota
 {
     public class SincronizacaoOperadores : SincronizacaoDados
     {
-        protected IEnumerable<OperadorTO> _dadosDaImortacao = null;
+        protected IEnumerable<OperadorTO> _dadosDaImportacao = null;
 
         private SincronizacaoOperadores() : base(null) { }
 
@@ -21,15 +21,15 @@ namespace CargaRemota
             var retorno = true;
             // Imports only when operators were exported and Operadores is selected; otherwise it
             // reports success.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Operadores))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Operadores))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
                 // A null store client means the import goes to the global service; otherwise it
                 // goes through the WCF client with an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaOperador(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaOperador(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retornoImportacao = Parametro.MGVServiceLoja.ImportaOperador(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaOperador(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry means failure, and its messages become Mensagem.
                 if (retornoImportacao.Any())
@@ -49,10 +49,10 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Operadores))
             {
-                Parametro.MGVServiceGlobal.ExportaOperadores(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaOperadores(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

@@ -8,7 +8,7 @@ namespace CargaRemota
 {
     public class SincronizacaoParametrosDaBalanca : SincronizacaoDados
     {
-        protected IEnumerable<ParametroBalancaTO> _dadosDaImortacao = null;
+        protected IEnumerable<ParametroBalancaTO> _dadosDaImportacao = null;
 
         private SincronizacaoParametrosDaBalanca() : base(null) { }
 
@@ -22,15 +22,15 @@ namespace CargaRemota
             var retorno = true;
             // Imports only when parameters were exported and Balanca is selected; otherwise it
             // reports success.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Balanca))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Balanca))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
                 // A null store client means the import goes to the global service; otherwise it
                 // goes through the WCF client with an array.
                 if(Parametro.MGVServiceLoja == null)
-                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaParametrosBalanca(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaParametrosBalanca(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retornoImportacao = Parametro.MGVServiceLoja.ImportaParametrosBalanca(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaParametrosBalanca(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry means failure, and its messages are joined into Mensagem.
                 if (retornoImportacao.Any())
@@ -51,10 +51,10 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Balanca))
             {
-                Parametro.MGVServiceGlobal.ExportaParametrosBalanca(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaParametrosBalanca(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

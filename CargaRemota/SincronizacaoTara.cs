@@ -19,7 +19,7 @@ namespace CargaRemota
         /// Stays null until CarregaDados runs; while it is null, Sincroniza imports nothing and
         /// returns true.
         /// </summary>
-        protected IEnumerable<TaraTO> _dadosDaImortacao = null;
+        protected IEnumerable<TaraTO> _dadosDaImportacao = null;
 
         #endregion Variáveis
 
@@ -52,16 +52,16 @@ namespace CargaRemota
 
             // Null or empty data, or an unselected Tara kind, returns true without calling
             // ImportaTaraPre.
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Tara))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Tara))
             {
                 IEnumerable<ERetornoImp> retorno = null;
                 
                 // With no store service set, the global service imports the sequence; otherwise
                 // the store service gets an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retorno = Parametro.MGVServiceGlobal.ImportaTaraPre(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retorno = Parametro.MGVServiceGlobal.ImportaTaraPre(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retorno = Parametro.MGVServiceLoja.ImportaTaraPre(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retorno = Parametro.MGVServiceLoja.ImportaTaraPre(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry means failure, and Mensagem is overwritten with these errors.
                 if (retorno.Any())
@@ -81,11 +81,11 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Tara))
             {
-                Parametro.MGVServiceGlobal.ExportaTaraPre(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaTaraPre(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 // Reset before counting so a null or empty export does not keep an earlier total.
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

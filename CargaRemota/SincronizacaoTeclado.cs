@@ -9,7 +9,7 @@ namespace CargaRemota
 {
     public class SincronizacaoTeclado : SincronizacaoDados
     {
-        protected IEnumerable<TecladoTO> _dadosDaImortacao = null;
+        protected IEnumerable<TecladoTO> _dadosDaImportacao = null;
 
         private SincronizacaoTeclado() : base(null) { }
 
@@ -21,15 +21,15 @@ namespace CargaRemota
         public override bool Sincroniza()
         {
             var retorno = true;
-            if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Teclado))
+            if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.Teclado))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> retornoImportacao = null;
                 // A null store client means the import goes to the global service; otherwise it
                 // goes through the WCF client with an array.
                 if (Parametro.MGVServiceLoja == null)
-                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaTeclado(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    retornoImportacao = Parametro.MGVServiceGlobal.ImportaTeclado(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    retornoImportacao = Parametro.MGVServiceLoja.ImportaTeclado(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    retornoImportacao = Parametro.MGVServiceLoja.ImportaTeclado(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned entry means failure, and its messages become Mensagem.
                 if (retornoImportacao.Any())
@@ -45,10 +45,10 @@ namespace CargaRemota
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Teclado))
             {
-                Parametro.MGVServiceGlobal.ExportaTeclado(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaTeclado(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

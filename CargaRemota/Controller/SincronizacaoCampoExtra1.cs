@@ -13,7 +13,7 @@ namespace CargaRemota.Controller
     /// </summary>
     public class SincronizacaoCampoExtra1 : SincronizacaoDados
     {
-        protected IEnumerable<CampoExtra1TO> _dadosDaImortacao = null;
+        protected IEnumerable<CampoExtra1TO> _dadosDaImportacao = null;
 
         #region construtor
         private SincronizacaoCampoExtra1() : base(null) { }
@@ -26,13 +26,13 @@ namespace CargaRemota.Controller
         public override bool Sincroniza()
         {
             bool processouComSucesso = true;
-            if ((_dadosDaImortacao != null) &&
-                _dadosDaImortacao.Any() &&
+            if ((_dadosDaImportacao != null) &&
+                _dadosDaImportacao.Any() &&
                 Parametro.VerificaTipo(TipoDadoEnum.Campoextra1))
             {
                 var retorno = (Parametro.MGVServiceLoja == null) ?
-                              Parametro.MGVServiceGlobal.ImportaCampoExtra1(Parametro.NumeroDaImportacao, _dadosDaImortacao) :
-                                Parametro.MGVServiceLoja.ImportaCampoExtra1(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                              Parametro.MGVServiceGlobal.ImportaCampoExtra1(Parametro.NumeroDaImportacao, _dadosDaImportacao) :
+                                Parametro.MGVServiceLoja.ImportaCampoExtra1(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
                 if (retorno.Any())
                 {
                     processouComSucesso = false;
@@ -46,10 +46,10 @@ namespace CargaRemota.Controller
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Campoextra1))
             {
-                Parametro.MGVServiceGlobal.ExportaCampoExtra1(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaCampoExtra1(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if ((_dadosDaImortacao != null) && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if ((_dadosDaImportacao != null) && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
         }
     }

@@ -12,7 +12,7 @@ namespace CargaRemota.Controller
     /// </summary>
     public class SincronizacaoCampoExtra2 : SincronizacaoDados
     {
-        protected IEnumerable<CampoExtra2TO> _dadosDaImortacao = null;
+        protected IEnumerable<CampoExtra2TO> _dadosDaImportacao = null;
 
         #region construtor
         private SincronizacaoCampoExtra2() : base(null) { }
@@ -26,12 +26,12 @@ namespace CargaRemota.Controller
         {
             bool processouComSucesso = true;
             if (Parametro.VerificaTipo(TipoDadoEnum.Campoextra2) &&
-                (_dadosDaImortacao != null) &&
-                _dadosDaImortacao.Any())
+                (_dadosDaImportacao != null) &&
+                _dadosDaImportacao.Any())
             {
                 var retorno = (Parametro.MGVServiceLoja == null) ?
-                              Parametro.MGVServiceGlobal.ImportaCampoExtra2(Parametro.NumeroDaImportacao, _dadosDaImortacao) :
-                                Parametro.MGVServiceLoja.ImportaCampoExtra2(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                              Parametro.MGVServiceGlobal.ImportaCampoExtra2(Parametro.NumeroDaImportacao, _dadosDaImportacao) :
+                                Parametro.MGVServiceLoja.ImportaCampoExtra2(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
                 if (retorno.Any())
                 {
                     processouComSucesso = false;
@@ -45,10 +45,10 @@ namespace CargaRemota.Controller
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Campoextra2))
             {
-                Parametro.MGVServiceGlobal.ExportaCampoExtra2(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaCampoExtra2(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 Total = 0;
-                if ((_dadosDaImortacao != null) && _dadosDaImortacao.Any())
-                    Total = _dadosDaImortacao.Count();
+                if ((_dadosDaImportacao != null) && _dadosDaImportacao.Any())
+                    Total = _dadosDaImportacao.Count();
             }
 
         }

@@ -10,7 +10,7 @@ namespace CargaRemota.Controller
 {
 	public class SincronizacaoDepartamento : SincronizacaoDados
 	{
-		protected IEnumerable<DepartamentoTO> _dadosDaImortacao = null;
+		protected IEnumerable<DepartamentoTO> _dadosDaImportacao = null;
 
         private SincronizacaoDepartamento() : base(null) { }
 
@@ -26,7 +26,7 @@ namespace CargaRemota.Controller
 		public override bool Sincroniza()
 		{
 			bool OK = true;
-			if (_dadosDaImortacao != null && _dadosDaImortacao.Any() &&
+			if (_dadosDaImportacao != null && _dadosDaImportacao.Any() &&
 				(Parametro.VerificaTipo(TipoDadoEnum.ProdutoGenerico) || Parametro.VerificaTipo(TipoDadoEnum.Departamento)))
 			{
 				IEnumerable<ERetornoImp> erros = null;
@@ -34,9 +34,9 @@ namespace CargaRemota.Controller
 				// Without a store service the global service is used; the store service receives
 				// the data as an array.
 				if (Parametro.MGVServiceLoja == null)
-					erros = Parametro.MGVServiceGlobal.ImportaDepartamento(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+					erros = Parametro.MGVServiceGlobal.ImportaDepartamento(Parametro.NumeroDaImportacao, _dadosDaImportacao);
 				else
-					erros = Parametro.MGVServiceLoja.ImportaDepartamento(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+					erros = Parametro.MGVServiceLoja.ImportaDepartamento(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
 				if (erros.Any())
 				{
@@ -57,10 +57,10 @@ namespace CargaRemota.Controller
 			if (Parametro.VerificaTipo(TipoDadoEnum.Departamento) ||
 				Parametro.VerificaTipo(TipoDadoEnum.ProdutoGenerico))
 			{
-				Parametro.MGVServiceGlobal.ExportaDepartamento(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+				Parametro.MGVServiceGlobal.ExportaDepartamento(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
 				Total = 0;
-				if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-					Total = _dadosDaImortacao.Count();
+				if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+					Total = _dadosDaImportacao.Count();
 			}
 		}
 	}

@@ -9,7 +9,7 @@ namespace CargaRemota.Controller
 {
 	public class SincronizacaoTextoGenerico : SincronizacaoDados
 	{
-		protected IEnumerable<TextoGenericoTO> _dadosDaImortacao = null;
+		protected IEnumerable<TextoGenericoTO> _dadosDaImportacao = null;
 
         private SincronizacaoTextoGenerico() : base(null) { }
 
@@ -25,16 +25,16 @@ namespace CargaRemota.Controller
 		public override bool Sincroniza()
 		{
 			bool OK = true;
-			if (_dadosDaImortacao != null && _dadosDaImortacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.TextoGenerico))
+			if (_dadosDaImportacao != null && _dadosDaImportacao.Any() && Parametro.VerificaTipo(TipoDadoEnum.TextoGenerico))
 			{
 				IEnumerable<ERetornoImp> erros = null;
 
 				// Without a store service the global service is used; the store service receives
 				// the data as an array.
 				if (Parametro.MGVServiceLoja == null)
-					erros = Parametro.MGVServiceGlobal.ImportaTextoGenerico(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+					erros = Parametro.MGVServiceGlobal.ImportaTextoGenerico(Parametro.NumeroDaImportacao, _dadosDaImportacao);
 				else
-					erros = Parametro.MGVServiceLoja.ImportaTextoGenerico(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+					erros = Parametro.MGVServiceLoja.ImportaTextoGenerico(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
 				if (erros.Any())
 				{
@@ -50,12 +50,12 @@ namespace CargaRemota.Controller
 		{
 			if (Parametro.VerificaTipo(TipoDadoEnum.TextoGenerico))
 			{
-				Parametro.MGVServiceGlobal.ExportaTextoGenerico(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+				Parametro.MGVServiceGlobal.ExportaTextoGenerico(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
 				// Total becomes 0 when the export returns nothing. It is left unchanged when the
 				// type is not selected.
 				Total = 0;
-				if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-					Total = _dadosDaImortacao.Count();
+				if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+					Total = _dadosDaImportacao.Count();
 			}
 		}
 	}

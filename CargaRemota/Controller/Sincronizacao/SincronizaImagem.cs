@@ -13,7 +13,7 @@ namespace CargaRemota.Controller.Sincronizacao
     /// </summary>
     public class SincronizaImagem : SincronizacaoDados
     {
-        protected IEnumerable<ImagemTO> _dadosDaImortacao = null;
+        protected IEnumerable<ImagemTO> _dadosDaImportacao = null;
 
         private SincronizaImagem() : base(null) { }
 
@@ -29,8 +29,8 @@ namespace CargaRemota.Controller.Sincronizacao
 
             // Returns true when there is nothing to send or images are not a selected type, so the
             // group is skipped without an error.
-            if (this._dadosDaImortacao != null &&
-                this._dadosDaImortacao.Any() &&
+            if (this._dadosDaImportacao != null &&
+                this._dadosDaImportacao.Any() &&
                 Parametro.VerificaTipo(TipoDadoEnum.Imagem))
             {
                 IEnumerable<Alnolor.MGV6.Comuns.EntidadesImportacao.ERetornoImp> mensagens = null;
@@ -38,9 +38,9 @@ namespace CargaRemota.Controller.Sincronizacao
                 // The global service is used only when no branch-specific service is set; the
                 // branch service takes an array.
                 if (Parametro.MGVServiceLoja == null)
-                    mensagens = Parametro.MGVServiceGlobal.ImportaImagem(Parametro.NumeroDaImportacao, _dadosDaImortacao);
+                    mensagens = Parametro.MGVServiceGlobal.ImportaImagem(Parametro.NumeroDaImportacao, _dadosDaImportacao);
                 else
-                    mensagens = Parametro.MGVServiceLoja.ImportaImagem(Parametro.NumeroDaImportacao, _dadosDaImortacao.ToArray());
+                    mensagens = Parametro.MGVServiceLoja.ImportaImagem(Parametro.NumeroDaImportacao, _dadosDaImportacao.ToArray());
 
                 // Any returned message means the import failed, and those messages become this
                 // group's error text.
@@ -62,14 +62,14 @@ namespace CargaRemota.Controller.Sincronizacao
         {
             if (Parametro.VerificaTipo(TipoDadoEnum.Imagem))
             {
-                Parametro.MGVServiceGlobal.ExportaImagem(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImortacao);
+                Parametro.MGVServiceGlobal.ExportaImagem(Parametro.PalavraChaveOrigem, Parametro.CodigoDaLojaDeOrigem, out _dadosDaImportacao);
                 
                 // Total is reset so that an empty or null export adds nothing to the branch's
                 // grand total.
                 this.Total = 0;
 
-                if (_dadosDaImortacao != null && _dadosDaImortacao.Any())
-                    this.Total = _dadosDaImortacao.Count();
+                if (_dadosDaImportacao != null && _dadosDaImportacao.Any())
+                    this.Total = _dadosDaImportacao.Count();
 
             }
         }
