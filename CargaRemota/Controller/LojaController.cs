@@ -1129,7 +1129,7 @@ namespace CargaRemota.Controller
                 }
 
                 // Caso a sincronização global no modo loja esteja ativada, a importação não é feita.
-                if (faz && !this.SincornizacaoGlobalHabilitadaNoModoLoja())
+                if (faz && !this.SincronizacaoGlobalHabilitadaNoModoLoja())
                 {
                     EfetuaImportacao(pastaArquivos, efetuaCopiaArqHist, tipoPasta);
                     // The signal file is renamed after the import, so the same batch is not
@@ -1148,7 +1148,7 @@ namespace CargaRemota.Controller
             }
         }
 
-        private bool SincornizacaoGlobalHabilitadaNoModoLoja()
+        private bool SincronizacaoGlobalHabilitadaNoModoLoja()
         {
             bool result = false;
             if (InformacoesMGV.ModoLoja)

@@ -88,12 +88,12 @@ namespace CargaRemota.Controller
                     else
                         contTempoParaAtualizaCFGContigencia--;
                     #endregion
-                    // Order matters: VerificaSevico and VerificaIntegracao read tabelaLojas and
+                    // Order matters: VerificaServico and VerificaIntegracao read tabelaLojas and
                     // lstLojas, which VerificaLojas fills on this same pass.
                     MgvIni.VerificaSePrecisaRecarregar();
                     InicializaSincronizacaoGlobal();
                     VerificaLojas();
-                    VerificaSevico();
+                    VerificaServico();
                     VerificaIntegracao();
                     VerificaExportacaoRelatoriosAcumulados();
                     if (InformacoesMGV.ModoCentral)
@@ -409,7 +409,7 @@ namespace CargaRemota.Controller
             return codigoLoja;
         }
 
-        private void VerificaSevico()
+        private void VerificaServico()
         {
             int codigoLoja = ObtemCodigoDaLoja();
             // Without the contingency configuration (its load failed) the web service is left as

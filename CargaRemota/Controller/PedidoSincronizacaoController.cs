@@ -220,9 +220,9 @@ namespace CargaRemota.Controller
 				if (FuncionalidadesSistemaNegocio.FuncionalidadeAtiva(FuncionalidadesSistemaEnum.ContingenciaDeRede) &&
 					FuncionalidadesSistemaNegocio.FuncionalidadeAtiva(FuncionalidadesSistemaEnum.SincronizacoesGlobais))
 				{
-					using (SincronizacaoContingenciaRedeController sincControoler = new SincronizacaoContingenciaRedeController(pedidoSincronizacao, _ConfiguracaoContingenciaRedeNegocio.Entidade, _ConfiguracaoSistemaNegocio))
+					using (SincronizacaoContingenciaRedeController sincController = new SincronizacaoContingenciaRedeController(pedidoSincronizacao, _ConfiguracaoContingenciaRedeNegocio.Entidade, _ConfiguracaoSistemaNegocio))
 					{
-						bool resultado = sincControoler.Sincroniza();
+						bool resultado = sincController.Sincroniza();
 						AtualizaPedidosPendentes(resultado, pedidoSincronizacao);
 					}
 				}
@@ -265,9 +265,9 @@ namespace CargaRemota.Controller
 						pedidoSincronizacao.TipoDePedido == TipoDePedidoEnum.ImportacaoAutomaticaAoRestaurarATransferencia) &&
 						_ConfiguracaoLojaPrincipalNegocio.Entidade.HabilitaReplicacaoViaLojaPrincipal)
 					{
-						using (SincronizacaoLojaPrincipalController sincLojaPrincipaControoler = new SincronizacaoLojaPrincipalController(pedidoSincronizacao, _ConfiguracaoLojaPrincipalNegocio.Entidade, _ConfiguracaoSistemaNegocio))
+						using (SincronizacaoLojaPrincipalController sincLojaPrincipalController = new SincronizacaoLojaPrincipalController(pedidoSincronizacao, _ConfiguracaoLojaPrincipalNegocio.Entidade, _ConfiguracaoSistemaNegocio))
 						{
-							bool resultado = sincLojaPrincipaControoler.Sincroniza();
+							bool resultado = sincLojaPrincipalController.Sincroniza();
 							AtualizaPedidosPendentes(resultado, pedidoSincronizacao);
 						}
 					}

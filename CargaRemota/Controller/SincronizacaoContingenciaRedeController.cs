@@ -50,7 +50,7 @@ namespace CargaRemota.Controller
                     if (ex is EndpointNotFoundException)
                         argumento.Detalhe.Mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(SincronizacaoLojaPrincipalController.CONSTANTES.NAO_FOI_POSSIVEL_ESTABELECER_CONEXAO), argumento.Detalhe.CodiogoDaLoja);
                     else if (ex is UriFormatException)
-                        argumento.Detalhe.Mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(SincronizacaoLojaPrincipalController.CONSTANTES.EDERECO_INFORMADO_INVALIDO), argumento.Detalhe.CodiogoDaLoja);
+                        argumento.Detalhe.Mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(SincronizacaoLojaPrincipalController.CONSTANTES.ENDERECO_INFORMADO_INVALIDO), argumento.Detalhe.CodiogoDaLoja);
                     argumento.Resultado = false;
                 }
                 finally

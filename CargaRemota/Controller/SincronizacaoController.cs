@@ -51,18 +51,18 @@ namespace CargaRemota.Controller
         /// <returns><c>true</c>, se a sincronização foi sucesso, <c>false</c> caso contrário.</returns>
         public virtual bool Sincroniza()
         {
-            bool sincronizcaoComSucesso = false;
+            bool sincronizacaoComSucesso = false;
 
             if ((PedidoSincronizacao != null) &&
                  (PedidoSincronizacao.Detalhes != null) &&
                    PedidoSincronizacao.Detalhes.Any())
             {
                 if (PedidoSincronizacao.TipoDePedido == TipoDePedidoEnum.Imediato)
-                    sincronizcaoComSucesso = SincronizaDadosDasLojas(PedidoSincronizacao.Detalhes, true);
+                    sincronizacaoComSucesso = SincronizaDadosDasLojas(PedidoSincronizacao.Detalhes, true);
                 else
-                    sincronizcaoComSucesso = SincronizaDadosDasLojas(PedidoSincronizacao.Detalhes, false);
+                    sincronizacaoComSucesso = SincronizaDadosDasLojas(PedidoSincronizacao.Detalhes, false);
             }
-            return sincronizcaoComSucesso;
+            return sincronizacaoComSucesso;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace CargaRemota.Controller
         internal static class CONSTANTES
         {
             public const int NAO_FOI_POSSIVEL_ESTABELECER_CONEXAO = 119712;
-            public const int EDERECO_INFORMADO_INVALIDO = 119713;
+            public const int ENDERECO_INFORMADO_INVALIDO = 119713;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace CargaRemota.Controller
                             if (ex is EndpointNotFoundException)
                                 mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(CONSTANTES.NAO_FOI_POSSIVEL_ESTABELECER_CONEXAO), detalhe.CodiogoDaLoja);
                             else if (ex is UriFormatException)
-                                mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(CONSTANTES.EDERECO_INFORMADO_INVALIDO), detalhe.CodiogoDaLoja);
+                                mensagem = string.Format(TraducaoAlnolor.TraduzTagCache(CONSTANTES.ENDERECO_INFORMADO_INVALIDO), detalhe.CodiogoDaLoja);
 
                             TrataErro(ex, System.Reflection.MethodBase.GetCurrentMethod().Name);
 

@@ -15,8 +15,8 @@ namespace CargaRemota.Controller
     internal class WcfController : IDisposable
     {
 
-        #region CONSTANTES_WFC
-        private struct CONSTANTES_WFC
+        #region CONSTANTES_WCF
+        private struct CONSTANTES_WCF
         {
             public const string HTTP_ADDRESS = "httpAddress";
             public const string TCP_ADDRESS = "tcpAddress";
@@ -47,7 +47,7 @@ namespace CargaRemota.Controller
         public WcfController()
         {            
             //Passando os valores default
-            Porta = CONSTANTES_WFC.PORTA_PADRAO;
+            Porta = CONSTANTES_WCF.PORTA_PADRAO;
         }
 
         internal void Inicializa()
@@ -58,7 +58,7 @@ namespace CargaRemota.Controller
                 _threadMonitoramento = new Thread(MonitoraServico);
                 //para que fehce ao fechar o programa
                 _threadMonitoramento.IsBackground = true;
-                _threadMonitoramento.Name = CONSTANTES_WFC.THREAD_MONITORAMENTO_NAME;
+                _threadMonitoramento.Name = CONSTANTES_WCF.THREAD_MONITORAMENTO_NAME;
                 _threadMonitoramento.Start();
             }
         }
@@ -91,7 +91,7 @@ namespace CargaRemota.Controller
                     if (_host == null || _host.State == CommunicationState.Faulted)
                         InicializaWCF();
 
-                    Thread.Sleep(CONSTANTES_WFC._timeOut);
+                    Thread.Sleep(CONSTANTES_WCF._timeOut);
                 }
 
             }
@@ -125,27 +125,27 @@ namespace CargaRemota.Controller
 
                     if (Protocolo == EnumProtocolo.Tcp)
                     {
-                        var adrress = new NetTcpBinding
+                        var binding = new NetTcpBinding
                         {                            
                             OpenTimeout = timeOut,
                             ReceiveTimeout = timeOut,
                             SendTimeout = timeOut,
                             MaxReceivedMessageSize = int.MaxValue                            
                         };
-                        adrress.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-                        adrress.ReaderQuotas.MaxArrayLength = int.MaxValue;
-                        adrress.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-                        adrress.ReaderQuotas.MaxDepth = int.MaxValue;
-                        adrress.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
-                        _host.AddServiceEndpoint(typeof(IMGVService), adrress, CONSTANTES_WFC.TCP);
+                        binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+                        binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+                        binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+                        binding.ReaderQuotas.MaxDepth = int.MaxValue;
+                        binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
+                        _host.AddServiceEndpoint(typeof(IMGVService), binding, CONSTANTES_WCF.TCP);
                     }
                     else
                     {
                         _host.Description.Behaviors.Add(new ServiceMetadataBehavior { HttpGetEnabled = true });
 
-                        _host.AddServiceEndpoint(typeof(IMGVService), ObtemBasicHttpBindingPadrao(), CONSTANTES_WFC.SOAP);
-                        _host.AddServiceEndpoint(typeof(IMetadataExchange), MetadataExchangeBindings.CreateMexHttpBinding(), CONSTANTES_WFC.MEX);
-                        _host.AddServiceEndpoint(typeof(IMGVService), ObtemWebHttpBindingPadrao(), CONSTANTES_WFC.REST);
+                        _host.AddServiceEndpoint(typeof(IMGVService), ObtemBasicHttpBindingPadrao(), CONSTANTES_WCF.SOAP);
+                        _host.AddServiceEndpoint(typeof(IMetadataExchange), MetadataExchangeBindings.CreateMexHttpBinding(), CONSTANTES_WCF.MEX);
+                        _host.AddServiceEndpoint(typeof(IMGVService), ObtemWebHttpBindingPadrao(), CONSTANTES_WCF.REST);
                         _host.Description.Endpoints[_host.Description.Endpoints.Count - 1].Behaviors.Add(new WebHttpBehavior());
 
                         var defaultContract = _host.Description.Endpoints[0].Contract;
@@ -181,7 +181,7 @@ namespace CargaRemota.Controller
         {
             var timeOut = new TimeSpan(0, TimeOut, 0);
            
-            BasicHttpBinding adrress = new BasicHttpBinding()
+            BasicHttpBinding binding = new BasicHttpBinding()
             {
                 SendTimeout = timeOut,
                 ReceiveTimeout = timeOut,
@@ -189,18 +189,18 @@ namespace CargaRemota.Controller
                 MaxReceivedMessageSize = int.MaxValue
             };
 
-            adrress.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-            adrress.ReaderQuotas.MaxArrayLength = int.MaxValue;
-            adrress.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-            adrress.ReaderQuotas.MaxDepth = int.MaxValue;
-            adrress.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
-            return adrress;
+            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+            binding.ReaderQuotas.MaxDepth = int.MaxValue;
+            binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
+            return binding;
         }
 
         private WebHttpBinding ObtemWebHttpBindingPadrao()
         {
             var timeOut = new TimeSpan(0, TimeOut, 0);
-            WebHttpBinding adrress = new WebHttpBinding()
+            WebHttpBinding binding = new WebHttpBinding()
             {
                 AllowCookies = false,
                 SendTimeout = timeOut,
@@ -209,12 +209,12 @@ namespace CargaRemota.Controller
                 MaxReceivedMessageSize = int.MaxValue
             };
 
-            adrress.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-            adrress.ReaderQuotas.MaxArrayLength = int.MaxValue;
-            adrress.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-            adrress.ReaderQuotas.MaxDepth = int.MaxValue;
-            adrress.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
-            return adrress;
+            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+            binding.ReaderQuotas.MaxDepth = int.MaxValue;
+            binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
+            return binding;
         }
 
         private Uri ObtemUri(EnumProtocolo protocolo)
@@ -222,16 +222,16 @@ namespace CargaRemota.Controller
             Dictionary<int, Uri> enderecosDeServico = new Dictionary<int, Uri>();
             enderecosDeServico.Add(
                 (int)EnumProtocolo.Http,
-                 new Uri(String.Format(ConfigurationManager.AppSettings[CONSTANTES_WFC.HTTP_ADDRESS], Environment.MachineName, Porta))
+                 new Uri(String.Format(ConfigurationManager.AppSettings[CONSTANTES_WCF.HTTP_ADDRESS], Environment.MachineName, Porta))
              );
 
             enderecosDeServico.Add((int)EnumProtocolo.Tcp,
-                new Uri(String.Format(ConfigurationManager.AppSettings[CONSTANTES_WFC.TCP_ADDRESS], Environment.MachineName, Porta))
+                new Uri(String.Format(ConfigurationManager.AppSettings[CONSTANTES_WCF.TCP_ADDRESS], Environment.MachineName, Porta))
            );
 
-            Uri returno = null;
-            enderecosDeServico.TryGetValue((int)protocolo, out returno);
-            return returno;
+            Uri retorno = null;
+            enderecosDeServico.TryGetValue((int)protocolo, out retorno);
+            return retorno;
         }
 
         internal void Encerra()
@@ -239,7 +239,7 @@ namespace CargaRemota.Controller
             if (_threadMonitoramentoAtiva)
             {
                 _threadMonitoramentoAtiva = false;
-                Thread.Sleep(CONSTANTES_WFC._timeOutAbort); //Aguarda a finalização da Thread
+                Thread.Sleep(CONSTANTES_WCF._timeOutAbort); //Aguarda a finalização da Thread
                 _threadMonitoramento.Abort();
             }
         }
