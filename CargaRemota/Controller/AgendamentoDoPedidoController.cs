@@ -152,12 +152,12 @@ namespace CargaRemota.Controller
 
 						if (servidorCarregado)
 						{
-                            List<string> resolve = Funcoes.RetornaEnderecosComputador(true);
+                            List<string> enderecosLocais = Funcoes.RetornaEnderecosComputador(true);
 
                             // Contains compares exactly, so the upper-cased configured address
                             // must match an entry as it is returned.
                             var ipCargaRemota = servidorDeCarga.IPCargaRemota.ToUpper();
-                            if (resolve.Contains(ipCargaRemota))
+                            if (enderecosLocais.Contains(ipCargaRemota))
                             {
                                 VerificaAgendamentoDaLojaPrincipal(swAgendamentoLojaPrincipal);
                                 VerificaAgendamentoDaContingenciaDeRede(swAgendamentoContingenciaDeRede);

@@ -111,14 +111,14 @@ namespace CargaRemota.Controller
             // reads a null CfgAtual as "retry the load on the next pass" and skips all store work
             // until then.
             ConfiguracaoAplicacaoTO cfg = null;
-            List<AbstractTO> tmp = null;
+            List<AbstractTO> configuracoes = null;
             try
             {
                 if (Validador.ValidaConexao(false, Loja.StringConexaoSenhaDesmascarada))
                 {
                     using (ConfiguracaoAplicacaoNegocio ConfigController = new ConfiguracaoAplicacaoNegocio(Loja.CodigoInt))
                     {
-                        tmp = ConfigController.SelecionaTOs();
+                        configuracoes = ConfigController.SelecionaTOs();
                         using (FuncionalidadesSistemaNegocio cFuncionalidadeNegocio = new FuncionalidadesSistemaNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
                         {
                             if (cFuncionalidadeNegocio.FuncionalidadeAtivaThsafe(FuncionalidadesSistemaEnum.CargaRemota))
@@ -132,9 +132,9 @@ namespace CargaRemota.Controller
                         // permission or the export option therefore disables the export on the
                         // next reload.
                         _ExportaTransacoes = false;
-                        if (tmp.Count > 0)
+                        if (configuracoes.Count > 0)
                         {
-                            cfg = tmp[0] as ConfiguracaoAplicacaoTO;
+                            cfg = configuracoes[0] as ConfiguracaoAplicacaoTO;
                             // Expiry export is taken from the configuration only when the
                             // traceability permission is active. Otherwise it stays false,
                             // whatever the configuration says.

@@ -454,11 +454,11 @@ namespace CargaRemota.Controller
         private bool ServicoEstaLigado(int codigoLoja = -1)
         {
             bool bFuncionalidadeAtiva = false;
-            using (FuncionalidadesSistemaNegocio fsNeg2 = new FuncionalidadesSistemaNegocio(codigoLoja))
+            using (FuncionalidadesSistemaNegocio cFuncionalidadeNegocio = new FuncionalidadesSistemaNegocio(codigoLoja))
             {
-                if (fsNeg2.ValidaConexao(false))
+                if (cFuncionalidadeNegocio.ValidaConexao(false))
                 {
-                    bFuncionalidadeAtiva = fsNeg2.FuncionalidadeAtivaThsafe(FuncionalidadesSistemaEnum.ServicoWindows);
+                    bFuncionalidadeAtiva = cFuncionalidadeNegocio.FuncionalidadeAtivaThsafe(FuncionalidadesSistemaEnum.ServicoWindows);
                 }
             }
             return bFuncionalidadeAtiva;
@@ -514,15 +514,15 @@ namespace CargaRemota.Controller
                         }
                     }
 
-                    var aux = LojaNegocio.DataHoraUltimaAtualizacaoArqLojas();
+                    var dataAtualizacaoArqLojas = LojaNegocio.DataHoraUltimaAtualizacaoArqLojas();
                     // Reloads only when the stores file is newer than the last date seen; setting
                     // the field back to DateTime.MinValue elsewhere forces a full reload on the
                     // next pass.
-                    if (ultimaAtualizacaoArquivoLojas.CompareTo(aux) < 0)
+                    if (ultimaAtualizacaoArquivoLojas.CompareTo(dataAtualizacaoArqLojas) < 0)
                     // se a data armazenada aqui for anterior à data da última atualização do arquivo das lojas
                     // então deve-se recarregar as informações de LojaController
                     {
-                        ultimaAtualizacaoArquivoLojas = aux;
+                        ultimaAtualizacaoArquivoLojas = dataAtualizacaoArqLojas;
                         lstLojas = LojaNegocio.RetornaListaSomenteLojas("");
                         LojaNegocio.ObtemLojasConfiguradas("");
                         // Mark-and-sweep: every running store is marked to close, the stores still
@@ -550,10 +550,10 @@ namespace CargaRemota.Controller
                                     {
                                         // pode ter havido uma mudança de arquivo lojas ou de parametrização
                                         // sendo assim temos que verificar se a Loja que deve ser inicializada roda o banco escolhido
-                                        LojaController aux2 = new LojaController();
-                                        aux2.Inicializa(loja, lstLojas.Count);
-                                        aux2.DeveEncerrar = false;
-                                        tabelaLojas.Add(loja.CodigoInt, aux2);
+                                        LojaController novaLoja = new LojaController();
+                                        novaLoja.Inicializa(loja, lstLojas.Count);
+                                        novaLoja.DeveEncerrar = false;
+                                        tabelaLojas.Add(loja.CodigoInt, novaLoja);
                                     }
                                     else
                                     {

@@ -143,10 +143,10 @@ namespace CargaRemota.Controller
 						bool servidorCarregado = ConfiguracaoSistemaNegocio.VerificaControleCentralizado(ref servidorDeCarga);
 						if (servidorCarregado)
 						{
-                            List<string> resolve = Funcoes.RetornaEnderecosComputador(true);
+                            List<string> enderecosLocais = Funcoes.RetornaEnderecosComputador(true);
 
                             var ipCargaRemota = servidorDeCarga.IPCargaRemota.ToUpper();
-                            if (resolve.Contains(ipCargaRemota))
+                            if (enderecosLocais.Contains(ipCargaRemota))
                             {
                                 // All three configurations are reloaded before each import round,
                                 // so the importers and the e-mail settings see current values.
