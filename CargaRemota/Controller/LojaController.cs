@@ -552,8 +552,7 @@ namespace CargaRemota.Controller
                 {
                     using (TransacoesBalRawNegocio priralixNegocio = new TransacoesBalRawNegocio(Loja.CodigoInt))
                     {
-                        List<TransacaoBalancaRawTO> listaTransacoes = new List<TransacaoBalancaRawTO>();
-                        listaTransacoes = priralixNegocio.SelecionaTransacaosPendentesDeEnvio();
+                        List<TransacaoBalancaRawTO> listaTransacoes = priralixNegocio.SelecionaTransacaosPendentesDeEnvio();
                         // Nothing is sent and no import session is opened when no transaction is
                         // pending.
                         if (listaTransacoes.Count > 0)
@@ -635,7 +634,7 @@ namespace CargaRemota.Controller
                     ConfiguracaoAplicacaoTO cfgAutoManagerAtual = null;
                     using (ConfiguracaoAplicacaoNegocio cfgNegocio = new ConfiguracaoAplicacaoNegocio(this.Loja.CodigoInt))
                     {
-                        cfgAutoManagerAtual = (ConfiguracaoAplicacaoTO)cfgNegocio.CarregaDadosAutoManager(null);
+                        cfgAutoManagerAtual = cfgNegocio.CarregaDadosAutoManager(null);
                         ConfiguracaoSistemaNegocio.VerificaControleCentralizado(ref _CfgSistemaLocal);
                     }
 
@@ -670,17 +669,14 @@ namespace CargaRemota.Controller
         /// </summary>
         private Boolean TestaConfiguracoesEIp(ConfiguracaoAplicacaoTO cfgApp, ConfiguracaoSistemaNegocio cfgSistema)
         {
-            List<string> ips = null;
-            ips = Funcoes.RetornaEnderecosComputador(true);
+            List<string> ips = Funcoes.RetornaEnderecosComputador(true);
 
             string enderecoVerificacao = null;
             if (cfgSistema != null && cfgSistema.UtilizaCfgServidoresCentralizada)
                 enderecoVerificacao = cfgSistema.IPCargaRemota.ToUpper();
             else
                 enderecoVerificacao = cfgApp.EndIpCargaRemota.ToUpper();
-            bool podeVerificar = ips.Contains(enderecoVerificacao);  // Permissão para aceder a pasta de carga remota
-
-            return podeVerificar;
+            return ips.Contains(enderecoVerificacao);  // Permissão para aceder a pasta de carga remota
         }
         #endregion
 
@@ -708,7 +704,7 @@ namespace CargaRemota.Controller
                     ConfiguracaoAplicacaoTO cfgLogAlnolorAtual = null;
                     using (ConfiguracaoAplicacaoNegocio cfgNegocio = new ConfiguracaoAplicacaoNegocio(this.Loja.CodigoInt))
                     {
-                        cfgLogAlnolorAtual = (ConfiguracaoAplicacaoTO)cfgNegocio.CarregaDadosLogAlnolor(null);
+                        cfgLogAlnolorAtual = cfgNegocio.CarregaDadosLogAlnolor(null);
                         ConfiguracaoSistemaNegocio.VerificaControleCentralizado(ref _CfgSistemaLocal);
                     }
 

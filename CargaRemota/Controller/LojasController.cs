@@ -291,12 +291,10 @@ namespace CargaRemota.Controller
                     // swapped in for the export and the previous one is always restored in the
                     // finally.
                     var lojaAnterior = InformacoesMGV.LojaLogada;
-                    LojaTO loginLoja = null;
-                    loginLoja = loja;
 
                     try
                     {
-                        InformacoesMGV.LojaLogada = loginLoja;
+                        InformacoesMGV.LojaLogada = loja;
 
                         using (var frDadosGerenciais = new frConsultarDadosGerenciais())
                         {
@@ -372,9 +370,9 @@ namespace CargaRemota.Controller
                                             // objects.
                                             List<AbstractTO> lstTarifasTMP = new List<AbstractTO>(), lstTarifasGVTMP = new List<AbstractTO>();
                                             foreach (var item in LstTarifasCentral)
-                                                lstTarifasTMP.Add((AbstractTO)((item as PrecoFuturoTO).Clone() as PrecoFuturoTO));
+                                                lstTarifasTMP.Add((item as PrecoFuturoTO).Clone() as PrecoFuturoTO);
                                             foreach (var item in LstTarifasGrupoVenda)
-                                                lstTarifasGVTMP.Add((AbstractTO)((item as PrecoFuturoTO).Clone() as PrecoFuturoTO));
+                                                lstTarifasGVTMP.Add((item as PrecoFuturoTO).Clone() as PrecoFuturoTO);
 
                                             ((LojaController)tabelaLojas[codigoLoja]).RealizaImportacaoTarifasAsync(lstTarifasTMP, lstTarifasGVTMP, pedidoTarifa);
                                         }
@@ -649,7 +647,7 @@ namespace CargaRemota.Controller
                 // Only the auto-manager thread is a background thread; the control thread is a
                 // foreground thread and is the one Encerra joins.
                 threadAutoManagerELogger.IsBackground = true;
-                threadAutoManagerELogger.Name = String.Format("threadAutoManagerELogger");
+                threadAutoManagerELogger.Name = "threadAutoManagerELogger";
                 threadAutoManagerELogger.Start();
             }
             catch (Exception ex)

@@ -164,39 +164,38 @@ namespace CargaRemota.Controller
         /// </summary>
         protected override void SincronizaDadosDaLoja(SincronizacaoDeLojaArgument argument)
         {
-            var data = argument;
             bool retorno = true;
 
             // Sorting by Ordem keeps the fixed order, so groups another group relies on are sent
             // first.
-            List<SincronizacaoDados> sincronizacoesDados = data.SincronizacoesDados.OrderBy(p => p.Ordem).ToList();
+            List<SincronizacaoDados> sincronizacoesDados = argument.SincronizacoesDados.OrderBy(p => p.Ordem).ToList();
             using (var pedidoSincronizacaoDetalheNegocio = new PedidoSincronizacaoDetalheNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
             {
                 int _count = sincronizacoesDados.Count();
                 for (int index = 0; index < _count; index++)
                 {
                     var sincronizacaoDados = sincronizacoesDados[index];
-                    sincronizacaoDados.Parametro.NumeroDaImportacao = data.NumeroDaImportacao;
+                    sincronizacaoDados.Parametro.NumeroDaImportacao = argument.NumeroDaImportacao;
 
                     // A failed group does not stop the loop; later groups are still sent and the
                     // failure is kept in the result.
                     if (sincronizacaoDados.Sincroniza())
                     {
-                        data.Detalhe.AtualizaPercentual(data.Total, sincronizacaoDados.Total);
+                        argument.Detalhe.AtualizaPercentual(argument.Total, sincronizacaoDados.Total);
                     }
                     else
                     {
-                        data.Detalhe.Mensagem = data.Mensagens;
-                        data.Detalhe.StatusPedidoMonitor = StatusPedidoSincronizacaoEnum.FinalizadoComInconsistencias;
+                        argument.Detalhe.Mensagem = argument.Mensagens;
+                        argument.Detalhe.StatusPedidoMonitor = StatusPedidoSincronizacaoEnum.FinalizadoComInconsistencias;
                         retorno = false;
                     }
 
-                    pedidoSincronizacaoDetalheNegocio.AtualizaPercentual(data.Detalhe);
-                    pedidoSincronizacaoDetalheNegocio.AtualizaStatus(data.Detalhe);
+                    pedidoSincronizacaoDetalheNegocio.AtualizaPercentual(argument.Detalhe);
+                    pedidoSincronizacaoDetalheNegocio.AtualizaStatus(argument.Detalhe);
                 }
             }
 
-            data.Resultado = retorno;
+            argument.Resultado = retorno;
         }
     }
 }
