@@ -111,14 +111,14 @@ namespace CargaRemota.Controller
             // reads a null CfgAtual as "retry the load on the next pass" and skips all store work
             // until then.
             ConfiguracaoAplicacaoTO cfg = null;
-            List<AbstractTO> tmp = null;
+            List<AbstractTO> configuracoes = null;
             try
             {
                 if (Validador.ValidaConexao(false, Loja.StringConexaoSenhaDesmascarada))
                 {
                     using (ConfiguracaoAplicacaoNegocio ConfigController = new ConfiguracaoAplicacaoNegocio(Loja.CodigoInt))
                     {
-                        tmp = ConfigController.SelecionaTOs();
+                        configuracoes = ConfigController.SelecionaTOs();
                         using (FuncionalidadesSistemaNegocio cFuncionalidadeNegocio = new FuncionalidadesSistemaNegocio(InformacoesMGV.CodigoLojaTabelasGerenciamento()))
                         {
                             if (cFuncionalidadeNegocio.FuncionalidadeAtivaThsafe(FuncionalidadesSistemaEnum.CargaRemota))
@@ -132,9 +132,9 @@ namespace CargaRemota.Controller
                         // permission or the export option therefore disables the export on the
                         // next reload.
                         _ExportaTransacoes = false;
-                        if (tmp.Count > 0)
+                        if (configuracoes.Count > 0)
                         {
-                            cfg = tmp[0] as ConfiguracaoAplicacaoTO;
+                            cfg = configuracoes[0] as ConfiguracaoAplicacaoTO;
                             // Expiry export is taken from the configuration only when the
                             // traceability permission is active. Otherwise it stays false,
                             // whatever the configuration says.
@@ -552,8 +552,7 @@ namespace CargaRemota.Controller
                 {
                     using (TransacoesBalRawNegocio priralixNegocio = new TransacoesBalRawNegocio(Loja.CodigoInt))
                     {
-                        List<TransacaoBalancaRawTO> listaTransacoes = new List<TransacaoBalancaRawTO>();
-                        listaTransacoes = priralixNegocio.SelecionaTransacaosPendentesDeEnvio();
+                        List<TransacaoBalancaRawTO> listaTransacoes = priralixNegocio.SelecionaTransacaosPendentesDeEnvio();
                         // Nothing is sent and no import session is opened when no transaction is
                         // pending.
                         if (listaTransacoes.Count > 0)
@@ -635,7 +634,7 @@ namespace CargaRemota.Controller
                     ConfiguracaoAplicacaoTO cfgAutoManagerAtual = null;
                     using (ConfiguracaoAplicacaoNegocio cfgNegocio = new ConfiguracaoAplicacaoNegocio(this.Loja.CodigoInt))
                     {
-                        cfgAutoManagerAtual = (ConfiguracaoAplicacaoTO)cfgNegocio.CarregaDadosAutoManager(null);
+                        cfgAutoManagerAtual = cfgNegocio.CarregaDadosAutoManager(null);
                         ConfiguracaoSistemaNegocio.VerificaControleCentralizado(ref _CfgSistemaLocal);
                     }
 
@@ -670,17 +669,14 @@ namespace CargaRemota.Controller
         /// </summary>
         private Boolean TestaConfiguracoesEIp(ConfiguracaoAplicacaoTO cfgApp, ConfiguracaoSistemaNegocio cfgSistema)
         {
-            List<string> ips = null;
-            ips = Funcoes.RetornaEnderecosComputador(true);
+            List<string> ips = Funcoes.RetornaEnderecosComputador(true);
 
             string enderecoVerificacao = null;
             if (cfgSistema != null && cfgSistema.UtilizaCfgServidoresCentralizada)
                 enderecoVerificacao = cfgSistema.IPCargaRemota.ToUpper();
             else
                 enderecoVerificacao = cfgApp.EndIpCargaRemota.ToUpper();
-            bool podeVerificar = ips.Contains(enderecoVerificacao);  // Permissão para aceder a pasta de carga remota
-
-            return podeVerificar;
+            return ips.Contains(enderecoVerificacao);  // Permissão para aceder a pasta de carga remota
         }
         #endregion
 
@@ -708,7 +704,7 @@ namespace CargaRemota.Controller
                     ConfiguracaoAplicacaoTO cfgLogAlnolorAtual = null;
                     using (ConfiguracaoAplicacaoNegocio cfgNegocio = new ConfiguracaoAplicacaoNegocio(this.Loja.CodigoInt))
                     {
-                        cfgLogAlnolorAtual = (ConfiguracaoAplicacaoTO)cfgNegocio.CarregaDadosLogAlnolor(null);
+                        cfgLogAlnolorAtual = cfgNegocio.CarregaDadosLogAlnolor(null);
                         ConfiguracaoSistemaNegocio.VerificaControleCentralizado(ref _CfgSistemaLocal);
                     }
 
@@ -1129,7 +1125,7 @@ namespace CargaRemota.Controller
                 }
 
                 // Caso a sincronização global no modo loja esteja ativada, a importação não é feita.
-                if (faz && !this.SincornizacaoGlobalHabilitadaNoModoLoja())
+                if (faz && !this.SincronizacaoGlobalHabilitadaNoModoLoja())
                 {
                     EfetuaImportacao(pastaArquivos, efetuaCopiaArqHist, tipoPasta);
                     // The signal file is renamed after the import, so the same batch is not
@@ -1148,7 +1144,7 @@ namespace CargaRemota.Controller
             }
         }
 
-        private bool SincornizacaoGlobalHabilitadaNoModoLoja()
+        private bool SincronizacaoGlobalHabilitadaNoModoLoja()
         {
             bool result = false;
             if (InformacoesMGV.ModoLoja)

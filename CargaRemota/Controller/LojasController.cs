@@ -88,12 +88,12 @@ namespace CargaRemota.Controller
                     else
                         contTempoParaAtualizaCFGContigencia--;
                     #endregion
-                    // Order matters: VerificaSevico and VerificaIntegracao read tabelaLojas and
+                    // Order matters: VerificaServico and VerificaIntegracao read tabelaLojas and
                     // lstLojas, which VerificaLojas fills on this same pass.
                     MgvIni.VerificaSePrecisaRecarregar();
                     InicializaSincronizacaoGlobal();
                     VerificaLojas();
-                    VerificaSevico();
+                    VerificaServico();
                     VerificaIntegracao();
                     VerificaExportacaoRelatoriosAcumulados();
                     if (InformacoesMGV.ModoCentral)
@@ -291,12 +291,10 @@ namespace CargaRemota.Controller
                     // swapped in for the export and the previous one is always restored in the
                     // finally.
                     var lojaAnterior = InformacoesMGV.LojaLogada;
-                    LojaTO loginLoja = null;
-                    loginLoja = loja;
 
                     try
                     {
-                        InformacoesMGV.LojaLogada = loginLoja;
+                        InformacoesMGV.LojaLogada = loja;
 
                         using (var frDadosGerenciais = new frConsultarDadosGerenciais())
                         {
@@ -372,9 +370,9 @@ namespace CargaRemota.Controller
                                             // objects.
                                             List<AbstractTO> lstTarifasTMP = new List<AbstractTO>(), lstTarifasGVTMP = new List<AbstractTO>();
                                             foreach (var item in LstTarifasCentral)
-                                                lstTarifasTMP.Add((AbstractTO)((item as PrecoFuturoTO).Clone() as PrecoFuturoTO));
+                                                lstTarifasTMP.Add((item as PrecoFuturoTO).Clone() as PrecoFuturoTO);
                                             foreach (var item in LstTarifasGrupoVenda)
-                                                lstTarifasGVTMP.Add((AbstractTO)((item as PrecoFuturoTO).Clone() as PrecoFuturoTO));
+                                                lstTarifasGVTMP.Add((item as PrecoFuturoTO).Clone() as PrecoFuturoTO);
 
                                             ((LojaController)tabelaLojas[codigoLoja]).RealizaImportacaoTarifasAsync(lstTarifasTMP, lstTarifasGVTMP, pedidoTarifa);
                                         }
@@ -409,7 +407,7 @@ namespace CargaRemota.Controller
             return codigoLoja;
         }
 
-        private void VerificaSevico()
+        private void VerificaServico()
         {
             int codigoLoja = ObtemCodigoDaLoja();
             // Without the contingency configuration (its load failed) the web service is left as
@@ -454,11 +452,11 @@ namespace CargaRemota.Controller
         private bool ServicoEstaLigado(int codigoLoja = -1)
         {
             bool bFuncionalidadeAtiva = false;
-            using (FuncionalidadesSistemaNegocio fsNeg2 = new FuncionalidadesSistemaNegocio(codigoLoja))
+            using (FuncionalidadesSistemaNegocio cFuncionalidadeNegocio = new FuncionalidadesSistemaNegocio(codigoLoja))
             {
-                if (fsNeg2.ValidaConexao(false))
+                if (cFuncionalidadeNegocio.ValidaConexao(false))
                 {
-                    bFuncionalidadeAtiva = fsNeg2.FuncionalidadeAtivaThsafe(FuncionalidadesSistemaEnum.ServicoWindows);
+                    bFuncionalidadeAtiva = cFuncionalidadeNegocio.FuncionalidadeAtivaThsafe(FuncionalidadesSistemaEnum.ServicoWindows);
                 }
             }
             return bFuncionalidadeAtiva;
@@ -514,15 +512,15 @@ namespace CargaRemota.Controller
                         }
                     }
 
-                    var aux = LojaNegocio.DataHoraUltimaAtualizacaoArqLojas();
+                    var dataAtualizacaoArqLojas = LojaNegocio.DataHoraUltimaAtualizacaoArqLojas();
                     // Reloads only when the stores file is newer than the last date seen; setting
                     // the field back to DateTime.MinValue elsewhere forces a full reload on the
                     // next pass.
-                    if (ultimaAtualizacaoArquivoLojas.CompareTo(aux) < 0)
+                    if (ultimaAtualizacaoArquivoLojas.CompareTo(dataAtualizacaoArqLojas) < 0)
                     // se a data armazenada aqui for anterior à data da última atualização do arquivo das lojas
                     // então deve-se recarregar as informações de LojaController
                     {
-                        ultimaAtualizacaoArquivoLojas = aux;
+                        ultimaAtualizacaoArquivoLojas = dataAtualizacaoArqLojas;
                         lstLojas = LojaNegocio.RetornaListaSomenteLojas("");
                         LojaNegocio.ObtemLojasConfiguradas("");
                         // Mark-and-sweep: every running store is marked to close, the stores still
@@ -550,10 +548,10 @@ namespace CargaRemota.Controller
                                     {
                                         // pode ter havido uma mudança de arquivo lojas ou de parametrização
                                         // sendo assim temos que verificar se a Loja que deve ser inicializada roda o banco escolhido
-                                        LojaController aux2 = new LojaController();
-                                        aux2.Inicializa(loja, lstLojas.Count);
-                                        aux2.DeveEncerrar = false;
-                                        tabelaLojas.Add(loja.CodigoInt, aux2);
+                                        LojaController novaLoja = new LojaController();
+                                        novaLoja.Inicializa(loja, lstLojas.Count);
+                                        novaLoja.DeveEncerrar = false;
+                                        tabelaLojas.Add(loja.CodigoInt, novaLoja);
                                     }
                                     else
                                     {
@@ -649,7 +647,7 @@ namespace CargaRemota.Controller
                 // Only the auto-manager thread is a background thread; the control thread is a
                 // foreground thread and is the one Encerra joins.
                 threadAutoManagerELogger.IsBackground = true;
-                threadAutoManagerELogger.Name = String.Format("threadAutoManagerELogger");
+                threadAutoManagerELogger.Name = "threadAutoManagerELogger";
                 threadAutoManagerELogger.Start();
             }
             catch (Exception ex)

@@ -143,10 +143,10 @@ namespace CargaRemota.Controller
 						bool servidorCarregado = ConfiguracaoSistemaNegocio.VerificaControleCentralizado(ref servidorDeCarga);
 						if (servidorCarregado)
 						{
-                            List<string> resolve = Funcoes.RetornaEnderecosComputador(true);
+                            List<string> enderecosLocais = Funcoes.RetornaEnderecosComputador(true);
 
                             var ipCargaRemota = servidorDeCarga.IPCargaRemota.ToUpper();
-                            if (resolve.Contains(ipCargaRemota))
+                            if (enderecosLocais.Contains(ipCargaRemota))
                             {
                                 // All three configurations are reloaded before each import round,
                                 // so the importers and the e-mail settings see current values.
@@ -220,9 +220,9 @@ namespace CargaRemota.Controller
 				if (FuncionalidadesSistemaNegocio.FuncionalidadeAtiva(FuncionalidadesSistemaEnum.ContingenciaDeRede) &&
 					FuncionalidadesSistemaNegocio.FuncionalidadeAtiva(FuncionalidadesSistemaEnum.SincronizacoesGlobais))
 				{
-					using (SincronizacaoContingenciaRedeController sincControoler = new SincronizacaoContingenciaRedeController(pedidoSincronizacao, _ConfiguracaoContingenciaRedeNegocio.Entidade, _ConfiguracaoSistemaNegocio))
+					using (SincronizacaoContingenciaRedeController sincController = new SincronizacaoContingenciaRedeController(pedidoSincronizacao, _ConfiguracaoContingenciaRedeNegocio.Entidade, _ConfiguracaoSistemaNegocio))
 					{
-						bool resultado = sincControoler.Sincroniza();
+						bool resultado = sincController.Sincroniza();
 						AtualizaPedidosPendentes(resultado, pedidoSincronizacao);
 					}
 				}
@@ -265,9 +265,9 @@ namespace CargaRemota.Controller
 						pedidoSincronizacao.TipoDePedido == TipoDePedidoEnum.ImportacaoAutomaticaAoRestaurarATransferencia) &&
 						_ConfiguracaoLojaPrincipalNegocio.Entidade.HabilitaReplicacaoViaLojaPrincipal)
 					{
-						using (SincronizacaoLojaPrincipalController sincLojaPrincipaControoler = new SincronizacaoLojaPrincipalController(pedidoSincronizacao, _ConfiguracaoLojaPrincipalNegocio.Entidade, _ConfiguracaoSistemaNegocio))
+						using (SincronizacaoLojaPrincipalController sincLojaPrincipalController = new SincronizacaoLojaPrincipalController(pedidoSincronizacao, _ConfiguracaoLojaPrincipalNegocio.Entidade, _ConfiguracaoSistemaNegocio))
 						{
-							bool resultado = sincLojaPrincipaControoler.Sincroniza();
+							bool resultado = sincLojaPrincipalController.Sincroniza();
 							AtualizaPedidosPendentes(resultado, pedidoSincronizacao);
 						}
 					}
