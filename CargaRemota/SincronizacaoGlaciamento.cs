@@ -37,7 +37,6 @@ namespace CargaRemota
         public SincronizacaoGlaciamento(ParametroDaSincronizacao parametro)
             : base(parametro)
         {
-            // Glazing percentage has Ordem 180, just before items (190).
             Ordem = (int)OrdemDeSincronizacaoEnum.ImportaPercentualGlaciamento;
         }
 

@@ -1,6 +1,6 @@
 namespace Alnolor.MGV6.Comuns.Enums
 {
-    /// <summary>Alvo do alias DbType de LojaController.6.</summary>
+    /// <summary>Alvo do alias DbType de LojaController.PedidosInformacoes.</summary>
     public enum DbType
     {
     }
