@@ -204,15 +204,15 @@ namespace CargaRemota.Controller
 
                     if (CfgAtual != null)
                     {
-                        string enderecoVerificaoCargaRemota = null;
+                        string enderecoVerificacaoCargaRemota = null;
                         // When servers are centrally configured, the central remote-load address
                         // takes precedence over the store's own address. The configured address is
                         // upper-cased before the lookup.
-                        if (_CfgSistemaLocal != null && _CfgSistemaLocal.UtilizaCfgServidoresCentralizada) enderecoVerificaoCargaRemota = _CfgSistemaLocal.IPCargaRemota.ToUpper();
-                        else enderecoVerificaoCargaRemota = CfgAtual.EndIpCargaRemota.ToUpper();
+                        if (_CfgSistemaLocal != null && _CfgSistemaLocal.UtilizaCfgServidoresCentralizada) enderecoVerificacaoCargaRemota = _CfgSistemaLocal.IPCargaRemota.ToUpper();
+                        else enderecoVerificacaoCargaRemota = CfgAtual.EndIpCargaRemota.ToUpper();
                         // Only a machine whose own address list contains the configured address
                         // (an exact string match) does any import, export or check for this store.
-                        bool PermiteVerificacao = ips.Contains(enderecoVerificaoCargaRemota);  // Permissão para aceder a pasta de carga remota
+                        bool PermiteVerificacao = ips.Contains(enderecoVerificacaoCargaRemota);  // Permissão para aceder a pasta de carga remota
                         if (PermiteVerificacao && _cargaRemotaAtiva)
                         {
                             // Efetua a Importação de arquivos de carga remota.
@@ -1032,10 +1032,10 @@ namespace CargaRemota.Controller
                     {
                         using (PedidoDeSincronizacaoController cPedidoDeSincronizacaoController = new PedidoDeSincronizacaoController())
                         {
-                            bool marcadaComPrincipal = Loja.EstaMarcadaComoPrincipal.HasValue &&
-                                                       Loja.EstaMarcadaComoPrincipal.Value;
+                            bool marcadaComoPrincipal = Loja.EstaMarcadaComoPrincipal.HasValue &&
+                                                        Loja.EstaMarcadaComoPrincipal.Value;
 
-                            if (marcadaComPrincipal)
+                            if (marcadaComoPrincipal)
                                 cPedidoDeSincronizacaoController.FazPedidoDeSincronizacaoAposCargaRemota(Loja, ref codigoPedido);
                         }
                     }
