@@ -1224,8 +1224,8 @@ namespace GerenciadorWeb.Controller
         /// </summary>
         private void CarregaCfgContingencia()
         {
-            string caminhoConfinguracao = InfoProduto.AreaSalvacaoDadosComum();
-            _Configuracao = new ConfiguracaoContingencia(caminhoConfinguracao);
+            string caminhoConfiguracao = InfoProduto.AreaSalvacaoDadosComum();
+            _Configuracao = new ConfiguracaoContingencia(caminhoConfiguracao);
         }
 
         private void CarregaSincronizacaoGlobal()
