@@ -137,7 +137,7 @@ namespace GerenciadorWeb.Controller
                 string Balanca      = transacao.Balanca.ToString();
                 var LojaID          = transacao.LojaID;
                 var DataDaTransacao = transacao.Data.ToString("yyyy-MM-dd HH:mm:ss");
-                var TrigerEvent     = "PESAGEM";
+                var TriggerEvent    = "PESAGEM";
                 var Item            = Convert.ToInt16(transacao.Item);
                 var Descricao       = transacao.Descritivo.Trim();
                 // The status field carries the formatted expiry date. A transaction with no expiry
@@ -169,7 +169,7 @@ namespace GerenciadorWeb.Controller
                         // derive the scale port.
                         if(!Funcoes.VerificaPortaTcp(RetornaPortaApiCheckoutExpert(Int32.Parse(Balanca))))
                             client64dll.PA_INIT(Balanca, RetornaPortaApiCheckoutExpert(Int32.Parse(Balanca)), PORTA_PADRAO_CHECKOUT_EXPERT);
-                        client64dll.PB_EVENT(Balanca, LojaID, DataDaTransacao, TrigerEvent, Item,
+                        client64dll.PB_EVENT(Balanca, LojaID, DataDaTransacao, TriggerEvent, Item,
                                              Descricao, Status, PesoTara, Quantidade, Peso, Preco, PrecoTotal, Endereco,
                                              CodigoOperador, NomeOperador, NumeroSequencial, PesoMaximoON, PesoLiquido, CodigoCliente);
 
@@ -681,9 +681,9 @@ namespace GerenciadorWeb.Controller
                     //loop através da lista de lojas fazendo a inicialização dos servidores
                     //IP da Loja tem que existir na placa de rede do GerenciadorWeb
                     //Porta 9000 pode ser definida em lojas .ini PortaComBalEth =
-                    List<LojaTO> auxListaLojas = new List<LojaTO>(listaLojas);
+                    List<LojaTO> copiaListaLojas = new List<LojaTO>(listaLojas);
 
-                    foreach (LojaTO loja in auxListaLojas)
+                    foreach (LojaTO loja in copiaListaLojas)
                     {
                         // Stores that share a port reuse the same server, because
                         // VerificaSeInicializaServidorTCP looks the port up first.
@@ -1633,8 +1633,8 @@ namespace GerenciadorWeb.Controller
                 Info = (EstruturasGW.InfoLogin)infoEstrutura;
                 // The scale code is read from the decrypted login structure and used to resolve
                 // the store from the server's address.
-                int codigobalanca = Convert.ToInt32(Metodos.ConvertByteListToString(Info.Balanca));
-                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
+                int codigoBalanca = Convert.ToInt32(Metodos.ConvertByteListToString(Info.Balanca));
+                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigoBalanca);
             }
 
             if (dadosLojaBalanca != null)
@@ -1662,8 +1662,8 @@ namespace GerenciadorWeb.Controller
                 // The logoff body decrypts to the scale code padded with NUL characters, which are
                 // removed before parsing.
                 string Dados = CriptografiaMGV6.RetiraCriptografiaOperador(dado).Replace(CONSTANTES.NULO, string.Empty).Trim();
-                int codigobalanca = Convert.ToInt32(Dados);
-                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
+                int codigoBalanca = Convert.ToInt32(Dados);
+                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigoBalanca);
             }
 
             if (dadosLojaBalanca != null)
@@ -1683,8 +1683,8 @@ namespace GerenciadorWeb.Controller
             if (dadosLojaBalanca == null)
             {
                 EstruturasGW.InfoTransacao transacao = GerenciadorWebNegocio.MontaEstruturaTransacao<EstruturasGW.InfoTransacao>(dados);
-                int codigobalanca = Convert.ToInt32(Metodos.ConvertByteListToString(transacao.Balanca));
-                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
+                int codigoBalanca = Convert.ToInt32(Metodos.ConvertByteListToString(transacao.Balanca));
+                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigoBalanca);
             }
 
             if (dadosLojaBalanca != null)
@@ -1707,8 +1707,8 @@ namespace GerenciadorWeb.Controller
             {
                 //primeiro carrega do dado criptografado para depois descriptografar tudo
                 EstruturasGW.InfoPesagemBalancaVersao201501 pesagem = GerenciadorWebNegocio.MontaEstruturaTransacao<EstruturasGW.InfoPesagemBalancaVersao201501>(dado);
-                int codigobalanca = Convert.ToInt32(Metodos.ConvertByteListToString(pesagem.InfoPesagemBalancaComLote.InfoPesagemBalanca.InfoTransacao.Balanca));
-                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
+                int codigoBalanca = Convert.ToInt32(Metodos.ConvertByteListToString(pesagem.InfoPesagemBalancaComLote.InfoPesagemBalanca.InfoTransacao.Balanca));
+                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigoBalanca);
             }
 
             if (dadosLojaBalanca != null)
@@ -1729,8 +1729,8 @@ namespace GerenciadorWeb.Controller
             {
                 // The first two characters of a load-number message are the scale code, for
                 // example "07" for scale 7.
-                int codigobalanca = Convert.ToInt32(dado.Substring(0, CONSTANTES.TAM_NBAL));
-                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
+                int codigoBalanca = Convert.ToInt32(dado.Substring(0, CONSTANTES.TAM_NBAL));
+                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigoBalanca);
             }
 
             if (dadosLojaBalanca != null)
@@ -1755,8 +1755,8 @@ namespace GerenciadorWeb.Controller
                 object estadoEstrutura = estadoBalanca;
                 Metodos.ByteArrayToStructure(array, ref estadoEstrutura);
                 estadoBalanca = (EstruturasGW.InfoEstadoBal)estadoEstrutura;
-                int codigobalanca = int.Parse(Metodos.ConvertByteListToString(estadoBalanca.Balanca));
-                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigobalanca);
+                int codigoBalanca = int.Parse(Metodos.ConvertByteListToString(estadoBalanca.Balanca));
+                dadosLojaBalanca = EncontraLojaPorIPServidor(e.HandleRemetente, e.EnderecoRemetente, codigoBalanca);
             }
 
             if (dadosLojaBalanca != null)
