@@ -966,8 +966,7 @@ namespace GerenciadorWeb.Controller
                                     using (ConfiguracaoSistemaNegocio negoCfgSist = new ConfiguracaoSistemaNegocio(InformacoesMGV.CodigoLojaOuMatriz()))
                                     {
                                         negoCfgSist.CarregaConfiguracaoAtual();
-                                        var currentCulture = CultureInfo.InstalledUICulture;
-                                        negoCfgSist.IdiomaWindows = currentCulture.Name;
+                                        negoCfgSist.IdiomaWindows = CultureInfo.InstalledUICulture.Name;
                                         negoCfgSist.Salva();
                                         idiomaWindowsSalvo = true;
                                     }
@@ -1371,8 +1370,6 @@ namespace GerenciadorWeb.Controller
                         {
                             msgCompleta = FilaMsgRecebidas.Dequeue();
                         }
-
-                        dados = null;
 
                         // In NAT mode the sender IP does not identify the store, so the lookup is
                         // skipped. Each handler then finds the store from the scale code inside

@@ -196,9 +196,7 @@ namespace GerenciadorWeb.Controller
                 // 1024-byte buffer allocated above, and the returned length is what gets sent.
                 int comprimentoMensagem = protocolo.GeraMensagem(pacoteMsg, out pacoteParaSocket); //Armazena o tamanho do pacote onde na posição 9 do header informa o tamanho total do pacote
 
-                bool EnvioOk = false;
-
-                EnvioOk = conexao.TcpServer.EnviaCliente(pacoteParaSocket, comprimentoMensagem, handleDestino) == RetornoTCPServer.Ok;
+                bool EnvioOk = conexao.TcpServer.EnviaCliente(pacoteParaSocket, comprimentoMensagem, handleDestino) == RetornoTCPServer.Ok;
 
                 if (EnvioOk)
                 {
