@@ -543,15 +543,15 @@ namespace Controle.Controller
 
 		}
 
-		private void GeraLogProcesso11(OpcoesComunicacaoEnum opcoesComunicacao, TipoDadoEnum tipoDado, RetornoMsgLogEnum retornoMsgLogEnum, LogAlnolorMessageNegocio.SituacaoEnum logAlnolorMessageNegocio, int codBalanca)
+		private void GeraLogProcesso11(OpcoesComunicacaoEnum opcoesComunicacao, TipoDadoEnum tipoDado, RetornoMsgLogEnum retornoMsgLogEnum, LogAlnolorMessageNegocio.SituacaoEnum situacao, int codBalanca)
 		{
 			using (LogAlnolorMessageNegocio oLogAlnolorMessageNegocio = LogAlnolorMessageNegocio.ObtemInstancia(CodigoLojaInt))
 			{
-				EventosLogEnumP11 e;
+				EventosLogEnumP11 evento;
 				// No log is written when the option and data type have no matching event.
-				if (getEvento(opcoesComunicacao, tipoDado, out e))
+				if (getEvento(opcoesComunicacao, tipoDado, out evento))
 				{
-					oLogAlnolorMessageNegocio.GeraLogProcesso11(e, retornoMsgLogEnum, logAlnolorMessageNegocio, codBalanca);
+					oLogAlnolorMessageNegocio.GeraLogProcesso11(evento, retornoMsgLogEnum, situacao, codBalanca);
 				}
 			}
 		}
