@@ -71,7 +71,7 @@ namespace Controle.Controller
             // Returns true while any scale is still in progress or waiting to start. The caller
             // uses false to mean the queue is idle. An exception also returns false, so an error
             // reads as idle.
-            bool executou = false;
+            bool temPendencias = false;
             try
             {
                 // Counts the scales seen so far that are running or were started on this pass. It
@@ -87,7 +87,7 @@ namespace Controle.Controller
                         case EstadoComunicacaoBalancaEnum.EmEspera:
                             {
                                 qtdeComeco++;
-                                executou = true;
+                                temPendencias = true;
                                 break;
                             }
                         case EstadoComunicacaoBalancaEnum.Inicio:
@@ -105,19 +105,19 @@ namespace Controle.Controller
                                 }
                                 // A scale still in Inicio counts as pending even when it was not
                                 // started on this pass.
-                                executou = true;
+                                temPendencias = true;
                                 break;
                             }
                         default:
                             {
-                                if (!executou)
-                                    executou = false;
+                                if (!temPendencias)
+                                    temPendencias = false;
                                 break;
                             }
                     }
                 }
                 //Verificar pendências de solicitação
-                if (!executou)
+                if (!temPendencias)
                 {
                     //MIT 
                     VerificaAtualizacaoNumeroDeCarga();
@@ -130,11 +130,11 @@ namespace Controle.Controller
             }
             catch (Exception erro)
             {
-                executou = false;
+                temPendencias = false;
                 LoggerApp.GeraLog(Alnolor.Componentes.Logger.CategoriaLogAplicacao.SISTEMA, erro, GetType().ToString(),
                     MethodBase.GetCurrentMethod().Name, false, true);
             }
-            return executou;
+            return temPendencias;
         }
         #endregion
 

@@ -247,8 +247,8 @@ namespace Controle.Controller
                                         // Keyboard layers 1 through 20 are read in order, so keys
                                         // are added layer by layer.
                                         List<TeclaTO> teclasDoTecladoAssociadas = teclaNegocio.SelecionaTeclasAssociadas(balancaNegocio.CodTeclado.Value, numeroLayer);
-                                        foreach (var teclaFeed in teclasDoTecladoAssociadas)
-                                            (sender as DadosRedeFast).TeclasBalanca.Add(teclaFeed);
+                                        foreach (var tecla in teclasDoTecladoAssociadas)
+                                            (sender as DadosRedeFast).TeclasBalanca.Add(tecla);
 
                                     }
 

@@ -276,15 +276,15 @@ namespace Controle.Controller
 
                     // Default wait between passes, randomized by Funcoes.Sleep so that stores do
                     // not poll in lockstep.
-                    int intervaloParaTentarVerificarNovosComandos_Aux = Funcoes.Sleep(1000, 3000, 1);
+                    int tempoEspera = Funcoes.Sleep(1000, 3000, 1);
                     if (ehServidorControle)
                     {
                         // A result above 1 stretches the wait to the full check interval.
                         if (VerificaLoja() > 1)
-                            intervaloParaTentarVerificarNovosComandos_Aux = intervaloParaTentarVerificarNovosComandos;
+                            tempoEspera = intervaloParaTentarVerificarNovosComandos;
                     }
 
-                    Funcoes.Wait(intervaloParaTentarVerificarNovosComandos_Aux, ref this.threadAtiva);
+                    Funcoes.Wait(tempoEspera, ref this.threadAtiva);
 
                 }
                 catch (Exception e)
@@ -701,10 +701,10 @@ namespace Controle.Controller
                                 // "7_14_5". Several passes fall within the same minute, and this
                                 // key keeps the schedule from firing more than once in that
                                 // minute.
-                                string nomeItemTemp = agendamentoTO.Codigo.ToString() + "_" + DateTime.Now.TimeOfDay.Hours.ToString() + "_" + DateTime.Now.TimeOfDay.Minutes.ToString();
+                                string chaveAgendamento = agendamentoTO.Codigo.ToString() + "_" + DateTime.Now.TimeOfDay.Hours.ToString() + "_" + DateTime.Now.TimeOfDay.Minutes.ToString();
 
                                 //Verifica se esse agendamento com sua hora, já  foi executado para não executar duplicado.
-                                if (!(listaAgendamentosExecutados[DateTime.Now.Date] as List<string>).Contains(nomeItemTemp))
+                                if (!(listaAgendamentosExecutados[DateTime.Now.Date] as List<string>).Contains(chaveAgendamento))
                                 {
                                     // When PeriodoExecucao is set, the schedule runs only on its
                                     // DataExecucao. Otherwise it runs every day.
@@ -722,7 +722,7 @@ namespace Controle.Controller
                                             }
 
                                             //Adiciona o código único para esse agendamento no dia a lista de agendamentos executados.
-                                            (listaAgendamentosExecutados[DateTime.Now.Date] as List<string>).Add(nomeItemTemp);
+                                            (listaAgendamentosExecutados[DateTime.Now.Date] as List<string>).Add(chaveAgendamento);
                                         }
                                     }
 
