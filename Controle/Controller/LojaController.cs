@@ -172,7 +172,6 @@ namespace Controle.Controller
             mantemCargaDeAlterados = MgvIni.Controle_MantemCargaAlterados;
 
             Stopwatch swConsultaHorario = new Stopwatch();
-            Stopwatch swTempoUltimaLeituraComGerenciador = new Stopwatch();
             while (threadAtiva)
             {
                 try
