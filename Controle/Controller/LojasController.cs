@@ -273,15 +273,15 @@ namespace Controle.Controller
             {
                 swRegistraInfoProcess.Restart();
                 // Only the first match of each name is logged.
-                Process[] ps = Funcoes.RetornaProcessos("CARGAREMOTA.EXE");
+                Process[] psCargaRemota = Funcoes.RetornaProcessos("CARGAREMOTA.EXE");
                 Process[] psControle = Funcoes.RetornaProcessos("CONTROLE.EXE");
                 Process[] psGerenciadorWeb = Funcoes.RetornaProcessos("GERENCIADORWEB.EXE");
                 Process[] psGerenciadorContingencia = Funcoes.RetornaProcessos("CONTINGENCIA.EXE");
                 Process[] psMonitor = Funcoes.RetornaProcessos("MGV6MONITOR.EXE");
 
 
-                if (ps.Length > 0)
-                    GeraLogProcess(ps[0]);
+                if (psCargaRemota.Length > 0)
+                    GeraLogProcess(psCargaRemota[0]);
 
                 if (psControle.Length > 0)
                     GeraLogProcess(psControle[0]);
@@ -295,7 +295,7 @@ namespace Controle.Controller
                 if (psGerenciadorContingencia.Length > 0)
                     GeraLogProcess(psGerenciadorContingencia[0]);
 
-                foreach (Process p in ps.Concat(psControle).Concat(psGerenciadorWeb).Concat(psMonitor).Concat(psGerenciadorContingencia))
+                foreach (Process p in psCargaRemota.Concat(psControle).Concat(psGerenciadorWeb).Concat(psMonitor).Concat(psGerenciadorContingencia))
                     p.Dispose();
             }
         }
@@ -602,22 +602,22 @@ namespace Controle.Controller
             {
                 List<string> enderecosIPs = EnderecosIPCached;
 
-                bool executaLimpeza = false;
+                bool executaVerificacao = false;
                 if (CfgSistemaCached != null && CfgSistemaCached.UtilizaCfgServidoresCentralizada)
                 {
                     string ip = CfgSistemaCached.IPControle.ToUpper();
                     if (ip != string.Empty && enderecosIPs.Contains(ip))
-                        executaLimpeza = true;
+                        executaVerificacao = true;
                 }
                 else
                 {
                     //Estação
-                    executaLimpeza = true;
+                    executaVerificacao = true;
                 }
 
 
 
-                if (executaLimpeza)
+                if (executaVerificacao)
                 {
                     using (LojaNegocio lojaBD = new LojaNegocio())
                     {
