@@ -805,11 +805,11 @@ namespace MGV6Monitor
             hashCode = new StringBuilder();
             bool emitirErroLoja = false;
             //Acessar todas as lojas e verificar os estados delas
-            var counterAux = 0;
+            var contadorLojas = 0;
             foreach (var loja in listaTodasAsLojas)
             {
                 //Problema com tela branca ao mover form ou TabPage
-                if (counterAux++ % 3 == 0)
+                if (contadorLojas++ % 3 == 0)
                     Application.DoEvents();
 
                 // A close request can arrive during DoEvents. Breaking here avoids opening further
@@ -1359,11 +1359,11 @@ namespace MGV6Monitor
             int tempoVencido = Int32.MaxValue;
 
             //Acessar todas as lojas e verificar os estados delas
-            var counterAux = 0;
+            var contadorLojas = 0;
             foreach (LojaTO loja in cbLojas.Items)
             {
                 //Problema com tela branca ao mover form ou TabPage
-                if (counterAux++ % 3 == 0)
+                if (contadorLojas++ % 3 == 0)
                     Application.DoEvents();
 
                 // Skips the pseudo-entries: -1 (all stores) and -2 (synchronization info).
@@ -1456,7 +1456,7 @@ namespace MGV6Monitor
                 this.lojasComProdVencido = new List<LojaTO>();
 
                 //Acessar todas as lojas e verificar os estados delas
-                var counterAux = 0;
+                var contadorLojas = 0;
                 foreach (LojaTO loja in cbLojas.Items)
                 {
                     if (loja.CodigoInt == CONSTANTES.COD_TODAS_AS_LOJAS || loja.CodigoInt == CONSTANTES.COD_INFO_SINCRONIZACAO)
@@ -1466,7 +1466,7 @@ namespace MGV6Monitor
                     }
 
                     //Problema com tela branca ao mover form ou TabPage
-                    if (counterAux++ % 3 == 0)
+                    if (contadorLojas++ % 3 == 0)
                         Application.DoEvents();
 
                     if (this.pedidoFecharApp)
