@@ -746,14 +746,14 @@ namespace MGV6Monitor
             // Clearing the scale hash makes the next RefreshBalancas reload its list, because this
             // method reuses the same list view.
             this.hashCodeListaBalancas = null;
-            string codigoBalancaSelecionada = string.Empty;
+            string codigoLojaSelecionada = string.Empty;
             // The selected store code is remembered so the same icon can be reselected after the
             // list is rebuilt.
             if (this.listViewBalancas.SelectedItems.Count > 0)
             {
                 if (this.listViewBalancas.SelectedItems[0].Tag != null && this.listViewBalancas.SelectedItems[0].Tag is DadosLoja)
                 {
-                    codigoBalancaSelecionada = (this.listViewBalancas.SelectedItems[0].Tag as DadosLoja).Codigo.ToString();
+                    codigoLojaSelecionada = (this.listViewBalancas.SelectedItems[0].Tag as DadosLoja).Codigo.ToString();
                 }
             }
 
@@ -782,7 +782,7 @@ namespace MGV6Monitor
                     this.listViewBalancas.Items.Add(dados.DescricaoParaIcone, (int)dados.Estado);
                     this.listViewBalancas.Items[this.listViewBalancas.Items.Count - 1].Tag = dados;
                     this.listViewBalancas.Items[this.listViewBalancas.Items.Count - 1].ToolTipText = dados.Loja.Nome;
-                    if (dados.Codigo.ToString().Equals(codigoBalancaSelecionada))
+                    if (dados.Codigo.ToString().Equals(codigoLojaSelecionada))
                         this.listViewBalancas.Items[this.listViewBalancas.Items.Count - 1].Selected = true;
                 }
 
@@ -826,7 +826,7 @@ namespace MGV6Monitor
                 dadosLoja.Loja = loja;
                 EstadoDaLojasEnum estadoDasBalancas = EstadoDaLojasEnum.desconhecida;
 
-                int estadoExibidoNaTela;
+                int tagEstadoExibidoNaTela;
                 string estadoExibidoTela;
                 //Deixar isso no final, pois precisa do estado de cada balança para formar o estado da loja.
                 using (BalancaNegocio bn = new BalancaNegocio(loja.CodigoInt))
@@ -876,25 +876,25 @@ namespace MGV6Monitor
                         if (falhaCom)
                         {
                             estadoDasBalancas = EstadoDaLojasEnum.falha;
-                            estadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.FALHA);
+                            tagEstadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.FALHA);
                         }
 
                         else if (desatualizada)
                         {
                             estadoDasBalancas = EstadoDaLojasEnum.desatualizada;
-                            estadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.DESATUALIZADA);
+                            tagEstadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.DESATUALIZADA);
                         }
 
                         else if (atualizada)
                         {
                             estadoDasBalancas = EstadoDaLojasEnum.atualizada;
-                            estadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.OK);
+                            tagEstadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.OK);
                         }
 
                         else
                         {
                             estadoDasBalancas = EstadoDaLojasEnum.desconhecida;
-                            estadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.DESCONHECIDA);
+                            tagEstadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.DESCONHECIDA);
                         } 
                         
                         //Caso tenho coletado falhas de conexão. Exibe aviso de loja com problema
@@ -918,13 +918,13 @@ namespace MGV6Monitor
                     if (MonitorServicoNegocio.HouveFalhaNaUltimaSincronizacao(InformacoesMGV.LojaCentral.CodigoInt, dadosLoja.Codigo))
                     {
                         estadoDasBalancas = EstadoDaLojasEnum.desatualizada;
-                        estadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.DESATUALIZADA);
+                        tagEstadoExibidoNaTela = (int)Enumerador.RecuperaTraducaoTagAttribute(EstadoBalancaControleEnum.DESATUALIZADA);
                     }
                 }
 
                 // The translated state ends up in estadoExibidoTela and the icon caption, e.g.
                 // "12 - <state text>".
-                estadoExibidoTela = TraducaoAlnolor.TraduzTagCache(estadoExibidoNaTela, string.Empty);
+                estadoExibidoTela = TraducaoAlnolor.TraduzTagCache(tagEstadoExibidoNaTela, string.Empty);
                 string descricaoIcone = string.Format("{0} - {1}", loja.CodigoInt, estadoExibidoTela);
                 dadosLoja.Estado = estadoDasBalancas;
                 dadosLoja.DescricaoParaIcone = descricaoIcone;
@@ -1066,7 +1066,7 @@ namespace MGV6Monitor
                                 string codigoBalanca = string.Format(CONSTANTES.FORMATO_BALANCA, Convert.ToInt32(balanca.Codigo));
                                 // Reselects the scale that was selected before the reload, by its
                                 // two-digit code.
-                                bool exibeBalanca = codigoBalanca == codigoBalancaSelecionada;
+                                bool selecionaBalanca = codigoBalanca == codigoBalancaSelecionada;
 
                                 int? codigoTraducao = Enumerador.RecuperaTraducaoTagAttribute(balanca.EstadoUltimaCom);
                                 string estadoBalancaTraduzido = balanca.EstadoUltimaCom.ToString();
@@ -1081,7 +1081,7 @@ namespace MGV6Monitor
                                 // The image index is the numeric value of the scale state, so it
                                 // must line up with the first imageList entries (bal_*).
                                 this.listViewBalancas.Items.Add(codigoBalanca, (int)balanca.EstadoUltimaCom);
-                                this.listViewBalancas.Items[this.listViewBalancas.Items.Count - 1].Selected = exibeBalanca;
+                                this.listViewBalancas.Items[this.listViewBalancas.Items.Count - 1].Selected = selecionaBalanca;
                             } 
                                     
                                                         
