@@ -295,8 +295,7 @@ namespace MGV6Monitor
 
         private void CarregaContingencia()
         {
-            string areaSalvacaoDadosComum = InfoProduto.AreaSalvacaoDadosComum();
-            _ConfiguracaoContingencia = new ConfiguracaoContingencia(areaSalvacaoDadosComum);
+            _ConfiguracaoContingencia = new ConfiguracaoContingencia(InfoProduto.AreaSalvacaoDadosComum());
         }
 
         private void CarregaLojas(bool executaSelecaoCombo)
