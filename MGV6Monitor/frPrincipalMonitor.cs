@@ -405,7 +405,7 @@ namespace MGV6Monitor
         }
 
         /// <summary>
-        /// Change picture box icon image
+        /// Change the tray icon image
         /// </summary>
         /// <param name="icon">Icon to process</param>
         /// <param name="textoHint">Texto que aparecerá no hint ao lado do icone</param>
