@@ -329,7 +329,7 @@ namespace CargaRemota.Controller
                     List<AbstractTO> listaPreco = PFNegocio.SelecionaPrecoPorData(DateTime.Today);
                     if (listaPreco.Count > 0)
                     {
-                        IDictionary<string, AbstractTO> ListaItens = new Dictionary<string, AbstractTO>();
+                        IDictionary<string, AbstractTO> ListaItens;
                         using (ItemNegocio itemNegocio = new ItemNegocio(Loja.CodigoInt))
                         {
                             ListaItens = itemNegocio.SelecionaDicionarioTOs(true);
@@ -580,8 +580,8 @@ namespace CargaRemota.Controller
                                     {
                                         // The session code returned by IniciaImportacao identifies the
                                         // batch in both the send and the finalize calls.
-                                        ws.ImportaTransacoesLoja(Convert.ToInt32(ret.Codigo), listaAEnviar.ToArray());
-                                        ws.FinalizaImportacao(Convert.ToInt32(ret.Codigo));
+                                        ws.ImportaTransacoesLoja(ret.Codigo, listaAEnviar.ToArray());
+                                        ws.FinalizaImportacao(ret.Codigo);
                                         // Transactions are marked as sent only after the send and
                                         // finalize calls return. A rejected session is logged, and its
                                         // transactions stay pending for the next attempt.

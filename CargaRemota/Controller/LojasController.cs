@@ -344,7 +344,6 @@ namespace CargaRemota.Controller
                         codigoContingencia = lojaPrincipal.CodigoInt;
                         using (IntegracaoDiaSupermercadoNegocio idsNeg = new IntegracaoDiaSupermercadoNegocio(lojaPrincipal.CodigoInt))
                         {
-                            Dictionary<EntidadeImportacaoEnum, string> hashArquivos = new Dictionary<EntidadeImportacaoEnum, string>();
                             if (idsNeg.ExisteArquivosParaImportar())
                             {
                                 idsNeg.InicializaImportacao();

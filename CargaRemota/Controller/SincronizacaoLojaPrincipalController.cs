@@ -106,7 +106,7 @@ namespace CargaRemota.Controller
                             {
                                 SincronizacaoDeLojaArgument argument = new SincronizacaoDeLojaArgument();
                                 argument.Detalhe = detalhe;
-                                argument.NumeroDaImportacao = Convert.ToInt32(retornoDaImportacao.Codigo);
+                                argument.NumeroDaImportacao = retornoDaImportacao.Codigo;
                                 argument.SincronizacoesDados = sincronizacoesDados;
 
                                 SincronizaDadosDaLoja(argument);
@@ -115,7 +115,7 @@ namespace CargaRemota.Controller
 
                                 // Reached only when every group has been sent without throwing; an
                                 // exception leaves the session open.
-                                MGVService.FinalizaImportacao(Convert.ToInt32(retornoDaImportacao.Codigo));
+                                MGVService.FinalizaImportacao(retornoDaImportacao.Codigo);
                             }
                             else
                             {

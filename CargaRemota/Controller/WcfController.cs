@@ -151,7 +151,7 @@ namespace CargaRemota.Controller
                         var defaultContract = _host.Description.Endpoints[0].Contract;
                         foreach (OperationDescription desc in defaultContract.Operations)
                         {
-                            DataContractSerializerOperationBehavior dataContractBehavior = desc.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                            DataContractSerializerOperationBehavior dataContractBehavior = desc.Behaviors.Find<DataContractSerializerOperationBehavior>();
                             if (dataContractBehavior == null)
                             {
                                 dataContractBehavior = new DataContractSerializerOperationBehavior(desc);
