@@ -49,7 +49,7 @@ namespace CargaRemota.Controller
                 LojaNegocio.ObtemLojasConfiguradas("");
                 ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
 
-                int contTempoParaAtualizaCFGContigencia = 0;
+                int contTempoParaAtualizaCFGContingencia = 0;
                 ConfiguracaoMonitorTO cfgMonitor = null;
                 var swVerificaAlertaServicos = new Stopwatch();
                 swVerificaAlertaServicos.Start();
@@ -61,7 +61,7 @@ namespace CargaRemota.Controller
                     // (counter reset to 10, then counted down), about every 33 s at the 3 s wait;
                     // the finally resets the counter even when loading throws, so a failure is
                     // retried on the same schedule.
-                    if (contTempoParaAtualizaCFGContigencia <= 0)
+                    if (contTempoParaAtualizaCFGContingencia <= 0)
                     {
                         try
                         {
@@ -82,11 +82,11 @@ namespace CargaRemota.Controller
                         }
                         finally
                         {
-                            contTempoParaAtualizaCFGContigencia = 10;
+                            contTempoParaAtualizaCFGContingencia = 10;
                         }
                     }
                     else
-                        contTempoParaAtualizaCFGContigencia--;
+                        contTempoParaAtualizaCFGContingencia--;
                     #endregion
                     // Order matters: VerificaServico and VerificaIntegracao read tabelaLojas and
                     // lstLojas, which VerificaLojas fills on this same pass.
