@@ -998,9 +998,9 @@ namespace CargaRemota.Controller
                 string pastaErros = Metodos.IncluiBarra(Path.GetDirectoryName(arquivo)) + @"ARQUIVOS_COM_ERROS\";
                 if (!Directory.Exists(pastaErros))
                     Directory.CreateDirectory(pastaErros);
-                string arqC = pastaErros + Path.GetFileName(arquivo);
-                if (File.Exists(arqC)) File.Delete(arqC);
-                File.Move(arquivo, arqC);
+                string arquivoDestino = pastaErros + Path.GetFileName(arquivo);
+                if (File.Exists(arquivoDestino)) File.Delete(arquivoDestino);
+                File.Move(arquivo, arquivoDestino);
             }
             catch (Exception e)
             {

@@ -328,7 +328,7 @@ namespace CargaRemota.Controller
 
         public void VerificaIntegracao()
         {
-            int codigoContingencia = 0;
+            int codigoLojaPrincipal = 0;
             try
             {
                 LojaTO lojaPrincipal = new LojaTO();
@@ -341,7 +341,7 @@ namespace CargaRemota.Controller
 
                     if (tabelaLojas.Contains(lojaPrincipal.CodigoInt))
                     {
-                        codigoContingencia = lojaPrincipal.CodigoInt;
+                        codigoLojaPrincipal = lojaPrincipal.CodigoInt;
                         using (IntegracaoDiaSupermercadoNegocio idsNeg = new IntegracaoDiaSupermercadoNegocio(lojaPrincipal.CodigoInt))
                         {
                             if (idsNeg.ExisteArquivosParaImportar())
@@ -387,7 +387,7 @@ namespace CargaRemota.Controller
             }
             catch (Exception ex)
             {
-                LoggerApp.GeraLogCRBD(codigoContingencia, MethodBase.GetCurrentMethod().Name, GetType().ToString(), ex.ToString(), CategoriaLogAplicacao.Critical);
+                LoggerApp.GeraLogCRBD(codigoLojaPrincipal, MethodBase.GetCurrentMethod().Name, GetType().ToString(), ex.ToString(), CategoriaLogAplicacao.Critical);
             }
 
         }

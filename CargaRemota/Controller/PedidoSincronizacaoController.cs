@@ -295,25 +295,25 @@ namespace CargaRemota.Controller
 			try
 			{
 				//Código de contingencia configurado
-				int? emailContingenciaSucesso = configuracaoBasicaDeContingencia.CodiogDoEMail;
+				int? codigoEmail = configuracaoBasicaDeContingencia.CodiogDoEMail;
 				// A null code compares as false with > 0, so a missing or non-positive code
 				// disables both notifications.
-				if (emailContingenciaSucesso > 0)
+				if (codigoEmail > 0)
 				{
 					//Declara as mensagens habilitadas por default
-					int msgFalhaLojaPrincipal = ConstantesMSG.TAG_NOTIFICACAO_FALHA_LOJA_PRINCIPAL;
-					int msgSucessoLojaPrincipal = ConstantesMSG.TAG_NOTIFICACAO_SUCESSO_LOJA_PRINCIPAL;
+					int tagMsgFalha = ConstantesMSG.TAG_NOTIFICACAO_FALHA_LOJA_PRINCIPAL;
+					int tagMsgSucesso = ConstantesMSG.TAG_NOTIFICACAO_SUCESSO_LOJA_PRINCIPAL;
 
 					//Caso seja tipo de sincronização por Contingencia de rede, troca as tags
 					if (tipoDeSincronizacao == TipoDeSincronizacaoEnum.ViaContingenciaDeRede)
 					{
-						msgFalhaLojaPrincipal = ConstantesMSG.TAG_NOTIFICACAO_FALHA_CONTINGENCIA;
-						msgSucessoLojaPrincipal = ConstantesMSG.TAG_NOTIFICACAO_SUCESSO_CONTINGENCIA;
+						tagMsgFalha = ConstantesMSG.TAG_NOTIFICACAO_FALHA_CONTINGENCIA;
+						tagMsgSucesso = ConstantesMSG.TAG_NOTIFICACAO_SUCESSO_CONTINGENCIA;
 					}
 
 					//Envia email
-					if ((!resultado && configuracaoBasicaDeContingencia.EnviarEmailFalha)) { EnvioEMailController.FazEnvioEmail(emailContingenciaSucesso.Value, TraducaoAlnolor.TraduzTagCache(msgFalhaLojaPrincipal), MontaCorpo(detalhes)); }
-					if ((resultado && configuracaoBasicaDeContingencia.EnviarEmailSucesso)) { EnvioEMailController.FazEnvioEmail(emailContingenciaSucesso.Value, TraducaoAlnolor.TraduzTagCache(msgSucessoLojaPrincipal), MontaCorpo(detalhes)); }
+					if ((!resultado && configuracaoBasicaDeContingencia.EnviarEmailFalha)) { EnvioEMailController.FazEnvioEmail(codigoEmail.Value, TraducaoAlnolor.TraduzTagCache(tagMsgFalha), MontaCorpo(detalhes)); }
+					if ((resultado && configuracaoBasicaDeContingencia.EnviarEmailSucesso)) { EnvioEMailController.FazEnvioEmail(codigoEmail.Value, TraducaoAlnolor.TraduzTagCache(tagMsgSucesso), MontaCorpo(detalhes)); }
 				}
 			}
 			catch (Exception exe)
