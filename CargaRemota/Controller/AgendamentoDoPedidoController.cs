@@ -232,7 +232,7 @@ namespace CargaRemota.Controller
 		/// </summary>
 		private void VerificaAgendamento(ConfiguracaoBasicaDeContingenciaTO cfgBasicaAtual, ref ConfiguracaoBasicaDeContingenciaTO cfgAntiga, ref AgendaPedidoDeSincronizacao agendaPedidoDeSincronizacao, Stopwatch sw, TipoDeSincronizacaoEnum tipoDeSincronizacaoEnum)
 		{
-			//Verifica se a configuração foi alterada, caso verdadeiro obtem AgendamentoDoPedidoFixo ou AgendaPedidoDeSincronizacaoVariavel
+			//Verifica se a configuração foi alterada, caso verdadeiro obtem AgendamentoDoPedidoFixo ou AgendamentoDePedidoVariavel
 			if (cfgBasicaAtual != cfgAntiga)
 			{
 				cfgAntiga = cfgBasicaAtual;

@@ -30,7 +30,6 @@ namespace CargaRemota.Controller
         DateTime dataUltimoTesteDeVersao = DateTime.MinValue;
         public LojasController()
         {
-            ;
         }
         public static LojasController Instancia
         {
