@@ -30,7 +30,6 @@ namespace CargaRemota.Controller
         DateTime dataUltimoTesteDeVersao = DateTime.MinValue;
         public LojasController()
         {
-            ;
         }
         public static LojasController Instancia
         {
@@ -49,7 +48,7 @@ namespace CargaRemota.Controller
                 LojaNegocio.ObtemLojasConfiguradas("");
                 ultimaAtualizacaoArquivoLojas = DateTime.MinValue;
 
-                int contTempoParaAtualizaCFGContigencia = 0;
+                int contTempoParaAtualizaCFGContingencia = 0;
                 ConfiguracaoMonitorTO cfgMonitor = null;
                 var swVerificaAlertaServicos = new Stopwatch();
                 swVerificaAlertaServicos.Start();
@@ -61,7 +60,7 @@ namespace CargaRemota.Controller
                     // (counter reset to 10, then counted down), about every 33 s at the 3 s wait;
                     // the finally resets the counter even when loading throws, so a failure is
                     // retried on the same schedule.
-                    if (contTempoParaAtualizaCFGContigencia <= 0)
+                    if (contTempoParaAtualizaCFGContingencia <= 0)
                     {
                         try
                         {
@@ -82,11 +81,11 @@ namespace CargaRemota.Controller
                         }
                         finally
                         {
-                            contTempoParaAtualizaCFGContigencia = 10;
+                            contTempoParaAtualizaCFGContingencia = 10;
                         }
                     }
                     else
-                        contTempoParaAtualizaCFGContigencia--;
+                        contTempoParaAtualizaCFGContingencia--;
                     #endregion
                     // Order matters: VerificaServico and VerificaIntegracao read tabelaLojas and
                     // lstLojas, which VerificaLojas fills on this same pass.
@@ -328,7 +327,7 @@ namespace CargaRemota.Controller
 
         public void VerificaIntegracao()
         {
-            int codigoContingencia = 0;
+            int codigoLojaPrincipal = 0;
             try
             {
                 LojaTO lojaPrincipal = new LojaTO();
@@ -341,10 +340,9 @@ namespace CargaRemota.Controller
 
                     if (tabelaLojas.Contains(lojaPrincipal.CodigoInt))
                     {
-                        codigoContingencia = lojaPrincipal.CodigoInt;
+                        codigoLojaPrincipal = lojaPrincipal.CodigoInt;
                         using (IntegracaoDiaSupermercadoNegocio idsNeg = new IntegracaoDiaSupermercadoNegocio(lojaPrincipal.CodigoInt))
                         {
-                            Dictionary<EntidadeImportacaoEnum, string> hashArquivos = new Dictionary<EntidadeImportacaoEnum, string>();
                             if (idsNeg.ExisteArquivosParaImportar())
                             {
                                 idsNeg.InicializaImportacao();
@@ -388,7 +386,7 @@ namespace CargaRemota.Controller
             }
             catch (Exception ex)
             {
-                LoggerApp.GeraLogCRBD(codigoContingencia, MethodBase.GetCurrentMethod().Name, GetType().ToString(), ex.ToString(), CategoriaLogAplicacao.Critical);
+                LoggerApp.GeraLogCRBD(codigoLojaPrincipal, MethodBase.GetCurrentMethod().Name, GetType().ToString(), ex.ToString(), CategoriaLogAplicacao.Critical);
             }
 
         }
